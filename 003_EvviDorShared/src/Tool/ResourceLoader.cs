@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using Krowten.Core;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace EvviDor.Shared.Tool
+{
+    public class ResourceLoader
+    {
+        /// <summary>
+        /// _loads1 holds full preloads per type; _loads2 caches loads one path at a time. A type
+        /// preloaded by id and by name shares a single _loads1 entry, so whichever runs first
+        /// decides the keys.
+        /// </summary>
+        private static Dictionary<System.Type, Dictionary<int, Object>> _loads1 = new Dictionary<System.Type, Dictionary<int, Object>>();
+        private static Dictionary<System.Type, Dictionary<int, Object>> _loads2 = new Dictionary<System.Type, Dictionary<int, Object>>();
+        
+        public static T Load<T>(int id, string path) where T : Object
+        {
+            var type = typeof(T);
+            if (!_loads2.TryGetValue(type, out var dict))
+            {
+                dict = _loads2[type] = new Dictionary<int, Object>();
+            }
+
+            if (!dict.TryGetValue(id, out var res))
+            {
+                // A failed load caches null, so later calls never retry that id.
+                res = dict[id] = Resources.Load<T>(path);
+            }
+
+            return (T)res;
+        }
+        
+        public static T Load<T>(string name, string path) where T: Object
+        {
+            var type = typeof(T);
+            var file = path + name;
+
+            if (!_loads2.TryGetValue(type, out var dict))
+            {
+                dict = _loads2[type] = new Dictionary<int, Object>();
+            }
+
+            // Keyed by string hash, so two different paths with equal hashes would share one
+            // entry.
+            var hash = file.GetHashCode();
+            if (!dict.TryGetValue(hash, out var res))
+            {
+                res = dict[hash] = Resources.Load<T>(file);
+            }
+
+            return (T)res;
+        }
+
+        public static Dictionary<int, Object> PreLoadAll<T>() where T : Object, IIdentifier
+        {
+            var type = typeof(T);
+            if (!_loads1.TryGetValue(type, out var dict))
+            {
+                // Loads every T under Resources once and caches the result even if it is empty.
+                var objs = Resources.LoadAll<T>("");
+                var loaded = new Dictionary<int, Object>();
+                for (var index = 0; index < objs.Length; index++)
+                {
+                    var equip = objs[index];
+                    // When two assets share an id, the first one loaded is kept and the others are
+                    // logged and skipped.
+                    if (loaded.ContainsKey(equip.id))
+                    {
+                        Debug.LogError("resource id duplicated:" + equip.name);
+                        continue;
+                    }
+
+                    loaded[equip.id] = equip;
+                }
+
+                _loads1[type] = dict = loaded;
+            }
+
+            return dict;
+        }
+        
+        public static Dictionary<int, Object> PreLoadAllByName<T>() where T : Object
+        {
+            var type = typeof(T);
+            if (!_loads1.TryGetValue(type, out var dict))
+            {
+                var objs = Resources.LoadAll<T>("");
+                var loaded = new Dictionary<int, Object>();
+                for (var index = 0; index < objs.Length; index++)
+                {
+                    var equip = objs[index];
+                    var hash = equip.name.GetHashCode();
+                    if (loaded.ContainsKey(hash))
+                    {
+                        Debug.LogError("resource name duplicated:" + equip.name);
+                        continue;
+                    }
+
+                    loaded[hash] = equip;
+                }
+
+                _loads1[type] = dict = loaded;
+            }
+
+            return dict;
+        }
+        
+        public static T LoadObject<T>(int id) where T : Object, IIdentifier
+        {
+            PreLoadAll<T>().TryGetValue(id, out var res);
+            return (T) res;
+        }
+        
+        public static T LoadObject<T>(string name) where T : Object
+        {
+            // Returns null for a name that is not found. The lookup uses the name hash, so it has
+            // the same collision limits as PreLoadAllByName.
+            PreLoadAllByName<T>().TryGetValue(name.GetHashCode(), out var res);
+            return (T)res;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// What happens to an object when loading.
+/// </summary>
+public enum ObjectOnLoadType
+{
+    Destroy,
+    Deactive,
+    Active
+}

@@ -1,0 +1,10 @@
+using EvviDor.UI;
+using UnityEngine;
+
+namespace EvviDor.UI
+{
+    public class QuestUiew : BaseUiew<QuestUiew>
+    {
+     
+    }
+}

@@ -1,0 +1,56 @@
+/// <summary>
+/// Names of every UI panel; None is the default value.
+/// </summary>
+public enum UIPanelName
+{
+    None,
+    RootCanvas,
+    SingleBtnMsg,
+    DoubleBtnMsg,
+    /// <summary>
+    /// RootCanvas and Root are separate entries.
+    /// </summary>
+    Root,
+    BasicInfo,
+    LoadGame,
+    Operation,
+    Login,
+    Register,
+    SelectServer,
+    Lobby,
+    NickName,
+    FriendMain,
+    AddrList,
+    GameFri,
+    FriReqList,
+    SearchPlayer,
+    AddFriend,
+    SearchCondition,
+    CurChat,
+    MailMain,
+    Mail,
+    GetPrize,
+    Knapsack,
+    BagItem,
+    ItemUseOrSell,
+    Pokedex,
+    PokedexItem,
+    PokedexRole,
+    MallMain,
+    FragmentMall,
+    MatchOpp,
+    SelectRole,
+    Prewar,
+    InviteFriend,
+    InviteMessage,
+    BattleUi,
+    Reborn,
+    BattleReport,
+    Statistic,
+    BriefStatistic,
+    DetailStatistic,
+    RoleInfo,
+    BattleEnd,
+    KeyboardMan,
+    Settlement
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Panel layer categories; None is the default.
+/// </summary>
+public enum UIPanelType
+{
+    None,
+    Normal,
+    Fixed,
+    PopUp
+}

@@ -1,0 +1,146 @@
+using System.Runtime.InteropServices;
+using Krowten;
+using Krowten.Client;
+using Krowten.Core;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Networking;
+using EvviDor.Client;
+using EvviDor.Shared.Config;
+using EvviDor.Shared.Tool;
+
+namespace Unity
+{
+    [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+    public class GeneratedNetworkCode
+    {
+        /// <summary>
+        /// Writes a ushort count then each element as a packed uint; null is written the same as an
+        /// empty array.
+        /// </summary>
+        public static void _WriteArrayInt32_None(NetworkWriter writer, int[] value)
+        {
+            if (value == null)
+                writer.Write((ushort) 0);
+            else
+            {
+                // Arrays longer than 65535 overflow the ushort count and the reader will misread
+                // the stream.
+                var num = (ushort) value.Length;
+                writer.Write(num);
+                // Negative ints are cast to uint, so they pack into the largest encoding but
+                // round-trip back through the int cast.
+                for (ushort index = 0; index < (int) value.Length; ++index)
+                    writer.WritePackedUInt32((uint) value[(int) index]);
+            }
+        }
+
+        public static int[] _ReadArrayInt32_None(NetworkReader reader)
+        {
+            var length = (int) reader.ReadUInt16();
+            // Both null and empty arrays read back as an empty array, never null.
+            if (length == 0)
+                return new int[0];
+            
+            var numArray = new int[length];
+            for (var index = 0; index < length; ++index)
+                numArray[index] = (int) reader.ReadPackedUInt32();
+            
+            return numArray;
+        }
+    }
+}
+
+namespace EvviDor.Client
+{
+    public static class Util
+    {
+        /// <summary>
+        /// Reads an int id and resolves it to a client object; the result may be null when no
+        /// object has that id.
+        /// </summary>
+        public static T MsgPckRead<T>(this NetworkReader reader) where T : Component
+        {
+            var id = reader.Deserialize<int>();
+            var val = ClientSimple.Find<T>(id);
+            if (LogFilter.logDebug && !val)
+                Debug.LogError("msg-pck:object not found on sync vars : " + id);
+            
+            return val;
+        }
+
+        public static Sprite Icon(this TalentConfig config)
+        {
+            return AssetCache.GetUiAsset<Sprite>(config.Icon, "UI/Talent/");
+        }
+
+        public static Sprite Icon(this ItemConfig config)
+        {
+            return AssetCache.GetUiAsset<Sprite>(config.Icon, "UI/Item/");
+        }
+
+        public static Sprite Icon(this PropConfig config)
+        {
+            return AssetCache.GetUiAsset<Sprite>(config.Icon, "UI/Prop/");
+        }
+
+        public static Sprite Icon(this PlayerConfig config)
+        {
+            return AssetCache.GetUiAsset<Sprite>(config.Icon, "UI/Role/");
+        }
+
+        public static Sprite Icon(this SkillConfig config)
+        {
+            return AssetCache.GetUiAsset<Sprite>(config.Icon, "UI/Skill/");
+        }
+
+        public static Sprite Icon(this SlayConfig config)
+        {
+            // Kill info uses the content field, not Icon, as its asset name.
+            return AssetCache.GetUiAsset<Sprite>(config.content, "UI/KillInfo/");
+        }
+
+        public static AudioClip Audio(this SlayConfig config)
+        {
+            return AssetCache.GetAudio(config.file, "Sound/Sfx/Kill/");
+        }
+
+        public static ItemObject Item(this ItemConfig config)
+        {
+            return AssetCache.GetMain<ItemObject>(config.Name, "Main/Item/");
+        }
+
+        public static float DirToAngle(this Vector2 dir, bool flipX = false)
+        {
+            // With flipX, left-facing directions are mirrored so the angle stays between -90 and
+            // 90 degrees.
+            if (flipX && dir.x < 0.0f)
+                dir = -dir;
+            
+            // Constant converts radians to degrees; (0,1) gives 90.
+            return 57.29578f * Mathf.Atan2(dir.y, dir.x);
+        }
+
+        public static Transform FindOfName(this Transform transform, string name)
+        {
+            return UnityHelper.FindChildNode(transform, name);
+        }
+
+        public static string TimeToText(float time)
+        {
+            // Minutes are not capped, e.g. 3725 seconds gives "62:05"; fractions are truncated.
+            var num1 = (int) (time / 60.0f);
+            var num2 = (int) (time % 60.0f);
+            return num1.ToString("00") + ":" + num2.ToString("00");
+        }
+
+        public static void DirScale(this Transform tran, float dir)
+        {
+            var localScale = tran.localScale;
+            // Keeps the scale magnitude and only sets the facing sign; dir 0 counts as positive
+            // because Mathf.Sign(0) is 1.
+            localScale.x = Mathf.Abs(localScale.x) * Mathf.Sign(dir);
+            tran.localScale = localScale;
+        }
+    }
+}
