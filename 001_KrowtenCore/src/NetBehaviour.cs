@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
@@ -8,7 +9,7 @@ namespace Krowten.Core
     /// <summary>
     /// Networked component with an id, change flags and an rpc table.
     /// </summary>
-    public class NetBehaviour : MonoBehaviour, IIdentifier
+    public class NetBehaviourBase : MonoBehaviour, IIdentifier
     {
 		#region id
 		/// <summary>
@@ -94,6 +95,7 @@ namespace Krowten.Core
 
 		/// <summary>
 		/// Call again after changing _rpcs, because the cache is not rebuilt on its own.
+		/// The [Rpc] methods of this class and its bases join the table after _rpcs.
 		/// </summary>
 		public void ReloadRpcTable()
         {
@@ -107,6 +109,22 @@ namespace Krowten.Core
 				// On a duplicate code, the later entry replaces the earlier handler.
 				_rpcaches[rpc.code] = rpc.handler;
             }
+
+			// Walks from the most derived class up, so a subclass's method wins over its base's.
+			for (var t = GetType(); t != typeof(NetBehaviourBase); t = t.BaseType)
+			{
+				foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public
+					| BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					var rpc = mi.GetCustomAttribute<RpcAttribute>();
+					if (rpc == null || _rpcaches.ContainsKey(rpc.code))
+						continue;
+
+					var handler = new RpcEvent();
+					handler.AddListener(netMsg => mi.Invoke(this, new object[] { netMsg }));
+					_rpcaches[rpc.code] = handler;
+				}
+			}
         }
 		#endregion
 	}
@@ -115,7 +133,7 @@ namespace Krowten.Core
 	/// <summary>
 	/// Component tied to the NetObject found on itself or a parent.
 	/// </summary>
-	public class NetBehaviour<T> : NetBehaviour where T : NetObject
+	public class NetBehaviour<T> : NetBehaviourBase where T : NetObject
 	{
 		#region identity
 		[SerializeField, HideInInspector]

@@ -52,19 +52,19 @@ namespace Krowten
 
         void RegisterHandlers()
         {
-            client.RegisterHandler((short)MessageType.kSpawn, OnSpawnMessage);
-            client.RegisterHandler((short)MessageType.kSpawnScene, OnSceneSpawnMessage);
-            client.RegisterHandler((short)MessageType.kRpc, OnRpcMessage);
-            client.RegisterHandler((short)MessageType.kPubVars, OnPubVarsMessage);
-            client.RegisterHandler((short)MessageType.kPriVars, OnPriVarsMessage);
-            client.RegisterHandler((short)MessageType.kAuthority, OnAuthorityMessage);
-            client.RegisterHandler((short)MessageType.kDestroy, OnDestroyMessage);
-            client.RegisterHandler((short)MessageType.kObjectSpawnSyncList, OnSyncListAdd);
-            client.RegisterHandler((short)MessageType.kSyncListRemove, OnSyncListRemove);
-            client.RegisterHandler((short)MessageType.kSyncListUpdate, OnSyncListUpdate);
-            client.RegisterHandler((short)MessageType.kSyncListClear, OnSyncListClear);
+            client.RegisterHandler((short)Msg.Spawn, OnSpawnMessage);
+            client.RegisterHandler((short)Msg.SceneSpawn, OnSceneSpawnMessage);
+            client.RegisterHandler((short)Msg.Rpc, OnRpcMessage);
+            client.RegisterHandler((short)Msg.PubVar, OnPubVarsMessage);
+            client.RegisterHandler((short)Msg.PriVar, OnPriVarsMessage);
+            client.RegisterHandler((short)Msg.Authority, OnAuthorityMessage);
+            client.RegisterHandler((short)Msg.Destroy, OnDestroyMessage);
+            client.RegisterHandler((short)Msg.SyncListAdd, OnSyncListAdd);
+            client.RegisterHandler((short)Msg.SyncListRemove, OnSyncListRemove);
+            client.RegisterHandler((short)Msg.SyncListUpdate, OnSyncListUpdate);
+            client.RegisterHandler((short)Msg.SyncListClear, OnSyncListClear);
             // Responses are routed to Messager rather than to a handler on this class.
-            client.RegisterHandler((short)MessageType.kResponse, Messager.OnResponse);
+            client.RegisterHandler((short)Msg.Response, Messager.OnResponse);
         }
 
         /// <summary>
@@ -420,7 +420,7 @@ namespace Krowten
                 return;
             }
 
-            obj.OnSyncList((int)MessageType.kObjectSpawnSyncList, msg.reader);
+            obj.OnSyncList((int)Msg.SyncListAdd, msg.reader);
         }
 
         void OnSyncListClear(NetworkMessage msg)
@@ -433,7 +433,7 @@ namespace Krowten
                 return;
             }
 
-            obj.OnSyncList((int)MessageType.kSyncListClear, msg.reader);
+            obj.OnSyncList((int)Msg.SyncListClear, msg.reader);
         }
 
         void OnSyncListRemove(NetworkMessage msg)
@@ -446,7 +446,7 @@ namespace Krowten
                 return;
             }
 
-            obj.OnSyncList((int)MessageType.kSyncListRemove, msg.reader);
+            obj.OnSyncList((int)Msg.SyncListRemove, msg.reader);
         }
 
         void OnSyncListUpdate(NetworkMessage msg)
@@ -459,7 +459,7 @@ namespace Krowten
                 return;
             }
 
-            obj.OnSyncList((int)MessageType.kSyncListUpdate, msg.reader);
+            obj.OnSyncList((int)Msg.SyncListUpdate, msg.reader);
         }
 
         void RegisterSpawnHandlerInternal(ClientObject obj, System.Func<ISpawnData, ClientObject> spawn, System.Action<ClientObject> unspawn)

@@ -59,13 +59,13 @@ namespace Krowten
         }
 
         /// <summary>
-        /// Every payload holds vars first. Only initial spawn payloads are followed by sync list
-        /// data in the same reader.
+        /// Every payload holds vars first. Only the initial public spawn payload is followed by
+        /// sync list data in the same reader; the private one holds vars alone.
         /// </summary>
         internal void OnSpawnPayload(NetworkReader reader, bool init, bool pubvar)
         {
             OnSyncVars(reader, init, pubvar);
-            if(init)
+            if(init && pubvar)
                 OnSyncLists(reader);
         }
 
@@ -206,7 +206,7 @@ namespace Krowten
         {
             if (localAuthority && authority)
             {
-                _commander.StartMessage((short)MessageType.kRpc);
+                _commander.StartMessage((short)Msg.Rpc);
                 _commander.WritePackedUInt32((uint)netId);
                 _commander.WritePackedUInt32((uint)comId);
                 _commander.WritePackedUInt32((uint)code);

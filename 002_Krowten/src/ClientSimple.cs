@@ -100,19 +100,19 @@ namespace Krowten
             host.RegisterHandler(MsgType.Disconnect, OnClientDisconnectMessage);
             host.RegisterHandler(MsgType.Error, OnClientErrorMessage);
 
-            host.RegisterHandler((short)MsgType2.tObjectSpawn, OnSpawnMessage);
-            host.RegisterHandler((short)MsgType2.tObjectSceneSpawn, OnSceneSpawnMessage);
-            host.RegisterHandler((short)MsgType2.tNetRpc, OnRpcMessage);
+            host.RegisterHandler((short)Msg.Spawn, OnSpawnMessage);
+            host.RegisterHandler((short)Msg.SceneSpawn, OnSceneSpawnMessage);
+            host.RegisterHandler((short)Msg.Rpc, OnRpcMessage);
 
-            host.RegisterHandler((short)MsgType2.tObjectPubVars, OnPubVarsMessage);
-            host.RegisterHandler((short)MsgType2.tObjectPriVars, OnPriVarsMessage);
-            host.RegisterHandler((short)MsgType2.tAuthority, OnAuthorityMessage);
-            host.RegisterHandler((short)MsgType2.tObjectDestroy, OnDestroyMessage);
-            host.RegisterHandler((short)MsgType2.tSyncListAdd, OnSyncListAdd);
-            host.RegisterHandler((short)MsgType2.tSyncListRemove, OnSyncListRemove);
-            host.RegisterHandler((short)MsgType2.tSyncListUpdate, OnSyncListUpdate);
-            host.RegisterHandler((short)MsgType2.tSyncListClear, OnSyncListClear);
-            host.RegisterHandler((short)MsgType2.tRequest, Messager.OnResponse);
+            host.RegisterHandler((short)Msg.PubVar, OnPubVarsMessage);
+            host.RegisterHandler((short)Msg.PriVar, OnPriVarsMessage);
+            host.RegisterHandler((short)Msg.Authority, OnAuthorityMessage);
+            host.RegisterHandler((short)Msg.Destroy, OnDestroyMessage);
+            host.RegisterHandler((short)Msg.SyncListAdd, OnSyncListAdd);
+            host.RegisterHandler((short)Msg.SyncListRemove, OnSyncListRemove);
+            host.RegisterHandler((short)Msg.SyncListUpdate, OnSyncListUpdate);
+            host.RegisterHandler((short)Msg.SyncListClear, OnSyncListClear);
+            host.RegisterHandler((short)Msg.Response, Messager.OnResponse);
         }
 
         /// <summary>
@@ -443,7 +443,7 @@ namespace Krowten
                 }
                 return;
             }
-            o.OnSyncList((int)MsgType2.tSyncListAdd, msg.reader);
+            o.OnSyncList((int)Msg.SyncListAdd, msg.reader);
         }
 
         private void OnSyncListClear(NetworkMessage msg)
@@ -457,7 +457,7 @@ namespace Krowten
                 }
                 return;
             }
-            o.OnSyncList((int)MsgType2.tSyncListClear, msg.reader);
+            o.OnSyncList((int)Msg.SyncListClear, msg.reader);
         }
         private void OnSyncListRemove(NetworkMessage msg)
         {
@@ -470,7 +470,7 @@ namespace Krowten
                 }
                 return;
             }
-            o.OnSyncList((int)MsgType2.tSyncListRemove, msg.reader);
+            o.OnSyncList((int)Msg.SyncListRemove, msg.reader);
         }
         private void OnSyncListUpdate(NetworkMessage msg)
         {
@@ -483,7 +483,7 @@ namespace Krowten
                 }
                 return;
             }
-            o.OnSyncList((int)MsgType2.tSyncListUpdate, msg.reader);
+            o.OnSyncList((int)Msg.SyncListUpdate, msg.reader);
         }
         #region spawn handler
 

@@ -32,7 +32,7 @@ namespace Krowten
         {
             switch (type)
             {
-                case (int)MsgType2.tSyncListAdd:
+                case (int)Msg.SyncListAdd:
                     {
                         var entry = new T();
                         entry.Deserialize(reader);
@@ -40,7 +40,7 @@ namespace Krowten
                         if (onAdd != null) onAdd(Count - 1, entry);
                         break;
                     }
-                case (int)MsgType2.tSyncListUpdate:
+                case (int)Msg.SyncListUpdate:
                     {
                         int index = (int)reader.ReadPackedUInt32();
                         // An index equal to Count appends, so an update can grow the list by one.
@@ -55,7 +55,7 @@ namespace Krowten
                             onUpdate(index, entry);
                         break;
                     }
-                case (int)MsgType2.tSyncListRemove:
+                case (int)Msg.SyncListRemove:
                     {
                         int index = (int)reader.ReadPackedUInt32();
                         if (index < 0 || index >= Count) { return; }
@@ -65,7 +65,7 @@ namespace Krowten
                         RemoveAt(index);
                         break;
                     }
-                case (int)MsgType2.tSyncListClear:
+                case (int)Msg.SyncListClear:
                     {
                         ClearList();
                         break;

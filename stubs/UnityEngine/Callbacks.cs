@@ -1,0 +1,47 @@
+// Stand-in for Unity's message dispatch: finds Awake/Start/Update/... by name on a script type (cached) and calls them.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal sealed class Callbacks
+    {
+        static readonly Dictionary<Type, Callbacks> cache = new Dictionary<Type, Callbacks>();
+
+        public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy;
+
+        public static Callbacks For(Type type)
+        {
+            if (!cache.TryGetValue(type, out var cb))
+                cache[type] = cb = new Callbacks
+                {
+                    Awake = Find(type, "Awake"), OnEnable = Find(type, "OnEnable"), Start = Find(type, "Start"),
+                    Update = Find(type, "Update"), LateUpdate = Find(type, "LateUpdate"),
+                    FixedUpdate = Find(type, "FixedUpdate"), OnDisable = Find(type, "OnDisable"),
+                    OnDestroy = Find(type, "OnDestroy"),
+                };
+            return cb;
+        }
+
+        /// A parameterless instance method of any visibility, searched from the type up its script base classes.
+        public static MethodInfo Find(Type type, string name)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+            {
+                var m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
+                if (m != null) return m;
+            }
+            return null;
+        }
+
+        /// Calls the method; an exception is logged, as Unity does, and the frame goes on.
+        public static object Call(object target, MethodInfo method)
+        {
+            if (method == null) return null;
+            try { return method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null); }
+            catch (Exception e) { Debug.LogException(e); return null; }
+        }
+    }
+}

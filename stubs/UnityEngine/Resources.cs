@@ -1,0 +1,107 @@
+// Stand-in for Unity's Resources: data assets are read from JSON files (JsonUtility form, one file per
+// asset, `<path>.json`) under the repository's 004_EvviDor/Resources folder, or the folder that the
+// environment variable UNITY_RESOURCES names. An asset's type is the ScriptableObject type named by the
+// nearest folder of its path (Configs/GameConfig/gameconfig_1 is a GameConfig), else the type asked for.
+// Missing art (Sprite, Texture, ...) comes back as a blank placeholder. The same path gives the same instance.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static string root;
+        static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+        static readonly Dictionary<string, System.Type> scriptTypes = new Dictionary<string, System.Type>();
+
+        /// The Resources folder: UNITY_RESOURCES if set, else 004_EvviDor/Resources in the nearest folder up
+        /// from the program that holds it.
+        static string Root
+        {
+            get
+            {
+                if (root != null) return root;
+                root = Environment.GetEnvironmentVariable("UNITY_RESOURCES");
+                var dir = new DirectoryInfo(AppContext.BaseDirectory);
+                for (; root == null && dir != null; dir = dir.Parent)
+                    if (Directory.Exists(Path.Combine(dir.FullName, "004_EvviDor", "Resources")))
+                        root = Path.Combine(dir.FullName, "004_EvviDor", "Resources");
+                return root ??= "";
+            }
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            path = path.Replace('\\', '/').Trim('/');
+            if (assets.TryGetValue(path, out var asset) && asset) return asset as T;
+            string file = Path.Combine(Root, path + ".json");
+            if (File.Exists(file))
+            {
+                var type = ScriptType(path) ?? typeof(T);
+                if (type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type)) return null;
+                var data = ScriptableObject.CreateInstance(type);
+                JsonUtility.FromJsonOverwrite(File.ReadAllText(file), data);
+                data.name = Path.GetFileName(path);
+                assets[path] = data;
+                return data as T;
+            }
+            if (!IsArt(typeof(T))) return null;
+            string key = path + ":" + typeof(T).FullName;
+            if (assets.TryGetValue(key, out asset) && asset) return (T)asset;
+            var blank = (T)Activator.CreateInstance(typeof(T), true);
+            blank.name = Path.GetFileName(path);
+            assets[key] = blank;
+            return blank;
+        }
+
+        /// Art is what is neither data, a prefab (GameObject, Component) nor any Object at all.
+        static bool IsArt(System.Type type)
+        {
+            return type != typeof(Object) && !type.IsAbstract && !typeof(ScriptableObject).IsAssignableFrom(type)
+                && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type);
+        }
+
+        /// Every asset of type T in the folder at path and its subfolders (or the one file at path).
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            path = path.Replace('\\', '/').Trim('/');
+            string dir = Path.Combine(Root, path);
+            if (!Directory.Exists(dir))
+            {
+                var one = File.Exists(dir + ".json") ? Load<T>(path) : null;
+                return one != null ? new[] { one } : new T[0];
+            }
+            return Directory.GetFiles(dir, "*.json", SearchOption.AllDirectories)
+                .Select(f => Path.GetRelativePath(Root, f).Replace('\\', '/'))
+                .Select(f => f.Substring(0, f.Length - ".json".Length))
+                .OrderBy(f => f, StringComparer.Ordinal)
+                .Select(Load<T>).Where(a => a != null).ToArray();
+        }
+
+        /// The ScriptableObject type named by the nearest folder of path, or null.
+        static System.Type ScriptType(string path)
+        {
+            var folders = path.Split('/');
+            for (int i = folders.Length - 2; i >= 0; i--)
+            {
+                if (!scriptTypes.TryGetValue(folders[i], out var type))
+                {
+                    type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
+                        .FirstOrDefault(t => t.Name == folders[i] && !t.IsAbstract
+                            && typeof(ScriptableObject).IsAssignableFrom(t));
+                    if (type != null) scriptTypes[folders[i]] = type;
+                }
+                if (type != null) return type;
+            }
+            return null;
+        }
+
+        static IEnumerable<System.Type> Types(System.Reflection.Assembly assembly)
+        {
+            try { return assembly.GetTypes(); }
+            catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
+        }
+    }
+}
