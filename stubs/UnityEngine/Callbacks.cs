@@ -31,7 +31,8 @@ namespace UnityEngine
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
             {
                 var m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
-                if (m != null) return m;
+                // Unity calls a message that returns void, or IEnumerator (run as a coroutine), and no other.
+                if (m != null && (m.ReturnType == typeof(void) || m.ReturnType == typeof(System.Collections.IEnumerator))) return m;
             }
             return null;
         }

@@ -6,6 +6,10 @@ namespace UnityEngine
     {
         public bool useLayerMask;
         public LayerMask layerMask;
+        public bool useTriggers;
+
+        /// Whether the filter filters anything, as Unity has it (triggers left out, or a layer mask used).
+        public bool isFiltering { get { return !useTriggers || useLayerMask; } }
 
         internal int Mask { get { return useLayerMask ? layerMask.value : ~0; } }
     }

@@ -76,6 +76,7 @@ namespace UnityEngine
                 return transform;
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            SerializedFields.FillNulls(c);
             Attach(c);
             return c;
         }

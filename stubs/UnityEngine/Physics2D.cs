@@ -23,6 +23,20 @@ namespace UnityEngine
             return null;
         }
 
+        /// The colliders whose bounds overlap the circle, into results (as many as fit); returns how many.
+        public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers)
+        {
+            int count = 0;
+            foreach (var col in Colliders(layerMask, null))
+            {
+                if (count == results.Length) break;
+                Vector2 center = col.transform.position, near = point - center;
+                near = new Vector2(Mathf.Clamp(near.x, -col.Extents.x, col.Extents.x), Mathf.Clamp(near.y, -col.Extents.y, col.Extents.y));
+                if ((point - center - near).sqrMagnitude <= radius * radius) results[count++] = col;
+            }
+            return count;
+        }
+
         /// The colliders present in layerMask, leaving out self and those on self's Rigidbody2D.
         static IEnumerable<Collider2D> Colliders(int layerMask, Collider2D self)
         {

@@ -18,7 +18,7 @@ namespace UnityEngine
 
         /// The Resources folder: UNITY_RESOURCES if set, else 004_EvviDor/Resources in the nearest folder up
         /// from the program that holds it.
-        static string Root
+        internal static string Root
         {
             get
             {
@@ -32,11 +32,16 @@ namespace UnityEngine
             }
         }
 
-        public static T Load<T>(string path) where T : Object
+        public static T Load<T>(string path) where T : Object => Load<T>(Root, path);
+
+        /// The asset at path under folder (the Resources folder, or an AssetBundle's).
+        internal static T Load<T>(string folder, string path) where T : Object
         {
             path = path.Replace('\\', '/').Trim('/');
-            if (assets.TryGetValue(path, out var asset) && asset) return asset as T;
-            string file = Path.Combine(Root, path + ".json");
+            string id = folder == Root ? path : Path.Combine(folder, path);
+            if (assets.TryGetValue(id, out var asset) && asset) return asset as T;
+            if (typeof(T) == typeof(TextAsset)) return LoadText(folder, path, id) as T;
+            string file = Path.Combine(folder, path + ".json");
             if (File.Exists(file))
             {
                 var type = ScriptType(path) ?? typeof(T);
@@ -44,16 +49,29 @@ namespace UnityEngine
                 var data = ScriptableObject.CreateInstance(type);
                 JsonUtility.FromJsonOverwrite(File.ReadAllText(file), data);
                 data.name = Path.GetFileName(path);
-                assets[path] = data;
+                assets[id] = data;
                 return data as T;
             }
             if (!IsArt(typeof(T))) return null;
-            string key = path + ":" + typeof(T).FullName;
+            string key = id + ":" + typeof(T).FullName;
             if (assets.TryGetValue(key, out asset) && asset) return (T)asset;
             var blank = (T)Activator.CreateInstance(typeof(T), true);
             blank.name = Path.GetFileName(path);
             assets[key] = blank;
             return blank;
+        }
+
+        /// A text file at path with any extension (.txt, .json, ...), as a TextAsset.
+        static TextAsset LoadText(string folder, string path, string id)
+        {
+            string dir = Path.GetDirectoryName(Path.Combine(folder, path));
+            string file = Directory.Exists(dir)
+                ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*").OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault()
+                : null;
+            if (file == null) return null;
+            var text = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
+            assets[id] = text;
+            return text;
         }
 
         /// Art is what is neither data, a prefab (GameObject, Component) nor any Object at all.
@@ -64,20 +82,22 @@ namespace UnityEngine
         }
 
         /// Every asset of type T in the folder at path and its subfolders (or the one file at path).
-        public static T[] LoadAll<T>(string path) where T : Object
+        public static T[] LoadAll<T>(string path) where T : Object => LoadAll<T>(Root, path);
+
+        internal static T[] LoadAll<T>(string folder, string path) where T : Object
         {
             path = path.Replace('\\', '/').Trim('/');
-            string dir = Path.Combine(Root, path);
+            string dir = Path.Combine(folder, path);
             if (!Directory.Exists(dir))
             {
-                var one = File.Exists(dir + ".json") ? Load<T>(path) : null;
+                var one = File.Exists(dir + ".json") ? Load<T>(folder, path) : null;
                 return one != null ? new[] { one } : new T[0];
             }
             return Directory.GetFiles(dir, "*.json", SearchOption.AllDirectories)
-                .Select(f => Path.GetRelativePath(Root, f).Replace('\\', '/'))
+                .Select(f => Path.GetRelativePath(folder, f).Replace('\\', '/'))
                 .Select(f => f.Substring(0, f.Length - ".json".Length))
                 .OrderBy(f => f, StringComparer.Ordinal)
-                .Select(Load<T>).Where(a => a != null).ToArray();
+                .Select(f => Load<T>(folder, f)).Where(a => a != null).ToArray();
         }
 
         /// The ScriptableObject type named by the nearest folder of path, or null.

@@ -48,6 +48,18 @@ namespace UnityEngine
             && !t.ContainsGenericParameters && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t)
             && !(t.Namespace ?? "").StartsWith("System");
 
+        /// Gives null lists, arrays and [Serializable] class fields an empty instance, as Unity's serializer does
+        /// for a component it creates.
+        public static void FillNulls(object target)
+        {
+            foreach (var f in Of(target.GetType()))
+            {
+                if (f.GetValue(target) != null || f.FieldType == typeof(string) || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                if (f.FieldType.IsArray) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (!f.FieldType.IsValueType) f.SetValue(target, New(f.FieldType));
+            }
+        }
+
         /// A new instance, constructed as Unity does (field initializers run) where there is a parameterless constructor.
         public static object New(Type t) => t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
             ? Activator.CreateInstance(t, true)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using EvviDor.Shared.Component;
-using EvviDor.Shared.Effect;
 using EvviDor.Shared.Interface;
 using EvviDor.Shared.Tool;
 using EvviDor.Shared.Type;

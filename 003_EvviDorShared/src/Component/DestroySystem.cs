@@ -14,7 +14,8 @@ namespace EvviDor.Shared.Component
         None,
         Pool,
         Destroy,
-        Disable
+        Disable,
+        NetDestroy
     }
 
     /// <summary>
@@ -68,9 +69,6 @@ namespace EvviDor.Shared.Component
                     _dirty = false;
                     cnt = _entities.Count;
                     i--;
-                    // If the first entry removed itself, the rest of the entries are skipped until
-                    // the next update.
-                    if (i < 0) return;
                 }
             }
         }

@@ -225,7 +225,7 @@ namespace EvviDor.Shared.Component
             {
                 return true;
             }
-            else if (dot <= slopeNormal)
+            else if (dot <= -slopeNormal)
             {
                 return false;
             }

@@ -49,7 +49,7 @@ namespace EvviDor.Shared.Config
 			return null;
 		}
 		public static bool IsAlly(TeamConfig t1, TeamConfig t2){
-			if (t1.Neutral() || t1.Neutral())
+			if (t1.Neutral() || t2.Neutral())
 				return false;
 			return t1.realm == t2.realm;
 		}
@@ -66,7 +66,7 @@ namespace EvviDor.Shared.Config
 			return IsAlly (team1, team2);
 		}
 		public static bool IsHostile(TeamConfig t1, TeamConfig t2){
-			if (t1.Neutral() || t1.Neutral())
+			if (t1.Neutral() || t2.Neutral())
 				return true;
 			return t1.realm != t2.realm;
 		}

@@ -23,7 +23,7 @@ namespace EvviDor.Shared.Interface
         /// <summary>
         /// The Unity component that backs this actor.
         /// </summary>
-        Component component { get; }
+        UnityEngine.Component component { get; }
 
         void OnState(int stateId);
         /// <summary>

@@ -359,7 +359,7 @@ namespace EvviDor.Shared.Tool
     /// type are commonly funivalent to be Transform objects (projectiles, etc).
     /// </para>
     /// </summary>
-    public class ComponentPool<T> : BasePool<T> where T : Component
+    public class ComponentPool<T> : BasePool<T> where T : UnityEngine.Component
     {
         public ComponentPool(T prefab, int capacity) : base(prefab, capacity)
         {

@@ -127,14 +127,14 @@ namespace EvviDor.Shared.Tool
             return f < 0;
         }
         
-        public static bool RootTest(this RaycastHit2D cast, Component other)
+        public static bool RootTest(this RaycastHit2D cast, UnityEngine.Component other)
         {
             // The bool conversion of the hit guards against a miss, since a miss has no transform.
             return cast && other &&
                 cast.transform.root == other.transform.root;
         }
         
-        public static bool RootTest(this Component me, Component you)
+        public static bool RootTest(this UnityEngine.Component me, UnityEngine.Component you)
         {
             return me && you &&
                 me.transform.root == you.transform.root;

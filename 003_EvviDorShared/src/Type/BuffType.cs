@@ -6,14 +6,19 @@ using MessagePack;
 
 namespace EvviDor.Shared.Type
 {
-    [Serializable]
+    [Serializable, MessagePackObject()]
     public struct BuffSeed : IIdentifier
     {
+        [Key(0)]
         public BuffType type;
+        [Key(1)]
         public float value;
+        [Key(2)]
         public float time;
+        [Key(3)]
         public float percent;
 
+        [IgnoreMember]
         public int id => (byte)type;
 
         /// <summary>

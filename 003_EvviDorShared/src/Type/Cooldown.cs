@@ -101,6 +101,7 @@ namespace EvviDor.Shared.Type
 			length = cd.length;
 			timer = cd.timer;
 			speed = cd.speed;
+			useDelta = cd.useDelta;
 			onReady = cd.onReady;
 		}
 

@@ -51,7 +51,7 @@ namespace EvviDor.Shared.Type
 				{
 					RemoveAt(i);
 					size--;
-					if((i--) <= 0) return;
+					i--;
 				}
 			}
 		}

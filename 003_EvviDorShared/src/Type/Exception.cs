@@ -12,7 +12,7 @@ namespace EvviDor.Shared.Type
 
         public Exception(ExCode excode) : this(excode, null) { }
 
-        public Exception(string message) : this(ExCode.None, message)
+        public Exception(string message) : this(ExCode.Unknown, message)
         {
         }
 

@@ -43,8 +43,9 @@ namespace EvviDor.Shared.Type
         public const byte All = 15;
 
         /// <summary>
-        /// Has no Key, so it is not serialized.
+        /// Ignored, so it is not serialized.
         /// </summary>
+        [IgnoreMember]
         public Vector2 predictPosition;
 
         public void SetVector1(float x, float y)

@@ -115,10 +115,7 @@ namespace EvviDor.Shared.Type
                 {
                     values.RemoveAt(i--);
                     length--;
-                    // If element 0 expires this returns false at once and does not check the rest.
-                    if (i < 0)
-                        return false;
-                    else continue;
+                    continue;
                 }
                 if (sect.Hit(value))
                     return true;

@@ -13,7 +13,7 @@ namespace EvviDor.Shared.Type
         public List<IBuff> buffs;
 
         public event Action<int, IBuff> onBuffUpdate;
-        public event Action<BuffOp, int, IBuff> onBuffChange; //1begin,2stop,3end,4clear
+        public event Action<BuffOp, int, IBuff> onBuffChange; //add,timeout,remove,clear
 
         public BuffGate(int count = 10)
         {
@@ -82,7 +82,7 @@ namespace EvviDor.Shared.Type
                 oldData.Reset();
             }
             if (onBuffChange != null)
-                onBuffChange(BuffOp.Begin, index, data);
+                onBuffChange(BuffOp.Add, index, data);
         }
 
         public void RemoveBuff(BuffType type)
@@ -94,7 +94,7 @@ namespace EvviDor.Shared.Type
                 {
                     buffs.RemoveAt(i);
                     if (onBuffChange != null)
-                        onBuffChange(BuffOp.End, i, buff);
+                        onBuffChange(BuffOp.Remove, i, buff);
                     return;
                 }
             }
@@ -120,7 +120,7 @@ namespace EvviDor.Shared.Type
                     // Update.
                     buffs.RemoveAt(i);
                     if (onBuffChange != null)
-                        onBuffChange(BuffOp.Stop, i, buff);
+                        onBuffChange(BuffOp.Timeout, i, buff);
                     return;
                 }
                 if (onBuffUpdate != null)

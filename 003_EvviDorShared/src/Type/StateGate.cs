@@ -183,7 +183,7 @@ namespace EvviDor.Shared.Type
                 {
                     state = runner.Update();
                 }
-                catch (Exception e)
+                catch (System.Exception e)
                 {
                     // A runner whose Update throws is treated as finished and recycled, so one
                     // faulty actor cannot stall the group.

@@ -27,7 +27,6 @@ namespace EvviDor.Shared.Type
                 {
                     values.RemoveAt(i--);
                     size--;
-                    if (i < 0) return false;
                     continue;
                 }
                 if (v.Hit(value)) return true;
