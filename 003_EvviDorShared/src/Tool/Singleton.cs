@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Krowten.Core;
 using UnityEngine;
@@ -75,8 +76,7 @@ namespace EvviDor.Shared.Tool
     {
         [SerializeField] private bool _manual;
         
-        private bool _sleeping = true;
-        private readonly Queue<System.Action> _calls = new Queue<System.Action>();
+        private readonly ConcurrentQueue<System.Action> _calls = new ConcurrentQueue<System.Action>();
 
         protected override void OnAwake()
         {
@@ -88,25 +88,17 @@ namespace EvviDor.Shared.Tool
 
         public void AddCall(System.Action call)
         {
-            // The queue has no lock, so AddCall is only safe from the thread that runs Update.
+            // Socket threads add calls, so the queue is a concurrent one.
             _calls.Enqueue(call);
-
-            if (_sleeping)
-                _sleeping = false;
         }
 
         public void Update()
         {
-            if (_sleeping)
-                return;
-
             // Calls queued during the drain also run in the same pass.
-            while (_calls.Count > 0)
+            while (_calls.TryDequeue(out var call))
             {
-                _calls.Dequeue().Invoke();
+                call.Invoke();
             }
-
-            _sleeping = true;
         }
 
         public static void Add(System.Action call)

@@ -105,6 +105,7 @@ namespace EvviDor.Shared.Type
         /// </summary>
         public static Damage operator +(Damage lhs, Damage rhs)
         {
+            lhs = new Damage(lhs);
             lhs.Stack(rhs);
             return lhs;
         }

@@ -48,8 +48,7 @@ namespace EvviDor.Shared.Type
             if (Empty()) return default(T);
             var cur = Get(indexer);
 
-            var last = indexer--;
-            indexer = Index(last);
+            indexer = Index(indexer - 1);
 
             return cur;
         }
