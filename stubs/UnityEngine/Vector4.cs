@@ -12,6 +12,8 @@ namespace UnityEngine
 
         public static Vector4 zero => new Vector4(0, 0, 0, 0);
 
+        public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0, 0);
+
         public float this[int index]
         {
             get => index == 0 ? x : index == 1 ? y : index == 2 ? z : index == 3 ? w : throw new IndexOutOfRangeException("Invalid Vector4 index!");

@@ -1,6 +1,7 @@
 using Krowten;
 using System;
 using UnityEngine;
+using UnityEngine.Networking;
 using EvviDor.Shared.Interface;
 using EvviDor.Shared.Type;
 using EvviDor.UI;
@@ -53,9 +54,9 @@ namespace EvviDor.Client
         }
         public override void OnAuthority()
         {
-            // Personel attacks get no indicator, and OnFormChange is only subscribed here.
-            // Overrides that use indicator are therefore reached only when it exists.
-            if (type != SkillTargetType.Personel)
+            // Attacks with target type None get no indicator, and OnFormChange is only subscribed
+            // here. Overrides that use indicator are therefore reached only when it exists.
+            if (type != SkillTargetType.None)
             {
                 var joystick = BaseUiew<PadUiew>.current.AttackJoystick;
                 // The prefab name uses the enum's numeric value, so a value of 2 loads
@@ -106,7 +107,12 @@ namespace EvviDor.Client
         {
             attackRange = value;
         }
-        [Rpc((byte)AttackRpc.HitAt)]
+        public abstract void Attacking(AttackParameter parameter);
+        public virtual void OnHitAt(HitParameter hit)
+        {
+
+        }
+        [Rpc((byte)RpcCode.AttackHitAt)]
         void RpcAttackHitAt(NetworkMessage netMsg)
         {
             // The point is read first, and the reader is passed on positioned after it for OnHitAt

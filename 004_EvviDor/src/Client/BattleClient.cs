@@ -86,11 +86,11 @@ namespace EvviDor.Client
         }
         void RegisterHandlers()
         {
-            client.RegisterHandler(WgMsgType.Time, OnTimeMessage);
-            client.RegisterHandler(WgMsgType.Position, OnPositionMessage);
-            client.RegisterHandler(WgMsgType.Exception, OnExceptionMessage);
-            client.RegisterHandler(WgMsgType.BattleInfo, OnBattleInfoMessage);
-            client.RegisterHandler(WgMsgType.Reconnect, OnReconnectMessage);
+            client.RegisterHandler(Shared.Type.Msg.SyncTime, OnTimeMessage);
+            client.RegisterHandler(Shared.Type.Msg.Position, OnPositionMessage);
+            client.RegisterHandler(Shared.Type.Msg.Exception, OnExceptionMessage);
+            client.RegisterHandler(Shared.Type.Msg.BattleInfo, OnBattleInfoMessage);
+            client.RegisterHandler(Shared.Type.Msg.Reconnect, OnReconnectMessage);
         }
 
         private void OnReconnectMessage(NetworkMessage msg)
@@ -163,7 +163,7 @@ namespace EvviDor.Client
         public void BattleJoin(NetworkConnection conn, int uid)
         {
             // onBattleJoined fires for every response, whether or not rep.error is set.
-            var writer = Messager.StartPost(WgMsgType.BattleJoin, rep => {
+            var writer = Messager.StartPost(Shared.Type.Msg.JoinBattle, rep => {
                 if (onBattleJoined != null)
                     onBattleJoined();
 
@@ -217,7 +217,7 @@ namespace EvviDor.Client
             // the same way.
             writer.Write(p.uid);
             writer.WritePackedInt32(chId);
-            Messager.Send(client.connection, WgMsgType.PlayerChange, writer, res =>
+            Messager.Send(client.connection, Shared.Type.Msg.ChangePlayer, writer, res =>
             {
                 Console.Log("角色更换:" + p.name);
                 Debug.Log("change player response:" + res.error);

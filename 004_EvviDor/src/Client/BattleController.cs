@@ -15,7 +15,7 @@ namespace EvviDor.Client
         [NonSerialized]
         public GameConfig config;
 
-        public MatchMode matchMode = MatchMode.Quick;
+        public MatchMode matchMode = MatchMode.MatchMaking;
 
         private GameState _state;
         public event Action<bool, GameState> onBattleState;//第一参数true为初始化切换；第二参数：新状态
@@ -29,9 +29,9 @@ namespace EvviDor.Client
 
             set
             {
-                // Reports whether the previous state was Ready, which marks the first switch after
+                // Reports whether the previous state was None, which marks the first switch after
                 // init.
-                var first = _state == GameState.Ready;
+                var first = _state == GameState.None;
                 // Setting the same state again fires nothing.
                 if (_state != value)
                 {
@@ -42,19 +42,19 @@ namespace EvviDor.Client
                 }
             }
         }
-        public virtual GameMode gameMode { get { return GameMode.Survival; } }
+        public virtual GameMode gameMode { get { return GameMode.None; } }
 
         public bool IsPlaying()
         {
-            // Match up to but not including Over counts as playing, so this relies on the order of
+            // Prepare up to but not including End counts as playing, so this relies on the order of
             // the GameState values.
-            return (GameState.Match <= _state && _state < GameState.Over);
+            return (GameState.Prepare <= _state && _state < GameState.End);
         }
 
         protected override void OnAwake()
         {
             // Set through the field so no events fire before the handlers exist.
-            _state = GameState.Ready;
+            _state = GameState.None;
 
             config = ConfigObject<GameConfig>.Find(_configId);
 
@@ -62,11 +62,11 @@ namespace EvviDor.Client
             var client = BattleClient.instance.client;
 
             //服务器下发击杀/结算数据
-            client.RegisterHandler((short)GameMessage.KillData, OnKillData);
+            client.RegisterHandler(Msg.KillInfo, OnKillData);
             //服务器下发游戏状态
-            client.RegisterHandler((short)GameMessage.GameState, OnGameState);
+            client.RegisterHandler(Msg.GameState, OnGameState);
             //服务器下发玩家数据
-            client.RegisterHandler((short)GameMessage.GameOver, OnStatisticData);
+            client.RegisterHandler(Msg.Statistic, OnStatisticData);
         }
 
         public virtual void OnStatisticData(NetworkMessage data)

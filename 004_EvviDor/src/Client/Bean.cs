@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Krowten.Core.Tools;
 using EvviDor.Shared.Interface;
 using EvviDor.Shared.Tool;
 
@@ -77,7 +76,7 @@ namespace EvviDor.Client
         IEnumerator BlowingPopcorn(Vector2 pos)
         {
             // MoveTowards lands exactly on the target, so this exact comparison does end the loop.
-            while (trans.position.V2() != pos)
+            while ((Vector2)trans.position != pos)
             {
                 trans.position = Vector2.MoveTowards(trans.position, pos, _moveSpeed * Time.deltaTime);
                 yield return null;

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using Krowten;
-using Krowten.Client;
 using Krowten.Core;
 using UnityEngine;
 using UnityEngine.Networking;
 using EvviDor.Shared.Tool;
 using EvviDor.Shared.Type;
-using Util = EvviDor.Shared.Tool.Util;
 
 namespace EvviDor.Client
 {
@@ -22,15 +20,44 @@ namespace EvviDor.Client
         public Bean beanPrefab;
         public Bean pandaBeanPrefab;
         public Sprite[] beanIcons;
+        public Vector2 volumeCut;
 
         private ObjectPool<Bean> _beansPool;
         private Dictionary<int, Bean> _beansMap;
         private List<SuckBean> _suckedBeans;
+        private List<BeanData> _spawnQueue;
+        private Vector2 _totalSize;
 
         public struct SuckBean
         {
             public Transform sucker;
             public Bean bean;
+        }
+
+        public partial struct BeanData
+        {
+            public int id;
+            public Vector2 pos;
+            public int score;
+
+            /// <summary>
+            /// Struct constructor must assign every field before it returns.
+            /// </summary>
+            public BeanData(int id, Vector2 pos, int score)
+            {
+                this.id = id;
+                this.pos = pos;
+                this.score = score;
+            }
+
+            /// <summary>
+            /// The hash uses only id, so equal ids must mean equal beans for hashed lookups to stay
+            /// correct.
+            /// </summary>
+            public override int GetHashCode()
+            {
+                return id;
+            }
         }
 
         /// <summary>
@@ -138,14 +165,14 @@ namespace EvviDor.Client
         {
             var id  = reader.ReadInt16();
             var ds  = reader.ReadByte();
-            var pos = Util.ReadShortVector2(reader);
+            var pos = reader.ReadShortVector2();
             return new BeanData(id, pos, ds);
         }
 
         private void Vector2Sbytes(Vector2 pos, out sbyte sx, out sbyte sy)
         {
             Vector2 vec = new Vector2(pos.x/_totalSize.x, pos.y/_totalSize.y);
-            Util.SbyteVector(vec, out sx, out sy);
+            Shared.Tool.Util.SbyteVector(vec, out sx, out sy);
         }
 
         #region message handler

@@ -1,13 +1,10 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using Krowten;
-using Krowten.Client;
 using Time = UnityEngine.Time;
 using EvviDor.Shared.Type;
-using EvviDor.Shared.Network.Message;
 using EvviDor.Shared.Component;
 using System.Collections.Generic;
-using EvviDor.Shared.Network;
 using EvviDor.Client;
 using EvviDor.Shared.Tool;
 
@@ -125,7 +122,7 @@ namespace EvviDor.Client
                 OnBuffRemove(i);
             }
 
-            _player.OnBuffed(BuffOp.BUFF_CLR, 0, null);
+            _player.OnBuffed(BuffOp.Clear, 0, null);
         }
 
         private void OnBuffRemove(int index)
@@ -135,43 +132,43 @@ namespace EvviDor.Client
             var buff = buffs[index].entry;
             switch (buff.type)
             {
-                case BuffType.STUN:
+                case BuffType.Stun:
                     _vfxStun.Destroy();
                     // Removes the stun mute key from the global input muter when the stun ends.
-                    _behaviour.inputMuter.global.Remove((int)MuteType.STUN);
+                    _behaviour.inputMuter.global.Remove((int)BuffType.Stun);
                     break;
-                case BuffType.FREEZE:
+                case BuffType.Crip:
                     _vfxStun.Destroy();
                     break;
-                case BuffType.ENCHANT:
+                case BuffType.Enchant:
                     _vfxEnchant.Destroy();
-                    _player.CancelForceMove((int)BuffType.ENCHANT, _enchantDriver);
+                    _player.CancelForceMove((int)BuffType.Enchant, _enchantDriver);
                     break;
-                case BuffType.RUST:
+                case BuffType.Invisible:
                     if (authority)
                     {
                         _player.behaviour.EnabledOutline(false);
                     }
 
-                    _player.bodyAlpha.Remove((int)BuffType.RUST);
+                    _player.bodyAlpha.Remove((int)BuffType.Invisible);
                     _player.EraserVisualize(null);
                     if (authority)
                     {
                         Singleton<ScreenEffect>.instance.StopEraserVfx();
                     }
                     break;
-                case BuffType.VIBRATOR:
-                case BuffType.FALLING:
+                case BuffType.Sick:
+                case BuffType.Fall:
                     // While losing, the state timer is shortened by the time the buff still had
                     // left.
-                    if(_behaviour.stater.IsState((int)StateType.LOSE))
+                    if(_behaviour.stater.IsState(PlayerState.Mute))
                     {
                         _behaviour.stater.AddStateTime(-buff.left);
                     }
                     break;
             }
 
-            _player.OnBuffed(BuffOp.BUFF_RMV, index, buff);
+            _player.OnBuffed(BuffOp.Remove, index, buff);
         }
 
         private void OnBuffAdd(int ind, SyncBuff data)
@@ -185,14 +182,14 @@ namespace EvviDor.Client
 
             switch (buff.type)
             {
-                case BuffType.FREEZE:
+                case BuffType.Crip:
                     InstantiateVfx(_vfxStun, buff.left);
                     break;
-                case BuffType.RUST:
+                case BuffType.Invisible:
                     {
                         // Alpha, remaining time and start time are captured for the callback
                         // below.
-                        const int Rust = (int)BuffType.RUST;
+                        const int Rust = (int)BuffType.Invisible;
                         var alpha = 0.0f;
                         var left = buff.left;
                         var ontime = Time.time;
@@ -215,32 +212,32 @@ namespace EvviDor.Client
                         }
                     }
                     break;
-                case BuffType.DIM:
+                case BuffType.Blind:
                     _player.MuzzikVisualize(buff.left);
                     if (authority)
                     {
                         Singleton<ScreenEffect>.instance.StartMosaicsVfx(buff.left);
                     }
                     break;
-                case BuffType.ENCHANT:
+                case BuffType.Enchant:
                     OnEnchant((PosBuff)buff);
                     break;
-                case BuffType.STUN:
+                case BuffType.Stun:
                     OnStun(buff);
                     break;
-                case BuffType.FALLING:
+                case BuffType.Fall:
                     OnFalling(buff);
                     break;
-                case BuffType.VIBRATOR:
+                case BuffType.Sick:
                     OnVibrator(buff);
                     break;
             }
 
-            _player.OnBuffed(BuffOp.BUFF_ADD, ind, buff);
+            _player.OnBuffed(BuffOp.Add, ind, buff);
         }
 
         /// <summary>
-        /// Updates repeat most add visuals and restart their timers, but DIM does not restart the
+        /// Updates repeat most add visuals and restart their timers, but Blind does not restart the
         /// screen mosaic.
         /// </summary>
         private void OnBuffUpdate(int index, SyncBuff data)
@@ -253,36 +250,36 @@ namespace EvviDor.Client
 
             switch (buff.type)
             {
-                case BuffType.FREEZE:
+                case BuffType.Crip:
                     InstantiateVfx(_vfxStun, buff.left);
                     break;
-                case BuffType.RUST:
+                case BuffType.Invisible:
                     // An update forces alpha 0 for the new remaining time directly instead of
                     // through the erase callback.
-                    _player.bodyAlpha.Force((int)BuffType.RUST, 0.0f, buff.left);
+                    _player.bodyAlpha.Force((int)BuffType.Invisible, 0.0f, buff.left);
                     if (authority)
                     {
                         _player.behaviour.EnabledOutline(true, UnityEngine.Color.green);
                     }
                     break;
-                case BuffType.DIM:
+                case BuffType.Blind:
                     _player.MuzzikVisualize(buff.left);
                     break;
-                case BuffType.ENCHANT:
+                case BuffType.Enchant:
                     OnEnchant((PosBuff)buff);
                     break;
-                case BuffType.VIBRATOR:
+                case BuffType.Sick:
                     OnVibrator(buff); 
                     break;
-                case BuffType.STUN:
+                case BuffType.Stun:
                     OnStun(buff);
                     break;
-                case BuffType.FALLING:
+                case BuffType.Fall:
                     OnFalling(buff);
                     break;
             }
 
-            _player.OnBuffed(BuffOp.BUFF_UPD, index, buff);
+            _player.OnBuffed(BuffOp.Upgrade, index, buff);
         }
 
         /// <summary>
@@ -307,12 +304,12 @@ namespace EvviDor.Client
 
             switch(buff.type)
             {
-                case BuffType.VIBRATOR:
+                case BuffType.Sick:
                     // A short 0.2 or 0.1 second state, refreshed each call, keeps the effect alive
                     // only while this keeps being called.
                     _behaviour.VibraState(0.2f);
                     break;
-                case BuffType.ENCHANT:
+                case BuffType.Enchant:
                     _behaviour.EnchantState(0.1f);
                     break;
             }

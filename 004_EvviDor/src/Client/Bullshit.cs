@@ -1,5 +1,3 @@
-using System.Net.Mime;
-using System.Runtime.InteropServices.WindowsRuntime;
 using UnityEngine;
 using UnityEngine.UI;
 using Krowten;

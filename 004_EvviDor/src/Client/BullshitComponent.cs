@@ -4,13 +4,8 @@ using UnityEngine.UI;
 using Krowten;
 using DragonBones;
 using EvviDor.Shared.Component;
-using Time = EvviDor.Shared.Tool.Time;
-using EvviDor.Shared.Minigame;
-using EvviDor.Shared.Stage;
-using EvviDor.Shared.Network.Message;
 using EvviDor.Shared.Tool;
 using EvviDor.Shared.Type;
-using EvviDor.Shared.Network;
 using EvviDor.Client;
 
 namespace EvviDor.Client
@@ -41,7 +36,7 @@ namespace EvviDor.Client
                 var w = StartCommand(Add);
                 w.Write(content);
                 // Sent unreliably, so a message may be lost, yet the cooldown still restarts.
-                FinishCommand(NET_CHANNEL.UNRELIABLE);
+                FinishCommand(Krowten.Core.Channel.Unreliable);
                 _bullshitCd.Start();
             }
         }

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Krowten;
-using Krowten.Client;
 using EvviDor.Shared.Tool;
 using Time = UnityEngine.Time;
 
@@ -30,6 +29,15 @@ namespace EvviDor.Client
 
 		//Camera Target
 		private Transform _target;
+
+		//Map corners the view is kept inside
+		[SerializeField]
+		private Vector2 _leftTop;
+		[SerializeField]
+		private Vector2 _rightBottom;
+
+		//View size at the zoom target
+		private Vector2 viewSize;
 
 		//Background
 		public Transform background;

@@ -58,6 +58,9 @@ namespace EvviDor.Client
         [NonSerialized]
         public bool flipX;
         [NonSerialized]
+        public Vector2 faceAngle;
+        protected Vector2 nextPosition;
+        [NonSerialized]
         public MoveBehaviour mover;
         public StateGate stater;
         [NonSerialized]
@@ -88,7 +91,7 @@ namespace EvviDor.Client
         public int atkAnimIndex;
 
         public int state { get { return stater.id; } }
-        public BehaviourType btype { get { return BehaviourType.Character; } }
+        public BehaviourType btype { get { return BehaviourType.Control; } }
 
         /// <summary>
         /// Awake caches sibling, child and parent components and subscribes to state and item
@@ -100,7 +103,7 @@ namespace EvviDor.Client
 
             // The gate starts in Idle, so Start can put the idle animation on screen without a
             // transition.
-            stater = new StateGate((int)State.Idle);
+            stater = new StateGate((int)PlayerState.Idle);
             stater.onStateChange += OnMajorStateChange;
 
             item = GetComponent<ItemComponent>();
@@ -208,32 +211,32 @@ namespace EvviDor.Client
         }
 
         /// <summary>
-        /// Fall and Dead stop network smoothing through moveState. Every other state lets
+        /// Mute (fallen) and Dead stop network smoothing through moveState. Every other state lets
         /// FixedUpdate keep moving the body.
         /// </summary>
         private void OnMajorStateChange(int stateId)
         {
             switch (stateId)
             {
-                case State.Idle:
+                case PlayerState.Idle:
                     PlayAnimation(AnimIdle, -1);
                     break;
-                case State.Working:
+                case PlayerState.Walk:
                     PlayAnimation(armature, currWalkAnim, -1, -1);
                     break;
-                case State.Dead:
+                case PlayerState.Dead:
                     PlayAnimation(AnimDead, 1);
                     if (faceOption.enabled)
                     {
                         // float.MaxValue keeps the dead face until PureFace is called, for example
                         // from LivingState.
-                        faceless.PokerFace(Emotion.Dead, float.MaxValue);
+                        faceless.PokerFace(FaceType.FaceDead, float.MaxValue);
                     }
                     break;
             }
 
             // Skills and other states that have no case still update moveState.
-            moveState = stateId != State.Fall && stateId != State.Dead;
+            moveState = stateId != PlayerState.Mute && stateId != PlayerState.Dead;
         }
 
         private void OnSubStateChange(int stateId)
@@ -244,7 +247,7 @@ namespace EvviDor.Client
         {
             LoadConfig(player.playerConfig);
 
-            if (stater.IsState(State.Idle))
+            if (stater.IsState(PlayerState.Idle))
                 IdleState();
 
             if (mover)
@@ -320,13 +323,13 @@ namespace EvviDor.Client
 
         public void IdleState()
         {
-            stater.PersistState(State.Idle);
+            stater.PersistState(PlayerState.Idle);
         }
 
         public void DeadState()
         {
             player.sound.PlayOneShot(_deadSound.clip);
-            stater.PersistState(State.Dead);
+            stater.PersistState(PlayerState.Dead);
         }
 
         public void LivingState()
@@ -339,13 +342,13 @@ namespace EvviDor.Client
         }
 
         /// <summary>
-        /// Only Idle or Working can switch to Working. Fall, Dead and casting are not interrupted
-        /// by movement. The dust timer is reset on each call, so the dust stays while moving
-        /// continues.
+        /// Only Idle or Walk can switch to Walk. Mute (fallen), Dead and casting are not
+        /// interrupted by movement. The dust timer is reset on each call, so the dust stays while
+        /// moving continues.
         /// </summary>
         public void MarkMoving(float time = 0.1f)
         {
-            if (stater.IsState(State.Idle) || stater.IsState(State.Working))
+            if (stater.IsState(PlayerState.Idle) || stater.IsState(PlayerState.Walk))
             {
                 if (_walkSand.enabled)
                 {
@@ -357,7 +360,7 @@ namespace EvviDor.Client
                     _walkSand.UpdatePosition(_bottom.position, dir);
                     _walkSand.timer.Reset();
                 }
-                stater.GotoState(State.Working, time);
+                stater.GotoState(PlayerState.Walk, time);
             }
         }
 
@@ -480,15 +483,15 @@ namespace EvviDor.Client
         {
             switch(value)
             {
-                case State.Idle:
+                case PlayerState.Idle:
                     return AnimIdle;
-                case State.Working:
+                case PlayerState.Walk:
                     return currWalkAnim;
-                case State.Attacking:
+                case PlayerState.Attack:
                     return atkAnims[ind];
-                case State.Dead:
+                case PlayerState.Dead:
                     return AnimDead;
-                case State.Casting:
+                case PlayerState.Skill:
                     return sklAnims[ind];
                 default:
                     return string.Empty;
@@ -541,33 +544,33 @@ namespace EvviDor.Client
             PlayAnimation(AnimFall, 1);
             // Actors are broken before entering Fall, so a running skill cannot keep driving the
             // character while it is knocked down.
-            stater.GotoState(State.Fall, time, false);
+            stater.GotoState(PlayerState.Mute, time, false);
             if (faceOption.enabled)
             {
-                faceless.PokerFace(Emotion.Fall, time);
+                faceless.PokerFace(FaceType.FaceFall, time);
             }
         }
 
         public void VibraState(float time)
         {
             PlayAnimation(AnimVibra, -1, -1, false);
-            stater.GotoState(State.Fall, time);
+            stater.GotoState(PlayerState.Mute, time);
             if (faceOption.enabled)
             {
-                faceless.PokerFace(Emotion.Vibra, time);
+                faceless.PokerFace(FaceType.FaceVibra, time);
             }
         }
 
         public void DizzyState(float time)
         {
             PlayAnimation(AnimDizzy, -1, -1);
-            stater.GotoState(State.Fall, time);
+            stater.GotoState(PlayerState.Mute, time);
         }
 
         public void EnchantState(float time)
         {
             PlayAnimation(currWalkAnim, -1, -1, false);
-            stater.GotoState(State.Fall, time);
+            stater.GotoState(PlayerState.Mute, time);
         }
 
         /// <summary>
@@ -576,7 +579,7 @@ namespace EvviDor.Client
         /// </summary>
         public bool AtomicState()
         {
-            return state == State.Casting || state == State.Dead || state == State.Fall;
+            return state == PlayerState.Skill || state == PlayerState.Dead || state == PlayerState.Mute;
         }
 
         protected virtual void Update()
@@ -636,7 +639,7 @@ namespace EvviDor.Client
             faceAngle = dir;
             if (dir.x != 0)
             {
-                AnimationFlipX(Util.FlipX(dir.x));
+                AnimationFlipX(Shared.Tool.Util.FlipX(dir.x));
             }
             if (onTargeting != null)
                 onTargeting(faceAngle);
@@ -667,8 +670,8 @@ namespace EvviDor.Client
         /// </summary>
         public void OnRpcAttack(NetworkReader reader)
         {
-            Vector2 pos = new Vector2(Util.ToFloat(reader.ReadInt16()), Util.ToFloat(reader.ReadInt16()));
-            Vector2 dir = Util.SbyteVector(reader.ReadSByte(), reader.ReadSByte());
+            Vector2 pos = new Vector2(reader.ReadInt16().ToFloat(), reader.ReadInt16().ToFloat());
+            Vector2 dir = Shared.Tool.Util.SbyteVector(reader.ReadSByte(), reader.ReadSByte());
             AttackParameter ap = new AttackParameter()
             {
                 pos = pos,
@@ -774,7 +777,7 @@ namespace EvviDor.Client
         public void OnSyncPosition(NetworkReader reader)
         {
             Vector2 pos = reader.ReadVector2();
-            Vector2 dir = Util.SbyteVector(reader.ReadSByte(), reader.ReadSByte());
+            Vector2 dir = Shared.Tool.Util.SbyteVector(reader.ReadSByte(), reader.ReadSByte());
             // Only the authority's stream carries an extra float time; the read order must match
             // the writer.
             float time = authority ? reader.ReadSingle() : 0;
@@ -914,6 +917,7 @@ namespace EvviDor.Client
 
         [SerializeField, EvviDor.Shared.Type.Asset("Main/Misc/")]
         public string faceFile;
+        public Vector2 faceScale;
 
         public FaceOption()
         {
@@ -946,13 +950,13 @@ namespace EvviDor.Client
         /// </summary>
         public void Init(Transform bone)
         {
-            var head = bone.FindChildNode(headBone);
+            var head = bone.FindOfName(headBone);
             if (!head)
             {
                 Debug.LogError("head not found");
             }
             face.SetParent(head, true);
-            var body = bone.FindChildNode(bodyBone);
+            var body = bone.FindOfName(bodyBone);
             if (!body)
             {
                 Debug.LogError("body not found");
@@ -980,7 +984,7 @@ namespace EvviDor.Client
                 return;
             }
             // create walk asset
-            gameObject = vfx.Spawn(parent).gameObject;
+            gameObject = vfx.SpawnThenHide(parent).gameObject;
             transform = gameObject.transform;
             // The offset is added to the bottom position; UpdatePosition mirrors it horizontally
             // using dir.

@@ -4,7 +4,6 @@ using EvviDor.Shared.Type;
 using EvviDor.Shared.Tool;
 using UnityEngine.Networking;
 using EvviDor.Model;
-using EvviDor.Voice;
 using Krowten;
 using EvviDor.Shared.Config;
 
@@ -31,7 +30,7 @@ namespace EvviDor.Client
         {
             get
             {
-                return GameMode.DM;
+                return GameMode.DeathMatch;
             }
         }
 
@@ -54,7 +53,6 @@ namespace EvviDor.Client
             ClientSimple.RegisterSpawnHandler(itemShip.identity, SpawnShip, UnspawnShip);
             ClientSimple.RegisterSpawnHandler(shootingStar.identity, SpawnStar, UnspawnStar);
 
-            tutorial.TryStart();
             // Subscribed here and never removed in this class, so the handler lives as long as
             // this controller.
             BattleClient.instance.onSyncTime += OnSyncTime;
@@ -65,6 +63,7 @@ namespace EvviDor.Client
 			BaseUiew<PadUiew>.Open();
 			BaseUiew<BattleInfoUiew>.Open();
             BaseUiew<BattleReportUiew>.Open();
+            tutorial.TryStart(BaseUiew<PadUiew>.current.transform);
         }
 
         private void Update()
@@ -115,7 +114,7 @@ namespace EvviDor.Client
 					var cdView = BaseUiew<BattleStartCdUiew>.Open();
 					cdView.StartCount(config.prepareTime);
                     break;
-                case GameState.Gaming:
+                case GameState.Battle:
                     // Clients that join mid-match skip Prepare, so the load screen may still be up
                     // here.
                     if (BaseUiew<LoadBattleUiew>.isShown)
@@ -124,7 +123,7 @@ namespace EvviDor.Client
                     }
                     break;
 
-                case GameState.Final:
+                case GameState.End:
                     {
 						BaseUiew<PadUiew>.Close();
 						BaseUiew<DeathUiew>.Close();
@@ -156,8 +155,8 @@ namespace EvviDor.Client
         
         protected override void OnKillData(NetworkMessage msg)
         {
-            // Kill data outside Gaming is still in the message but left unread and dropped.
-            if (state == GameState.Gaming)
+            // Kill data outside Battle is still in the message but left unread and dropped.
+            if (state == GameState.Battle)
             {
                 BaseUiew<BattleReportUiew>.current.AddKillData(new KillData
                 {
@@ -200,8 +199,8 @@ namespace EvviDor.Client
 
         public override void OnPlayerDeath(Player player)
         {
-            // No death countdown once the match is Final, since the end screen takes over.
-            if (player.authority&&state!=GameState.Final)
+            // No death countdown once the match is at End, since the end screen takes over.
+            if (player.authority&&state!=GameState.End)
             {
                 BaseUiew<DeathUiew>.GetOrOpen().StartDeathTime(this._rebornTime);
             }

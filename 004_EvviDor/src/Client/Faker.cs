@@ -6,9 +6,7 @@ namespace EvviDor.Client
     using UnityEngine.Networking;
     using EvviDor.Shared.Component;
     using EvviDor.Shared.Config;
-    using EvviDor.Shared.Geometry;
     using EvviDor.Shared.Tool;
-    using Util = EvviDor.Shared.Tool.Util;
 
     /// <summary>
     /// Projectile that flies on a parabola, sparks on landing and explodes on timeout.
@@ -22,6 +20,8 @@ namespace EvviDor.Client
         private Color _allyColor;
         [SerializeField]
         private Color _hostileColor;
+        [SerializeField]
+        private Vector2 landSmokeOffset;
         
         /// <summary>
         /// RPC id used by PositionAt.
@@ -39,7 +39,7 @@ namespace EvviDor.Client
 
         private void OnParaMoverFinish()
         {
-            var dir = Util.DirSign(_direction.x);
+            var dir = Shared.Tool.Util.DirSign(_direction.x);
             var offset = landSmokeOffset;
             // Mirrors the smoke offset by flight direction, e.g. offset (0.3, 0) with a leftward
             // shot lands at x - 0.3.
@@ -67,7 +67,7 @@ namespace EvviDor.Client
             var explode = Instantiate(_explode);
             explode.transform.position = prevPos;
             // The spawned explosion owns its own lifetime, separate from this projectile.
-            explode.type = LifeType.EmptyGameObject;
+            explode.type = LifeType.Destroy;
             
             AudioSource.PlayClipAtPoint(explodeSound, prevPos);
             // Shake strength 20 centred on the explosion point.

@@ -1,6 +1,5 @@
 using System;
 using EvviDor.Shared.Tool;
-using EvviDor.Shared.Data;
 using Fennono;
 using EvviDor.Model;
 

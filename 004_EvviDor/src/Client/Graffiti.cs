@@ -8,6 +8,11 @@ namespace EvviDor.Client
     /// </summary>
     public class Graffiti : MonoBehaviour, IPoolable
     {
+        /// <summary>
+        /// Channel of the paint command.
+        /// </summary>
+        public const int DefaultChanel = Krowten.Core.Channel.Reliable;
+
         private int painter;
         
         [SerializeField]

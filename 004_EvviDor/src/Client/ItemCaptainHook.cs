@@ -47,6 +47,7 @@ namespace EvviDor.Client {
         LineRenderer chain;
 
         State         hookState;
+        Vector2       targetPosition;
         float         moveDelta, backTime, _defaultWidth, awayTime;
 
         [SerializeField]

@@ -4,7 +4,6 @@ using UnityEngine.Networking;
 
 using Krowten;
 using Krowten.Core;
-using Krowten.KCP;
 using EvviDor.Shared.Config;
 using EvviDor.Shared.Tool;
 using EvviDor.Shared.Type;
@@ -76,7 +75,7 @@ namespace EvviDor.Client {
             ItemObject newItem = Util.Item(ItemConfig.Find(id));
             item = UnityEngine.Object.Instantiate(newItem, user.transform, false);
             item.behavior.index = slotId;
-            item.ItemUsing(user.owner, UseType.Buy);
+            item.ItemUsing(user.owner, UseType.Negative);
             quantity = times;
             Cooldown(user.bonusItemCd);
             return item;

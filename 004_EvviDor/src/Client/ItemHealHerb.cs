@@ -10,7 +10,7 @@ namespace EvviDor.Client {
         protected override void OnStartCast() {
             // The prefab must carry both Destroyer and Follower, or this throws.
             GameObject vfx = Instantiate(healVfx);
-            vfx.GetComponent<Destroyer>().type = LifeType.OutOfTime;
+            vfx.GetComponent<Destroyer>().type = LifeType.Destroy;
             vfx.GetComponent<Follower>().follow = owner.transform;
         }
     }

@@ -71,8 +71,8 @@ namespace EvviDor.Client
 
         public void ItemUseOut()
         {
-            // Stops the in-use skill before marking the item spent.
-            Shutdown(UseType.Using);
+            // Stops a passive (Negative) skill the item keeps running before marking the item spent.
+            Shutdown(UseType.Negative);
             UseOut();
         }
 

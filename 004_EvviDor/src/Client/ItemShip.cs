@@ -40,9 +40,9 @@ namespace EvviDor.Client
             {
                 _renderer.sprite = Util.Icon(config);
                 
-                if (config.UseType == ItemUseType.Prefab)
+                if (config.UseType == ItemUseType.Trigger)
                 {
-                    // Only prefab-type items get an instance, and RpcTriggerItem needs one to act.
+                    // Only trigger-type items get an instance, and RpcTriggerItem needs one to act.
                     item = Instantiate(Util.Item(config), transform, false);
                 }
             }
@@ -57,7 +57,7 @@ namespace EvviDor.Client
 
             if(!triggerer) return;
             
-            item.ItemUsing(triggerer, UseType.Pick);
+            item.ItemUsing(triggerer, UseType.Positive);
         }
 
         [Rpc(2)]

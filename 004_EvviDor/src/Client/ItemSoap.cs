@@ -19,6 +19,7 @@ namespace EvviDor.Client {
         ComponentPool<Transform> _soapool;
 
         int _lastIndex;
+        Vector2 _lastPoint, _currentPoint;
 
         /// <summary>
         /// Synced list of trail points, given 1 and 50 as its bounds.

@@ -11,6 +11,8 @@ namespace EvviDor.Client
 
         private float _scaleDelta;
 
+        private Vector3 _targetScale;
+
         private Destroyer _destroyer;
         void Awake()
         {

@@ -3,7 +3,6 @@ namespace EvviDor.Client
     using System;
     using UnityEngine;
     using Krowten;
-    using Krowten.Client;
     using Krowten.Core;
     using UnityEngine.Networking;
     using EvviDor.Shared.Component;

@@ -3,7 +3,6 @@ using UnityEngine;
 using EvviDor.Shared;
 using EvviDor.Shared.Component;
 using EvviDor.Shared.Config;
-using EvviDor.Shared.Data;
 using EvviDor.Shared.Tool;
 using EvviDor.Shared.Type;
 

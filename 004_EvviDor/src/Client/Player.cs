@@ -145,12 +145,12 @@ namespace EvviDor.Client
           hud.AddPlayer(this);
           SwitchBehaviour(false);
           break;
-        case GameState.Normal:
-          // On the initial sync, Normal leaves behaviours as they are; they are enabled only on a
-          // live transition into Normal.
+        case GameState.Battle:
+          // On the initial sync, Battle leaves behaviours as they are; they are enabled only on a
+          // live transition into Battle.
           if (!init) SwitchBehaviour(true);
           break;
-        case GameState.Over:
+        case GameState.End:
           SwitchBehaviour(false);
           // With the collider off, a finished match no longer gets physics contacts from this
           // fighter.
@@ -163,11 +163,11 @@ namespace EvviDor.Client
     {
       // The custom block always starts with its own packed dirty mask. Fields follow in bit order,
       // so reads must stay in that order or later fields misalign.
-      dirtyBits3 = Util.ReadPackedInt32(reader);
+      dirtyBits3 = Shared.Tool.Util.ReadPackedInt32(reader);
       // Values come as Int16 and are turned into floats by Util.ToFloat; the writer must use the
       // same encoding.
-      if (IsDirty3(1)) OnWoodenChange(Util.ToFloat(reader.ReadInt16()));
-      if (IsDirty3(2)) OnExhaleForm(Util.ToFloat(reader.ReadInt16()));
+      if (IsDirty3(1)) OnWoodenChange(Shared.Tool.Util.ToFloat(reader.ReadInt16()));
+      if (IsDirty3(2)) OnExhaleForm(Shared.Tool.Util.ToFloat(reader.ReadInt16()));
     }
 
     protected override void OnPubVars(NetworkReader reader, bool init)
@@ -181,7 +181,7 @@ namespace EvviDor.Client
         name = nickName = reader.ReadString();
         // The avatar is picked at random on this client and is not read from the stream, so other
         // clients may show a different one.
-        avatar = Extension.Random(new string[] {
+        avatar = Krowten.Core.Extension.Random(new string[] {
             "Avatar_001",
             "Avatar_002",
             "Avatar_003",
@@ -200,8 +200,8 @@ namespace EvviDor.Client
       {
         // Only dirty fields are present, in ascending bit order; bits not tested here must never
         // be set by the sender, or later reads shift.
-        if (IsDirty1(1)) OnHitpointChange(Util.ReadPackedInt32(reader));
-        if (IsDirty1(2)) OnMaxHitpointChange(Util.ReadPackedInt32(reader));
+        if (IsDirty1(1)) OnHitpointChange(Shared.Tool.Util.ReadPackedInt32(reader));
+        if (IsDirty1(2)) OnMaxHitpointChange(Shared.Tool.Util.ReadPackedInt32(reader));
         if (IsDirty1(3)) OnStateChange(reader.ReadByte());
         if (IsDirty1(7)) OnDefenseChange(reader.ReadInt16());
         if (IsDirty1(9)) OnKillingShred(reader.ReadByte(), reader.ReadByte(), reader.ReadByte());
@@ -211,7 +211,7 @@ namespace EvviDor.Client
     protected override void OnPriVars(NetworkReader reader, bool init)
     {
       // Private vars carry hitpoints too, so both paths feed OnHitpointChange.
-      if (init || IsDirty2(1)) OnHitpointChange(Util.ReadPackedInt32(reader));
+      if (init || IsDirty2(1)) OnHitpointChange(Shared.Tool.Util.ReadPackedInt32(reader));
       if (init || IsDirty2(4)) OnSpeedChange(reader.ReadSingle());
     }
 
@@ -436,7 +436,7 @@ namespace EvviDor.Client
 
     public void Combating()
     {
-      syncStamina.speed.Force("combat");
+      syncStamina.speed.Force("combat", 0);
     }
 
     public override bool TakeDamage(Damage damage)
@@ -460,7 +460,7 @@ namespace EvviDor.Client
     [RpcAttribute(18)]
     void RpcPlayerRebirth(NetworkMessage msg)
     {
-      OnPlayerRise(Util.ReadShortVector2(msg.reader));
+      OnPlayerRise(Shared.Tool.Util.ReadShortVector2(msg.reader));
     }
 
     [RpcAttribute(19)]

@@ -1,7 +1,6 @@
 using DragonBones;
 using Krowten;
 using Krowten.Core;
-using Protobuf;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -66,6 +65,8 @@ namespace EvviDor.Client
         float _preMoveTimer = -1;
         float _preMoveSpeed = 0;
         float _preMoveScale = 1;
+        Vector2 _fromPosition;
+        RingList<Footprint> _footsteps;
 
         public float maxCautionDist = 50;
         public Interval cautionInterval;
@@ -139,22 +140,22 @@ namespace EvviDor.Client
 
         public bool CanInputAttack(float time)
         {
-            // Attacks are accepted only from Prepare or Idle and only while stamina covers
+            // Attacks are accepted only from None or Idle and only while stamina covers
             // attackCost, so a second attack cannot queue during one in progress.
             return attack.cooldown
                 && !inputMuter.attack.Hit(time)
-                && (state == SimpleState.State.Prepare || state == SimpleState.State.Idle)
+                && (state == PlayerState.None || state == PlayerState.Idle)
                 && player.stamina >= attackCost;
         }
 
         public bool CanInputSkill(float time)
         {
-            return state != SimpleState.State.Silence && !inputMuter.skill.Hit(time);
+            return state != PlayerState.Mute && !inputMuter.skill.Hit(time);
         }
 
         public bool CanInputItem(float time)
         {
-            return state != SimpleState.State.Silence && !inputMuter.item.Hit(time);
+            return state != PlayerState.Mute && !inputMuter.item.Hit(time);
         }
 
         public SkillJoystick FindSkillJoyOfIndex(int index)
@@ -527,9 +528,9 @@ namespace EvviDor.Client
                 // Direction skills aim with the raw axis and position skills with the processed
                 // axis, both taken from the previous frame's value so the release frame does not
                 // zero them.
-                case SkillTargetType.Direction:
+                case SkillTargetType.Direct:
                     return joy.OldRawAxis;
-                case SkillTargetType.Position:
+                case SkillTargetType.Range:
                     return joy.OldAxis;
                 default:
                     return joy.OldRawAxis;
@@ -631,7 +632,7 @@ namespace EvviDor.Client
                 // time plus the config attack time.
                 float eval = _attackOption.time + player.playerConfig.AttackTime();
                 inputMuter.@global.AddTime(attack.GetInstanceID(), eval, 0, -1);
-                stater[SimpleState.State.Attack] = eval;
+                stater[PlayerState.Attack] = eval;
                 AttackAnimation(eval);
             }
             else
@@ -642,7 +643,7 @@ namespace EvviDor.Client
 
         void PrePlaySkill(int ind)
         {
-            if (state == SimpleState.State.Death)
+            if (state == PlayerState.Dead)
                 return;
 
             if(_opInput.HasOpInput(ind))
@@ -864,7 +865,7 @@ namespace EvviDor.Client
 
             // Footprints are walked from newest to oldest until one matches the server timestamp.
             int r, j = r = _footsteps.right;
-            while (!_footsteps.Iterate(ref j, -1, ref print, r))
+            while (!_footsteps.Iterate(ref j, -1, out print, r))
             {
                 count++;
                 var inTime = Mathf.Approximately(print.time, time);
@@ -900,7 +901,7 @@ namespace EvviDor.Client
             Footprint print = default(Footprint);
             int r;
             r = _footsteps.right;
-            while (!_footsteps.Iterate(ref index, 1, ref print, r))
+            while (!_footsteps.Iterate(ref index, 1, out print, r))
             {
                 // Only steps newer than the corrected one are replayed, each from the position the
                 // previous replay produced.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DragonBones;
-using UnityConsole;
 using EvviDor.Shared;
 
 namespace EvviDor.Client
@@ -19,9 +18,9 @@ namespace EvviDor.Client
 
             public BigGay(Transform head, Transform body)
             {
-                glasses = head.FindChildNode("Glasses");
-                necklace = body.FindChildNode("Necklace");
-                cigarette = head.FindChildNode("Cigarette");
+                glasses = head.FindOfName("Glasses");
+                necklace = body.FindOfName("Necklace");
+                cigarette = head.FindOfName("Cigarette");
 
                 if (!glasses || !necklace || !cigarette)
                 {

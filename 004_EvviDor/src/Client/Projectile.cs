@@ -43,6 +43,7 @@ namespace EvviDor.Client
         protected Shared.Tool.ComponentPool<Transform> sparks;
         protected float flyTime;
         protected AudioSource audio;
+        protected Vector2 _direction;
 
         private RaycastHit2D[] _raycast = new RaycastHit2D[1];
 
@@ -156,7 +157,6 @@ namespace EvviDor.Client
         {
             switch (mover.type)
             {
-                case MoverType.Grad:
                 case MoverType.Line:
                     if (_faceForward)
                     {
@@ -164,7 +164,8 @@ namespace EvviDor.Client
                     }
                     mover.StartMovement(from, vector, config.speed);
                     break;
-                case MoverType.Lerp:
+                case MoverType.Land:
+                case MoverType.Parabola:
                     // Lerp either moves at config speed, with shadow time equal to distance over
                     // speed, or over config.flyTime. Example: length 6 at speed 3 gives a 2 s
                     // shadow.
@@ -176,7 +177,7 @@ namespace EvviDor.Client
                             value = config.speed;
                             shad  = vector.magnitude / value;
                             break;
-                        case MoveBy.FlyTime:
+                        case MoveBy.Time:
                             value = config.flyTime;
                             shad  = config.flyTime;
                             break;

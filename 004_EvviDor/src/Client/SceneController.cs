@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using EvviDor.UI;
 using EvviDor.Shared.Tool;
-using Krowten.Core.Tools;
 using EvviDor.Model;
 
 namespace EvviDor.Client

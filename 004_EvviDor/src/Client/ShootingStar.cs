@@ -10,6 +10,7 @@ namespace EvviDor.Client
         public float fallTime = 1f;
         public float ceiling;
         private float _speed;
+        private Vector2 _targetPos;
         [SerializeField] private GameObject _openSpark;
         private Animator _animator;
         private Destroyer _destroyer;

@@ -189,7 +189,7 @@ namespace EvviDor.Client
                 joystick.SetSkill(this );
                 // The indicator prefab is looked up by name from the config type, e.g.
                 // "Indicator_" plus the type name.
-                if( config.type != IndicatorType.None ) EmployIndicator( joystick );
+                if( config.targetType != SkillTargetType.None ) EmployIndicator( joystick );
             }
         }
         public void EmployIndicator( BaseJoystick joystick )
@@ -262,9 +262,9 @@ namespace EvviDor.Client
         {
             if( buff != null )
             {
-                // A Stop buff interrupts only skills that have a state time; instant skills keep
+                // A Stun buff interrupts only skills that have a state time; instant skills keep
                 // running.
-                if( buff.type == BuffType.Stop && stateTime > 0 )
+                if( buff.type == BuffType.Stun && stateTime > 0 )
                 {
                     Shutdown(); return false;
                 }

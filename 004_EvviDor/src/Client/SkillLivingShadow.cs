@@ -36,10 +36,10 @@ namespace EvviDor.Client
             // owner moves to. They must be read in that order.
             if( shadowPhase == Phase.Shadow1 )
             {
-                var pos1 = Util.ReadShortVector2( parameter.reader );
+                var pos1 = Shared.Tool.Util.ReadShortVector2( parameter.reader );
                 phantom.position = pos1;
                 phantom.transform.localScale = owner.transform.localScale;
-                var pos2 = Util.ReadShortVector2( parameter.reader );
+                var pos2 = Shared.Tool.Util.ReadShortVector2( parameter.reader );
                 owner.behaviour.Targeting( pos2 - pos1 );
                 // Moves over the full skill time length, whatever the distance.
                 _mover.StartFixedTimeMovement( pos2, timeLength, this );

@@ -130,7 +130,7 @@ namespace EvviDor.Client
                         _targeting = false;
                         var direction = player.position - owner.position;
                         // The direction is packed into two sbytes to keep the command small.
-                        Util.SbyteVector( direction.normalized, out var x, out var y );
+                        Shared.Tool.Util.SbyteVector( direction.normalized, out var x, out var y );
                         var cmd = StartCommand( CmdTargeting );
                         cmd.Write( x );
                         cmd.Write( y );
@@ -163,7 +163,7 @@ namespace EvviDor.Client
                 var startPos = reader.ReadShortVector2();
                 var xb = reader.ReadSByte();
                 var yb = reader.ReadSByte();
-                var dir = Util.SbyteVector( xb, yb );
+                var dir = Shared.Tool.Util.SbyteVector( xb, yb );
                 junk.StartMovement( startPos, dir );
                 owner.sound.PlayOneShot( _shootSfx.clip );
             }

@@ -15,6 +15,8 @@ namespace EvviDor.Client
     {
         public Projectile proj;
         protected Dictionary<int,Projectile> bullets;
+        protected Vector2 vector1;
+        protected Vector2 vector2;
 
         [SerializeField]
         protected AudioAsset _shootSfx;

@@ -22,6 +22,7 @@ namespace EvviDor.Client
         public int driveLevel { get { return 1; } }
         const int DashPosition = 1;
         CharacterBehaviour _behaviour;
+        Vector2 _position;
         [SerializeField]
         private MainAssetVfx _dashHitVfx;
 

@@ -36,6 +36,7 @@ namespace EvviDor.Client
         /// 落地阴影
         /// </summary>
         private LandShadow _currentShadow;
+        private Vector2 _landPosition;
 
         #region IMoveDriver
         public int driveLevel { get { return 1; } }
@@ -65,7 +66,7 @@ namespace EvviDor.Client
             var scale = Vector2.one;
             // Only the sign matters: the dirt effect faces right for positive target x and left
             // otherwise.
-            scale.x = Mathf.Abs(scale.x) * Util.DirSign(targetPos.x);
+            scale.x = Mathf.Abs(scale.x) * Shared.Tool.Util.DirSign(targetPos.x);
             // Doubled and scaled by the character form so the dust matches the character size.
             _dirts.localScale = scale * owner.form * 2;
             _dirts.gameObject.SetActive(true);
@@ -84,7 +85,7 @@ namespace EvviDor.Client
         private Vector2 LocalAnchorPosition(float x)
         {
             var position = hammerAnchor.localPosition;
-            position.x *= Util.DirSign(x);
+            position.x *= Shared.Tool.Util.DirSign(x);
             return position;
         }
 

@@ -29,16 +29,16 @@ namespace EvviDor.Client
         public override void OnEnter()
         {
             OnStartCast();
-            phase = PlayingPhase.Start;
+            phase = EvviDor.Shared.Type.SkillPhase.Start;
 
             if (HasPrecast())
             {
-                phase = PlayingPhase.Auto;
+                phase = EvviDor.Shared.Type.SkillPhase.PreCast;
             }
             else if (HasCasting())
             {
                 OnStartCasting();
-                phase = PlayingPhase.Casting;
+                phase = EvviDor.Shared.Type.SkillPhase.Casting;
             }
         }
 

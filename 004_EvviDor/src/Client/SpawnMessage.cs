@@ -11,6 +11,7 @@ namespace EvviDor.Client
         public int netId;
         public byte[] payload;
         public byte[] priload;
+        public Vector2 position;
 
         public int SpawnId
         {

@@ -11,10 +11,10 @@ namespace EvviDor.Client
     public class SyncStamina : NetBehaviour
     {
         /// <summary>
-        /// Decides which sync stream is applied: public vars for Everyone, private vars for
-        /// Authority. Any other value applies neither.
+        /// Decides which sync stream is applied: public vars for Public, private vars for
+        /// Private. Any other value applies neither.
         /// </summary>
-        public WatchType watch = WatchType.Everyone;
+        public WatchType watch = WatchType.Public;
 
         [NonSerialized]
         public float value;
@@ -41,7 +41,7 @@ namespace EvviDor.Client
 
         private void Awake()
         {
-            speed = new ScaleValue();
+            speed = new ScaleValue(0);
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace EvviDor.Client
 
         protected override void OnPubVars(NetworkReader r, bool init)
         {
-            if (watch != WatchType.Everyone)
+            if (watch != WatchType.Public)
                 return;
 
             if (init)
@@ -100,7 +100,7 @@ namespace EvviDor.Client
 
         protected override void OnPriVars(NetworkReader r, bool init)
         {
-            if (watch != WatchType.Authority)
+            if (watch != WatchType.Private)
                 return;
 
             if (init)

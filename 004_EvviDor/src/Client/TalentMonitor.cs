@@ -32,7 +32,7 @@ namespace EvviDor.Client
         {
         }
 
-        [Rpc((int)GameMessage.TalentPoint)]
+        [Rpc((int)RpcCode.TalentPoint)]
         private void RpcTalentPoint(NetworkMessage netMsg)
         {
             
@@ -40,7 +40,7 @@ namespace EvviDor.Client
 
         public void CommandSelectTalent(int uid, int tid)
         {
-            var writer = StartCommand((int)GameMessage.TalentChoose);
+            var writer = StartCommand((int)RpcCode.SelectTalent);
             // The unit id is written before the talent id, and the server reads them in that
             // order.
             writer.WritePackedUInt32((uint)uid);
@@ -48,7 +48,7 @@ namespace EvviDor.Client
             FinishCommand();
         }
 
-        [Rpc((int)GameMessage.TalentChoose)]
+        [Rpc((int)RpcCode.SelectTalent)]
         private void RpcAddTalent(NetworkMessage netMsg)
         {
             // Deserializes the message with an argument of 2.
@@ -79,7 +79,7 @@ namespace EvviDor.Client
             _talents.Add(new TalentData() { id = talentId, type = type});
         }
 
-        [Rpc((int)GameMessage.TalentEffect)]
+        [Rpc((int)RpcCode.TalentEffect)]
         private void RpcTalentEffect(NetworkMessage netMsg)
         {
             var id = netMsg.reader.Deserialize<int>(2);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using EvviDor.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using EvviDor.Shared.Livings;
 
 namespace EvviDor.Client {
     /// <summary>

@@ -178,6 +178,7 @@ namespace EvviDor.Client
         private float eraserSpeed;
         private int _eraserPhaser; //第多少段
         private float _eraserTimer;//时间插值
+        private Vector2 _eraserPoint;
 
         public void StartErasing(float alpha)
         {

@@ -65,7 +65,7 @@ namespace Fennono {
     public const int LatitudeFieldNumber = 16;
     private double latitude_;
     public const int InfoAuthFieldNumber = 17;
-    private global::Fennono.EInfoAuth infoAuth_ = global::Fennono.EInfoAuth.EIANotAuth;
+    private global::Fennono.EInfoAuth infoAuth_ = global::Fennono.EInfoAuth.None;
 
     #endregion
 
@@ -315,7 +315,7 @@ namespace Fennono {
       // MergeFrom.
       if (Longitude != 0D) hash ^= Longitude.GetHashCode();
       if (Latitude != 0D) hash ^= Latitude.GetHashCode();
-      if (InfoAuth != global::Fennono.EInfoAuth.EIANotAuth) hash ^= InfoAuth.GetHashCode();
+      if (InfoAuth != global::Fennono.EInfoAuth.None) hash ^= InfoAuth.GetHashCode();
       return hash;
     }
 
@@ -326,7 +326,7 @@ namespace Fennono {
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public void WriteTo(pb::CodedOutputStream output) {
-      // Fields equal to their default (Succeed, 0, "", 0.0, EIANotAuth) are never written. On
+      // Fields equal to their default (Succeed, 0, "", 0.0, None) are never written. On
       // parsing they come back as that default, so "not sent" and "sent as default" cannot be told
       // apart.
       if (Result != global::Fennono.PlayerMyInfoRes.Types.EResult.Succeed) {
@@ -398,7 +398,7 @@ namespace Fennono {
         output.WriteRawTag(129, 1);
         output.WriteDouble(Latitude);
       }
-      if (InfoAuth != global::Fennono.EInfoAuth.EIANotAuth) {
+      if (InfoAuth != global::Fennono.EInfoAuth.None) {
         output.WriteRawTag(136, 1);
         output.WriteEnum((int) InfoAuth);
       }
@@ -457,7 +457,7 @@ namespace Fennono {
         // double.
         size += 2 + 8;
       }
-      if (InfoAuth != global::Fennono.EInfoAuth.EIANotAuth) {
+      if (InfoAuth != global::Fennono.EInfoAuth.None) {
         // The tag for field 17 takes 2 bytes, so this must stay in step with the raw tag 136, 1 in
         // WriteTo.
         size += 2 + pb::CodedOutputStream.ComputeEnumSize((int) InfoAuth);
@@ -521,7 +521,7 @@ namespace Fennono {
       if (other.Latitude != 0D) {
         Latitude = other.Latitude;
       }
-      if (other.InfoAuth != global::Fennono.EInfoAuth.EIANotAuth) {
+      if (other.InfoAuth != global::Fennono.EInfoAuth.None) {
         InfoAuth = other.InfoAuth;
       }
     }
@@ -623,7 +623,6 @@ namespace Fennono {
     /// The shared parser builds a new empty message for each parse, so parsed messages never share
     /// state.
     /// </summary>
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     private static readonly pb::MessageParser<PlayerMyInfoRes> _parser = new pb::MessageParser<PlayerMyInfoRes>(() => new PlayerMyInfoRes());
   }
 

@@ -63,6 +63,8 @@ namespace EvviDor.UI
         protected bool _isPressUp;
         protected float PressTime;
         protected float _eulerAngle;
+        protected Vector2 _initSize;
+        protected Vector2 _pressSize;
         
         #region 按键事件
         //按下按键事件

@@ -100,7 +100,7 @@ namespace EvviDor.UI
                 {
                     var slot = playerSlots[i];
                     var ply = ClientSimple.Find<Player>(members[i]);
-                    slot.portrait.sprite = Util.Icon(ply.playerConfig);
+                    slot.portrait.sprite = ply.playerConfig.Icon();
                     slot.name.text = ply.nickName;
                 }
             }

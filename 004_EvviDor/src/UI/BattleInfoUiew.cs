@@ -501,7 +501,7 @@ namespace EvviDor.UI
 
 	    public void SetTime(float count)
 	    {
-	        time.text = Util.TimeToText(count);
+	        time.text = Client.Util.TimeToText(count);
 	    }
 
 	    public void OnClickSetting()

@@ -11,6 +11,7 @@ namespace EvviDor.UI
         public Button CancelBtn;
         public Button OkBtn;
         private RectTransform _okBtnRectTrans;
+        private Vector2 _okBtnInitPos, _okBtnCenterPos;
 
         public Image[] ItemIcons;
 

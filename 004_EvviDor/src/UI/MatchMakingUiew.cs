@@ -118,7 +118,7 @@ namespace EvviDor.UI
                         _timer += Time.deltaTime;
                         if ((int)_timer != (int)preTimer)
                         {
-                            matchTimer.text = Util.TimeToText(_timer);
+                            matchTimer.text = Client.Util.TimeToText(_timer);
                         }
                         break;
                     }
@@ -128,7 +128,7 @@ namespace EvviDor.UI
                         _timer -= Time.deltaTime;
                         if ((int)_timer != (int)preTimer)
                         {
-                            matchTimer.text = Util.TimeToText(_timer);
+                            matchTimer.text = Client.Util.TimeToText(_timer);
                         }
                         // Close runs before the battle loading view opens and the scene change
                         // starts. Once closed, Update stops, so this runs only once.
@@ -148,7 +148,7 @@ namespace EvviDor.UI
             // _timer carries over from the search phase until this resets it to the countdown
             // start.
             _timer = time;
-            matchStatus.text = Util.TimeToText(time);
+            matchStatus.text = Client.Util.TimeToText(time);
         }
 
         public void OnMatchedWaitLoading(byte[] data)

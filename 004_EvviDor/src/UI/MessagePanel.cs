@@ -31,7 +31,7 @@ namespace EvviDor.UI
             uiewType.IsClearOther = false;
             // The presence of a cancel button decides which panel name this instance registers
             // under.
-            uiewType.UiPanelName = CancelBtn == null ? UIPanelName.MessageBoxOkOnly : UIPanelName.MessageBox;
+            uiewType.UiPanelName = CancelBtn == null ? UIPanelName.SingleBtnMsg : UIPanelName.DoubleBtnMsg;
             uiewType.UiPanelType = UIPanelType.PopUp;
             uiewType.UiPanelShowMode = UIPanelShowMode.ReverseChange;
             uiewType.UiPanelLucencyType = UIPanelLucencyType.Impenetrable;

@@ -21,8 +21,8 @@ namespace EvviDor.UI
             base.Awake();
             // Both handlers are registered for the lifetime of this view, and nothing here
             // unregisters them.
-            MasterClient.Register(EMsgType.MsgPlayerEditInfo, OnPlayerEditOk);
-            MasterClient.Register(EMsgType.MsgPlayerMyInfo, OnPersonalInfoStart);
+            MasterClient.Register(EMsgType.MsgPlayerEditInfo, new MsHandler(OnPlayerEditOk));
+            MasterClient.Register(EMsgType.MsgPlayerMyInfo, new MsHandler(OnPersonalInfoStart));
         }
 
         /// <summary>

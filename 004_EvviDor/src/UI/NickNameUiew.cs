@@ -29,8 +29,8 @@ namespace EvviDor.UI
             uiewType.UiPanelLucencyType = UIPanelLucencyType.Impenetrable;
             uiewType.ObjectOnLoadType = ObjectOnLoadType.Destroy;
 
-            MasterClient.Register(EMsgType.MsgSetNickName, OnSetNickNameResponse);
-            MasterClient.Register(EMsgType.MsgCheckNickName, OnCheckNickNameResponse);
+            MasterClient.Register(EMsgType.MsgSetNickName, new MsHandler(OnSetNickNameResponse));
+            MasterClient.Register(EMsgType.MsgCheckNickName, new MsHandler(OnCheckNickNameResponse));
         }
         protected override void OnDestroy()
         {

@@ -1,4 +1,3 @@
-using UI.Joystick;
 using UnityEngine.UI;
 
 namespace EvviDor.UI

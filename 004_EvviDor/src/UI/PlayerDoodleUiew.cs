@@ -187,7 +187,7 @@ namespace EvviDor.UI
             var save = SaveEmojiRes.Parser.ParseFrom(data);
             // On success the slot picked last gets the emoji sent last; these two fields must
             // still hold those values when the reply arrives.
-            if (save.Result == SaveEmojiRes.Types.EResult.Successed)
+            if (save.Result == SaveEmojiRes.Types.EResult.Succeed)
             {
                 var c = FindEmojiSlot(_lastEmojiSlot);
                 if (c != null)

@@ -75,9 +75,9 @@ namespace EvviDor.UI
                 {
                     case BuffType.Bleed:
                         return "流血";
-                    case BuffType.Down:
+                    case BuffType.Fall:
                         return "摔倒";
-                    case BuffType.Enlarge:
+                    case BuffType.Giant:
                         return "变大";
                     case BuffType.Invisible:
                         return "隐身";
@@ -232,10 +232,10 @@ namespace EvviDor.UI
         {
             switch (op)
             {
-                case BuffOp.Emplace:
+                case BuffOp.Add:
                 {
                     var info = _statusInfos.Find(buff.id);
-                    // An Emplace for an id already listed is ignored, so duplicates do not create
+                    // An Add for an id already listed is ignored, so duplicates do not create
                     // a second row.
                     if (info == null)
                     {
@@ -246,7 +246,7 @@ namespace EvviDor.UI
                     }
                 }
                     break;
-                case BuffOp.Modify:
+                case BuffOp.Upgrade:
                 {
                     var info = _statusInfos.Find(buff.id);
                     if (info != null)
@@ -256,8 +256,8 @@ namespace EvviDor.UI
                     }
                 }
                     break;
-                case BuffOp.Append:
-                    // Append destroys and clears every row.
+                case BuffOp.Clear:
+                    // Clear destroys and clears every row.
                     for (int i = 0; i < _statusInfos.Count; i++)
                     {
                         _statusInfos[i].Destroy();
@@ -265,7 +265,7 @@ namespace EvviDor.UI
                     _statusInfos.Clear();
                     break;
                 case BuffOp.Remove:
-                case BuffOp.Backup:
+                case BuffOp.Timeout:
                     RemoveStatusInfo(buff.id);
                     break;
             }

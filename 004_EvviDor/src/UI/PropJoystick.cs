@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using UI = UnityEngine.UI;
+using UnityEngine.UI;
 using EvviDor.Shared.Config;
 using EvviDor.Client;
 
@@ -8,8 +8,8 @@ namespace EvviDor.UI
 {
     public class PropJoystick : SkillJoystick
     {
-        public UI.Image PropIcon;
-        public UI.Text  PropCount;
+        public Image PropIcon;
+        public Text  PropCount;
 
         public event Action<int> onPickItem;
 

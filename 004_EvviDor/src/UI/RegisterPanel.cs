@@ -59,7 +59,7 @@ namespace EvviDor.UI
 
         void Update()
         {
-            if (CountDownText.gameObject.activeInHierarchy && uiewState == UIPanelState.OnEnter)
+            if (CountDownText.gameObject.activeInHierarchy && uiewState == UIState.Display)
             {
                 _oneSec -= Time.deltaTime;
                 if (_oneSec <= 0)

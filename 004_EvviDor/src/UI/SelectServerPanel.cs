@@ -84,7 +84,7 @@ namespace EvviDor.UI
         {
             Singleton<Muhammad>.Instance.FinishLoading(_refreshServerOp);
             var msg = ServerListRes.Parser.ParseFrom(data);
-            if (msg.Result == ServerListRes.Types.EResult.Success)
+            if (msg.Result == ServerListRes.Types.EResult.Succeed)
             {
                 _serverInfos = msg.ServerInfos.ToArray();
                 var recentServer = MostRecentServer();
@@ -224,7 +224,7 @@ namespace EvviDor.UI
         {
             Singleton<Muhammad>.Instance.FinishLoading(_selectServerOp);
             var msg = SelectServerRes.Parser.ParseFrom(data);
-            if (msg.Result == SelectServerRes.Types.EResult.Success)
+            if (msg.Result == SelectServerRes.Types.EResult.Succeed)
             {
                 SaveMostRecentServerId();
                 Singleton<SceneController>.Instance.LoginToLobby();

@@ -9,6 +9,7 @@ namespace EvviDor.UI
 
         RectTransform _rectTrans;
         bool _isPress;
+        Vector2 _initSize, _pressSize;
 
         void Awake()
         {

@@ -52,7 +52,7 @@ namespace EvviDor.UI
             Muhammad.Loaded("follow");
 
             var res = Fennono.PlayerFollowListRes.Parser.ParseFrom(data);
-            if (res.Result == Fennono.EGameResult.Success)
+            if (res.Result == Fennono.PlayerFollowListRes.Types.EResult.Succeed)
             {
                 // Turning the tab toggle on here keeps the tab in step with the list the server
                 // returned, not only the one clicked.
@@ -79,7 +79,7 @@ namespace EvviDor.UI
             Muhammad.Loaded("follower");
 
             var res = Fennono.PlayerFollowerListRes.Parser.ParseFrom(data);
-            if (res.Result == Fennono.EGameResult.Success)
+            if (res.Result == Fennono.PlayerFollowerListRes.Types.EResult.Succeed)
             {
                 followerToggle.isOn = true;
                 foreach (var p in res.FollowPlayers)

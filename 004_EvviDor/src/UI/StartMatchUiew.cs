@@ -497,7 +497,7 @@ namespace EvviDor.UI
                 }
                 else
                 {
-                    roleHead.sprite = Util.Icon(config);
+                    roleHead.sprite = config.Icon();
                     roleHead.gameObject.SetActive(true);
                 }
             }
@@ -690,7 +690,7 @@ namespace EvviDor.UI
             public void SetSkill(int id)
             {
                 config = ConfigObject<SkillConfig>.Find(id);
-                icon.sprite = Util.Icon(config);
+                icon.sprite = config.Icon();
             }
         }
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using EvviDor.UI;
+using EvviDor.Shared.Tool;
 using EvviDor.Client;
 using Fennono;
 
@@ -33,10 +34,10 @@ namespace EvviDor.UI
                 ageDrop.interactable = false;
                 zodiacDrop.interactable = false;
                 signature.interactable = false;
-                MasterClient.Register(EMsgType.MsgPlayerLike, OnLikeResponse);
-                MasterClient.Register(EMsgType.MsgPlayerFollow, OnFollowResponse);
-                MasterClient.Register(EMsgType.MsgPlayerCancelFollow, OnDisFollowResponse);
-                MasterClient.Register(EMsgType.MsgPlayerOtherInfo, OnPersonalInfoStart);
+                MasterClient.Register(EMsgType.MsgPlayerLike, new MsHandler(OnLikeResponse));
+                MasterClient.Register(EMsgType.MsgPlayerFollow, new MsHandler(OnFollowResponse));
+                MasterClient.Register(EMsgType.MsgPlayerCancelFollow, new MsHandler(OnDisFollowResponse));
+                MasterClient.Register(EMsgType.MsgPlayerOtherInfo, new MsHandler(OnPersonalInfoStart));
             }
         }
         public override void SetPlayer(int pid)

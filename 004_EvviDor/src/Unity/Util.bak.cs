@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using Krowten;
-using Krowten.Client;
 using Krowten.Core;
 using UnityEngine;
 using UnityEngine.UI;

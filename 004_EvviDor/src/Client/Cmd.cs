@@ -1,0 +1,12 @@
+namespace EvviDor.Shared.Constant
+{
+    /// <summary>
+    /// Command and rpc codes of the emoji component: a paint request goes to the server as Basic,
+    /// and the server sends the paint to every client as Paint.
+    /// </summary>
+    public enum Cmd
+    {
+        Basic = 1,
+        Paint = 2,
+    }
+}
