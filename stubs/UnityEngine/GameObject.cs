@@ -89,6 +89,8 @@ namespace UnityEngine
             return null;
         }
 
+        public T[] GetComponents<T>() => All<T>(this, false, true).ToArray();
+
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {

@@ -2,7 +2,11 @@
 // asset, `<path>.json`) under the repository's 004_EvviDor/Resources folder, or the folder that the
 // environment variable UNITY_RESOURCES names. An asset's type is the ScriptableObject type named by the
 // nearest folder of its path (Configs/GameConfig/gameconfig_1 is a GameConfig), else the type asked for.
-// Missing art (Sprite, Texture, ...) comes back as a blank placeholder. The same path gives the same instance.
+// Missing art (Sprite, Texture, ...) comes back as a blank placeholder. A prefab asked for as a component type T
+// (or as a GameObject whose file name is a component type's name) comes back as a blank placeholder prefab: a root
+// holding T (and what T's [RequireComponent] asks), each serialized field of a Component or GameObject type (also
+// inside [Serializable] class fields) filled by a blank child of that type named after the field, then dressed by
+// the player program (prefabMade). The same path gives the same instance.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +19,10 @@ namespace UnityEngine
         static string root;
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         static readonly Dictionary<string, System.Type> scriptTypes = new Dictionary<string, System.Type>();
+
+        /// Set by the player program: dresses a placeholder prefab just made (its root, and the component type it was
+        /// made for) with what the prefab file would hold and the type cannot tell.
+        public static Action<GameObject, System.Type> prefabMade;
 
         /// The Resources folder: UNITY_RESOURCES if set, else 004_EvviDor/Resources in the nearest folder up
         /// from the program that holds it.
@@ -39,7 +47,8 @@ namespace UnityEngine
         {
             path = path.Replace('\\', '/').Trim('/');
             string id = folder == Root ? path : Path.Combine(folder, path);
-            if (assets.TryGetValue(id, out var asset) && asset) return asset as T;
+            if (assets.TryGetValue(id, out var asset) && asset)
+                return asset is GameObject prefab && typeof(Component).IsAssignableFrom(typeof(T)) ? prefab.GetComponent<T>() : asset as T;
             if (typeof(T) == typeof(TextAsset)) return LoadText(folder, path, id) as T;
             string file = Path.Combine(folder, path + ".json");
             if (File.Exists(file))
@@ -52,6 +61,8 @@ namespace UnityEngine
                 assets[id] = data;
                 return data as T;
             }
+            if (typeof(GameObject) == typeof(T) || typeof(Component).IsAssignableFrom(typeof(T)))
+                return Prefab<T>(path, id);
             if (!IsArt(typeof(T))) return null;
             string key = id + ":" + typeof(T).FullName;
             if (assets.TryGetValue(key, out asset) && asset) return (T)asset;
@@ -59,6 +70,59 @@ namespace UnityEngine
             blank.name = Path.GetFileName(path);
             assets[key] = blank;
             return blank;
+        }
+
+        /// The placeholder prefab at path for T (a component type, or for a GameObject the component type named by
+        /// the file name); null when there is no such type.
+        static T Prefab<T>(string path, string id) where T : Object
+        {
+            string name = Path.GetFileName(path);
+            var type = typeof(T) != typeof(GameObject) ? typeof(T) : AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
+                .FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Component).IsAssignableFrom(t));
+            if (type == null || type.IsAbstract) return null;
+            var root = new GameObject(name);
+            Host.MarkPrefab(root);
+            var main = root.AddComponent(type);
+            Fill(main);
+            prefabMade?.Invoke(root, type);
+            assets[id] = root;
+            return root as T ?? root.GetComponent<T>();
+        }
+
+        /// The stand-in's own, for the player program's prefab and scene data: fills the empty Component and
+        /// GameObject fields of a project's component as a placeholder prefab's are, with blank children named after
+        /// the fields.
+        public static void Fill(Component component) => Fill(component.transform, component, 0);
+
+        static void Fill(Transform parent, object target, int depth)
+        {
+            if (depth > 3 || target.GetType().Assembly == typeof(Object).Assembly) return;
+            foreach (var f in SerializedFields.Of(target.GetType()))
+            {
+                var type = f.FieldType;
+                var value = f.GetValue(target);
+                if (value is Object o && o) continue;
+                if (type == typeof(GameObject)) f.SetValue(target, Child(parent, f.Name).gameObject);
+                else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+                {
+                    var c = Child(parent, f.Name).gameObject.AddComponent(type);
+                    f.SetValue(target, c);
+                    Fill(c.transform, c, depth + 1);
+                }
+                else if (value != null && !type.IsValueType && SerializedFields.IsSerializableClass(type))
+                {
+                    var holder = Child(parent, f.Name);
+                    Fill(holder, value, depth + 1);
+                    if (holder.childCount == 0) Object.DestroyImmediate(holder.gameObject);
+                }
+            }
+        }
+
+        static Transform Child(Transform parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go.transform;
         }
 
         /// A text file at path with any extension (.txt, .json, ...), as a TextAsset.

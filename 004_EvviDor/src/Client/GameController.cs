@@ -21,6 +21,8 @@ namespace EvviDor.Client
         private bool _startFromBattle;
 
         public UIManager uiManager;
+        [NonSerialized]
+        public HandlerManager handlerManager;
 
         public MasterClient masterClient;
         [NonSerialized]
@@ -84,6 +86,10 @@ namespace EvviDor.Client
         private void InitManager()
         {
             uiManager = new UIManager(this);
+            uiManager.OnInit();
+            uiManager.StartUi();
+            handlerManager = new HandlerManager(this);
+            handlerManager.OnInit();
             MasterClient.instance.StartClient(masterServerAddress, masterServerPort);
             scener = GetComponentInChildren<SceneController>();
             threadRipper = GetComponentInChildren<ThreadDispatcher>();
@@ -96,14 +102,17 @@ namespace EvviDor.Client
 
         public void SpawnUIPanel(UIPanelName panelName)
         {
+            uiManager.SpawnUIPanel(panelName);
         }
 
         public void ShowUIPanel(UIPanelName panelName)
         {
+            uiManager.ShowUIPanel(panelName);
         }
 
         public void CloseUIPanel(UIPanelName panelName)
         {
+            uiManager.CloseUIPanel(panelName);
         }
 
         public void UIOnScenesLoaded(BaseUiew panel)
@@ -121,6 +130,7 @@ namespace EvviDor.Client
         
         public void CreateHandler<T>() where T : HandlerBase
         {
+            handlerManager.CreateHandler<T>();
         }
 
         public void ActiveHandler<T>(bool noneThenCreate) where T : HandlerBase
@@ -129,22 +139,27 @@ namespace EvviDor.Client
 
         public void RegisterHandler(HandlerName handlerKey, HandlerBase handler)
         {
+            handlerManager.RegisterHandler(handlerKey, handler);
         }
 
         public void UnRegisterHandler(HandlerName handlerKey)
         {
+            handlerManager.UnRegisterHandler(handlerKey);
         }
 
         public void HandlerOnScenesLoaded(HandlerBase handler)
         {
+            handlerManager.OnScenesLoaded(handler);
         }
 
         public void SendRequest(EMsgType opCode, byte[] data)
         {
+            MasterClient.instance.SendRequest(opCode, data);
         }
 
         public void HandlerResponse(EMsgType opCode, byte[] data)
         {
+            handlerManager.HandlerResponse(opCode, data);
         }
 
         public void CreateRedPointNode(string childKey, string parentKey)

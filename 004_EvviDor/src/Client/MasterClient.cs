@@ -71,13 +71,19 @@ namespace EvviDor.Client
         private void OnConnected(IAsyncResult result)
         {
             _isConnecting = false;
-            // A failed connect ends the async operation and immediately starts another attempt, so
-            // an unreachable server causes repeated retries with no delay.
             if (!result.IsCompleted || !(_clientSocket.Connected))
             {
-                // EndConnect on a failed attempt can throw here, and nothing in this method
-                // catches it.
-                _clientSocket.EndConnect(result);
+                // EndConnect on a failed attempt throws; the failure is logged and the next send
+                // reconnects.
+                try
+                {
+                    _clientSocket.EndConnect(result);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("无法连接到服务器，请检查网络:" + e.Message);
+                    return;
+                }
                 StartClient();
                 Debug.LogWarning("重新连接");
                 return;
@@ -85,7 +91,7 @@ namespace EvviDor.Client
             Debug.Log("连接TCP服务器成功");
             _callback = new AsyncCallback(ReceiveCallback);
             _clientSocket.EndConnect(result);
-            _clientSocket.BeginReceive(_buffer, 0, _buffer.Length, SocketFlags.None, _callback, null);
+            _clientSocket.BeginReceive(_buffer, 0, _buffer.Length, SocketFlags.None, _callback, _clientSocket);
             // Queued retry sends run once after a successful connect, and then the list is
             // cleared.
             if (onConnected != null)
@@ -103,12 +109,24 @@ namespace EvviDor.Client
 
         private void ReceiveCallback(IAsyncResult result)
         {
+            // A socket that StartClient has replaced since (a new GameController after a restart)
+            // is closed, and what it received is dropped.
+            if (result.AsyncState != _clientSocket)
+            {
+                ((Socket)result.AsyncState).Close();
+                return;
+            }
 
             try
             {
                 // A closed or reset socket makes this throw, which leads to the disconnect path
                 // below.
                 int readCount = _clientSocket.EndReceive(result);
+                // Nothing read: the server closed the connection, which is lost like any other.
+                if (readCount == 0)
+                {
+                    throw new SocketException((int)SocketError.ConnectionReset);
+                }
                 try
                 {
                     // TCP may split or merge packets, so bytes are accumulated and every complete
@@ -125,7 +143,7 @@ namespace EvviDor.Client
                 {
                     Debug.LogError("Handler Error:" + e.Message);
                 }
-                _clientSocket.BeginReceive(_buffer, 0, _buffer.Length, SocketFlags.None, _callback, null);
+                _clientSocket.BeginReceive(_buffer, 0, _buffer.Length, SocketFlags.None, _callback, _clientSocket);
 
             }
             catch (Exception e)
@@ -146,6 +164,11 @@ namespace EvviDor.Client
         }
 
         public bool SendRequest<T>(EMsgType opCode, T data, bool retry = true) where T : IMessage<T>
+        {
+            return SendRequest(opCode, data.ToByteArray(), retry);
+        }
+
+        public bool SendRequest(EMsgType opCode, byte[] data, bool retry = true)
         {
             if (Test.offline)
             {
@@ -171,7 +194,7 @@ namespace EvviDor.Client
                 return false;
             }
             // The opcode is cast to short for packing, so opcode values must fit in 16 bits.
-            _clientSocket.Send(MsgPacker.PackData((short)opCode, data.ToByteArray()));
+            _clientSocket.Send(MsgPacker.PackData((short)opCode, data));
             return true;
         }
 
@@ -188,6 +211,10 @@ namespace EvviDor.Client
                     return;
                 }
                 ThreadDispatcher.Add(() => invoker.handler(data));
+            }
+            else
+            {
+                ThreadDispatcher.Add(() => GameController.Instance.HandlerResponse((EMsgType)opCode, data));
             }
         }
 

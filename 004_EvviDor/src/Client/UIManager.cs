@@ -35,6 +35,10 @@ namespace EvviDor.Client {
         /// highest canvas sortingOrder comes first.
         /// </summary>
         private List<BaseUiew> _liveUis;
+        /// <summary>
+        /// Panel prefab paths by name, read from the panel config.
+        /// </summary>
+        private Dictionary<UIPanelName, string> _panelPathDic;
 
         public UIManager(GameController controller) : base(controller) {
 
@@ -402,12 +406,31 @@ namespace EvviDor.Client {
         }
 
         private BaseUiew LoadPanel(UIPanelName panelName) {
-            return null;
+            string path;
+            // A name missing from the panel config loads nothing.
+            if (!_panelPathDic.TryGetValue(panelName, out path)) {
+                return null;
+            }
+            var prefab = Resources.Load<GameObject>(path);
+            if (!prefab) {
+                return null;
+            }
+            BaseUiew uiPanel = GameObject.Instantiate(prefab).GetComponent<BaseUiew>();
+            // Marked hidden, as SpawnUIPanel does, so the first show enters it.
+            uiPanel.uiewState = UIState.Hide;
+            _allPanelDic[(ushort)panelName] = uiPanel;
+            return uiPanel;
         }
         #endregion
         #region Load2Editor
 
         private void ParseUIPanelNameJson() {
+            _panelPathDic = new Dictionary<UIPanelName, string>();
+            var config = Resources.Load<TextAsset>(SysDefine.SYS_PATH_UIPANEL_CONFIG);
+            var panelNames = JsonUtility.FromJson<UIPanelNameJson>(config.text);
+            foreach (var info in panelNames.InfoList) {
+                _panelPathDic[info.PanelName] = info.Path;
+            }
         }
         #endregion
 

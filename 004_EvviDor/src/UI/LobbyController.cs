@@ -19,6 +19,11 @@ namespace EvviDor.UI
             current = this;
         }
 
+        void Start()
+        {
+            BaseUiew<LobbyUiew>.Open();
+        }
+
         public void TryCreateOneMatch()
         {
             MasterClient.Register(EMsgType.MsgMatchPlayerListBrd, new MsHandler(this, data => BaseUiew<MatchMakingUiew>.current.OnAddMatchPlayers(data)));

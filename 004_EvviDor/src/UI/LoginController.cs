@@ -6,8 +6,9 @@ using Fennono;
 namespace EvviDor.UI
 {
     /// <summary>
-    /// Login scene controller. After a successful login it fetches the player's info; a player
-    /// without a nickname is sent to NickNameUiew, everyone else goes on to the lobby.
+    /// Login scene controller. It opens the login screen; after a successful login it fetches the
+    /// player's info; a player without a nickname is sent to NickNameUiew, everyone else goes on to
+    /// the server choice and from there to the lobby.
     /// </summary>
     public class LoginController : MonoBehaviour
     {
@@ -17,6 +18,11 @@ namespace EvviDor.UI
         {
             current = this;
             MasterClient.Register(EMsgType.MsgPlayerInfo, new MsHandler(this, OnPlayerInfoResponse));
+        }
+
+        void Start()
+        {
+            BaseUiew<LoginUiew>.Open();
         }
 
         public void RequestPlayerInfo()
@@ -36,7 +42,7 @@ namespace EvviDor.UI
                 }
                 else
                 {
-                    SceneController.Instance.LoginToLobby();
+                    BaseUiew<LoginUiew>.current.SwitchBetweenLoginAndServer(false);
                 }
             }
         }

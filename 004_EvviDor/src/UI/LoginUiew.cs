@@ -92,6 +92,12 @@ namespace EvviDor.UI
             this.mobileInput.text = PlayerPrefs.GetString("Mobile");
         }
 
+        private void Update()
+        {
+            this.smsVerify.Update();
+            this.hintText.Update();
+        }
+
         public override void OnEnter()
         {
             base.OnEnter();
@@ -125,11 +131,20 @@ namespace EvviDor.UI
 
         private void ShowHint(string content, float time, Color color)
         {
+            this.hintText.ShowHint(content, time, color);
         }
 
         private void HideHint()
         {
             this.hintText.HideHint();
+        }
+
+        /// <summary>
+        /// Opens the named Register panel over the login screen; its Cancel comes back here.
+        /// </summary>
+        public void ClickRegister()
+        {
+            OpenUIPanel(UIPanelName.Register);
         }
 
         public void ClickReset()
@@ -199,7 +214,7 @@ namespace EvviDor.UI
             LoginController.current.RequestPlayerInfo();
         }
 
-        void SwitchBetweenLoginAndServer(bool openLogin)
+        public void SwitchBetweenLoginAndServer(bool openLogin)
         {
             this.login.SetActive(openLogin);
             this.server.SetActive(!openLogin);

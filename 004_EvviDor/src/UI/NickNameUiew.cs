@@ -38,6 +38,10 @@ namespace EvviDor.UI
             MasterClient.UnRegister(EMsgType.MsgSetNickName);
             MasterClient.UnRegister(EMsgType.MsgCheckNickName);
         }
+        void Update()
+        {
+            hintText.Update();
+        }
         public override void OnEnter()
         {
             // Confirm stays disabled until there is input, because OnNameInputChange is what
