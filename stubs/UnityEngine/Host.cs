@@ -85,7 +85,11 @@ namespace UnityEngine
             while (posted.TryDequeue(out _)) { }
             activeScene = 0;
             Time.Reset();
+            if (reset != null) reset();
         }
+
+        /// Raised by Reset, for the stand-in's other queues (scene loads due).
+        internal static event Action reset;
 
         /// The root objects of a scene (activeScene, KeptScene, ...), for SceneManager.
         internal static List<GameObject> Roots(int scene)

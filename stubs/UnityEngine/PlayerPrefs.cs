@@ -19,6 +19,8 @@ namespace UnityEngine
         }
 
         static Store store;
+        /// The file the store was read from; another folder setting reads that folder's file.
+        static string storePath;
 
         static string FilePath
         {
@@ -38,7 +40,9 @@ namespace UnityEngine
         {
             get
             {
-                if (store != null) return store;
+                if (store != null && storePath == FilePath) return store;
+                store = null;
+                storePath = FilePath;
                 try { store = File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : null; }
                 catch (Exception e) when (e is IOException || e is JsonException) { Debug.LogWarning("PlayerPrefs: " + e.Message); }
                 return store ??= new Store();

@@ -90,6 +90,7 @@ namespace EvviDor.Client
             uiManager.StartUi();
             handlerManager = new HandlerManager(this);
             handlerManager.OnInit();
+            handlerManager.StartHandler();
             MasterClient.instance.StartClient(masterServerAddress, masterServerPort);
             scener = GetComponentInChildren<SceneController>();
             threadRipper = GetComponentInChildren<ThreadDispatcher>();

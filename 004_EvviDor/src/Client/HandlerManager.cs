@@ -38,7 +38,10 @@ namespace EvviDor.Client
 
         public void StartHandler()
         {
-            
+            CreateHandler<PmCmdHandler>();
+            CreateHandler<PrewarHandler>();
+            CreateHandler<SettlementHandler>();
+            CreateHandler<RegisterHandler>();
         }
 
         public void CreateHandler<T>() where T : HandlerBase
@@ -47,6 +50,8 @@ namespace EvviDor.Client
             // by matching that name.
             T newHandler = new GameObject(typeof(T).ToString()).AddComponent<T>();
             newHandler.controller = controller;
+            // Kept under the controller, so it lives through scene loads as OnScenesLoaded expects.
+            newHandler.transform.SetParent(controller.transform, false);
         }
 
         public void OnScenesLoaded(HandlerBase handler)
@@ -155,6 +160,19 @@ namespace EvviDor.Client
 
         private void MapMsgTypeToHandlerKey()
         {
+            HandlerKeyDicAdd(EMsgType.MsgPmCmd, HandlerName.PmCmd);
+            HandlerKeyDicAdd(EMsgType.MsgRegPlayer, HandlerName.Register);
+            HandlerKeyDicAdd(EMsgType.MsgInviteFriendList, HandlerName.Prewar);
+            HandlerKeyDicAdd(EMsgType.MsgInviteFriend, HandlerName.Prewar);
+            HandlerKeyDicAdd(EMsgType.MsgBeFriendInviteBrd, HandlerName.Prewar);
+            HandlerKeyDicAdd(EMsgType.MsgAgreeInvite, HandlerName.Prewar);
+            HandlerKeyDicAdd(EMsgType.MsgAgreeInviteBrd, HandlerName.Prewar);
+            HandlerKeyDicAdd(EMsgType.MsgGameReady, HandlerName.Prewar);
+            HandlerKeyDicAdd(EMsgType.MsgGameReadyBrd, HandlerName.Prewar);
+            HandlerKeyDicAdd(EMsgType.MsgCancelGameReady, HandlerName.Prewar);
+            HandlerKeyDicAdd(EMsgType.MsgCancelGameReadyBrd, HandlerName.Prewar);
+            HandlerKeyDicAdd(EMsgType.MsgKickTeamPlayer, HandlerName.Prewar);
+            HandlerKeyDicAdd(EMsgType.MsgKickTeamPlayerBrd, HandlerName.Prewar);
         }
 
         private void HandlerKeyDicAdd(EMsgType msgType, HandlerName handler)

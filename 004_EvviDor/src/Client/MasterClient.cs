@@ -39,7 +39,8 @@ namespace EvviDor.Client
 
         private event Action onConnected;
         /// <summary>
-        /// While this is true, SendRequest refuses to send and queues nothing.
+        /// While this is true, SendRequest sends nothing; with retry set, it queues the request to
+        /// run after the connect.
         /// </summary>
         private bool _isConnecting = false;
 
@@ -177,6 +178,10 @@ namespace EvviDor.Client
             if (_isConnecting)
             {
                 Muhammad.Notice("重新连接中");
+                if (retry)
+                {
+                    onConnected += () => SendRequest(opCode, data);
+                }
                 return false;
             }
             // A send while disconnected starts a reconnect. With retry set, it queues the same

@@ -229,6 +229,9 @@ namespace EvviDor.UI
                     // The code from the reply is put straight into the input, so the user does not
                     // need to type it.
                     this.smsVerify.input.text = result.VerifyCode;
+                    // The reply does not tell a register code from a login one: RegisterPanel,
+                    // while it lives, takes the code too.
+                    MsgCenter.DispatchMessage("VerifyCodeSuccess", result.VerifyCode);
                     break;
                 case SendVerifyCodeRes.Types.EResult.TooFrequently:
                     ShowHint("请求过于频繁", 5, Color.red);

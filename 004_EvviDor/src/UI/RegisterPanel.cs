@@ -206,9 +206,19 @@ namespace EvviDor.UI
             OkBtn.interactable = true;
         }
 
+        /// <summary>
+        /// The new account's token (RegisterHandler) logs in as LoginUiew's token login does; the
+        /// login screen's reply handler goes on from there.
+        /// </summary>
         private void DirectLogin(object obj)
         {
-            
+            var req = new LoginReq
+            {
+                LoginType = LoginReq.Types.ELoginType.Token,
+                Token = (string)obj
+            };
+            MasterClient.Send(EMsgType.MsgLogin, req);
+            CloseUIPanel(UIPanelName.Register);
         }
     }
 }

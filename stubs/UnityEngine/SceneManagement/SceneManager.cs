@@ -20,7 +20,7 @@ namespace UnityEngine.SceneManagement
         static readonly List<(string name, int index, AsyncOperation op)> pending = new List<(string, int, AsyncOperation)>();
         static int lastHandle;
 
-        static SceneManager() { Host.onFrame += LoadPending; }
+        static SceneManager() { Host.onFrame += LoadPending; Host.reset += pending.Clear; }
 
         /// The active scene; before any load, one with no name and build index -1.
         public static Scene GetActiveScene() => scenes.TryGetValue(Host.activeScene, out var s) ? s : new Scene(null, -1);
