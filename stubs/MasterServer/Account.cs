@@ -1,4 +1,7 @@
-// Stand-in for the master server's player records: one account per player, kept in memory only.
+// Stand-in for the master server's player records: one account per player (login, profile, follows, doodle
+// loadout, mails, bag), kept in memory only.
+using System.Collections.Generic;
+
 namespace EvviDor.Stubs
 {
     public class Account
@@ -14,5 +17,23 @@ namespace EvviDor.Stubs
         public int level;
         /// The server chosen with SelectServer, 0 before any.
         public int serverId;
+
+        // The profile that PlayerMyInfo shows and EditPlayerInfo changes; province and city are indexes of the
+        // client's lists, gender 0 none, 1 male, 2 female.
+        public int gender;
+        public int province;
+        public int city;
+        public int age;
+        public int stars;
+        public string signature = string.Empty;
+        public int score;
+        /// The players who liked this one, and the ones this one follows.
+        public readonly HashSet<int> likedBy = new HashSet<int>();
+        public readonly HashSet<int> follows = new HashSet<int>();
+        /// The doodle loadout: emoji id by doodle slot.
+        public readonly SortedDictionary<int, int> emojis = new SortedDictionary<int, int>();
+        public readonly List<Fennono.Mail> mails = new List<Fennono.Mail>();
+        /// The bag: count by item type id.
+        public readonly SortedDictionary<int, int> items = new SortedDictionary<int, int>();
     }
 }

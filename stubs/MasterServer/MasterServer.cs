@@ -1,6 +1,8 @@
 // Stand-in for the game's master server: a TCP listener on 127.0.0.1 speaking the client's MsgPacker framing with the
-// Fennono messages. It keeps its state in memory (accounts, tokens, verify codes, the server list, who is online) and
-// computes every answer from that state and the request. Each reply goes back under the request's opcode.
+// Fennono messages. It keeps its state in memory (accounts with their profiles, follows, likes, doodle loadouts,
+// mails and bags; tokens, verify codes, the server list, who is online) and computes every answer from that state and
+// the request. Each reply goes back under the request's opcode. It keeps one player of its own (house), which follows
+// every new account; every new account gets the welcome mail.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -33,6 +35,18 @@ namespace EvviDor.Stubs
 
         public int Port { get; private set; }
 
+        /// The player the server keeps of its own (nickname Evvi), followed by no one at start.
+        public readonly Account house;
+        /// The doodle slots a loadout has (SaveEmoji's slot ids 0 up to this).
+        public int doodleSlots = 4;
+        /// The welcome mail that every new account gets, with its attachments: Item attachments carry an item type id,
+        /// or "gold" for coins.
+        public readonly Mail welcomeMail = new Mail
+        {
+            Channel = Mail.Types.Channel.System, Title = "Welcome", Content = "A gift for your first days",
+            Attachments = { new Attachment { AttachmentType = Attachment.Types.AttachmentType.Item, AttachmentData = "gold", Count = 100 } },
+        };
+
         // Replies are logged with their default values too, so that a Succeed result shows.
         private static readonly JsonFormatter Json = new JsonFormatter(JsonFormatter.Settings.Default.WithFormatDefaultValues(true));
         // A mobile number as RegisterPanel checks it: 11 digits starting with 1.
@@ -49,6 +63,7 @@ namespace EvviDor.Stubs
         private readonly Random _random = new Random();
         private int _nextPlayerId = 10001;
         private int _nextConnectionId = 1;
+        private int _nextMailId = 1;
         private TcpListener _listener;
 
         public MasterServer()
@@ -63,6 +78,29 @@ namespace EvviDor.Stubs
             On(EMsgType.MsgPlayerInfo, PlayerInfoReq.Parser, PlayerInfo);
             On(EMsgType.MsgCheckNickName, CheckNickNameReq.Parser, CheckNickName);
             On(EMsgType.MsgSetNickName, SetNickNameReq.Parser, SetNickName);
+            On(EMsgType.MsgPlayerMyInfo, PlayerMyInfoReq.Parser, PlayerMyInfo);
+            On(EMsgType.MsgPlayerOtherInfo, PlayerOtherInfoReq.Parser, PlayerOtherInfo);
+            On(EMsgType.MsgPlayerEditInfo, EditPlayerInfoReq.Parser, EditPlayerInfo);
+            On(EMsgType.MsgPlayerLike, PlayerLikeReq.Parser, PlayerLike);
+            On(EMsgType.MsgPlayerFollow, PlayerFollowReq.Parser, PlayerFollow);
+            On(EMsgType.MsgPlayerCancelFollow, PlayerCancelFollowReq.Parser, PlayerCancelFollow);
+            On(EMsgType.MsgPlayerFollowList, PlayerFollowListReq.Parser, PlayerFollowList);
+            On(EMsgType.MsgPlayerFollowerList, PlayerFollowerListReq.Parser, PlayerFollowerList);
+            On(EMsgType.MsgMyFriend, MyFriendReq.Parser, MyFriend);
+            On(EMsgType.MsgFriendApplyList, FriendApplyListReq.Parser, FriendApplyList);
+            On(EMsgType.MsgGetEmojiData, GetEmojiDataReq.Parser, GetEmojiData);
+            On(EMsgType.MsgSaveEmoji, SaveEmojiReq.Parser, SaveEmoji);
+            On(EMsgType.MsgMailList, MailListReq.Parser, MailList);
+            On(EMsgType.MsgMailAward, MailAwardReq.Parser, MailAward);
+            On(EMsgType.MsgBagItemList, BagItemListReq.Parser, BagItemList);
+            // The server's own player: another player for every account to look at, like and follow. It follows
+            // each new account.
+            house = NewAccount(null);
+            house.token = null;
+            house.nickName = "Evvi";
+            house.signature = "Hello from the master server";
+            house.gender = 2;
+            house.score = 1200;
         }
 
         private void On<TReq>(EMsgType opCode, MessageParser<TReq> parser, Func<Connection, TReq, IMessage> handler)
@@ -211,6 +249,14 @@ namespace EvviDor.Stubs
         {
             var account = new Account { id = _nextPlayerId++, mobile = mobile, token = NewToken() };
             _accounts.Add(account.id, account);
+            if (house == null)
+                return account;
+            house.follows.Add(account.id);
+            var mail = welcomeMail.Clone();
+            mail.MailId = _nextMailId++;
+            mail.PlayerId = account.id;
+            mail.RecvTime = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
+            account.mails.Add(mail);
             return account;
         }
 
@@ -395,6 +441,246 @@ namespace EvviDor.Stubs
             if (result == SetNickNameRes.Types.EResult.Succeed)
                 connection.account.nickName = req.NickName;
             return new SetNickNameRes { Result = result };
+        }
+
+        // ---- the lobby: profiles, follows, friends, doodle loadout, mails, bag ----
+
+        /// The account of that player id, null if there is none.
+        public Account Account(int playerId)
+        {
+            lock (_lock)
+                return Find(playerId);
+        }
+
+        private Account Find(int playerId)
+        {
+            return _accounts.TryGetValue(playerId, out var account) ? account : null;
+        }
+
+        private int Followers(Account account)
+        {
+            var n = 0;
+            foreach (var other in _accounts.Values)
+                if (other.follows.Contains(account.id))
+                    n++;
+            return n;
+        }
+
+        private IMessage PlayerMyInfo(Connection connection, PlayerMyInfoReq req)
+        {
+            var a = connection.account;
+            if (a == null)
+                return new PlayerMyInfoRes { Result = PlayerMyInfoRes.Types.EResult.UnknowError };
+            return new PlayerMyInfoRes
+            {
+                Result = PlayerMyInfoRes.Types.EResult.Succeed, PlayerId = a.id, NickName = a.nickName, Head = a.head,
+                Gender = a.gender, Score = a.score, Province = a.province, City = a.city, Age = a.age, Stars = a.stars,
+                Signature = a.signature, Like = a.likedBy.Count, Follow = Followers(a),
+            };
+        }
+
+        private IMessage PlayerOtherInfo(Connection connection, PlayerOtherInfoReq req)
+        {
+            var a = Find(req.PlayerId);
+            if (a == null)
+                return new PlayerOtherInfoRes { Result = PlayerOtherInfoRes.Types.EResult.PlayerNotExist };
+            var me = connection.account;
+            return new PlayerOtherInfoRes
+            {
+                Result = PlayerOtherInfoRes.Types.EResult.Succeed, PlayerId = a.id, NickName = a.nickName, Head = a.head,
+                Gender = a.gender, Score = a.score, Province = a.province, City = a.city, Age = a.age, Stars = a.stars,
+                Signature = a.signature, IsLike = me != null && a.likedBy.Contains(me.id),
+                IsFollow = me != null && me.follows.Contains(a.id), Like = a.likedBy.Count, Follow = Followers(a),
+            };
+        }
+
+        private IMessage EditPlayerInfo(Connection connection, EditPlayerInfoReq req)
+        {
+            var a = connection.account;
+            if (a == null || a.id != req.PlayerId)
+                return new EditPlayerInfoRes { Result = EditPlayerInfoRes.Types.EResult.PlayerNotExist };
+            if (req.NickName != a.nickName && NickNameResult(connection, req.NickName) != CheckNickNameRes.Types.EResult.Succeed)
+                return new EditPlayerInfoRes { Result = EditPlayerInfoRes.Types.EResult.NickNameForbidden };
+            a.nickName = req.NickName;
+            a.head = req.Head;
+            a.gender = req.Gender;
+            a.province = req.Province;
+            a.city = req.City;
+            a.age = req.Age;
+            a.stars = req.Stars;
+            a.signature = req.Signature;
+            return new EditPlayerInfoRes { Result = EditPlayerInfoRes.Types.EResult.Succeed };
+        }
+
+        private IMessage PlayerLike(Connection connection, PlayerLikeReq req)
+        {
+            var a = Find(req.TargetPlayerId);
+            if (a == null || connection.account == null)
+                return new PlayerLikeRes { Result = PlayerLikeRes.Types.EResult.PlayerNotExist };
+            if (!a.likedBy.Add(connection.account.id))
+                return new PlayerLikeRes { Result = PlayerLikeRes.Types.EResult.AlreadyLike, NewLike = a.likedBy.Count };
+            return new PlayerLikeRes { Result = PlayerLikeRes.Types.EResult.Succeed, NewLike = a.likedBy.Count };
+        }
+
+        private IMessage PlayerFollow(Connection connection, PlayerFollowReq req)
+        {
+            var a = Find(req.TargetPlayerId);
+            var me = connection.account;
+            if (a == null || me == null)
+                return new PlayerFollowRes { Result = PlayerFollowRes.Types.EResult.PlayerNotExist };
+            if (a == me)
+                return new PlayerFollowRes { Result = PlayerFollowRes.Types.EResult.CannotFollowSelf, NewFollow = Followers(a) };
+            var result = me.follows.Add(a.id) ? PlayerFollowRes.Types.EResult.Succeed : PlayerFollowRes.Types.EResult.AlreadyFollow;
+            return new PlayerFollowRes { Result = result, NewFollow = Followers(a) };
+        }
+
+        private IMessage PlayerCancelFollow(Connection connection, PlayerCancelFollowReq req)
+        {
+            var a = Find(req.TargetPlayerId);
+            var me = connection.account;
+            if (a == null || me == null)
+                return new PlayerCancelFollowRes { Result = PlayerCancelFollowRes.Types.EResult.PlayerNotExist };
+            var result = me.follows.Remove(a.id) ? PlayerCancelFollowRes.Types.EResult.Succeed : PlayerCancelFollowRes.Types.EResult.PlayerNotFollow;
+            return new PlayerCancelFollowRes { Result = result, NewFollow = Followers(a) };
+        }
+
+        private FollowPlayer FollowPlayerOf(Account a, bool eachOther)
+        {
+            return new FollowPlayer
+            {
+                PlayerId = a.id, NickName = a.nickName, Head = a.head, Level = a.level, Gender = a.gender,
+                Online = _online.ContainsKey(a.id), Score = a.score, From = EAddFromType.AddFromGame, FollowEachOther = eachOther,
+            };
+        }
+
+        /// The accounts from begIdx on, at most maxCnt of them (all when 0), in id order.
+        private static IEnumerable<T> Page<T>(IEnumerable<T> list, int begIdx, int maxCnt)
+        {
+            var page = System.Linq.Enumerable.Skip(list, begIdx);
+            return maxCnt > 0 ? System.Linq.Enumerable.Take(page, maxCnt) : page;
+        }
+
+        private IMessage PlayerFollowList(Connection connection, PlayerFollowListReq req)
+        {
+            var me = connection.account;
+            if (me == null)
+                return new PlayerFollowListRes { Result = PlayerFollowListRes.Types.EResult.UnknowError };
+            var res = new PlayerFollowListRes { Result = PlayerFollowListRes.Types.EResult.Succeed };
+            var follows = new SortedSet<int>(me.follows);
+            foreach (var id in Page(follows, req.BegIdx, req.MaxCnt))
+                res.FollowPlayers.Add(FollowPlayerOf(_accounts[id], _accounts[id].follows.Contains(me.id)));
+            return res;
+        }
+
+        private IMessage PlayerFollowerList(Connection connection, PlayerFollowerListReq req)
+        {
+            var me = connection.account;
+            if (me == null)
+                return new PlayerFollowerListRes { Result = PlayerFollowerListRes.Types.EResult.UnknowError };
+            var res = new PlayerFollowerListRes { Result = PlayerFollowerListRes.Types.EResult.Succeed };
+            var followers = new List<Account>();
+            foreach (var a in _accounts.Values)
+                if (a.follows.Contains(me.id))
+                    followers.Add(a);
+            followers.Sort((x, y) => x.id.CompareTo(y.id));
+            foreach (var a in Page(followers, req.BegIdx, req.MaxCnt))
+                res.FollowPlayers.Add(FollowPlayerOf(a, me.follows.Contains(a.id)));
+            return res;
+        }
+
+        /// Friends are the players who follow each other; no friend applications are kept, so the apply list is empty.
+        private IMessage MyFriend(Connection connection, MyFriendReq req)
+        {
+            var me = connection.account;
+            if (me == null)
+                return new MyFriendRes { Result = MyFriendRes.Types.EResult.UnknowError };
+            var res = new MyFriendRes { Result = MyFriendRes.Types.EResult.Succeed };
+            foreach (var id in new SortedSet<int>(me.follows))
+            {
+                var a = _accounts[id];
+                if (a.follows.Contains(me.id))
+                    res.Friends.Add(new FriendInfo { PlayerId = a.id, NickName = a.nickName, Head = a.head, Level = a.level, Gender = a.gender, Online = _online.ContainsKey(a.id) });
+            }
+            return res;
+        }
+
+        private IMessage FriendApplyList(Connection connection, FriendApplyListReq req)
+        {
+            if (connection.account == null)
+                return new FriendApplyListRes { Result = FriendApplyListRes.Types.EResult.UnknowError };
+            return new FriendApplyListRes { Result = FriendApplyListRes.Types.EResult.Succeed };
+        }
+
+        private IMessage GetEmojiData(Connection connection, GetEmojiDataReq req)
+        {
+            var me = connection.account;
+            if (me == null)
+                return new GetEmojiDataRes { Result = GetEmojiDataRes.Types.EResult.UnknowError };
+            var res = new GetEmojiDataRes { Result = GetEmojiDataRes.Types.EResult.Succeed };
+            foreach (var slot in me.emojis)
+                res.Emojis.Add(new Emoji { DoodleSoltId = slot.Key, EmojiId = slot.Value });
+            return res;
+        }
+
+        private IMessage SaveEmoji(Connection connection, SaveEmojiReq req)
+        {
+            var me = connection.account;
+            if (me == null)
+                return new SaveEmojiRes { Result = SaveEmojiRes.Types.EResult.UnknowError };
+            if (req.DoodleSoltId < 0 || req.DoodleSoltId >= doodleSlots)
+                return new SaveEmojiRes { Result = SaveEmojiRes.Types.EResult.PlanNotExist };
+            me.emojis[req.DoodleSoltId] = req.EmojiId;
+            return new SaveEmojiRes { Result = SaveEmojiRes.Types.EResult.Succeed };
+        }
+
+        private IMessage MailList(Connection connection, MailListReq req)
+        {
+            var me = connection.account;
+            if (me == null)
+                return new MailListRes { Result = MailListRes.Types.EResult.UnknowError };
+            var res = new MailListRes { Result = MailListRes.Types.EResult.Succeed };
+            foreach (var mail in me.mails)
+            {
+                var list = mail.Channel == Mail.Types.Channel.Friend ? res.Friend : mail.Channel == Mail.Types.Channel.Msg ? res.Msg
+                    : mail.Channel == Mail.Types.Channel.Gift ? res.Gift : res.System;
+                list.Add(mail);
+            }
+            return res;
+        }
+
+        /// Takes the mail's attachments: "gold" items add to the gold, other items (by item type id) to the bag.
+        private IMessage MailAward(Connection connection, MailAwardReq req)
+        {
+            var me = connection.account;
+            var mail = me?.mails.Find(m => m.MailId == req.MailId);
+            if (mail == null)
+                return new MailAwardRes { Result = MailAwardRes.Types.EResult.MailNotExist, MailId = req.MailId };
+            if (mail.Awarded)
+                return new MailAwardRes { Result = MailAwardRes.Types.EResult.MailAlreadyAwarded, MailId = req.MailId };
+            foreach (var a in mail.Attachments)
+            {
+                if (a.AttachmentType != Attachment.Types.AttachmentType.Item)
+                    continue;
+                if (a.AttachmentData == "gold")
+                    me.gold += a.Count;
+                else if (int.TryParse(a.AttachmentData, out var type))
+                    me.items[type] = (me.items.TryGetValue(type, out var n) ? n : 0) + a.Count;
+            }
+            mail.Awarded = true;
+            mail.Readed = true;
+            return new MailAwardRes { Result = MailAwardRes.Types.EResult.Succeed, MailId = req.MailId };
+        }
+
+        /// One bag item per item type, its item id being the type id.
+        private IMessage BagItemList(Connection connection, BagItemListReq req)
+        {
+            var me = connection.account;
+            if (me == null)
+                return new BagItemListRes { Result = BagItemListRes.Types.EResult.UnknowError };
+            var res = new BagItemListRes { Result = BagItemListRes.Types.EResult.Succeed };
+            foreach (var item in me.items)
+                res.BagItemList.Add(new BagItem { ItemId = item.Key, ItemTypeId = item.Key, Count = item.Value });
+            return res;
         }
     }
 }

@@ -58,6 +58,46 @@ namespace UnityPlayer
                 ("OnClickFriend", typeof(Button), "onClick", "OnClickFriend", false),
                 ("OnClickSetting", typeof(Button), "onClick", "OnClickSetting", false),
             },
+            [typeof(SettingUiew)] = new[]
+            {
+                ("bgmSlider", typeof(Slider), "onValueChanged", "OnSlideBgmVolume", false),
+                ("volumeSlider", typeof(Slider), "onValueChanged", "OnSlideGlobalVolume", false),
+                ("controlSlider", typeof(Slider), "onValueChanged", "OnSlideControl", false),
+                ("lock1", typeof(Toggle), "onValueChanged", "OnLock1Change", false),
+                ("lock2", typeof(Toggle), "onValueChanged", "OnLock2Change", false),
+                ("Closing", typeof(Button), "onClick", "Closing", false),
+            },
+            [typeof(SocialUiew)] = new[]
+            {
+                ("followToggle", typeof(Toggle), "onValueChanged", "OnClickFollows", false),
+                ("followerToggle", typeof(Toggle), "onValueChanged", "OnClickFollowers", false),
+                ("Closing", typeof(Button), "onClick", "Closing", false),
+            },
+            [typeof(SocialFriendSlot)] = new[]
+            {
+                ("avatar", typeof(Button), "onClick", "OnClickAvatar", false),
+            },
+            [typeof(MyPersonalInfoUiew)] = new[]
+            {
+                ("provinceDrop", typeof(Dropdown), "onValueChanged", "OnSelectProvince", false),
+                ("cityDrop", typeof(Dropdown), "onValueChanged", "OnSelectCity", false),
+                ("ageDrop", typeof(Dropdown), "onValueChanged", "OnSelectAge", false),
+                ("zodiacDrop", typeof(Dropdown), "onValueChanged", "OnSelectZodiac", false),
+                ("gender", typeof(Dropdown), "onValueChanged", "OnSelectGender", false),
+                ("signature", typeof(InputField), "onValueChanged", "OnSignatureChange", false),
+                ("OnClickEditConfirm", typeof(Button), "onClick", "OnClickEditConfirm", false),
+                ("OnClickConfirm", typeof(Button), "onClick", "OnClickConfirm", false),
+            },
+            [typeof(YourPersonalInfoUiew)] = new[]
+            {
+                ("likeButton", typeof(Button), "onClick", "OnClickLike", false),
+                ("followButton", typeof(Button), "onClick", "OnClickFollow", false),
+                ("OnClickConfirm", typeof(Button), "onClick", "OnClickConfirm", false),
+            },
+            [typeof(PlayerDoodleUiew)] = new[]
+            {
+                ("Closing", typeof(Button), "onClick", "Closing", false),
+            },
             [typeof(MessageBox)] = new[]
             {
                 ("okay", typeof(Button), "onClick", "MissionComplete", false),
@@ -75,6 +115,8 @@ namespace UnityPlayer
         {
             [typeof(SelectServerPanel)] = new[] { ("sprStatus", 4) },
             [typeof(PlayerTopUiew)] = new[] { ("batteryStatus", 3) },
+            [typeof(SocialFriendSlot)] = new[] { ("genders", 2), ("follows", 3) },
+            [typeof(YourPersonalInfoUiew)] = new[] { ("genderIcon", 3) },
         };
 
         /// Dresses a placeholder prefab just made for the component type (Resources.prefabMade).
@@ -89,7 +131,69 @@ namespace UnityPlayer
                 server.SetActive(false);
                 Resources.Fill(server.AddComponent<SelectServerPanel>());
             }
+            // Templates that the screens instantiate are prefabs of their own in the game, not children of the screen.
+            if (type == typeof(LobbyUiew))
+            {
+                var lobby = root.GetComponent<LobbyUiew>();
+                lobby.tutorial = Detach(lobby.tutorial);
+            }
+            if (type == typeof(SocialUiew))
+            {
+                var social = root.GetComponent<SocialUiew>();
+                social.friendSlot = Detach(social.friendSlot);
+            }
+            if (type == typeof(PlayerDoodleUiew))
+            {
+                // A browser cell: its button, and the emoji's icon; and the doodle slots, each a toggle with its emoji.
+                var doodle = root.GetComponent<PlayerDoodleUiew>();
+                UnityEngine.Object.DestroyImmediate(doodle.emojiSelector);
+                doodle.emojiSelector = new GameObject("emojiSelector");
+                Host.MarkPrefab(doodle.emojiSelector);
+                doodle.emojiSelector.AddComponent<Button>();
+                Child(doodle.emojiSelector.transform, "Icon").AddComponent<Image>();
+                doodle.emojiSlots = new PlayerDoodleUiew.EmojiSlot[DoodleSlots];
+                for (int i = 0; i < DoodleSlots; i++)
+                {
+                    var slot = Child(root.transform, "emojiSlot" + i);
+                    slot.AddComponent<Toggle>().isOn = false;
+                    Child(slot.transform, "Emoji").AddComponent<Image>();
+                    doodle.emojiSlots[i] = new PlayerDoodleUiew.EmojiSlot { index = i, transform = slot.transform };
+                }
+            }
+            if (type == typeof(GetPrizePanel))
+            {
+                // The prize items' icons, each with its name and count, hidden until a prize shows.
+                var prize = root.GetComponent<GetPrizePanel>();
+                prize.ItemIcons = new Image[PrizeIcons];
+                for (int i = 0; i < PrizeIcons; i++)
+                {
+                    var icon = Child(root.transform, "ItemIcon" + i);
+                    prize.ItemIcons[i] = icon.AddComponent<Image>();
+                    Child(icon.transform, "ItemName").AddComponent<Text>();
+                    Child(icon.transform, "CntText").AddComponent<Text>();
+                    icon.SetActive(false);
+                }
+                if (!prize.OkBtn.GetComponent<RectTransform>()) prize.OkBtn.gameObject.AddComponent<RectTransform>();
+            }
             Apply(root);
+        }
+
+        /// The item icons of the prize panel.
+        const int PrizeIcons = 3;
+
+        /// The doodle slots of the loadout screen, as many as the master server keeps.
+        const int DoodleSlots = 4;
+
+        /// A prefab of its own in place of the template child that the placeholder made for the field.
+        static T Detach<T>(T child) where T : Component
+        {
+            var root = new GameObject(child.GetType().Name);
+            Host.MarkPrefab(root);
+            var made = (T)root.AddComponent(child.GetType());
+            Resources.Fill(made);
+            UnityEngine.Object.DestroyImmediate(child.gameObject);
+            Apply(root);
+            return made;
         }
 
         /// Gives every component under root what the table holds for its type: its sprites, nested objects and
@@ -121,6 +225,41 @@ namespace UnityPlayer
                 }
                 // The verify code button's label.
                 if (component is RegisterPanel register) Child(register.VerifyCodeBtn.transform, "Text").AddComponent<Text>();
+                // A hint is hidden until shown (HintText.isOn starts false).
+                if (component is LoginUiew login) login.hintText.hint.gameObject.SetActive(false);
+                if (component is NickNameUiew nickName) nickName.hintText.hint.gameObject.SetActive(false);
+                // The message box in its OK-only form (SingleBtnMsg, the one the panel config names): no cancel button,
+                // and the OK button's label.
+                if (component is MessagePanel box)
+                {
+                    UnityEngine.Object.DestroyImmediate(box.CancelBtn.gameObject);
+                    box.CancelBtn = null;
+                    Child(box.OkBtn.transform, "Text").AddComponent<Text>();
+                }
+                // The profiles read the province and city lists (Resources/UI/Uiew/PersonalInfo), and list the zodiac
+                // signs and genders that the prefab's dropdowns hold.
+                if (component is MyPersonalInfoUiew || component is YourPersonalInfoUiew)
+                {
+                    component.GetType().GetField("provJson").SetValue(component, Resources.Load<TextAsset>("UI/Uiew/PersonalInfo/province"));
+                    component.GetType().GetField("cityJson").SetValue(component, Resources.Load<TextAsset>("UI/Uiew/PersonalInfo/city"));
+                    var zodiac = (Dropdown)component.GetType().GetField("zodiacDrop").GetValue(component);
+                    foreach (var sign in new[] { "白羊座", "金牛座", "双子座", "巨蟹座", "狮子座", "处女座", "天秤座", "天蝎座", "射手座", "摩羯座", "水瓶座", "双鱼座" })
+                        zodiac.options.Add(new Dropdown.OptionData { text = sign });
+                }
+                if (component is MyPersonalInfoUiew mine)
+                    foreach (var sex in new[] { "保密", "男", "女" })
+                        mine.gender.options.Add(new Dropdown.OptionData { text = sex });
+                // Tab and choice toggles start off; the screens turn on the one that the saved setting or the list
+                // shown picks.
+                if (component is SettingUiew setting) setting.lock1.isOn = setting.lock2.isOn = false;
+                if (component is SocialUiew social) social.followToggle.isOn = social.followerToggle.isOn = false;
+                // The follow button shows its state by its image's sprite.
+                if (component is YourPersonalInfoUiew yours)
+                {
+                    yours.followButton.gameObject.AddComponent<Image>();
+                    yours.followSprite = Blank<Sprite>("followSprite");
+                    yours.followedSprite = Blank<Sprite>("followedSprite");
+                }
                 Wire(component);
             }
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Fennono;
 
 using EvviDor.UI;
@@ -15,6 +16,15 @@ namespace EvviDor.UI
         public GameObject collections;
         public LobbyTutorial tutorial;
 
+        protected override void Awake()
+        {
+            base.Awake();
+            // The replies fill the friend and mail models; a mail's unclaimed attachments go to the prize panel.
+            MasterClient.Register(EMsgType.MsgMyFriend, new MsHandler(this, OnFriendList));
+            MasterClient.Register(EMsgType.MsgMailList, new MsHandler(this, OnMailList));
+            MasterClient.Register(EMsgType.MsgMailAward, new MsHandler(this, OnMailAward));
+        }
+
         void Start()
         {
             // Runs once per instance, while OnEnter runs each time the lobby is shown.
@@ -27,6 +37,8 @@ namespace EvviDor.UI
             BaseUiew<PlayerTopUiew>.Open();
             nickName.text = Models.player.nickName;
             avatar.sprite = AssetCache.GetAvatar(Models.player.avatar);
+            RequestFriendList();
+            RequestMailList();
         }
         /// <summary>
         /// The lobby is hidden and the start screen opened as host before the match request goes
@@ -42,6 +54,52 @@ namespace EvviDor.UI
         void RequestFriendList()
         {
             MasterClient.Send(EMsgType.MsgMyFriend, new MyFriendReq());
+        }
+        void OnFriendList(byte[] data)
+        {
+            var res = MyFriendRes.Parser.ParseFrom(data);
+            FriendModel.Instance.GameFriList.Clear();
+            foreach (var friend in res.Friends)
+            {
+                FriendModel.Instance.GameFriList[friend.PlayerId] = friend;
+            }
+        }
+        void OnMailList(byte[] data)
+        {
+            var res = MailListRes.Parser.ParseFrom(data);
+            var model = MailListModel.Instance;
+            model.SetMailDic(res.System, Mail.Types.Channel.System);
+            model.SetMailDic(res.Friend, Mail.Types.Channel.Friend);
+            model.SetMailDic(res.Msg, Mail.Types.Channel.Msg);
+            model.SetMailDic(res.Gift, Mail.Types.Channel.Gift);
+            var prizes = new List<Prize>();
+            foreach (var mails in new[] { res.System, res.Friend, res.Msg, res.Gift })
+            {
+                foreach (var mail in mails)
+                {
+                    if (mail.Awarded || mail.Attachments.Count == 0) continue;
+                    var prize = new Prize { PrizeFrom = PrizeFrom.Mail, PrizeId = mail.MailId };
+                    foreach (var a in mail.Attachments)
+                    {
+                        prize.PrizeItemList.Add(new PrizeItem { Name = a.AttachmentData, Count = a.Count });
+                    }
+                    prizes.Add(prize);
+                }
+            }
+            if (prizes.Count > 0)
+            {
+                OpenUIPanel(UIPanelName.GetPrize);
+                MsgCenter.DispatchMessage(GetPrizePanelMsgType.SetQuicklyGet, prizes);
+            }
+        }
+        void OnMailAward(byte[] data)
+        {
+            var res = MailAwardRes.Parser.ParseFrom(data);
+            if (res.Result == MailAwardRes.Types.EResult.Succeed)
+            {
+                MailListModel.Instance.SetMailAwarded(res.MailId);
+                MsgCenter.DispatchMessage(GetPrizePanelMsgType.ShowGetPrize, null);
+            }
         }
         void RequestApplyFriend()
         {

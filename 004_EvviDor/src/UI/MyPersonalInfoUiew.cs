@@ -19,10 +19,9 @@ namespace EvviDor.UI
         protected override void Awake()
         {
             base.Awake();
-            // Both handlers are registered for the lifetime of this view, and nothing here
-            // unregisters them.
-            MasterClient.Register(EMsgType.MsgPlayerEditInfo, new MsHandler(OnPlayerEditOk));
-            MasterClient.Register(EMsgType.MsgPlayerMyInfo, new MsHandler(OnPersonalInfoStart));
+            // Both handlers are bound to this view: a reply after it is gone is dropped.
+            MasterClient.Register(EMsgType.MsgPlayerEditInfo, new MsHandler(this, OnPlayerEditOk));
+            MasterClient.Register(EMsgType.MsgPlayerMyInfo, new MsHandler(this, OnPersonalInfoStart));
         }
 
         /// <summary>

@@ -97,8 +97,8 @@ namespace EvviDor.UI
         {
             base.Awake();
             this._emojiInBags = new List<EmojiInBag>(50);
-            MasterClient.Register(EMsgType.MsgGetEmojiData, new MsHandler(this.OnMasterEmojiData));
-            MasterClient.Register(EMsgType.MsgSaveEmoji, new MsHandler(this.OnSaveEmoji));
+            MasterClient.Register(EMsgType.MsgGetEmojiData, new MsHandler(this, this.OnMasterEmojiData));
+            MasterClient.Register(EMsgType.MsgSaveEmoji, new MsHandler(this, this.OnSaveEmoji));
             // The request is sent before InitEmojiSlots; the handler writes slot icons, so it
             // relies on the reply arriving after Awake has finished.
             MasterClient.Send(EMsgType.MsgGetEmojiData, new GetEmojiDataReq());

@@ -30,8 +30,8 @@ namespace EvviDor.UI
 
             // Handlers are registered and the follow list requested once in Awake, so the follow
             // view is shown first.
-            MasterClient.Register(Fennono.EMsgType.MsgPlayerFollowList, new MsHandler(OnFollowList));
-            MasterClient.Register(Fennono.EMsgType.MsgPlayerFollowerList, new MsHandler(OnFollowerList));
+            MasterClient.Register(Fennono.EMsgType.MsgPlayerFollowList, new MsHandler(this, OnFollowList));
+            MasterClient.Register(Fennono.EMsgType.MsgPlayerFollowerList, new MsHandler(this, OnFollowerList));
 
             RequestFollows();
         }

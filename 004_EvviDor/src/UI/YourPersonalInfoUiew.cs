@@ -34,10 +34,10 @@ namespace EvviDor.UI
                 ageDrop.interactable = false;
                 zodiacDrop.interactable = false;
                 signature.interactable = false;
-                MasterClient.Register(EMsgType.MsgPlayerLike, new MsHandler(OnLikeResponse));
-                MasterClient.Register(EMsgType.MsgPlayerFollow, new MsHandler(OnFollowResponse));
-                MasterClient.Register(EMsgType.MsgPlayerCancelFollow, new MsHandler(OnDisFollowResponse));
-                MasterClient.Register(EMsgType.MsgPlayerOtherInfo, new MsHandler(OnPersonalInfoStart));
+                MasterClient.Register(EMsgType.MsgPlayerLike, new MsHandler(this, OnLikeResponse));
+                MasterClient.Register(EMsgType.MsgPlayerFollow, new MsHandler(this, OnFollowResponse));
+                MasterClient.Register(EMsgType.MsgPlayerCancelFollow, new MsHandler(this, OnDisFollowResponse));
+                MasterClient.Register(EMsgType.MsgPlayerOtherInfo, new MsHandler(this, OnPersonalInfoStart));
             }
         }
         public override void SetPlayer(int pid)
