@@ -62,6 +62,9 @@ namespace EvviDor.Client
 
                 case RuntimePlatform.IPhonePlayer:
                     return "IOS";
+
+                case RuntimePlatform.LinuxPlayer:
+                    return "Linux";
             }
             return null;
         }
