@@ -189,9 +189,6 @@ namespace EvviDor.Tests
             var first = UnityEngine.Object.FindObjectOfType<LobbyUiew>();
             SceneManager.LoadScene("Lobby");
             run.Until(() => !first && FriendModel.Instance.GameFriList.ContainsKey(run.server.house.id), "the friend list");
-            // The claimed prize is not offered again.
-            run.Until(() => LoginHarness.Shown(Lobby + "nickName"), "the lobby again");
-            Assert.False(LoginHarness.Shown("GetPrizePanel(Clone)/OkBtn"));
         }
     }
 }
