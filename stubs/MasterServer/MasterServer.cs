@@ -1,8 +1,8 @@
 // Stand-in for the game's master server: a TCP listener on 127.0.0.1 speaking the client's MsgPacker framing with the
 // Fennono messages. It keeps its state in memory (accounts with their profiles, follows, likes, doodle loadouts,
-// mails and bags; tokens, verify codes, the server list, who is online) and computes every answer from that state and
-// the request. Each reply goes back under the request's opcode. It keeps one player of its own (house), which follows
-// every new account; every new account gets the welcome mail.
+// mails and bags; tokens, verify codes, the server list, who is online; teams, invitations and rooms in Team.cs) and
+// computes every answer from that state and the request. Each reply goes back under the request's opcode. It keeps one
+// player of its own (house), which follows every new account; every new account gets the welcome mail.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -14,7 +14,7 @@ using Fennono;
 
 namespace EvviDor.Stubs
 {
-    public class MasterServer
+    public partial class MasterServer
     {
         private class VerifyCode
         {
@@ -93,6 +93,7 @@ namespace EvviDor.Stubs
             On(EMsgType.MsgMailList, MailListReq.Parser, MailList);
             On(EMsgType.MsgMailAward, MailAwardReq.Parser, MailAward);
             On(EMsgType.MsgBagItemList, BagItemListReq.Parser, BagItemList);
+            OnTeams();
             // The server's own player: another player for every account to look at, like and follow. It follows
             // each new account.
             house = NewAccount(null);
@@ -170,7 +171,10 @@ namespace EvviDor.Stubs
             {
                 _connections.Remove(connection);
                 if (connection.account != null && _online.TryGetValue(connection.account.id, out var c) && c == connection)
+                {
                     _online.Remove(connection.account.id);
+                    LeaveTeam(connection.account);
+                }
             }
             Console.WriteLine("[#" + connection.id + "] closed");
         }

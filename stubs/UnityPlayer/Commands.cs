@@ -1,6 +1,6 @@
 // The input and screen stand-in of the player: typed lines act as a user's taps, typing, keys and drags would,
 // through the EventSystems handlers of the components at an object path (a hierarchy path of an active object, or
-// the end of one that is unique), and `screen` prints the UI shown.
+// the end of one that is unique; `path#N` picks the N-th of several), and `screen` prints the UI shown.
 //   click <path>            pointer down, up and click on the object (Button.onClick, Toggle, ...)
 //   type <path> <text>      sets the InputField's text (onValueChanged) and ends the edit (onEndEdit)
 //   key <KeyCode> down|up   holds or lets go a key: arrows and WASD drive the Horizontal and Vertical axes
@@ -113,14 +113,28 @@ namespace UnityPlayer
         }
 
         /// The active object at that path, or the one active object whose path ends with it.
+        /// The object at that path; `path#N` picks the N-th (from 1) of the objects the path names, in the order
+        /// `screen` prints them.
         static GameObject Find(string path)
         {
-            var all = UnityEngine.Object.FindObjectsOfType<GameObject>();
+            int hash = path.LastIndexOf('#'), nth = 0;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash);
+            var all = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(go => go.transform.parent == null)
+                .SelectMany(root => InOrder(root.transform)).ToArray();
             var exact = all.Where(go => Path(go) == path).ToArray();
             var found = exact.Length > 0 ? exact : all.Where(go => Path(go).EndsWith("/" + path)).ToArray();
+            if (nth > 0 && nth <= found.Length) return found[nth - 1];
             if (found.Length == 1) return found[0];
             throw new ArgumentException(found.Length == 0 ? "no active object " + path
                 : path + " names " + found.Length + " objects: " + string.Join(", ", found.Select(Path)));
+        }
+
+        static IEnumerable<GameObject> InOrder(Transform t)
+        {
+            if (!t.gameObject.activeInHierarchy) yield break;
+            yield return t.gameObject;
+            for (int i = 0; i < t.childCount; i++)
+                foreach (var go in InOrder(t.GetChild(i))) yield return go;
         }
 
         static string Path(GameObject go) => go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;

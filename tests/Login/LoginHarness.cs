@@ -103,18 +103,51 @@ namespace EvviDor.Tests
         }
 
         /// Sends a request to the master server on a link of the test's own, as another client would, and returns
-        /// the reply.
+        /// the reply (what the server pushes meanwhile is kept for Pushed).
         public T Ask<T>(EMsgType opCode, IMessage request, MessageParser<T> parser) where T : IMessage<T>
         {
             wire ??= new TcpClient("127.0.0.1", server.Port);
-            var stream = wire.GetStream();
             var frame = MsgPacker.PackData((short)opCode, request.ToByteArray());
-            stream.Write(frame, 0, frame.Length);
-            var header = new byte[6];
-            stream.ReadExactly(header);
-            var body = new byte[BinaryPrimitives.ReadInt32LittleEndian(header) - 2];
-            stream.ReadExactly(body);
-            return parser.ParseFrom(body);
+            wire.GetStream().Write(frame, 0, frame.Length);
+            return parser.ParseFrom(Next(opCode));
+        }
+
+        readonly System.Collections.Generic.List<(EMsgType, byte[])> pushed = new System.Collections.Generic.List<(EMsgType, byte[])>();
+
+        /// The next message of that opcode that the server pushed to the test's link (waiting up to 5 s for it).
+        public T Pushed<T>(EMsgType opCode, MessageParser<T> parser) where T : IMessage<T>
+        {
+            wire.ReceiveTimeout = 5000;
+            return parser.ParseFrom(Next(opCode));
+        }
+
+        /// Whether the server pushed a message of that opcode to the test's link (waiting a little for one).
+        public bool WasPushed(EMsgType opCode)
+        {
+            wire.ReceiveTimeout = 300;
+            try { Next(opCode, peek: true); return true; }
+            catch (IOException) { return false; }
+        }
+
+        byte[] Next(EMsgType opCode, bool peek = false)
+        {
+            for (int i = 0; ; i++)
+            {
+                if (i < pushed.Count)
+                {
+                    if (pushed[i].Item1 != opCode) continue;
+                    var body = pushed[i].Item2;
+                    if (!peek) pushed.RemoveAt(i);
+                    return body;
+                }
+                var stream = wire.GetStream();
+                var header = new byte[6];
+                stream.ReadExactly(header);
+                var data = new byte[BinaryPrimitives.ReadInt32LittleEndian(header) - 2];
+                stream.ReadExactly(data);
+                pushed.Add(((EMsgType)BinaryPrimitives.ReadInt16LittleEndian(header.AsSpan(4)), data));
+                i--;
+            }
         }
 
         public void Dispose()

@@ -8,6 +8,8 @@ namespace EvviDor.Client
 {
     public class PrewarHandler : HandlerBase
     {
+        private BeFriendInviteBrd _invite;
+
         protected override void Awake()
         {
             base.Awake();
@@ -47,7 +49,7 @@ namespace EvviDor.Client
                     GameCancelReadyHandler(data);
                     break;
                 case EMsgType.MsgCancelGameReadyBrd:
-                    GameCancelReadyBrdHandler();
+                    GameCancelReadyBrdHandler(data);
                     break;
                 case EMsgType.MsgKickTeamPlayer:
                     KickTeamPlayerHandler(data);
@@ -133,6 +135,8 @@ namespace EvviDor.Client
         private void BeInviteFriendBrdHandler(byte[] data)
         {
             BeFriendInviteBrd msg = BeFriendInviteBrd.Parser.ParseFrom(data);
+            // The panel answers the last invitation shown; its inviter hosts the room joined on agreeing.
+            _invite = msg;
 
             // The invite panel is opened before its data is dispatched so it can receive
             // ShowInvitorInfo.
@@ -151,7 +155,13 @@ namespace EvviDor.Client
                 case AgreeInviteRes.Types.EResult.Succeed:
                     Debug.Log("同意成功");
 
-                    UIManager.instance.OpenUI<EvviDor.UI.StartMatchUiew>();
+                    // Joined as guest: this player in the friend slot, the inviter in the host slot; the room's
+                    // matching broadcasts are handled as the host's are.
+                    var room = UIManager.instance.OpenUI<EvviDor.UI.StartMatchUiew>();
+                    room.AsGuest(new FriendPlayer { PlayerId = EvviDor.Model.Models.player.id, Nick = EvviDor.Model.Models.player.nickName });
+                    room.AsGuest(new FriendPlayer { PlayerId = _invite.FriendId, Nick = _invite.FriendNick, Head = _invite.FriendHead });
+                    EvviDor.UI.LobbyController.current.TryCreateOneMatch();
+                    CloseUIPanel(UIPanelName.InviteMessage);
                     break;
 
                 case AgreeInviteRes.Types.EResult.AlreadyAgree:
@@ -187,9 +197,8 @@ namespace EvviDor.Client
             {
                 case GameReadyRes.Types.EResult.Succeed:
                     Debug.Log("准备成功");
-                    // Sent without content, whereas the broadcast case below sends the
-                    // GameReadyBrd message; listeners must handle both.
-                    DispatchMessage("TeammateGameReady");
+                    // Sent as a GameReadyBrd about this player, as the broadcast case below sends it.
+                    DispatchMessage("TeammateGameReady", new GameReadyBrd { PlayerId = EvviDor.Model.Models.player.id });
                     break;
 
                 case GameReadyRes.Types.EResult.UnknowError:
@@ -215,9 +224,7 @@ namespace EvviDor.Client
             {
                 case CancelGameReadyRes.Types.EResult.Succeed:
                     Debug.Log("取消准备成功");
-                    // The flag tells listeners whether the cancel came from another player (true)
-                    // or this one (false).
-                    DispatchMessage("TeammateGameCancelReady", false);
+                    DispatchMessage("TeammateGameCancelReady", new CancelGameReadyBrd { PlayerId = EvviDor.Model.Models.player.id });
                     break;
 
                 case CancelGameReadyRes.Types.EResult.UnknowError:
@@ -227,9 +234,9 @@ namespace EvviDor.Client
         }
 
         //别人取消准备
-        private void GameCancelReadyBrdHandler()
+        private void GameCancelReadyBrdHandler(byte[] data)
         {
-            DispatchMessage("TeammateGameCancelReady", true);
+            DispatchMessage("TeammateGameCancelReady", CancelGameReadyBrd.Parser.ParseFrom(data));
         }
 
         //玩家退出队伍

@@ -29,13 +29,23 @@ namespace UnityEngine.Events
                 if (!call.target) continue;
                 bool fixedArgument = !ReferenceEquals(call.argument, null);
                 var methods = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                var method = Array.Find(methods, m => m.Name == call.methodName && m.GetParameters().Length == (fixedArgument ? 1 : args.Length))
+                var given = fixedArgument ? new object[] { call.argument } : args;
+                // Among overloads, the one whose parameters take the arguments, as the inspector binds by signature.
+                var method = Array.Find(methods, m => m.Name == call.methodName && Takes(m.GetParameters(), given))
                     ?? Array.Find(methods, m => m.Name == call.methodName && m.GetParameters().Length == 0);
                 if (method == null) { Debug.LogError("Missing method " + call.methodName + " on " + call.target); continue; }
                 int count = method.GetParameters().Length;
                 try { method.Invoke(call.target, count == 0 ? null : fixedArgument ? new object[] { call.argument } : args); }
                 catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
+        }
+
+        static bool Takes(ParameterInfo[] parameters, object[] args)
+        {
+            if (parameters.Length != args.Length) return false;
+            for (int i = 0; i < args.Length; i++)
+                if (args[i] == null ? parameters[i].ParameterType.IsValueType : !parameters[i].ParameterType.IsInstanceOfType(args[i])) return false;
+            return true;
         }
     }
 
