@@ -98,6 +98,19 @@ namespace UnityPlayer
             {
                 ("Closing", typeof(Button), "onClick", "Closing", false),
             },
+            [typeof(StartMatchUiew)] = new[]
+            {
+                ("OnClickBackward", typeof(Button), "onClick", "OnClickBackward", false),
+                ("roomConfig/matchButton", typeof(Button), "onClick", "OnClickMatch", false),
+                ("roomConfig/readyButon", typeof(Button), "onClick", "OnClickReady", false),
+                ("roomConfig/cancelReadyButton", typeof(Button), "onClick", "OnClickCancelReady", false),
+                ("friendSlot1/btn_kick", typeof(Button), "onClick", "OnClickKick", false),
+                ("friendSlot1/btn_invite", typeof(Button), "onClick", "OnClickInvite", false),
+            },
+            [typeof(MatchMakingUiew)] = new[]
+            {
+                ("cancelButton", typeof(Button), "onClick", "OnClickCancel", false),
+            },
             [typeof(MessageBox)] = new[]
             {
                 ("okay", typeof(Button), "onClick", "MissionComplete", false),
@@ -137,6 +150,63 @@ namespace UnityPlayer
                 var lobby = root.GetComponent<LobbyUiew>();
                 lobby.tutorial = Detach(lobby.tutorial);
             }
+            if (type == typeof(StartMatchUiew))
+            {
+                // The team room: the host's slot and three friend slots, each a root with the role icon, the ready mark,
+                // the name and rank, the host mark and the kick button; the role toggle (a template beside its
+                // clones, active: SpawnRoleSlots finds its label before activating a clone) and the skin slot (a hidden
+                // template in the screen, as its clicks call the screen), whose clicks call the screen with the toggle
+                // or slot.
+                var room = root.GetComponent<StartMatchUiew>();
+                var fields = typeof(StartMatchUiew);
+                foreach (var name in new[] { "hostSlot", "friendSlot1", "friendSlot2", "friendSlot3" })
+                    UnityEngine.Object.DestroyImmediate(root.transform.Find(name).gameObject);
+                fields.GetField("hostSlot", Private).SetValue(room, new StartMatchUiew.HostSlot { root = Slot(root.transform, "hostSlot") });
+                for (int i = 1; i <= 3; i++)
+                    fields.GetField("friendSlot" + i, Private).SetValue(room, new StartMatchUiew.FriendSlot { root = Slot(root.transform, "friendSlot" + i) });
+                room.tutorial = Detach(room.tutorial);
+                var roles = Child(root.transform, "roles").transform;
+                room.roleToggle.transform.SetParent(roles, false);
+                room.roleToggle.isOn = false;
+                Child(room.roleToggle.transform, "role_icon").AddComponent<Image>();
+                Child(room.roleToggle.transform, "name").AddComponent<Text>();
+                room.roleToggle.onValueChanged.AddPersistentListener(room, "OnSelectCharacter", room.roleToggle);
+                room.roleToggle.onValueChanged.AddPersistentListener(room, "OnSelectCharacter");
+                var skin = (Transform)fields.GetField("skinSlotPrefab", Private).GetValue(room);
+                UnityEngine.Object.DestroyImmediate(skin.gameObject);
+                var slot = Child(root.transform, "skinSlot");
+                slot.SetActive(false);
+                Child(Child(slot.transform, "mask").transform, "icon").AddComponent<Image>();
+                Child(slot.transform, "selected").SetActive(false);
+                Child(slot.transform, "unselect");
+                Child(Child(slot.transform, "border").transform, "name").AddComponent<Text>();
+                slot.AddComponent<Button>().onClick.AddPersistentListener(room, "OnClickSelectSkin", slot.transform);
+                fields.GetField("skinSlotPrefab", Private).SetValue(room, slot.transform);
+            }
+            if (type == typeof(MatchMakingUiew))
+            {
+                // The avatar anchors, and the avatar cell (a prefab of its own) with its head image.
+                var match = root.GetComponent<MatchMakingUiew>();
+                for (int i = 0; i < MatchAnchors; i++) Child(match.cellsRoot, "anchor" + i);
+                UnityEngine.Object.DestroyImmediate(match.playerCell.gameObject);
+                var cell = new GameObject("playerCell");
+                Host.MarkPrefab(cell);
+                Child(Child(cell.transform, "Mask").transform, "Head").AddComponent<Image>();
+                match.playerCell = cell.transform;
+            }
+            if (type == typeof(LoadBattleUiew))
+            {
+                // The friend cell template shows a name and an avatar.
+                var load = root.GetComponent<LoadBattleUiew>();
+                Child(load.friendCell, "NickName").AddComponent<Text>();
+                Child(Child(load.friendCell, "Mask").transform, "Avatar").AddComponent<Image>();
+                load.friendCell.gameObject.SetActive(false);
+            }
+            if (type == typeof(InviteFriendPanel))
+            {
+                var invite = root.GetComponent<InviteFriendPanel>();
+                invite.InviteFriendBarPfb = Detach(invite.InviteFriendBarPfb);
+            }
             if (type == typeof(SocialUiew))
             {
                 var social = root.GetComponent<SocialUiew>();
@@ -175,7 +245,28 @@ namespace UnityPlayer
                 }
                 if (!prize.OkBtn.GetComponent<RectTransform>()) prize.OkBtn.gameObject.AddComponent<RectTransform>();
             }
+            BattlePrefabs.Dress(root, type);
             Apply(root);
+        }
+
+        const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+
+        /// The avatar anchors of the matchmaking screen.
+        const int MatchAnchors = 8;
+
+        /// A team room slot's root with the children that the slot looks up.
+        static Transform Slot(Transform parent, string name)
+        {
+            var root = Child(parent, name).transform;
+            var back = Child(root, "role_back").transform;
+            Child(back, "role_icon").AddComponent<Image>();
+            Child(back, "ready");
+            var info = Child(Child(root, "user_info").transform, "name_rank").transform;
+            Child(info, "nick_name").AddComponent<Text>();
+            Child(info, "ranking").AddComponent<Text>();
+            Child(root, "host_mark");
+            Child(root, "btn_kick").AddComponent<Button>();
+            return root;
         }
 
         /// The item icons of the prize panel.

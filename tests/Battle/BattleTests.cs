@@ -1,0 +1,226 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Net.Sockets;
+using EvviDor.Client;
+using EvviDor.Stubs.Battle;
+using EvviDor.UI;
+using Krowten.Core;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace EvviDor.Tests
+{
+    /// The battle jobs as a user runs them: the program started straight into battle (EVVIDOR_START_FROM_BATTLE)
+    /// against the battle server stand-in on a free loopback port, through the player's scene and prefab tables.
+    public class BattleTests : IDisposable
+    {
+        readonly LoginHarness run = new LoginHarness();
+        readonly BattleServer battleServer = new BattleServer(line => System.Console.WriteLine("[BattleServer] " + line));
+
+        public BattleTests()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_PORT", battleServer.Start(0).ToString());
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", "1");
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
+            BattleClient.instance?.StopClient();
+            battleServer.Stop();
+            run.Dispose();
+            Test.startFromBattle = false;
+        }
+
+        /// Starts the program and runs it until its own character has spawned with authority.
+        void Join()
+        {
+            SceneManager.LoadScene(0);
+            run.Until(() => Player.local != null, "the player's own character", 15);
+        }
+
+        /// Runs a typed line of the player (key, drag, screen) in this frame.
+        static void Typed(string line) => Assert.True(UnityPlayer.Commands.Run(line));
+
+        /// The server's position of the player's character.
+        Vector2 ServerPosition()
+        {
+            Vector2 at = default;
+            var done = new System.Threading.ManualResetEventSlim();
+            battleServer.Post(() => { at = battleServer.battle.players.Single().position; done.Set(); });
+            done.Wait(2000);
+            return at;
+        }
+
+        [Fact]
+        public void StartFromBattleJoinsAndSpawnsTheOwnCharacterWhereTheServerPutsIt()
+        {
+            Join();
+            Assert.Equal("DeathMatch", SceneManager.GetActiveScene().name);
+            Assert.True(Player.local.identity.authority);
+            Assert.Equal(ServerPosition(), (Vector2)Player.local.transform.position);
+            // DeathMatchController opened the pad, the battle info and the report; the start countdown runs.
+            Assert.True(BaseUiew<PadUiew>.isShown);
+            Assert.True(BaseUiew<BattleInfoUiew>.isShown);
+            Assert.True(BaseUiew<BattleReportUiew>.isShown);
+            Assert.True(BaseUiew<BattleStartCdUiew>.isShown);
+        }
+
+        /// Another player's client on the wire: joins with that uid and sends move inputs as PlayerBehaviour does.
+        sealed class OtherClient : IDisposable
+        {
+            readonly TcpClient tcp = new TcpClient("127.0.0.1", Port);
+            public static int Port;
+            public int netId;
+
+            public OtherClient(int uid)
+            {
+                var w = new NetworkWriter();
+                w.StartMessage(Krowten.Core.Msg.Response);
+                w.Write((ushort)0);
+                w.Write(EvviDor.Shared.Type.Msg.JoinBattle);
+                w.WritePackedUInt32((uint)uid);
+                w.FinishMessage();
+                Send(w);
+                // The reply (57) carries the character's netId.
+                for (var frame = Read(); ; frame = Read())
+                    if (frame.type == Krowten.Core.Msg.Response)
+                    {
+                        var r = new NetworkReader(frame.body);
+                        r.ReadUInt16();
+                        var reply = new ResponseData();
+                        reply.Deserialize(r);
+                        netId = (int)new NetworkReader(reply.payload).ReadPackedUInt32();
+                        return;
+                    }
+            }
+
+            /// 1008: pu netId, i8 x1 y1 x2 y2 (x0.01), u8 ops, f32 time, v2 predictPosition.
+            public void Move(sbyte x, sbyte y, float time)
+            {
+                var w = new NetworkWriter();
+                w.StartMessage(EvviDor.Shared.Type.Msg.Input);
+                w.WritePackedUInt32((uint)netId);
+                w.Write(x); w.Write(y); w.Write((sbyte)0); w.Write((sbyte)0);
+                w.Write((byte)0);
+                w.Write(time);
+                w.Write(Vector2.zero);
+                w.FinishMessage();
+                Send(w);
+            }
+
+            void Send(NetworkWriter w) { var bytes = w.ToArray(); tcp.GetStream().Write(bytes, 0, bytes.Length); }
+
+            (short type, byte[] body) Read()
+            {
+                var head = new byte[4];
+                tcp.GetStream().ReadExactly(head);
+                var body = new byte[BitConverter.ToUInt16(head, 0)];
+                tcp.GetStream().ReadExactly(body);
+                return (BitConverter.ToInt16(head, 2), body);
+            }
+
+            public void Dispose() => tcp.Close();
+        }
+
+        [Fact]
+        public void AnotherPlayersCharacterSpawnsAndMovesByTheServersPositions()
+        {
+            Join();
+            OtherClient.Port = battleServer.port;
+            using var other = new OtherClient(4242);
+            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
+            var them = BattleClient.instance.FindPlayer(4242);
+            Assert.False(them.identity.authority);
+            var start = (Vector2)them.transform.position;
+            for (int i = 0; i < 5; i++) other.Move(0, 100, i * 0.2f);
+            run.Until(() => them.transform.position.y > start.y + 2, "the other character to move up", 5);
+        }
+
+        [Fact]
+        public void TheHudShowsTheBattleTimeAndTheRoundTripTime()
+        {
+            Join();
+            // The battle clock counts down from the server's time; the console line shows the round-trip time.
+            var clock = BaseUiew<BattleInfoUiew>.current.battleTime.GetComponentInChildren<UnityEngine.UI.Text>();
+            run.Until(() => !string.IsNullOrEmpty(clock.text), "the battle time", 5);
+            var rtt = EvviDor.Client.Console.instance.fpsContext;
+            run.Until(() => rtt.text.EndsWith("rtt"), "the round-trip time", 5);
+            Assert.True(clock.isActiveAndEnabled && rtt.isActiveAndEnabled);
+            Typed("screen");
+        }
+
+        [Fact]
+        public void TheBattleTutorialShowsItsTipsOnTheFirstBattle()
+        {
+            Join();
+            run.Until(() => LoginHarness.Shown("PadUiew(Clone)/BattleTutorial(Clone)/moveTip"), "the move tip", 5);
+        }
+
+        [Fact]
+        public void TheBattleTutorialIsNotShownOnceDone()
+        {
+            PlayerPrefs.SetString("BattleTutorial", TutorialController.CompleteValue);
+            Join();
+            var clock = Stopwatch.StartNew();
+            run.Until(() => clock.Elapsed.TotalSeconds > 1.5, "the tutorial's delay", 5);
+            Assert.Null(LoginHarness.Find("PadUiew(Clone)/BattleTutorial(Clone)"));
+        }
+
+        [Fact]
+        public void MatchmakingTakesThePlayerIntoBattleWithTheRoomsRole()
+        {
+            // Not straight into battle: login, lobby, a room with the gunner picked, matchmaking.
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
+            run.Start();
+            run.Until(() => LoginHarness.Shown("NickNameUiew(Clone)/nameInput"), "the nickname screen");
+            run.Type("NickNameUiew(Clone)/nameInput", "Alice");
+            run.Until(() => LoginHarness.Text("NickNameUiew(Clone)/hintText/hint") == "可以使用的昵称", "the check");
+            run.Click("NickNameUiew(Clone)/confirmButton");
+            run.Until(() => LoginHarness.Text("LobbyUiew(Clone)/nickName") == "Alice", "the lobby");
+            run.Click("LobbyUiew(Clone)/StartMatchMaking");
+            var gunner = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Toggle>()
+                .Single(t => t.name == "roleToggle(Clone)" && t.GetComponentInChildren<UnityEngine.UI.Text>().text == "枪手");
+            Host.onFrame += Pick;
+            void Pick() { Host.onFrame -= Pick; gunner.isOn = true; }
+            run.Until(() => EvviDor.Model.Models.player.roleConfig?.id == 2, "the role");
+            // The room's seat for the player, as the room hands it to the battle server.
+            int uid = EvviDor.Model.Models.player.id;
+            battleServer.Post(() => battleServer.battle.SetSeat(uid, new Seat { roleId = 2, name = "Alice" }));
+            run.server.matchWait = TimeSpan.Zero;
+            run.Click("StartMatchUiew(Clone)/roomConfig/matchButton");
+            run.Until(() => Player.local != null, "the player's own character", 20);
+            Assert.Equal("DeathMatch", SceneManager.GetActiveScene().name);
+            Assert.Equal((uid, 2, "Alice"), (Player.local.uid, Player.local.playerConfig.configId, Player.local.nickName));
+        }
+
+        [Fact]
+        public void HoldingAMovementKeyMovesTheCharacterAndTheServerAgrees()
+        {
+            Join();
+            var start = (Vector2)Player.local.transform.position;
+            Typed("key D down");
+            run.Until(() => Player.local.transform.position.x > start.x + 1, "the character to move right", 10);
+            Typed("key D up");
+            run.Until(() => Math.Abs(ServerPosition().x - Player.local.transform.position.x) < 0.3f, "the server's position to agree", 5);
+            Assert.True(ServerPosition().x > start.x + 1);
+            Assert.Equal(start.y, ServerPosition().y, 2);
+        }
+
+        [Fact]
+        public void DraggingTheMoveJoystickMovesTheCharacter()
+        {
+            Join();
+            var start = (Vector2)Player.local.transform.position;
+            var stick = LoginHarness.Find("PadUiew(Clone)/MoveJoystick");
+            var at = stick.GetComponent<MoveJoystick>().Pad.position;
+            Typed($"drag PadUiew(Clone)/MoveJoystick {at.x} {at.y + 100}");
+            run.Until(() => Player.local.transform.position.y > start.y + 1, "the character to move up", 10);
+            Typed("drag PadUiew(Clone)/MoveJoystick up");
+            run.Until(() => ServerPosition().y > start.y + 1, "the server to move it too", 5);
+        }
+    }
+}
