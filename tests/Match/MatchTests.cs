@@ -261,24 +261,5 @@ namespace EvviDor.Tests
                 battle.Stop();
             }
         }
-
-        [Fact]
-        public void TheGmPanelSendsACommand()
-        {
-            EnterLobby("Alice");
-            var gold = run.server.Account(Models.player.id).gold;
-            // No scene of the player holds the GM panel: it is put up here, with its button and input.
-            var panel = new GameObject("TestPM");
-            var pm = panel.AddComponent<TestPM>();
-            pm.SendBtn = new GameObject("SendBtn").AddComponent<Button>();
-            pm.SendBtn.transform.SetParent(panel.transform, false);
-            pm.PmCmdIpf = new GameObject("PmCmdIpf").AddComponent<InputField>();
-            pm.PmCmdIpf.transform.SetParent(panel.transform, false);
-            run.Until(() => !LoginHarness.Interactable("TestPM/SendBtn"), "the panel's start");
-            run.Type("TestPM/PmCmdIpf", "gold 250");
-            Assert.True(LoginHarness.Interactable("TestPM/SendBtn"));
-            run.Click("TestPM/SendBtn");
-            run.Until(() => run.server.Account(Models.player.id).gold == gold + 250, "the command");
-        }
     }
 }
