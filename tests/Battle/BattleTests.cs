@@ -175,12 +175,7 @@ namespace EvviDor.Tests
         {
             // Not straight into battle: login, lobby, a room with the gunner picked, matchmaking.
             Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
-            run.Start();
-            run.Until(() => LoginHarness.Shown("NickNameUiew(Clone)/nameInput"), "the nickname screen");
-            run.Type("NickNameUiew(Clone)/nameInput", "Alice");
-            run.Until(() => LoginHarness.Text("NickNameUiew(Clone)/hintText/hint") == "可以使用的昵称", "the check");
-            run.Click("NickNameUiew(Clone)/confirmButton");
-            run.Until(() => LoginHarness.Text("LobbyUiew(Clone)/nickName") == "Alice", "the lobby");
+            run.EnterLobby("Alice");
             run.Click("LobbyUiew(Clone)/StartMatchMaking");
             var gunner = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Toggle>()
                 .Single(t => t.name == "roleToggle(Clone)" && t.GetComponentInChildren<UnityEngine.UI.Text>().text == "枪手");

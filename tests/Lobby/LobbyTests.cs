@@ -26,21 +26,10 @@ namespace EvviDor.Tests
 
         public void Dispose() => run.Dispose();
 
-        /// Starts the program, logs in as a new guest, sets the nickname and waits for the lobby.
-        void EnterLobby(string nickName)
-        {
-            run.Start();
-            run.Until(() => LoginHarness.Shown("NickNameUiew(Clone)/nameInput"), "the nickname screen");
-            run.Type("NickNameUiew(Clone)/nameInput", nickName);
-            run.Until(() => LoginHarness.Text("NickNameUiew(Clone)/hintText/hint") == "可以使用的昵称", "the check");
-            run.Click("NickNameUiew(Clone)/confirmButton");
-            run.Until(() => LoginHarness.Text(Lobby + "nickName") == nickName, "the lobby");
-        }
-
         [Fact]
         public void LobbyShowsThePlayerAndTheTopBarOpensTheSideScreens()
         {
-            EnterLobby("Alice");
+            run.EnterLobby("Alice");
 
             Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
             Assert.Equal(Models.player.coin.ToString(), LoginHarness.Text(Top + "coinLabel"));
@@ -58,7 +47,7 @@ namespace EvviDor.Tests
         [Fact]
         public void SettingsAreKeptAndApplied()
         {
-            EnterLobby("Alice");
+            run.EnterLobby("Alice");
             run.Click(Top + "OnClickSetting");
             // No typed line drags a slider: the value is set as a drag would.
             LoginHarness.Find(Setting + "volumeSlider").GetComponent<Slider>().value = 0.25f;
@@ -88,7 +77,7 @@ namespace EvviDor.Tests
         [Fact]
         public void FollowerListOpensAnotherPlayersProfileToLikeFollowAndUnfollow()
         {
-            EnterLobby("Alice");
+            run.EnterLobby("Alice");
             OpenEvviFromFollowers();
             Assert.Equal(run.server.house.signature, LoginHarness.Input(Yours + "signature"));
             Assert.Equal("0", LoginHarness.Text(Yours + "likeCount"));
@@ -123,7 +112,7 @@ namespace EvviDor.Tests
         [Fact]
         public void OwnProfileIsEditedAndShowsTheEditWhenOpenedAgain()
         {
-            EnterLobby("Alice");
+            run.EnterLobby("Alice");
             run.Click(Lobby + "OnClickCharacter");
             run.Until(() => LoginHarness.Text(Mine + "nickName") == "Alice", "the own profile");
 
@@ -139,7 +128,7 @@ namespace EvviDor.Tests
         [Fact]
         public void DoodleLoadoutIsSavedAndShownWhenOpenedAgain()
         {
-            EnterLobby("Alice");
+            run.EnterLobby("Alice");
             run.Click(Lobby + "OnClickDoodle");
             // The cells have one name; the third is named for the click.
             var cells = UnityEngine.Object.FindObjectsOfType<PlayerDoodleUiew>().Single().emojiBrowserGrid.transform;
@@ -158,7 +147,7 @@ namespace EvviDor.Tests
         [Fact]
         public void LobbyTutorialShowsOnce()
         {
-            EnterLobby("Alice");
+            run.EnterLobby("Alice");
             Assert.True(LoginHarness.Shown(Lobby + "LobbyTutorial(Clone)"));
 
             var first = UnityEngine.Object.FindObjectOfType<LobbyUiew>();
@@ -170,7 +159,7 @@ namespace EvviDor.Tests
         [Fact]
         public void MailPrizeIsClaimedAndTheMailAndFriendModelsAreFilled()
         {
-            EnterLobby("Alice");
+            run.EnterLobby("Alice");
             var account = run.server.Account(Models.player.id);
             var mail = account.mails.Single();
             // The lobby's mail list offers the welcome mail's prize, whose claim the panel sends at once.

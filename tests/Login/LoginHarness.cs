@@ -49,6 +49,17 @@ namespace EvviDor.Tests
             Until(() => Shown("LoginUiew(Clone)/login"), "the login screen");
         }
 
+        /// Starts the program, logs in as a new guest, sets the nickname and waits for the lobby.
+        public void EnterLobby(string nickName)
+        {
+            Start();
+            Until(() => Shown("NickNameUiew(Clone)/nameInput"), "the nickname screen");
+            Type("NickNameUiew(Clone)/nameInput", nickName);
+            Until(() => Text("NickNameUiew(Clone)/hintText/hint") == "可以使用的昵称", "the check");
+            Click("NickNameUiew(Clone)/confirmButton");
+            Until(() => Text("LobbyUiew(Clone)/nickName") == nickName, "the lobby");
+        }
+
         /// Runs frames at the player's 60 per second until the condition holds (at most that many seconds).
         public void Until(Func<bool> condition, string what, int seconds = 10)
         {

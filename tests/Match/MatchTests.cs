@@ -29,16 +29,6 @@ namespace EvviDor.Tests
             run.Dispose();
         }
 
-        void EnterLobby(string nickName)
-        {
-            run.Start();
-            run.Until(() => LoginHarness.Shown("NickNameUiew(Clone)/nameInput"), "the nickname screen");
-            run.Type("NickNameUiew(Clone)/nameInput", nickName);
-            run.Until(() => LoginHarness.Text("NickNameUiew(Clone)/hintText/hint") == "可以使用的昵称", "the check");
-            run.Click("NickNameUiew(Clone)/confirmButton");
-            run.Until(() => LoginHarness.Text(Lobby + "nickName") == nickName, "the lobby");
-        }
-
         /// Bob, another guest on the test's own link, a friend of the client's player (they follow each other).
         int Bob()
         {
@@ -81,7 +71,7 @@ namespace EvviDor.Tests
 
         void StartRoom(string nickName)
         {
-            EnterLobby(nickName);
+            run.EnterLobby(nickName);
             run.Click(Lobby + "StartMatchMaking");
         }
 
@@ -126,7 +116,7 @@ namespace EvviDor.Tests
         [Fact]
         public void AnswerAnInvitationThenReadyAndCancelReady()
         {
-            EnterLobby("Alice");
+            run.EnterLobby("Alice");
             Bob();
             // Bob invites Alice: the invitation shows; she agrees and joins Bob's room as his guest.
             Assert.Equal(InviteFriendRes.Types.EResult.Succeed, run.Ask(EMsgType.MsgInviteFriend,
