@@ -1,6 +1,7 @@
 // Stand-in for the battle server's game: one battle (a DeathMatch room) with its players, their characters'
 // positions and the battle clock. Plain: it moves characters by their input at their role's speed and tells every
-// client where they are; hits, skills, items, deaths and the end come with later work (issues 9 and 10).
+// client where they are. Battle.Actions.cs answers the players' actions (attacks, skills, items, beans, ...);
+// Battle.Life.cs keeps hit points, deaths, kills and the end of the battle.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,7 +57,7 @@ namespace EvviDor.Stubs.Battle
         public int prefabId => PrefabTable.PlayerPrefabId(roleId);
     }
 
-    public sealed class Battle
+    public sealed partial class Battle
     {
         public GameMode mode = GameMode.DeathMatch;
         public GameConfig config;
@@ -130,11 +131,27 @@ namespace EvviDor.Stubs.Battle
                 case GameMsg.Input:
                     OnInput(conn, reader);
                     break;
-                default:
-                    // Commands (56), GM fingers (1031) and the rest belong to later work.
+                case Krowten.Core.Msg.Rpc:
+                    OnCommand(conn, reader);
+                    break;
+                case GameMsg.Finger:
+                    OnFinger(conn, reader);
                     break;
             }
         }
+
+        /// <summary>56: pu netId, pu compId, pu code + args (ClientObject's commands); Battle.Actions.cs.</summary>
+        partial void OnCommand(Connection conn, NetworkReader reader);
+        /// <summary>1031: str cmd + arg (GoldenFinger); Battle.Actions.cs.</summary>
+        partial void OnFinger(Connection conn, NetworkReader reader);
+        /// <summary>A request other than JoinBattle (ChangePlayer: Battle.Life.cs); sets handled when it answers.</summary>
+        partial void OnOtherRequest(Connection conn, ushort requestId, short type, NetworkReader reader, ref bool handled);
+        /// <summary>The input's operation bits (attack, skills, items) of a live player; Battle.Actions.cs.</summary>
+        partial void OnOperations(BattlePlayer p, PlayerInput input);
+        /// <summary>Each tick while players are in: Battle.Actions.cs (cooldowns, stamina, beans).</summary>
+        partial void TickActions();
+        /// <summary>Each tick while players are in: Battle.Life.cs (rebirths, the end at time or kill target).</summary>
+        partial void TickLife();
 
         // ---------------------------------------------------------------- requests
 
@@ -148,7 +165,10 @@ namespace EvviDor.Stubs.Battle
                     Join(conn, requestId, reader.ReadPackedInt32());
                     break;
                 default:
-                    conn.Send(Wire.Response(requestId, 1, "request " + type + " not served by this battle server", null));
+                    bool handled = false;
+                    OnOtherRequest(conn, requestId, type, reader, ref handled);
+                    if (!handled)
+                        conn.Send(Wire.Response(requestId, 1, "request " + type + " not served by this battle server", null));
                     break;
             }
         }
@@ -381,6 +401,8 @@ namespace EvviDor.Stubs.Battle
             }
             if (input.HasInput2())
                 p.facing = input.Vector2();
+            if (input.op != 0)
+                OnOperations(p, input);
         }
 
         // ---------------------------------------------------------------- clock
@@ -394,6 +416,8 @@ namespace EvviDor.Stubs.Battle
                 SetState(GameState.Battle);
             if (_players.Count == 0)
                 return;
+            TickActions();
+            TickLife();
 
             foreach (var p in _players.Values)
             {
@@ -420,7 +444,7 @@ namespace EvviDor.Stubs.Battle
             _log("state " + value);
         }
 
-        void Broadcast(byte[] frame)
+        internal void Broadcast(byte[] frame)
         {
             foreach (var p in _players.Values)
                 p.conn.Send(frame);

@@ -111,6 +111,19 @@ namespace EvviDor.Stubs.Battle
             return w.ToArray();
         }
 
+        /// <summary>56 Rpc: pu netId, pu compId, pu rpcCode, then the args (ClientSimple.OnRpcMessage).</summary>
+        public static byte[] Rpc(int netId, byte componentId, int code, Action<NetworkWriter> args)
+        {
+            var w = new NetworkWriter();
+            w.StartMessage(Krowten.Core.Msg.Rpc);
+            w.WritePackedUInt32((uint)netId);
+            w.WritePackedUInt32(componentId);
+            w.WritePackedUInt32((uint)code);
+            args?.Invoke(w);
+            w.FinishMessage();
+            return w.ToArray();
+        }
+
         static float Clamp(float v) => Math.Max(-1.27f, Math.Min(1.27f, v));
 
         /// <summary>A Payloads block (u8 count × {u8 id, bytes}) as bytes.</summary>
