@@ -140,16 +140,22 @@ namespace EvviDor.Stubs.Battle
             }
         }
 
-        /// <summary>56: pu netId, pu compId, pu code + args (ClientObject's commands); Battle.Actions.cs.</summary>
+        /// <summary>56: pu netId, pu compId, pu code + args (ClientObject's commands); Battle.World.cs.</summary>
         partial void OnCommand(Connection conn, NetworkReader reader);
-        /// <summary>1031: str cmd + arg (GoldenFinger); Battle.Actions.cs.</summary>
+        /// <summary>1031: str cmd + arg (GoldenFinger); Battle.World.cs.</summary>
         partial void OnFinger(Connection conn, NetworkReader reader);
         /// <summary>A request other than JoinBattle (ChangePlayer: Battle.Life.cs); sets handled when it answers.</summary>
         partial void OnOtherRequest(Connection conn, ushort requestId, short type, NetworkReader reader, ref bool handled);
         /// <summary>The input's operation bits (attack, skills, items) of a live player; Battle.Actions.cs.</summary>
         partial void OnOperations(BattlePlayer p, PlayerInput input);
-        /// <summary>Each tick while players are in: Battle.Actions.cs (cooldowns, stamina, beans).</summary>
+        /// <summary>Each tick while players are in: Battle.Actions.cs (cooldowns, stamina).</summary>
         partial void TickActions();
+        /// <summary>A command to a skill component (Skill1/Skill2 ids); Battle.Actions.cs.</summary>
+        partial void OnSkillCommand(BattlePlayer p, byte componentId, int code, NetworkReader reader);
+        /// <summary>An item slot's operation bit (slot 0 or 1); Battle.World.cs.</summary>
+        partial void UseItem(BattlePlayer p, int slot, PlayerInput input);
+        /// <summary>Each tick while players are in: Battle.World.cs (crates, beans, bushes, tower).</summary>
+        partial void TickWorld();
         /// <summary>Each tick while players are in: Battle.Life.cs (rebirths, the end at time or kill target).</summary>
         partial void TickLife();
 
@@ -417,6 +423,7 @@ namespace EvviDor.Stubs.Battle
             if (_players.Count == 0)
                 return;
             TickActions();
+            TickWorld();
             TickLife();
 
             foreach (var p in _players.Values)
