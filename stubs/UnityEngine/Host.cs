@@ -43,6 +43,8 @@ namespace UnityEngine
         {
             Time.Advance(frameDelta);
             while (posted.TryDequeue(out var action)) Run(action);
+            // Input is handled after the Starts of objects made in the last frame, as Unity's EventSystem does in its Update.
+            RunStarts();
             Run(onFrame);
             RunStarts();
             while (Time.fixedDeltaTime > 0f && Time.fixedTime + Time.fixedDeltaTime <= Time.time)
