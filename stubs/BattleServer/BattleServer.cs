@@ -99,13 +99,35 @@ namespace EvviDor.Stubs.Battle
                     _connections.Add(conn);
                 _events.Add(() => battle.OnConnect(conn));
                 new Thread(() => conn.Run(
-                    (c, type, body) => _events.Add(() => battle.OnMessage(c, type, body)),
+                    (c, type, body) => _events.Add(() =>
+                    {
+                        if (type == SeatsMsgType)
+                            ReadSeats(body);
+                        else
+                            battle.OnMessage(c, type, body);
+                    }),
                     c =>
                     {
                         lock (_connections)
                             _connections.Remove(c);
                         _events.Add(() => battle.OnDisconnect(c));
                     })) { IsBackground = true, Name = "BattleServer " + conn }.Start();
+            }
+        }
+
+        /// <summary>The master server's message of a room's seats (stubs/MasterServer/Team.cs SendSeats).</summary>
+        public const short SeatsMsgType = 2001;
+
+        /// <summary>pu count × {i32 uid, i32 role, i32 skin, str name}: each player's seat for when it joins.</summary>
+        void ReadSeats(byte[] body)
+        {
+            var reader = new UnityEngine.Networking.NetworkReader(body);
+            for (uint n = reader.ReadPackedUInt32(); n > 0; n--)
+            {
+                int uid = reader.ReadInt32();
+                var seat = new Seat { roleId = reader.ReadInt32(), skinId = reader.ReadInt32(), name = reader.ReadString() };
+                battle.SetSeat(uid, seat);
+                _log($"seat uid={uid} role={seat.roleId} skin={seat.skinId} name={seat.name}");
             }
         }
 

@@ -1,10 +1,12 @@
 // Stand-in for the master server's team rooms and matchmaking: teams of connected accounts (a host and the players who
 // agreed to the host's invitation), their roles, skins and ready marks, kicks, matching (after matchWait the team is
 // put in a room of its own and every member gets the room broadcast with the battle server's address and port from
-// EVVIDOR_BATTLE_HOST / EVVIDOR_BATTLE_PORT), and the GM commands.
+// EVVIDOR_BATTLE_HOST / EVVIDOR_BATTLE_PORT, and the battle server gets the room's seats), and the GM commands.
 using System;
 using System.Collections.Generic;
+using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using Google.Protobuf;
 using Fennono;
 
@@ -277,7 +279,47 @@ namespace EvviDor.Stubs
                     RoomId = team.roomId, BattleSrvIp = string.IsNullOrEmpty(host) ? "127.0.0.1" : host, BattleSrvPort = port,
                     RoomTeams = { roomTeam },
                 });
+                SendSeats(string.IsNullOrEmpty(host) ? "127.0.0.1" : host, port, roomTeam);
             }
+        }
+
+        /// The battle server's message of the room's seats (a message of the two stand-ins, not of the client).
+        public const short SeatsMsgType = 2001;
+
+        /// Hands the room's seats to the battle server, so that each player joins with the role, skin and name picked
+        /// in the team room: one frame of the UNET stand-in's framing, pu count × {i32 uid, i32 role, i32 skin, str name}.
+        /// A battle server that is not listening misses them, and gives its players roles by join order.
+        private static void SendSeats(string host, int port, RoomTeam team)
+        {
+            var w = new UnityEngine.Networking.NetworkWriter();
+            w.StartMessage(SeatsMsgType);
+            w.WritePackedUInt32((uint)team.TeamPlayers.Count);
+            foreach (var p in team.TeamPlayers)
+            {
+                w.Write(p.PlayerId);
+                w.Write(p.RoleId);
+                w.Write(p.SkinId);
+                w.Write(p.PlayerNickName);
+            }
+            w.FinishMessage();
+            var frame = w.ToArray();
+            Task.Run(() =>
+            {
+                try
+                {
+                    using var tcp = new TcpClient(host, port);
+                    var stream = tcp.GetStream();
+                    stream.Write(frame, 0, frame.Length);
+                    // Half-closed, the battle server reads the seats to the end and closes its side.
+                    tcp.Client.Shutdown(SocketShutdown.Send);
+                    var rest = new byte[256];
+                    while (stream.Read(rest, 0, rest.Length) > 0) { }
+                }
+                catch (Exception e) when (e is SocketException || e is System.IO.IOException)
+                {
+                    Console.WriteLine("seats not handed to the battle server at " + host + ":" + port + ": " + e.Message);
+                }
+            });
         }
 
         /// GM commands: "gold N" and "level N" add to the player's gold or set the level; "score N" sets the score.

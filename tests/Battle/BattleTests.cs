@@ -125,9 +125,8 @@ namespace EvviDor.Tests
             Host.onFrame += Pick;
             void Pick() { Host.onFrame -= Pick; gunner.isOn = true; }
             run.Until(() => EvviDor.Model.Models.player.roleConfig?.id == 2, "the role");
-            // The room's seat for the player, as the room hands it to the battle server.
+            // The master server hands the room's seats to the battle server: the role and the name go with the player.
             int uid = EvviDor.Model.Models.player.id;
-            battleServer.Post(() => battleServer.battle.SetSeat(uid, new Seat { roleId = 2, name = "Alice" }));
             run.server.matchWait = TimeSpan.Zero;
             run.Click("StartMatchUiew(Clone)/roomConfig/matchButton");
             run.Until(() => Player.local != null, "the player's own character", 20);
