@@ -1,5 +1,5 @@
 // Stand-in for the master server's player records: one account per player (login, profile, follows, doodle
-// loadout, mails, bag), kept in memory only.
+// loadout, mails), kept in memory only.
 using System.Collections.Generic;
 
 namespace EvviDor.Stubs
@@ -33,7 +33,5 @@ namespace EvviDor.Stubs
         /// The doodle loadout: emoji id by doodle slot.
         public readonly SortedDictionary<int, int> emojis = new SortedDictionary<int, int>();
         public readonly List<Fennono.Mail> mails = new List<Fennono.Mail>();
-        /// The bag: count by item type id.
-        public readonly SortedDictionary<int, int> items = new SortedDictionary<int, int>();
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the game's master server: a TCP listener on 127.0.0.1 speaking the client's MsgPacker framing with the
 // Fennono messages. It keeps its state in memory (accounts with their profiles, follows, likes, doodle loadouts,
-// mails and bags; tokens, verify codes, the server list, who is online; teams, invitations and rooms in Team.cs) and
+// mails; tokens, verify codes, the server list, who is online; teams, invitations and rooms in Team.cs) and
 // computes every answer from that state and the request. Each reply goes back under the request's opcode. It keeps one
 // player of its own (house), which follows every new account; every new account gets the welcome mail.
 using System;
@@ -92,7 +92,6 @@ namespace EvviDor.Stubs
             On(EMsgType.MsgSaveEmoji, SaveEmojiReq.Parser, SaveEmoji);
             On(EMsgType.MsgMailList, MailListReq.Parser, MailList);
             On(EMsgType.MsgMailAward, MailAwardReq.Parser, MailAward);
-            On(EMsgType.MsgBagItemList, BagItemListReq.Parser, BagItemList);
             OnTeams();
             // The server's own player: another player for every account to look at, like and follow. It follows
             // each new account.
@@ -447,7 +446,7 @@ namespace EvviDor.Stubs
             return new SetNickNameRes { Result = result };
         }
 
-        // ---- the lobby: profiles, follows, friends, doodle loadout, mails, bag ----
+        // ---- the lobby: profiles, follows, friends, doodle loadout, mails ----
 
         /// The account of that player id, null if there is none.
         public Account Account(int playerId)
@@ -652,7 +651,7 @@ namespace EvviDor.Stubs
             return res;
         }
 
-        /// Takes the mail's attachments: "gold" items add to the gold, other items (by item type id) to the bag.
+        /// Takes the mail's attachments: "gold" items add to the gold (the client has no bag to fill: nothing asks for it).
         private IMessage MailAward(Connection connection, MailAwardReq req)
         {
             var me = connection.account;
@@ -667,24 +666,10 @@ namespace EvviDor.Stubs
                     continue;
                 if (a.AttachmentData == "gold")
                     me.gold += a.Count;
-                else if (int.TryParse(a.AttachmentData, out var type))
-                    me.items[type] = (me.items.TryGetValue(type, out var n) ? n : 0) + a.Count;
             }
             mail.Awarded = true;
             mail.Readed = true;
             return new MailAwardRes { Result = MailAwardRes.Types.EResult.Succeed, MailId = req.MailId };
-        }
-
-        /// One bag item per item type, its item id being the type id.
-        private IMessage BagItemList(Connection connection, BagItemListReq req)
-        {
-            var me = connection.account;
-            if (me == null)
-                return new BagItemListRes { Result = BagItemListRes.Types.EResult.UnknowError };
-            var res = new BagItemListRes { Result = BagItemListRes.Types.EResult.Succeed };
-            foreach (var item in me.items)
-                res.BagItemList.Add(new BagItem { ItemId = item.Key, ItemTypeId = item.Key, Count = item.Value });
-            return res;
         }
     }
 }
