@@ -24,6 +24,10 @@ namespace UnityEngine
         /// made for) with what the prefab file would hold and the type cannot tell.
         public static Action<GameObject, System.Type> prefabMade;
 
+        /// Set by the player program: the component type of the prefab file at a path, for a prefab asked for as an
+        /// abstract component type (its file name names no type); null when it holds none.
+        public static Func<string, System.Type> prefabType;
+
         /// The Resources folder: UNITY_RESOURCES if set, else 004_EvviDor/Resources in the nearest folder up
         /// from the program that holds it.
         internal static string Root
@@ -79,6 +83,7 @@ namespace UnityEngine
             string name = Path.GetFileName(path);
             var type = typeof(T) != typeof(GameObject) ? typeof(T) : AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                 .FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Component).IsAssignableFrom(t));
+            if (type != null && type.IsAbstract) type = prefabType?.Invoke(path);
             if (type == null || type.IsAbstract) return null;
             var root = new GameObject(name);
             Host.MarkPrefab(root);

@@ -9,6 +9,7 @@ using DragonBones;
 using EvviDor.Client;
 using EvviDor.Shared.Config;
 using EvviDor.Shared.Tool;
+using EvviDor.Shared.Type;
 using EvviDor.Shared.Component;
 using EvviDor.UI;
 using UnityEngine.UI;
@@ -18,7 +19,7 @@ namespace UnityPlayer
     static class BattlePrefabs
     {
         // Component ids on a player character prefab (stubs/BattleServer/PrefabTable.cs).
-        const int PlayerId = 1, StaminaId = 2, ItemId = 3, EmojiId = 4, BuffId = 5, BullshitId = 6, TalentId = 7, AttackId = 8;
+        const int PlayerId = 1, StaminaId = 2, ItemId = 3, EmojiId = 4, BuffId = 5, BullshitId = 6, TalentId = 7, AttackId = 8, Skill1Id = 10, Skill2Id = 11;
 
         /// Prefab ids from here up are not player characters (PrefabTable.OtherPrefabsFrom).
         const int OtherPrefabsFrom = 1000;
@@ -26,7 +27,23 @@ namespace UnityPlayer
         /// The character prefab of every role (ClientObject.prefabId = Player._playerId = the role's PlayerConfig id),
         /// for BattleClient.registeredObjects.
         public static List<ClientObject> Characters()
-            => ConfigObject<PlayerConfig>.configs.Select(role => Character(role)).ToList();
+        {
+            Resources.prefabType = Indicator;
+            return ConfigObject<PlayerConfig>.configs.Select(role => Character(role)).ToList();
+        }
+
+        /// The aim indicators under UI/Indicator, Indicator_<SkillTargetType>: Lock turns round the player, Direct
+        /// points an arrow, Range places a circle.
+        static System.Type Indicator(string path)
+        {
+            switch (path)
+            {
+                case "UI/Indicator/Indicator_1": return typeof(RotationIndicator);
+                case "UI/Indicator/Indicator_2": return typeof(ArrowIndicator);
+                case "UI/Indicator/Indicator_3": return typeof(CircleIndicator);
+                default: return null;
+            }
+        }
 
         static ClientObject Character(PlayerConfig role)
         {
@@ -59,11 +76,21 @@ namespace UnityPlayer
             Net<BullshitComponent>(root, BullshitId);
             Net<BuffComponent>(Child(root.transform, "buff"), BuffId);
             Net<TalentMonitor>(Child(root.transform, "talent"), TalentId);
+            // The sounds of its attacks and skills play on the character (Player.sound).
+            root.AddComponent<AudioSource>();
             // The role's attack: close range fights hand to hand, the others shoot.
             var attack = Child(root.transform, "attack");
-            if (role.attackRange <= 2) Net<AttackMelee>(attack, AttackId);
-            else Net<AttackShooter>(attack, AttackId, shooter => Set(shooter, "_prefab", Bullet()));
-            Resources.Fill(root.AddComponent<PlayerBehaviour>());
+            // Both aim a direction (an arrow indicator on the attack stick).
+            if (role.attackRange <= 2) Net<AttackMelee>(attack, AttackId, Sounds).type = SkillTargetType.Direct;
+            else Net<AttackShooter>(attack, AttackId, shooter => { Set(shooter, "_prefab", Bullet()); Sounds(shooter); }).type = SkillTargetType.Direct;
+            // The role's two skills (skill1Id, skill2Id) on children of their own, indexed 0 and 1 for the pad's sticks.
+            var behaviour = root.AddComponent<PlayerBehaviour>();
+            behaviour.skills = new[]
+            {
+                new SkillInfo { index = 0, behaviour = Skill(root, "skill1", Skill1Id, role.skill1Id) },
+                new SkillInfo { index = 1, behaviour = Skill(root, "skill2", Skill2Id, role.skill2Id) },
+            }.Where(info => info.behaviour).ToArray();
+            Resources.Fill(behaviour);
             // The head-up bar: spawned at once under its canvas, and handed to the player.
             var hud = Child(root.transform, "hud");
             hud.AddComponent<Canvas>();
@@ -78,10 +105,37 @@ namespace UnityPlayer
             return identity;
         }
 
+        /// The component that plays each skill (SkillConfig id), with what its prefab holds: a sound source, bullets,
+        /// its effects by their files under Main/Vfx.
+        static SkillBehaviour Skill(GameObject root, string name, int id, int skillId)
+        {
+            System.Action<SkillBehaviour> prefab = skill =>
+            {
+                skill.skillId = skillId;
+                Sounds(skill);
+                if (skill is SkillShooter shooter) shooter.proj = Bullet();
+                foreach (var field in new[] { "_circleVfx", "_waveMuzzle" })
+                {
+                    var vfx = new MainAssetVfx();
+                    Set(vfx, "_fileName", nameof(Destroyer));
+                    if (skill.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null) Set(skill, field, vfx);
+                }
+            };
+            var at = Child(root.transform, name);
+            switch (skillId)
+            {
+                case 1: at.AddComponent<AudioSource>(); return Net<SkillBladeStorm>(at, id, prefab);
+                case 2: return Net<SkillBlastShield>(at, id, prefab);
+                case 3: return Net<SkillShooter>(at, id, prefab);
+                case 4: return Net<SkillSonicWave>(at, id, prefab);
+                default: Object.DestroyImmediate(at); return null;
+            }
+        }
+
         static Projectile _bullet;
 
-        /// The shooters' bullet prefab (a prefab of its own, not a child of the character): its collider, sprite, sound
-        /// and the shadow it casts.
+        /// The shooters' bullet prefab (a prefab of its own, not a child of the character): its collider, sprite, sound,
+        /// mover and life, and the shadow it casts.
         static Projectile Bullet()
         {
             if (_bullet) return _bullet;
@@ -90,7 +144,13 @@ namespace UnityPlayer
             root.AddComponent<CircleCollider2D>();
             root.AddComponent<SpriteRenderer>();
             root.AddComponent<AudioSource>();
+            // It flies on a line (BulletConfig 1's speed and life) and goes back to its pool when its life ends.
+            root.AddComponent<Rigidbody2D>();
+            root.AddComponent<LineMover>();
+            root.AddComponent<Destroyer>().type = LifeType.Pool;
             _bullet = root.AddComponent<Projectile>();
+            Set(_bullet, "_config", 1);
+            Sounds(_bullet);
             Resources.Fill(_bullet);
             foreach (var shadow in root.GetComponentsInChildren<LandShadow>(true))
                 if (!shadow.GetComponent<SpriteRenderer>()) shadow.gameObject.AddComponent<SpriteRenderer>();
@@ -129,6 +189,19 @@ namespace UnityPlayer
             Set(controller, "tutorial", tutorial.GetComponent<BattleTutorial>());
         }
 
+        /// The DeathMatch scene's damage numbers: JumpTextManager on its own canvas, pooling a jump text (a label that
+        /// plays its "jump" animation).
+        public static void JumpTexts(GameObject root)
+        {
+            root.AddComponent<Canvas>();
+            root.AddComponent<RectTransform>();
+            var text = new GameObject("JumpText");
+            Host.MarkPrefab(text);
+            text.AddComponent<Text>();
+            text.AddComponent<Animator>();
+            root.AddComponent<JumpTextManager>().jumpPrefab = text.AddComponent<JumpText>();
+        }
+
         /// The DeathMatch scene's camera: the main camera that follows the player within the map's corners.
         public static void Camera(GameObject root)
         {
@@ -160,8 +233,14 @@ namespace UnityPlayer
                     };
                     pallete.selectors[i].polygon.gameObject.SetActive(false);
                 }
+                // The sticks are one group on the pad: pressing one cancels another held.
+                var group = Child(root.transform, "JoystickGroup");
+                group.AddComponent<RectTransform>();
+                var joystickGroup = group.AddComponent<JoystickGroup>();
                 foreach (var stick in root.GetComponentsInChildren<BaseJoystick>(true))
                 {
+                    if (stick.Group) Object.DestroyImmediate(stick.Group.gameObject);
+                    stick.Group = joystickGroup;
                     // A stick is its pad's and thumb's images; the move stick's arrow shows an image too.
                     WithImage(stick.Pad);
                     WithImage(stick.Thumb);
@@ -175,6 +254,11 @@ namespace UnityPlayer
                     }
                 }
             }
+            // An indicator is a UI object; the arrow shows an image, red while the stick is over its cancel button.
+            if (type.IsSubclassOf(typeof(BaseIndicator)))
+                root.AddComponent<RectTransform>();
+            if (type == typeof(ArrowIndicator))
+                WithImage(root.GetComponent<ArrowIndicator>().Arrow);
             if (type == typeof(BattleInfoUiew))
             {
                 // A rank slot shows the rank, score, name and avatar.
@@ -209,6 +293,14 @@ namespace UnityPlayer
                 root.GetComponent<BattleStartCdUiew>().numbers = numbers;
                 root.AddComponent<Animator>();
             }
+        }
+
+        /// A component's sounds: each AudioAsset field names its file under the sound folder (a placeholder clip).
+        static void Sounds(Component component)
+        {
+            for (var type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+                foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if (field.FieldType == typeof(AudioAsset)) field.SetValue(component, new AudioAsset(field.Name.TrimStart('_')));
         }
 
         static void WithImage(Transform at)

@@ -124,6 +124,8 @@ namespace EvviDor.Client
             _propJoystick2 = PadUiew.current.itemJoystick2;
             _attackJoystick = PadUiew.current.AttackJoystick;
             _switchJoystick = PadUiew.current.SwitchJoystick;
+            _skill1 = FindSkillInfoOfIndex(0)?.behaviour as SkillPositive;
+            _skill2 = FindSkillInfoOfIndex(1)?.behaviour as SkillPositive;
         }
 
         bool CanInput(float time)
@@ -160,7 +162,7 @@ namespace EvviDor.Client
 
         public SkillJoystick FindSkillJoyOfIndex(int index)
         {
-            return null;
+            return PadUiew.current ? PadUiew.current.GetSkillStick(index) : null;
         }
 
         public void OnStaminaValue(float value)
@@ -289,10 +291,12 @@ namespace EvviDor.Client
             // cooldown passed, RTT was acceptable and some input was set.
             if (HandleInput(time))
             {
-                // Op 3 is checked for both item slots; PreUseItem returns early unless that op bit
-                // is set.
-                PreUseItem(3, 0);
-                PreUseItem(3, 1);
+                // PreUseItem returns early unless that slot's op bit (Item1 3, Item2 4) is set.
+                PreUseItem(PlayerInput.Item1, 0);
+                PreUseItem(PlayerInput.Item2, 1);
+
+                PrePlaySkill(PlayerInput.Skill1);
+                PrePlaySkill(PlayerInput.Skill2);
 
                 PredictAttack();
                 // Movement prediction runs before SendInput because it fills predictPosition,
@@ -468,6 +472,27 @@ namespace EvviDor.Client
                 if (trigger)
                 {
                     _opInput.SetAttack();
+                }
+            }
+
+            if (CanInputSkill(time))
+            {
+                var skillJoystick1 = FindSkillJoyOfIndex(0);
+                if (_skill1 && skillJoystick1.Input() && CanUseSkill(PlayerInput.Skill1))
+                {
+                    Vector2 aiming = JoystickVector(skillJoystick1);
+                    if (aiming.x != 0 || aiming.y != 0)
+                        _opInput.SetVector2(aiming.x, aiming.y);
+                    _opInput.SetSkill1();
+                }
+
+                var skillJoystick2 = FindSkillJoyOfIndex(1);
+                if (_skill2 && skillJoystick2.Input() && CanUseSkill(PlayerInput.Skill2))
+                {
+                    Vector2 aiming = JoystickVector(skillJoystick2);
+                    if (aiming.x != 0 || aiming.y != 0)
+                        _opInput.SetVector2(aiming.x, aiming.y);
+                    _opInput.SetSkill2();
                 }
             }
 

@@ -30,11 +30,11 @@ namespace EvviDor.Client
         /// </summary>
         private int _phase;
         /// <summary>
-        /// Dirty-bit indices for the private var stream. UsableBit and SkillPositive.Cost share the
-        /// value 4, so a dirty 4 is read as both.
+        /// Dirty-bit indices for the private var stream: the shared SyncBits (SkillCdLength 1,
+        /// SkillCdReset 2, SkillPositive.Cost = SkillCost 3), then UsableBit.
         /// </summary>
-        public const byte CdLength = 2;
-        public const byte CdReset = 3;
+        public const byte CdLength = SyncBits.SkillCdLength;
+        public const byte CdReset = SyncBits.SkillCdReset;
         public const byte UsableBit = 4;
         public const byte CdTime = 5;
         

@@ -5,10 +5,7 @@ namespace EvviDor.Client
 {
     public abstract class SkillPositive : SkillBehaviour, IJoystickOption
     {
-        /// <summary>
-        /// Bit 4 is also SkillBehaviour.UsableBit; both read from the stream when it is set.
-        /// </summary>
-        public const byte Cost = 4;
+        public const byte Cost = SyncBits.SkillCost;
         public override UseType useType { get { return UseType.Positive; } }
         public virtual bool autoAimAffectByMove { get { return false; } }
         public override bool CanCast()

@@ -1,0 +1,111 @@
+using System;
+using System.Linq;
+using EvviDor.Client;
+using EvviDor.Shared.Config;
+using EvviDor.Shared.Type;
+using EvviDor.Stubs.Battle;
+using EvviDor.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace EvviDor.Tests
+{
+    /// Attacks and skills in battle as a user runs them: the attack and skill sticks dragged on the pad, against the
+    /// battle server stand-in, with another player on the wire (OtherClient) to hit and to see the RPCs.
+    public class AttackTests : IDisposable
+    {
+        readonly LoginHarness run = new LoginHarness();
+        readonly BattleServer battleServer = new BattleServer(line => System.Console.WriteLine("[BattleServer] " + line));
+
+        public AttackTests()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_PORT", battleServer.Start(0).ToString());
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", "1");
+            OtherClient.Port = battleServer.port;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
+            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_ROLE", null);
+            BattleClient.instance?.StopClient();
+            battleServer.Stop();
+            run.Dispose();
+            Test.startFromBattle = false;
+        }
+
+        /// Joins as the given role, then another player (the same role) joins on the wire.
+        Player Join(int role, out OtherClient other)
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_ROLE", role.ToString());
+            SceneManager.LoadScene(0);
+            run.Until(() => Player.local != null, "the player's own character", 15);
+            other = new OtherClient(4242);
+            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
+            return BattleClient.instance.FindPlayer(4242);
+        }
+
+        /// Presses a stick of the pad at its centre and drags it towards the other player (held until Typed up).
+        static void DragTowards(string stick, Player them)
+        {
+            var at = LoginHarness.Find("PadUiew(Clone)/" + stick).GetComponent<BaseJoystick>().Pad.position;
+            var dir = ((Vector2)(them.transform.position - Player.local.transform.position)).normalized * 100;
+            Typed($"drag PadUiew(Clone)/{stick} {at.x} {at.y}");
+            Typed($"drag PadUiew(Clone)/{stick} {at.x + dir.x} {at.y + dir.y}");
+        }
+
+        static void Typed(string line) => Assert.True(UnityPlayer.Commands.Run(line));
+
+        int ServerHitpoint(int uid)
+        {
+            int hp = 0;
+            var done = new System.Threading.ManualResetEventSlim();
+            battleServer.Post(() => { hp = battleServer.battle.players.Single(p => p.uid == uid).hitpoint; done.Set(); });
+            done.Wait(2000);
+            return hp;
+        }
+
+        [Fact]
+        public void DraggingTheAttackStickShootsTheOtherPlayerInRangeAndTheyShootBack()
+        {
+            var them = Join(2, out var other);
+            using var _ = other;
+            int full = ServerHitpoint(4242);
+            DragTowards("AttackJoystick", them);
+            run.Until(() => ServerHitpoint(4242) < full, "the server's hit points of the other player to drop", 5);
+            Typed("drag PadUiew(Clone)/AttackJoystick up");
+            // Their HP bar and a damage number show the hit.
+            run.Until(() => them.hitpoint == ServerHitpoint(4242), "the client to get the hit points", 5);
+            Assert.Equal(them.hitpoint.ToString(), them.hud.hitpointValue.text);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<JumpText>(), t => t.GetComponent<Text>().text == Player.local.playerConfig.damage.ToString());
+            // They shoot back: this client plays their attack, and its own hit points drop.
+            var aim = ((Vector2)(Player.local.transform.position - them.transform.position)).normalized * 100;
+            other.Input(0, 0, (sbyte)aim.x, (sbyte)aim.y, 1 << PlayerInput.Attack, 1);
+            run.Until(() => them.behaviour.atkAnimIndex == 1, "their attack to play", 5);
+            run.Until(() => Player.local.hud.hitpointValue.text == (Player.local.maxHitpoint - them.playerConfig.damage).ToString(), "the own HP bar", 5);
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void DraggingASkillStickCastsTheRolesSkillAndTheOtherPlayerSeesIt(int role)
+        {
+            var them = Join(role, out var other);
+            using var _ = other;
+            var skill = Player.local.GetComponentsInChildren<SkillBehaviour>().Single(s => s.id == PrefabTable.Skill1);
+            Assert.Equal(ConfigObject<PlayerConfig>.Find(role).skill1Id, skill.skillId);
+            DragTowards("skillJoystick1", them);
+            Typed("drag PadUiew(Clone)/skillJoystick1 up");
+            run.Until(() => skill.activated, "the skill to be cast", 5);
+            // The server's private vars for it: cost and cooldown, which the stick shows.
+            Assert.Equal(skill.config.cost, skill.cost);
+            Assert.True(skill.cooldown.inside && skill.cooldown.length == skill.config.cooldown);
+            // The other player casts its second skill; this client plays it on their character.
+            var theirs = them.GetComponentsInChildren<SkillBehaviour>().Single(s => s.id == PrefabTable.Skill2);
+            other.Input(0, 0, 100, 0, 1 << PlayerInput.Skill2, 1);
+            run.Until(() => theirs.activated, "the other player's skill", 5);
+        }
+    }
+}
