@@ -34,10 +34,10 @@ namespace EvviDor.Stubs.Battle
         // SkillBehaviour's private var bits (the shared SyncBits, and SkillBehaviour.UsableBit).
         const int CdLengthBit = SyncBits.SkillCdLength, CostBit = SyncBits.SkillCost, UsableBit = 4;
 
-        /// <summary>What the actions keep of a player: stamina, when it may attack next, its skills' cooldowns.</summary>
+        /// <summary>What the actions keep of a player: stamina coming back, when it may attack next, its skills' cooldowns.</summary>
         sealed class Actions
         {
-            public float stamina;
+            public float regain;
             public float nextAttack;
             public byte nextBulletId;
             public readonly SkillState[] skills = new SkillState[2];
@@ -59,7 +59,7 @@ namespace EvviDor.Stubs.Battle
         {
             if (_actions.TryGetValue(p.netId, out var a))
                 return a;
-            a = _actions[p.netId] = new Actions { stamina = p.stamina };
+            a = _actions[p.netId] = new Actions();
             int[] ids = { p.role.skill1Id, p.role.skill2Id };
             byte[] components = { PrefabTable.Skill1, PrefabTable.Skill2 };
             for (int i = 0; i < 2; i++)
@@ -116,10 +116,12 @@ namespace EvviDor.Stubs.Battle
             foreach (var p in _players.Values)
             {
                 var a = ActionsOf(p);
-                a.stamina = Math.Min(p.maxStamina, a.stamina + p.staminaSpeed / BattleServer.TickRate);
+                a.regain = p.stamina < p.maxStamina ? a.regain + p.staminaSpeed / BattleServer.TickRate : 0;
+                for (; a.regain >= 1 && p.stamina < p.maxStamina; a.regain--)
+                    p.stamina++;
                 foreach (var skill in a.skills)
                 {
-                    bool usable = skill != null && a.stamina >= skill.config.cost;
+                    bool usable = skill != null && p.stamina >= skill.config.cost;
                     if (skill == null || usable == skill.usable)
                         continue;
                     skill.usable = usable;
@@ -137,10 +139,10 @@ namespace EvviDor.Stubs.Battle
         /// </summary>
         void Attack(BattlePlayer p, Actions a, Vector2 aim)
         {
-            if (_now < a.nextAttack || a.stamina < p.role.attackStaminaCost)
+            if (_now < a.nextAttack || p.stamina < p.role.attackStaminaCost)
                 return;
             a.nextAttack = _now + p.attackInterval;
-            a.stamina -= p.role.attackStaminaCost;
+            p.stamina -= p.role.attackStaminaCost;
             bool shoots = Shoots(p);
             byte bulletId = a.nextBulletId++;
             Broadcast(Wire.Rpc(p.netId, PrefabTable.Player, RpcCode.Attack, w =>
@@ -173,10 +175,10 @@ namespace EvviDor.Stubs.Battle
         void Cast(BattlePlayer p, Actions a, int index, Vector2 aim)
         {
             var skill = a.skills[index];
-            if (skill == null || _now < skill.readyAt || a.stamina < skill.config.cost)
+            if (skill == null || _now < skill.readyAt || p.stamina < skill.config.cost)
                 return;
             skill.readyAt = _now + skill.config.cooldown;
-            a.stamina -= skill.config.cost;
+            p.stamina -= skill.config.cost;
             skillKinds.TryGetValue(skill.config.configId, out var kind);
             byte bulletId = a.nextBulletId++;
             Broadcast(Wire.Rpc(p.netId, PrefabTable.Player, RpcCode.Skill, w =>
@@ -196,7 +198,6 @@ namespace EvviDor.Stubs.Battle
                 }
             }));
             p.conn.Send(SkillVars(p, skill, 1 << CdLengthBit, 0));
-            _log($"skill {skill.config.configId} ({kind}) netId={p.netId} aim ({aim.x:0.##}, {aim.y:0.##})");
 
             IEnumerable<(BattlePlayer player, Vector2 point)> hits;
             switch (kind)
@@ -216,7 +217,9 @@ namespace EvviDor.Stubs.Battle
                     hits = Enumerable.Empty<(BattlePlayer, Vector2)>();
                     break;
             }
-            foreach (var (target, point) in hits.ToList())
+            var hit = hits.ToList();
+            _log($"skill {skill.config.configId} ({kind}) netId={p.netId} aim ({aim.x:0.##}, {aim.y:0.##}) hits {(hit.Count > 0 ? string.Join(", ", hit.Select(h => h.player.netId)) : "nobody")}");
+            foreach (var (target, point) in hit)
             {
                 Broadcast(Wire.Rpc(p.netId, skill.componentId, RpcCode.SkillHitAt, w =>
                 {

@@ -67,12 +67,19 @@ namespace EvviDor.Tests
             return hp;
         }
 
-        [Fact]
-        public void DraggingTheAttackStickShootsTheOtherPlayerInRangeAndTheyShootBack()
+        /// Role 1 fights hand to hand (AttackMelee), role 2 shoots (AttackShooter).
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void DraggingTheAttackStickHitsTheOtherPlayerInRangeAndTheyHitBack(int role)
         {
-            var them = Join(2, out var other);
+            var them = Join(role, out var other);
             using var _ = other;
             int full = ServerHitpoint(4242);
+            // They come within reach.
+            var aim = ((Vector2)(Player.local.transform.position - them.transform.position)).normalized * 100;
+            for (int i = 0; i < 5; i++) other.Move((sbyte)aim.x, (sbyte)aim.y, i * 0.2f);
+            run.Until(() => Vector2.Distance(them.transform.position, Player.local.transform.position) < 2, "them to come near", 5);
             DragTowards("AttackJoystick", them);
             run.Until(() => ServerHitpoint(4242) < full, "the server's hit points of the other player to drop", 5);
             Typed("drag PadUiew(Clone)/AttackJoystick up");
@@ -81,7 +88,6 @@ namespace EvviDor.Tests
             Assert.Equal(them.hitpoint.ToString(), them.hud.hitpointValue.text);
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<JumpText>(), t => t.GetComponent<Text>().text == Player.local.playerConfig.damage.ToString());
             // They shoot back: this client plays their attack, and its own hit points drop.
-            var aim = ((Vector2)(Player.local.transform.position - them.transform.position)).normalized * 100;
             other.Input(0, 0, (sbyte)aim.x, (sbyte)aim.y, 1 << PlayerInput.Attack, 1);
             run.Until(() => them.behaviour.atkAnimIndex == 1, "their attack to play", 5);
             run.Until(() => Player.local.hud.hitpointValue.text == (Player.local.maxHitpoint - them.playerConfig.damage).ToString(), "the own HP bar", 5);
@@ -99,9 +105,13 @@ namespace EvviDor.Tests
             DragTowards("skillJoystick1", them);
             Typed("drag PadUiew(Clone)/skillJoystick1 up");
             run.Until(() => skill.activated, "the skill to be cast", 5);
-            // The server's private vars for it: cost and cooldown, which the stick shows.
+            // The server's private vars for it: cost and cooldown, which the stick shows; unusable while stamina is short.
             Assert.Equal(skill.config.cost, skill.cost);
             Assert.True(skill.cooldown.inside && skill.cooldown.length == skill.config.cooldown);
+            int uid = Player.local.uid;
+            battleServer.Post(() => battleServer.battle.players.Single(p => p.uid == uid).stamina = 0);
+            run.Until(() => !skill.usable, "the skill to be unusable", 5);
+            Assert.Equal(skill.config.cost, skill.cost);
             // The other player casts its second skill; this client plays it on their character.
             var theirs = them.GetComponentsInChildren<SkillBehaviour>().Single(s => s.id == PrefabTable.Skill2);
             other.Input(0, 0, 100, 0, 1 << PlayerInput.Skill2, 1);
