@@ -6,7 +6,8 @@
 // (or as a GameObject whose file name is a component type's name) comes back as a blank placeholder prefab: a root
 // holding T (and what T's [RequireComponent] asks), each serialized field of a Component or GameObject type (also
 // inside [Serializable] class fields) filled by a blank child of that type named after the field, then dressed by
-// the player program (prefabMade). The same path gives the same instance.
+// the player program (prefabMade); asked for as an abstract type, it holds the type the player program names for that
+// path (prefabType). The same path gives the same instance.
 using System;
 using System.Collections.Generic;
 using System.IO;

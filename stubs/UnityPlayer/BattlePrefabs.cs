@@ -114,12 +114,8 @@ namespace UnityPlayer
                 skill.skillId = skillId;
                 Sounds(skill);
                 if (skill is SkillShooter shooter) shooter.proj = Bullet();
-                foreach (var field in new[] { "_circleVfx", "_waveMuzzle" })
-                {
-                    var vfx = new MainAssetVfx();
-                    Set(vfx, "_fileName", nameof(Destroyer));
-                    if (skill.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null) Set(skill, field, vfx);
-                }
+                if (skill is SkillBladeStorm) Set(skill, "_circleVfx", Vfx());
+                if (skill is SkillSonicWave) Set(skill, "_waveMuzzle", Vfx());
             };
             var at = Child(root.transform, name);
             switch (skillId)
@@ -130,6 +126,14 @@ namespace UnityPlayer
                 case 4: return Net<SkillSonicWave>(at, id, prefab);
                 default: Object.DestroyImmediate(at); return null;
             }
+        }
+
+        /// A placeholder effect under Main/Vfx that ends itself (a Destroyer).
+        static MainAssetVfx Vfx()
+        {
+            var vfx = new MainAssetVfx();
+            Set(vfx, "_fileName", nameof(Destroyer));
+            return vfx;
         }
 
         static Projectile _bullet;

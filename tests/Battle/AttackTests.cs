@@ -81,6 +81,7 @@ namespace EvviDor.Tests
             for (int i = 0; i < 5; i++) other.Move((sbyte)aim.x, (sbyte)aim.y, i * 0.2f);
             run.Until(() => Vector2.Distance(them.transform.position, Player.local.transform.position) < 2, "them to come near", 5);
             DragTowards("AttackJoystick", them);
+            Assert.True(Player.local.GetComponentInChildren<AttackBehaviour>().indicator.gameObject.activeSelf);
             run.Until(() => ServerHitpoint(4242) < full, "the server's hit points of the other player to drop", 5);
             Typed("drag PadUiew(Clone)/AttackJoystick up");
             // Their HP bar and a damage number show the hit.
@@ -103,6 +104,8 @@ namespace EvviDor.Tests
             var skill = Player.local.GetComponentsInChildren<SkillBehaviour>().Single(s => s.id == PrefabTable.Skill1);
             Assert.Equal(ConfigObject<PlayerConfig>.Find(role).skill1Id, skill.skillId);
             DragTowards("skillJoystick1", them);
+            // An aimed skill (role 2's) shows its indicator while the stick is held.
+            Assert.Equal(skill.config.targetType != SkillTargetType.None, skill.indicator && skill.indicator.gameObject.activeSelf);
             Typed("drag PadUiew(Clone)/skillJoystick1 up");
             run.Until(() => skill.activated, "the skill to be cast", 5);
             // The server's private vars for it: cost and cooldown, which the stick shows; unusable while stamina is short.
