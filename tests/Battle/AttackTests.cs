@@ -47,6 +47,15 @@ namespace EvviDor.Tests
             return BattleClient.instance.FindPlayer(4242);
         }
 
+        /// The other player walks up to this one (within 2); returns the direction from them to it (x100).
+        Vector2 Approach(Player them, OtherClient other)
+        {
+            var aim = ((Vector2)(Player.local.transform.position - them.transform.position)).normalized * 100;
+            for (int i = 0; i < 5; i++) other.Move((sbyte)aim.x, (sbyte)aim.y, i * 0.2f);
+            run.Until(() => Vector2.Distance(them.transform.position, Player.local.transform.position) < 2, "them to come near", 5);
+            return aim;
+        }
+
         /// Presses a stick of the pad at its centre and drags it towards the other player (held until Typed up).
         static void DragTowards(string stick, Player them)
         {
@@ -76,10 +85,7 @@ namespace EvviDor.Tests
             var them = Join(role, out var other);
             using var _ = other;
             int full = ServerHitpoint(4242);
-            // They come within reach.
-            var aim = ((Vector2)(Player.local.transform.position - them.transform.position)).normalized * 100;
-            for (int i = 0; i < 5; i++) other.Move((sbyte)aim.x, (sbyte)aim.y, i * 0.2f);
-            run.Until(() => Vector2.Distance(them.transform.position, Player.local.transform.position) < 2, "them to come near", 5);
+            var aim = Approach(them, other);
             DragTowards("AttackJoystick", them);
             Assert.True(Player.local.GetComponentInChildren<AttackBehaviour>().indicator.gameObject.activeSelf);
             run.Until(() => ServerHitpoint(4242) < full, "the server's hit points of the other player to drop", 5);
@@ -103,11 +109,13 @@ namespace EvviDor.Tests
             using var _ = other;
             var skill = Player.local.GetComponentsInChildren<SkillBehaviour>().Single(s => s.id == PrefabTable.Skill1);
             Assert.Equal(ConfigObject<PlayerConfig>.Find(role).skill1Id, skill.skillId);
+            var aim = Approach(them, other);
             DragTowards("skillJoystick1", them);
             // An aimed skill (role 2's) shows its indicator while the stick is held.
             Assert.Equal(skill.config.targetType != SkillTargetType.None, skill.indicator && skill.indicator.gameObject.activeSelf);
             Typed("drag PadUiew(Clone)/skillJoystick1 up");
             run.Until(() => skill.activated, "the skill to be cast", 5);
+            run.Until(() => them.hitpoint == them.maxHitpoint - skill.config.damage, "the skill to hit them", 5);
             // The server's private vars for it: cost and cooldown, which the stick shows; unusable while stamina is short.
             Assert.Equal(skill.config.cost, skill.cost);
             Assert.True(skill.cooldown.inside && skill.cooldown.length == skill.config.cooldown);
@@ -115,9 +123,9 @@ namespace EvviDor.Tests
             battleServer.Post(() => battleServer.battle.players.Single(p => p.uid == uid).stamina = 0);
             run.Until(() => !skill.usable, "the skill to be unusable", 5);
             Assert.Equal(skill.config.cost, skill.cost);
-            // The other player casts its second skill; this client plays it on their character.
+            // The other player casts its second skill at this one; this client plays it on their character.
             var theirs = them.GetComponentsInChildren<SkillBehaviour>().Single(s => s.id == PrefabTable.Skill2);
-            other.Input(0, 0, 100, 0, 1 << PlayerInput.Skill2, 1);
+            other.Input(0, 0, (sbyte)aim.x, (sbyte)aim.y, 1 << PlayerInput.Skill2, 1);
             run.Until(() => theirs.activated, "the other player's skill", 5);
         }
     }
