@@ -6,7 +6,8 @@
 // (or as a GameObject whose file name is a component type's name) comes back as a blank placeholder prefab: a root
 // holding T (and what T's [RequireComponent] asks), each serialized field of a Component or GameObject type (also
 // inside [Serializable] class fields) filled by a blank child of that type named after the field, then dressed by
-// the player program (prefabMade). The same path gives the same instance.
+// the player program (prefabMade); asked for as an abstract type, it holds the type the player program names for that
+// path (prefabType). The same path gives the same instance.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +24,10 @@ namespace UnityEngine
         /// Set by the player program: dresses a placeholder prefab just made (its root, and the component type it was
         /// made for) with what the prefab file would hold and the type cannot tell.
         public static Action<GameObject, System.Type> prefabMade;
+
+        /// Set by the player program: the component type of the prefab file at a path, for a prefab asked for as an
+        /// abstract component type (its file name names no type); null when it holds none.
+        public static Func<string, System.Type> prefabType;
 
         /// The Resources folder: UNITY_RESOURCES if set, else 004_EvviDor/Resources in the nearest folder up
         /// from the program that holds it.
@@ -79,6 +84,7 @@ namespace UnityEngine
             string name = Path.GetFileName(path);
             var type = typeof(T) != typeof(GameObject) ? typeof(T) : AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                 .FirstOrDefault(t => t.Name == name && !t.IsAbstract && typeof(Component).IsAssignableFrom(t));
+            if (type != null && type.IsAbstract) type = prefabType?.Invoke(path);
             if (type == null || type.IsAbstract) return null;
             var root = new GameObject(name);
             Host.MarkPrefab(root);
