@@ -13,9 +13,23 @@ namespace UnityEngine.Events
         List<PersistentCall> persistentCalls = new List<PersistentCall>();
 
         /// The stand-in's own, for the player program's scene and prefab data: a call wired in the inspector, to the
-        /// target's method of that name, given the event's arguments, or argument, or nothing, as its parameters ask.
-        public void AddPersistentListener(Object target, string methodName, Object argument = null)
-            => persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
+        /// target's method of that name, given the event's arguments, or argument (an Object, int, float, string or
+        /// bool, as the inspector offers), or nothing, as its parameters ask.
+        public void AddPersistentListener(Object target, string methodName, object argument = null)
+        {
+            var call = new PersistentCall { target = target, methodName = methodName };
+            switch (argument)
+            {
+                case null: break;
+                case Object o: call.argument = o; call.mode = 1; break;
+                case int i: call.intArgument = i; call.mode = 2; break;
+                case float f: call.floatArgument = f; call.mode = 3; break;
+                case string t: call.stringArgument = t; call.mode = 4; break;
+                case bool b: call.boolArgument = b; call.mode = 5; break;
+                default: throw new ArgumentException("the inspector takes no argument of type " + argument.GetType());
+            }
+            persistentCalls.Add(call);
+        }
 
         public void AddListener(TAction call) => listeners.Add(call);
         public void RemoveListener(TAction call) => listeners.Remove(call);
@@ -27,15 +41,15 @@ namespace UnityEngine.Events
             foreach (var call in persistentCalls.ToArray())
             {
                 if (!call.target) continue;
-                bool fixedArgument = !ReferenceEquals(call.argument, null);
+                bool fixedArgument = call.mode != 0;
                 var methods = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                var given = fixedArgument ? new object[] { call.argument } : args;
+                var given = fixedArgument ? new object[] { call.Argument } : args;
                 // Among overloads, the one whose parameters take the arguments, as the inspector binds by signature.
                 var method = Array.Find(methods, m => m.Name == call.methodName && Takes(m.GetParameters(), given))
                     ?? Array.Find(methods, m => m.Name == call.methodName && m.GetParameters().Length == 0);
                 if (method == null) { Debug.LogError("Missing method " + call.methodName + " on " + call.target); continue; }
                 int count = method.GetParameters().Length;
-                try { method.Invoke(call.target, count == 0 ? null : fixedArgument ? new object[] { call.argument } : args); }
+                try { method.Invoke(call.target, count == 0 ? null : given); }
                 catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             }
         }
@@ -54,7 +68,15 @@ namespace UnityEngine.Events
     {
         public Object target;
         public string methodName;
+        // The fixed argument, kept as the inspector keeps it: mode 0 none, 1 Object, 2 int, 3 float, 4 string, 5 bool.
+        public int mode;
         public Object argument;
+        public int intArgument;
+        public float floatArgument;
+        public string stringArgument;
+        public bool boolArgument;
+
+        public object Argument => mode switch { 1 => argument, 2 => intArgument, 3 => floatArgument, 4 => stringArgument, 5 => boolArgument, _ => null };
     }
 
     [Serializable]
