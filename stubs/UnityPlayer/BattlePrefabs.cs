@@ -63,7 +63,11 @@ namespace UnityPlayer
             var attack = Child(root.transform, "attack");
             if (role.attackRange <= 2) Net<AttackMelee>(attack, AttackId);
             else Net<AttackShooter>(attack, AttackId, shooter => Set(shooter, "_prefab", Bullet()));
-            Resources.Fill(root.AddComponent<PlayerBehaviour>());
+            var behaviour = root.AddComponent<PlayerBehaviour>();
+            // The death: its sound, played on the character's audio source.
+            root.AddComponent<AudioSource>();
+            Set(behaviour, "_deadSound", new AudioAsset("sfx_dead"));
+            Resources.Fill(behaviour);
             // The head-up bar: spawned at once under its canvas, and handed to the player.
             var hud = Child(root.transform, "hud");
             hud.AddComponent<Canvas>();
@@ -194,6 +198,52 @@ namespace UnityPlayer
                 root.AddComponent<AudioSource>();
                 Child(root.transform, "banner").AddComponent<Animator>();
             }
+            if (type == typeof(DeathUiew))
+            {
+                // The role board: the role slot template (hidden; its clones show the role's name, icon and in-use
+                // mark, and their clicks call the screen with the slot), the confirm and cancel buttons; the time
+                // board's button that turns to the role board.
+                var death = root.GetComponent<DeathUiew>();
+                death.roleSlot.transform.SetParent(death.roleBoard.transform, false);
+                Child(death.roleSlot.transform, "role_name").AddComponent<Text>();
+                var mask = Child(death.roleSlot.transform, "role_mask");
+                Child(mask.transform, "role_icon").AddComponent<UnityEngine.UI.Image>();
+                Child(mask.transform, "using_mark");
+                death.roleSlot.isOn = false;
+                death.roleSlot.onValueChanged.AddPersistentListener(death, "OnClickRoleSlot", death.roleSlot);
+                death.roleSlot.gameObject.SetActive(false);
+                Child(death.timeBoard.transform, "changeRole").AddComponent<Button>().onClick.AddPersistentListener(death, "OnClickChangeRole");
+                Child(death.roleBoard.transform, "confirm").AddComponent<Button>().onClick.AddPersistentListener(death, "OnClickConfirmChange");
+                Child(death.roleBoard.transform, "cancel").AddComponent<Button>().onClick.AddPersistentListener(death, "OnClickCancelChange");
+            }
+            if (type == typeof(BattleEndUiew))
+            {
+                // The result's two head sprites (top three, the rest), one member slot, and the continue button.
+                var end = root.GetComponent<BattleEndUiew>();
+                end.resultSprites = new[] { Blank<Sprite>("result_top"), Blank<Sprite>("result_other") };
+                var slot = Child(root.transform, "playerSlot");
+                end.playerSlots = new[] { new BattleEndUiew.PlayerSlot { portrait = Child(slot.transform, "portrait").AddComponent<UnityEngine.UI.Image>(), name = Child(slot.transform, "name").AddComponent<Text>() } };
+                end.continueButton.AddComponent<Button>().onClick.AddPersistentListener(end, "OnClickContinue");
+            }
+            if (type == typeof(BattleTotalRecall))
+            {
+                // The friend cells' avatar, rank and name; the return and again buttons.
+                var recall = root.GetComponent<BattleTotalRecall>();
+                foreach (var cell in new[] { recall.friendCell1, recall.friendCell2, recall.friendCell3 })
+                {
+                    Child(Child(cell, "AvatarMask").transform, "Avatar").AddComponent<UnityEngine.UI.Image>();
+                    foreach (var label in new[] { "Rank", "Name" }) Child(cell, label).AddComponent<Text>();
+                }
+                // The player cell is a prefab of its own, cloned into the cell layout.
+                var row = new GameObject("TotalRecallPlayerSlot");
+                Host.MarkPrefab(row);
+                var made = row.AddComponent<TotalRecallPlayerSlot>();
+                Resources.Fill(made);
+                Object.DestroyImmediate(recall.cellPrefab.gameObject);
+                recall.cellPrefab = made;
+                Child(root.transform, "OnClickReturn").AddComponent<Button>().onClick.AddPersistentListener(recall, "OnClickReturn");
+                Child(root.transform, "OnClickAgain").AddComponent<Button>().onClick.AddPersistentListener(recall, "OnClickAgain");
+            }
             if (type == typeof(Destroyer))
             {
                 // An effect: gone a second after it shows.
@@ -209,6 +259,13 @@ namespace UnityPlayer
                 root.GetComponent<BattleStartCdUiew>().numbers = numbers;
                 root.AddComponent<Animator>();
             }
+        }
+
+        static T Blank<T>(string name) where T : Object
+        {
+            var blank = (T)System.Activator.CreateInstance(typeof(T), true);
+            blank.name = name;
+            return blank;
         }
 
         static void WithImage(Transform at)

@@ -67,6 +67,8 @@ namespace EvviDor.Client
             client.RegisterHandler(Msg.GameState, OnGameState);
             //服务器下发玩家数据
             client.RegisterHandler(Msg.Statistic, OnStatisticData);
+            //服务器下发结算结果
+            client.RegisterHandler(Msg.BattleResult, OnBattleResult);
         }
 
         public virtual void OnStatisticData(NetworkMessage data)

@@ -166,6 +166,12 @@ namespace EvviDor.Client
             }
         }
 
+        protected override void OnBattleResult(NetworkMessage msg)
+        {
+            var result = msg.ReadMessage<BattleResultMessage>();
+            BaseUiew<BattleEndUiew>.current.SetResults(result.rank, result.members);
+        }
+
         public override void OnStatisticData(NetworkMessage msg)
         {
             var reader = msg.reader;
@@ -202,7 +208,7 @@ namespace EvviDor.Client
             // No death countdown once the match is at End, since the end screen takes over.
             if (player.authority&&state!=GameState.End)
             {
-                BaseUiew<DeathUiew>.GetOrOpen().StartDeathTime(this._rebornTime);
+                BaseUiew<DeathUiew>.GetOrOpen(false).StartDeathTime(this._rebornTime);
             }
         }
         public override void OnPlayerRebirth(Player player)

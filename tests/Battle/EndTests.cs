@@ -1,0 +1,81 @@
+using System;
+using System.Linq;
+using EvviDor.Client;
+using EvviDor.Shared.Config;
+using EvviDor.Stubs.Battle;
+using EvviDor.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace EvviDor.Tests
+{
+    /// Deaths, kills, the end of a battle and its results, and a lost battle connection, as a user runs them: the
+    /// program against the battle server stand-in (BattleTests' pattern) with another player on the wire, whose hits
+    /// come as the attack code makes them (Battle.Damage on the server's loop).
+    public class EndTests : IDisposable
+    {
+        readonly LoginHarness run = new LoginHarness();
+        readonly BattleServer battleServer = new BattleServer(line => System.Console.WriteLine("[BattleServer] " + line));
+        OtherClient other;
+
+        public EndTests()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_PORT", battleServer.Start(0).ToString());
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", "1");
+            OtherClient.Port = battleServer.port;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
+            other?.Dispose();
+            BattleClient.instance?.StopClient();
+            battleServer.Stop();
+            run.Dispose();
+            Test.startFromBattle = false;
+        }
+
+        static void Typed(string line) => Assert.True(UnityPlayer.Commands.Run(line));
+
+        /// Starts straight into battle, then the other player (uid 4242) joins.
+        void JoinWithAnother()
+        {
+            SceneManager.LoadScene(0);
+            run.Until(() => Player.local != null, "the player's own character", 15);
+            other = new OtherClient(4242);
+            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
+        }
+
+        /// The other player's hit on the uid's character, as much as its hit points.
+        void OtherKills(int uid)
+        {
+            battleServer.Post(() =>
+            {
+                var battle = battleServer.battle;
+                var target = battle.players.Single(p => p.uid == uid);
+                battle.Damage(target, target.hitpoint, battle.players.Single(p => p.uid == 4242));
+            });
+        }
+
+        [Fact]
+        public void KilledThePlayerPicksAnotherRoleOnTheDeathScreenAndIsRebornAsIt()
+        {
+            JoinWithAnother();
+            int uid = Player.local.uid;
+            OtherKills(uid);
+            run.Until(() => BaseUiew<DeathUiew>.isShown, "the death screen", 5);
+            Assert.True(Player.local.dead);
+            Typed("click DeathUiew(Clone)/timeBoard/changeRole");
+            // The slot of the role not in use, among the enabled roles in config order.
+            var roles = PlayerConfig.configs.Where(c => c.enabled).ToList();
+            var next = roles.First(c => c.id != Player.local.playerConfig.id);
+            Typed($"click DeathUiew(Clone)/roleBoard/roleSlot(Clone)#{roles.IndexOf(next) + 1}");
+            Typed("click DeathUiew(Clone)/roleBoard/confirm");
+            run.Until(() => Player.local != null && Player.local.playerConfig.id == next.id && !Player.local.dead, "the rebirth as the new role", 10);
+            run.Until(() => !BaseUiew<DeathUiew>.isShown, "the death screen to close", 2);
+            Assert.Equal(uid, Player.local.uid);
+            Assert.Equal(Player.local.maxHitpoint, Player.local.hitpoint);
+        }
+    }
+}
