@@ -77,5 +77,24 @@ namespace EvviDor.Tests
             Assert.Equal(uid, Player.local.uid);
             Assert.Equal(Player.local.maxHitpoint, Player.local.hitpoint);
         }
+
+        [Fact]
+        public void AKillShowsInTheKillFeedTheCountsAndTheRanking()
+        {
+            JoinWithAnother();
+            run.Until(() => BattleController.instance.state == EvviDor.Shared.Type.GameState.Battle, "the battle to start", 10);
+            OtherKills(Player.local.uid);
+            var report = BaseUiew<BattleReportUiew>.current;
+            run.Until(() => report.killerName.isActiveAndEnabled && report.killerName.text == "Player4242", "the kill banner", 5);
+            Assert.Equal(Player.local.nickName, report.killedName.text);
+            var info = BaseUiew<BattleInfoUiew>.current;
+            run.Until(() => info.death.text == "1", "the own death count", 5);
+            Assert.Equal("0", info.kill.text);
+            // The leader's slot holds the killer with one kill; the own slot shows the second place.
+            var first = info.rankArea.GetChild(0);
+            run.Until(() => first.Find("Name").GetComponent<UnityEngine.UI.Text>().text == "Player4242", "the leader's rank slot", 5);
+            Assert.Equal("1", first.Find("Score").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("2", info.rankSlotPrefab.Find("Rank").GetComponent<UnityEngine.UI.Text>().text);
+        }
     }
 }
