@@ -93,6 +93,7 @@ namespace EvviDor.Stubs
             On(EMsgType.MsgMailList, MailListReq.Parser, MailList);
             On(EMsgType.MsgMailAward, MailAwardReq.Parser, MailAward);
             On(EMsgType.MsgBagItemList, BagItemListReq.Parser, BagItemList);
+            On(EMsgType.MsgGameBalanceReq, GameBalanceReq.Parser, GameBalance);
             OnTeams();
             // The server's own player: another player for every account to look at, like and follow. It follows
             // each new account.

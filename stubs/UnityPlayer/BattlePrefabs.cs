@@ -218,12 +218,13 @@ namespace UnityPlayer
             }
             if (type == typeof(BattleEndUiew))
             {
-                // The result's two head sprites (top three, the rest), one member slot, and the continue button.
+                // The result's two head sprites (top three, the rest), one member slot, the continue button and the sound.
                 var end = root.GetComponent<BattleEndUiew>();
                 end.resultSprites = new[] { Blank<Sprite>("result_top"), Blank<Sprite>("result_other") };
                 var slot = Child(root.transform, "playerSlot");
                 end.playerSlots = new[] { new BattleEndUiew.PlayerSlot { portrait = Child(slot.transform, "portrait").AddComponent<UnityEngine.UI.Image>(), name = Child(slot.transform, "name").AddComponent<Text>() } };
                 end.continueButton.AddComponent<Button>().onClick.AddPersistentListener(end, "OnClickContinue");
+                end.spawnSound = new EvviDor.Client.AudioAsset("sfx_battle_end");
             }
             if (type == typeof(BattleTotalRecall))
             {

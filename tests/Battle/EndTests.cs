@@ -47,6 +47,36 @@ namespace EvviDor.Tests
             run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
         }
 
+        /// Runs an action on the battle server's loop and waits for it.
+        void OnLoop(Action action)
+        {
+            var done = new System.Threading.ManualResetEventSlim();
+            battleServer.Post(() => { action(); done.Set(); });
+            Assert.True(done.Wait(2000));
+        }
+
+        /// Login, lobby, the team room and matchmaking into battle (the room's seat for the player given to the
+        /// battle server), then the other player joins; returns the player's id.
+        int MatchWithAnother()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
+            run.EnterLobby("Alice");
+            run.Click("LobbyUiew(Clone)/StartMatchMaking");
+            var gunner = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Toggle>()
+                .Single(t => t.name == "roleToggle(Clone)" && t.GetComponentInChildren<UnityEngine.UI.Text>().text == "枪手");
+            Host.onFrame += Pick;
+            void Pick() { Host.onFrame -= Pick; gunner.isOn = true; }
+            run.Until(() => EvviDor.Model.Models.player.roleConfig?.id == 2, "the role");
+            int uid = EvviDor.Model.Models.player.id;
+            battleServer.Post(() => battleServer.battle.SetSeat(uid, new Seat { roleId = 2, name = "Alice" }));
+            run.server.matchWait = TimeSpan.Zero;
+            run.Click("StartMatchUiew(Clone)/roomConfig/matchButton");
+            run.Until(() => Player.local != null, "the player's own character", 20);
+            other = new OtherClient(4242);
+            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
+            return uid;
+        }
+
         /// The other player's hit on the uid's character, as much as its hit points.
         void OtherKills(int uid)
         {
@@ -95,6 +125,34 @@ namespace EvviDor.Tests
             run.Until(() => first.Find("Name").GetComponent<UnityEngine.UI.Text>().text == "Player4242", "the leader's rank slot", 5);
             Assert.Equal("1", first.Find("Score").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("2", info.rankSlotPrefab.Find("Rank").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        [Fact]
+        public void TheBattleEndsAtTheKillTargetAndThePlayerSeesTheRoomsResultsBackInTheLobby()
+        {
+            int uid = MatchWithAnother();
+            // The room's game config: the first kill ends the battle.
+            OnLoop(() =>
+            {
+                var config = ScriptableObject.CreateInstance<GameConfig>();
+                JsonUtility.FromJsonOverwrite(JsonUtility.ToJson(battleServer.battle.config), config);
+                config.killTarget = 1;
+                battleServer.battle.config = config;
+            });
+            OtherKills(uid);
+            run.Until(() => BaseUiew<BattleEndUiew>.isShown && BaseUiew<BattleEndUiew>.current.rankText.text == "NO.2", "the end screen with the rank", 5);
+            // The battle tells the master server the room's standing.
+            int roomId = run.server.TeamOf(uid).roomId;
+            OnLoop(() => run.server.RoomResult(roomId, battleServer.battle.Standing()
+                .Select(p => (p.uid, p.name, battleServer.battle.RecordOf(p).kills))));
+            run.Until(() => LoginHarness.Shown("BattleEndUiew(Clone)/continueButton"), "the continue button", 10);
+            run.Click("BattleEndUiew(Clone)/continueButton");
+            run.Until(() => BaseUiew<BattleTotalRecall>.isShown && BaseUiew<BattleTotalRecall>.current.selfRank.text == "2/2", "the results", 10);
+            var recall = BaseUiew<BattleTotalRecall>.current;
+            Assert.Equal(("Player4242", "1"), (recall.leaderCell.nickName.text, recall.leaderCell.score.text));
+            Assert.Equal("10", recall.coinText.text);
+            run.Click("BattleTotalRecall(Clone)/OnClickReturn");
+            run.Until(() => BaseUiew<LobbyUiew>.isShown && !BaseUiew<BattleTotalRecall>.isShown, "the lobby", 5);
         }
     }
 }
