@@ -154,5 +154,15 @@ namespace EvviDor.Tests
             run.Click("BattleTotalRecall(Clone)/OnClickReturn");
             run.Until(() => BaseUiew<LobbyUiew>.isShown && !BaseUiew<BattleTotalRecall>.isShown, "the lobby", 5);
         }
+
+        [Fact]
+        public void StoppingTheBattleServerMidBattleBringsTheNoticeAndTheRebootToLogin()
+        {
+            SceneManager.LoadScene(0);
+            run.Until(() => Player.local != null, "the player's own character", 15);
+            battleServer.Stop();
+            run.Until(() => LoginHarness.Says("连接丢失, 即将退出"), "the lost connection notice", 5);
+            run.Until(() => SceneManager.GetActiveScene().name == "Login" && BaseUiew<LoginUiew>.isShown, "the reboot to Login", 10);
+        }
     }
 }
