@@ -445,6 +445,7 @@ namespace EvviDor.Stubs.Battle
             if (value == GameState.None)
             {
                 _joinCount = 0;
+                _records.Clear();
                 return;
             }
             Broadcast(Wire.GameState(value));

@@ -17,11 +17,17 @@ namespace EvviDor.Stubs
         private readonly Dictionary<int, List<(int id, string name, int score)>> _results =
             new Dictionary<int, List<(int, string, int)>>();
 
-        /// The battle of a room ended with this standing, best first (player id, nickname in the battle, score).
+        /// The battle of a room ended with this standing, best first (player id, nickname in the battle, score): the
+        /// room's teams may match again.
         public void RoomResult(int roomId, IEnumerable<(int id, string name, int score)> standing)
         {
             lock (_lock)
+            {
                 _results[roomId] = standing.ToList();
+                foreach (var team in _teams.Values)
+                    if (team.roomId == roomId)
+                        team.roomId = 0;
+            }
         }
 
         private IMessage GameBalance(Connection connection, GameBalanceReq req)

@@ -62,11 +62,7 @@ namespace EvviDor.Tests
             Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
             run.EnterLobby("Alice");
             run.Click("LobbyUiew(Clone)/StartMatchMaking");
-            var gunner = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Toggle>()
-                .Single(t => t.name == "roleToggle(Clone)" && t.GetComponentInChildren<UnityEngine.UI.Text>().text == "枪手");
-            Host.onFrame += Pick;
-            void Pick() { Host.onFrame -= Pick; gunner.isOn = true; }
-            run.Until(() => EvviDor.Model.Models.player.roleConfig?.id == 2, "the role");
+            PickTheGunner();
             int uid = EvviDor.Model.Models.player.id;
             battleServer.Post(() => battleServer.battle.SetSeat(uid, new Seat { roleId = 2, name = "Alice" }));
             run.server.matchWait = TimeSpan.Zero;
@@ -75,6 +71,16 @@ namespace EvviDor.Tests
             other = new OtherClient(4242);
             run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
             return uid;
+        }
+
+        /// Picks the gunner's role toggle in the team room.
+        void PickTheGunner()
+        {
+            var gunner = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Toggle>()
+                .Single(t => t.name == "roleToggle(Clone)" && t.GetComponentInChildren<UnityEngine.UI.Text>().text == "枪手");
+            Host.onFrame += Pick;
+            void Pick() { Host.onFrame -= Pick; gunner.isOn = true; }
+            run.Until(() => EvviDor.Model.Models.player.roleConfig?.id == 2 && LoginHarness.Interactable("StartMatchUiew(Clone)/roomConfig/matchButton"), "the role");
         }
 
         /// The other player's hit on the uid's character, as much as its hit points.
@@ -127,11 +133,11 @@ namespace EvviDor.Tests
             Assert.Equal("2", info.rankSlotPrefab.Find("Rank").GetComponent<UnityEngine.UI.Text>().text);
         }
 
-        [Fact]
-        public void TheBattleEndsAtTheKillTargetAndThePlayerSeesTheRoomsResultsBackInTheLobby()
+        /// Into battle by matchmaking; the other player's kill ends it (the room's game config: one kill), the
+        /// battle reports the room's standing to the master server, and the player continues to the results.
+        BattleTotalRecall EndToTheResults()
         {
             int uid = MatchWithAnother();
-            // The room's game config: the first kill ends the battle.
             OnLoop(() =>
             {
                 var config = ScriptableObject.CreateInstance<GameConfig>();
@@ -141,18 +147,36 @@ namespace EvviDor.Tests
             });
             OtherKills(uid);
             run.Until(() => BaseUiew<BattleEndUiew>.isShown && BaseUiew<BattleEndUiew>.current.rankText.text == "NO.2", "the end screen with the rank", 5);
-            // The battle tells the master server the room's standing.
             int roomId = run.server.TeamOf(uid).roomId;
             OnLoop(() => run.server.RoomResult(roomId, battleServer.battle.Standing()
                 .Select(p => (p.uid, p.name, battleServer.battle.RecordOf(p).kills))));
             run.Until(() => LoginHarness.Shown("BattleEndUiew(Clone)/continueButton"), "the continue button", 10);
             run.Click("BattleEndUiew(Clone)/continueButton");
             run.Until(() => BaseUiew<BattleTotalRecall>.isShown && BaseUiew<BattleTotalRecall>.current.selfRank.text == "2/2", "the results", 10);
-            var recall = BaseUiew<BattleTotalRecall>.current;
+            return BaseUiew<BattleTotalRecall>.current;
+        }
+
+        [Fact]
+        public void TheBattleEndsAtTheKillTargetAndThePlayerSeesTheRoomsResultsBackInTheLobby()
+        {
+            var recall = EndToTheResults();
             Assert.Equal(("Player4242", "1"), (recall.leaderCell.nickName.text, recall.leaderCell.score.text));
             Assert.Equal("10", recall.coinText.text);
             run.Click("BattleTotalRecall(Clone)/OnClickReturn");
             run.Until(() => BaseUiew<LobbyUiew>.isShown && !BaseUiew<BattleTotalRecall>.isShown, "the lobby", 5);
+        }
+
+        [Fact]
+        public void AgainFromTheResultsMatchesTheTeamIntoANewBattle()
+        {
+            EndToTheResults();
+            other.Dispose();
+            other = null;
+            run.Click("BattleTotalRecall(Clone)/OnClickAgain");
+            run.Until(() => BaseUiew<StartMatchUiew>.isShown, "the team room", 5);
+            PickTheGunner();
+            run.Click("StartMatchUiew(Clone)/roomConfig/matchButton");
+            run.Until(() => Player.local != null && BattleController.instance.state == EvviDor.Shared.Type.GameState.Prepare, "the new battle", 20);
         }
 
         [Fact]

@@ -77,6 +77,7 @@ namespace EvviDor.UI
         {
             StartMatchUiew.Open()
                           .AsHost();
+            LobbyController.current.TryCreateOneMatch();
 
             Close();
         }
