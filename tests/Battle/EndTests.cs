@@ -131,6 +131,10 @@ namespace EvviDor.Tests
             run.Until(() => first.Find("Name").GetComponent<UnityEngine.UI.Text>().text == "Player4242", "the leader's rank slot", 5);
             Assert.Equal("1", first.Find("Score").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("2", info.rankSlotPrefab.Find("Rank").GetComponent<UnityEngine.UI.Text>().text);
+            // The leader walks off the screen: the leader's arrow points at it.
+            Assert.False(LoginHarness.Shown("BattleInfoUiew(Clone)/no1Arrow(Clone)"));
+            for (int i = 0; i < 30; i++) other.Move(100, 0, i * 0.2f);
+            run.Until(() => LoginHarness.Shown("BattleInfoUiew(Clone)/no1Arrow(Clone)"), "the leader's arrow", 5);
         }
 
         /// Into battle by matchmaking; the other player's kill ends it (the room's game config: one kill), the

@@ -159,6 +159,7 @@ namespace EvviDor.Client
 			// Orthographic size is half the view height, so both dimensions are doubled.
 			this.height = 2 * height;
 			this.width = 2 * width;
+			viewSize = new Vector2(this.width, this.height);
 		}
 
 		private float _shakeLength;
