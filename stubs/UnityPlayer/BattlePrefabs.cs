@@ -224,7 +224,7 @@ namespace UnityPlayer
                 var slot = Child(root.transform, "playerSlot");
                 end.playerSlots = new[] { new BattleEndUiew.PlayerSlot { portrait = Child(slot.transform, "portrait").AddComponent<UnityEngine.UI.Image>(), name = Child(slot.transform, "name").AddComponent<Text>() } };
                 end.continueButton.AddComponent<Button>().onClick.AddPersistentListener(end, "OnClickContinue");
-                end.spawnSound = new EvviDor.Client.AudioAsset("sfx_battle_end");
+                end.spawnSound = new AudioAsset("sfx_battle_end");
             }
             if (type == typeof(BattleTotalRecall))
             {
