@@ -92,6 +92,7 @@ namespace EvviDor.Stubs
             On(EMsgType.MsgSaveEmoji, SaveEmojiReq.Parser, SaveEmoji);
             On(EMsgType.MsgMailList, MailListReq.Parser, MailList);
             On(EMsgType.MsgMailAward, MailAwardReq.Parser, MailAward);
+            On(EMsgType.MsgGameBalanceReq, GameBalanceReq.Parser, GameBalance);
             OnTeams();
             // The server's own player: another player for every account to look at, like and follow. It follows
             // each new account.

@@ -1,0 +1,196 @@
+using System;
+using System.Linq;
+using EvviDor.Client;
+using EvviDor.Shared.Config;
+using EvviDor.Stubs.Battle;
+using EvviDor.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace EvviDor.Tests
+{
+    /// Deaths, kills, the end of a battle and its results, and a lost battle connection, as a user runs them: the
+    /// program against the battle server stand-in (BattleTests' pattern) with another player on the wire, whose hits
+    /// come as the attack code makes them (Battle.Damage on the server's loop).
+    public class EndTests : IDisposable
+    {
+        readonly LoginHarness run = new LoginHarness();
+        readonly BattleServer battleServer = new BattleServer(line => System.Console.WriteLine("[BattleServer] " + line));
+        OtherClient other;
+
+        public EndTests()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_PORT", battleServer.Start(0).ToString());
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", "1");
+            OtherClient.Port = battleServer.port;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
+            other?.Dispose();
+            BattleClient.instance?.StopClient();
+            battleServer.Stop();
+            run.Dispose();
+            Test.startFromBattle = false;
+        }
+
+        static void Typed(string line) => Assert.True(UnityPlayer.Commands.Run(line));
+
+        /// Starts straight into battle, then the other player (uid 4242) joins.
+        void JoinWithAnother()
+        {
+            SceneManager.LoadScene(0);
+            run.Until(() => Player.local != null, "the player's own character", 15);
+            other = new OtherClient(4242);
+            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
+        }
+
+        /// Runs an action on the battle server's loop and waits for it.
+        void OnLoop(Action action)
+        {
+            var done = new System.Threading.ManualResetEventSlim();
+            battleServer.Post(() => { action(); done.Set(); });
+            Assert.True(done.Wait(2000));
+        }
+
+        /// Login, lobby, the team room and matchmaking into battle (the room's seat for the player given to the
+        /// battle server), then the other player joins; returns the player's id.
+        int MatchWithAnother()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
+            run.EnterLobby("Alice");
+            run.Click("LobbyUiew(Clone)/StartMatchMaking");
+            PickTheGunner();
+            int uid = EvviDor.Model.Models.player.id;
+            battleServer.Post(() => battleServer.battle.SetSeat(uid, new Seat { roleId = 2, name = "Alice" }));
+            run.server.matchWait = TimeSpan.Zero;
+            run.Click("StartMatchUiew(Clone)/roomConfig/matchButton");
+            run.Until(() => Player.local != null, "the player's own character", 20);
+            other = new OtherClient(4242);
+            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
+            return uid;
+        }
+
+        /// Picks the gunner's role toggle in the team room.
+        void PickTheGunner()
+        {
+            var gunner = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Toggle>()
+                .Single(t => t.name == "roleToggle(Clone)" && t.GetComponentInChildren<UnityEngine.UI.Text>().text == "枪手");
+            Host.onFrame += Pick;
+            void Pick() { Host.onFrame -= Pick; gunner.isOn = true; }
+            run.Until(() => EvviDor.Model.Models.player.roleConfig?.id == 2 && LoginHarness.Interactable("StartMatchUiew(Clone)/roomConfig/matchButton"), "the role");
+        }
+
+        /// The other player's hit on the uid's character, as much as its hit points.
+        void OtherKills(int uid)
+        {
+            battleServer.Post(() =>
+            {
+                var battle = battleServer.battle;
+                var target = battle.players.Single(p => p.uid == uid);
+                battle.Damage(target, target.hitpoint, battle.players.Single(p => p.uid == 4242));
+            });
+        }
+
+        [Fact]
+        public void KilledThePlayerPicksAnotherRoleOnTheDeathScreenAndIsRebornAsIt()
+        {
+            JoinWithAnother();
+            int uid = Player.local.uid;
+            OtherKills(uid);
+            run.Until(() => BaseUiew<DeathUiew>.isShown, "the death screen", 5);
+            Assert.True(Player.local.dead);
+            Typed("click DeathUiew(Clone)/timeBoard/changeRole");
+            // The slot of the role not in use, among the enabled roles in config order.
+            var roles = PlayerConfig.configs.Where(c => c.enabled).ToList();
+            var next = roles.First(c => c.id != Player.local.playerConfig.id);
+            Typed($"click DeathUiew(Clone)/roleBoard/roleSlot(Clone)#{roles.IndexOf(next) + 1}");
+            Typed("click DeathUiew(Clone)/roleBoard/confirm");
+            run.Until(() => Player.local != null && Player.local.playerConfig.id == next.id && !Player.local.dead, "the rebirth as the new role", 10);
+            run.Until(() => !BaseUiew<DeathUiew>.isShown, "the death screen to close", 2);
+            Assert.Equal(uid, Player.local.uid);
+            Assert.Equal(Player.local.maxHitpoint, Player.local.hitpoint);
+        }
+
+        [Fact]
+        public void AKillShowsInTheKillFeedTheCountsAndTheRanking()
+        {
+            JoinWithAnother();
+            run.Until(() => BattleController.instance.state == EvviDor.Shared.Type.GameState.Battle, "the battle to start", 10);
+            OtherKills(Player.local.uid);
+            var report = BaseUiew<BattleReportUiew>.current;
+            run.Until(() => report.killerName.isActiveAndEnabled && report.killerName.text == "Player4242", "the kill banner", 5);
+            Assert.Equal(Player.local.nickName, report.killedName.text);
+            var info = BaseUiew<BattleInfoUiew>.current;
+            run.Until(() => info.death.text == "1", "the own death count", 5);
+            Assert.Equal("0", info.kill.text);
+            // The leader's slot holds the killer with one kill; the own slot shows the second place.
+            var first = info.rankArea.GetChild(0);
+            run.Until(() => first.Find("Name").GetComponent<UnityEngine.UI.Text>().text == "Player4242", "the leader's rank slot", 5);
+            Assert.Equal("1", first.Find("Score").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("2", info.rankSlotPrefab.Find("Rank").GetComponent<UnityEngine.UI.Text>().text);
+            // The leader walks off the screen: the leader's arrow points at it.
+            Assert.False(LoginHarness.Shown("BattleInfoUiew(Clone)/no1Arrow(Clone)"));
+            for (int i = 0; i < 30; i++) other.Move(100, 0, i * 0.2f);
+            run.Until(() => LoginHarness.Shown("BattleInfoUiew(Clone)/no1Arrow(Clone)"), "the leader's arrow", 5);
+        }
+
+        /// Into battle by matchmaking; the other player's kill ends it (the room's game config: one kill), the
+        /// battle reports the room's standing to the master server, and the player continues to the results.
+        BattleTotalRecall EndToTheResults()
+        {
+            int uid = MatchWithAnother();
+            OnLoop(() =>
+            {
+                var config = ScriptableObject.CreateInstance<GameConfig>();
+                JsonUtility.FromJsonOverwrite(JsonUtility.ToJson(battleServer.battle.config), config);
+                config.killTarget = 1;
+                battleServer.battle.config = config;
+            });
+            OtherKills(uid);
+            run.Until(() => BaseUiew<BattleEndUiew>.isShown && BaseUiew<BattleEndUiew>.current.rankText.text == "NO.2", "the end screen with the rank", 5);
+            int roomId = run.server.TeamOf(uid).roomId;
+            OnLoop(() => run.server.RoomResult(roomId, battleServer.battle.Standing()
+                .Select(p => (p.uid, p.name, battleServer.battle.RecordOf(p).kills))));
+            run.Until(() => LoginHarness.Shown("BattleEndUiew(Clone)/continueButton"), "the continue button", 10);
+            run.Click("BattleEndUiew(Clone)/continueButton");
+            run.Until(() => BaseUiew<BattleTotalRecall>.isShown && BaseUiew<BattleTotalRecall>.current.selfRank.text == "2/2", "the results", 10);
+            return BaseUiew<BattleTotalRecall>.current;
+        }
+
+        [Fact]
+        public void TheBattleEndsAtTheKillTargetAndThePlayerSeesTheRoomsResultsBackInTheLobby()
+        {
+            var recall = EndToTheResults();
+            Assert.Equal(("Player4242", "1"), (recall.leaderCell.nickName.text, recall.leaderCell.score.text));
+            Assert.Equal("10", recall.coinText.text);
+            run.Click("BattleTotalRecall(Clone)/OnClickReturn");
+            run.Until(() => BaseUiew<LobbyUiew>.isShown && !BaseUiew<BattleTotalRecall>.isShown, "the lobby", 5);
+        }
+
+        [Fact]
+        public void AgainFromTheResultsMatchesTheTeamIntoANewBattle()
+        {
+            EndToTheResults();
+            other.Dispose();
+            other = null;
+            run.Click("BattleTotalRecall(Clone)/OnClickAgain");
+            run.Until(() => BaseUiew<StartMatchUiew>.isShown, "the team room", 5);
+            PickTheGunner();
+            run.Click("StartMatchUiew(Clone)/roomConfig/matchButton");
+            run.Until(() => Player.local != null && BattleController.instance.state == EvviDor.Shared.Type.GameState.Prepare, "the new battle", 20);
+        }
+
+        [Fact]
+        public void StoppingTheBattleServerMidBattleBringsTheNoticeAndTheRebootToLogin()
+        {
+            SceneManager.LoadScene(0);
+            run.Until(() => Player.local != null, "the player's own character", 15);
+            battleServer.Stop();
+            run.Until(() => LoginHarness.Says("连接丢失, 即将退出"), "the lost connection notice", 5);
+            run.Until(() => SceneManager.GetActiveScene().name == "Login" && BaseUiew<LoginUiew>.isShown, "the reboot to Login", 10);
+        }
+    }
+}
