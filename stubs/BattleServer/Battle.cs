@@ -409,6 +409,10 @@ namespace EvviDor.Stubs.Battle
                 p.facing = input.Vector2();
             if (input.op != 0)
                 OnOperations(p, input);
+            if (input.IsItem1())
+                UseItem(p, 0, input);
+            if (input.IsItem2())
+                UseItem(p, 1, input);
         }
 
         // ---------------------------------------------------------------- clock

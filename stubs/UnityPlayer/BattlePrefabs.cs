@@ -53,7 +53,9 @@ namespace UnityPlayer
             var skin = ConfigObject<SkinConfig>.configs.FirstOrDefault(s => s.owner == role.configId && s.isDefault);
             if (skin != null) Set(player, "_skinId", skin.configId);
             Resources.Fill(root.AddComponent<EvviDor.Client.MoveBehaviour>());
-            Net<ItemComponent>(root, ItemId);
+            // The two item slots (ids 0 and 1, as the item stick of each), and the sound the items play on.
+            Net<ItemComponent>(root, ItemId, items => items.slots = new[] { new ItemSlot { slotId = 0 }, new ItemSlot { slotId = 1 } });
+            root.AddComponent<AudioSource>();
             Net<EmojiComponent>(root, EmojiId);
             Net<SyncStamina>(root, StaminaId).watch = Krowten.Core.WatchType.Public;
             Net<BullshitComponent>(root, BullshitId);
@@ -129,6 +131,18 @@ namespace UnityPlayer
             Set(controller, "tutorial", tutorial.GetComponent<BattleTutorial>());
         }
 
+        /// The DeathMatch scene's world (root: a root object of the scene by name): the screen effects, and the GM panel
+        /// (GoldenFinger) with its input, the grid of command buttons, and the button template with its label.
+        public static void World(System.Func<string, GameObject> root)
+        {
+            var effects = root("ScreenEffect").AddComponent<ScreenEffect>();
+            Resources.Fill(effects);
+            foreach (var image in new[] { effects.eraserVfx.image, effects.blinkVfx.image, effects.soapVfx.image, effects.mosaicsVfx.image }) image.gameObject.SetActive(false);
+            var finger = root("GoldenFinger").AddComponent<GoldenFinger>();
+            Resources.Fill(finger);
+            Child(finger.button.transform, "label").AddComponent<Text>();
+        }
+
         /// The DeathMatch scene's camera: the main camera that follows the player within the map's corners.
         public static void Camera(GameObject root)
         {
@@ -160,6 +174,9 @@ namespace UnityPlayer
                     };
                     pallete.selectors[i].polygon.gameObject.SetActive(false);
                 }
+                // The item sticks place their drag in their group's rectangle.
+                foreach (var item in new[] { root.GetComponent<PadUiew>().itemJoystick1, root.GetComponent<PadUiew>().itemJoystick2 })
+                    if (item.Group && !item.Group.GetComponent<RectTransform>()) item.Group.gameObject.AddComponent<RectTransform>();
                 foreach (var stick in root.GetComponentsInChildren<BaseJoystick>(true))
                 {
                     // A stick is its pad's and thumb's images; the move stick's arrow shows an image too.
@@ -194,6 +211,39 @@ namespace UnityPlayer
                 root.AddComponent<AudioSource>();
                 Child(root.transform, "banner").AddComponent<Animator>();
             }
+            if (type == typeof(ItemObject))
+            {
+                // An item (Main/Item/<its config's name>): a net object of its own, and the item's skill, the class
+                // Item<name> with the skill config 100 + the item's id.
+                var config = ConfigObject<ItemConfig>.configs.FirstOrDefault(c => c.Name == root.name);
+                var skillType = typeof(ItemObject).Assembly.GetType("EvviDor.Client.Item" + root.name);
+                var identity = root.AddComponent<ClientObject>();
+                identity.localAuthority = true;
+                var item = root.GetComponent<ItemObject>();
+                var blank = root.transform.Find("_identity");
+                if (blank) Object.DestroyImmediate(blank.gameObject);
+                Set(item, "_identity", identity);
+                if (config != null && skillType != null)
+                {
+                    item.itemId = config.configId;
+                    var skillObject = Child(root.transform, "skill");
+                    skillObject.AddComponent<AudioSource>();
+                    var skill = (SkillBehaviour)skillObject.AddComponent(skillType);
+                    Set(skill, "skillId", 100 + config.configId);
+                    Set(skill, "_identity", identity);
+                    Resources.Fill(skill);
+                    // Its sounds, by their files under the sound folder: named after their fields.
+                    for (var t = skillType; t != typeof(SkillBehaviour); t = t.BaseType)
+                        foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                            if (f.FieldType == typeof(AudioAsset)) f.SetValue(skill, new AudioAsset(f.Name.TrimStart('_')));
+                    // The heal effect follows the player and ends itself.
+                    if (skill is ItemHealHerb herb)
+                    {
+                        herb.healVfx.AddComponent<Destroyer>().lifeTime = 1;
+                        herb.healVfx.AddComponent<Follower>();
+                    }
+                }
+            }
             if (type == typeof(Destroyer))
             {
                 // An effect: gone a second after it shows.
@@ -220,8 +270,11 @@ namespace UnityPlayer
         {
             var root = new GameObject(name);
             Host.MarkPrefab(root);
-            root.AddComponent<ClientObject>().prefabId = prefabId;
+            var identity = root.AddComponent<ClientObject>();
+            identity.prefabId = prefabId;
             var made = root.AddComponent<T>();
+            // Its identity is the root's ClientObject (the placeholder would make one of its own).
+            Set(made, "_identity", identity);
             Resources.Fill(made);
             return made;
         }

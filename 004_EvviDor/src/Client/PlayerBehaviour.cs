@@ -289,10 +289,10 @@ namespace EvviDor.Client
             // cooldown passed, RTT was acceptable and some input was set.
             if (HandleInput(time))
             {
-                // Op 3 is checked for both item slots; PreUseItem returns early unless that op bit
-                // is set.
+                // Each item slot has its op bit (3 and 4); PreUseItem returns early unless that op
+                // bit is set.
                 PreUseItem(3, 0);
-                PreUseItem(3, 1);
+                PreUseItem(4, 1);
 
                 PredictAttack();
                 // Movement prediction runs before SendInput because it fills predictPosition,

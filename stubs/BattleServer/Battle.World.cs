@@ -1,0 +1,226 @@
+// Stand-in for the battle server's game, continued: the world of the battle and the players' own components. Item
+// crates (ships) spawned now and then and by the GM command, picked into the players' two item slots and used by
+// the item operation bits; beans; the tower; and the commands of the emoji, chat barrage and talent components.
+// Plain: each answer is what the client's readers take (shared/catalogue/krowten.md section 9), computed from the
+// request and the battle's state.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Krowten.Core;
+using UnityEngine;
+using UnityEngine.Networking;
+using EvviDor.Shared.Config;
+using EvviDor.Shared.Tool;
+using EvviDor.Shared.Type;
+
+namespace EvviDor.Stubs.Battle
+{
+    /// <summary>An item crate (ItemShip) on the map.</summary>
+    public sealed class Crate
+    {
+        public int netId;
+        public ItemConfig item;
+        public Vector2 position;
+    }
+
+    /// <summary>An item in one of a player's two slots: the item's own net object and its uses left.</summary>
+    public sealed class HeldItem
+    {
+        public ItemConfig item;
+        public byte quantity;
+        public int netId;
+    }
+
+    public sealed partial class Battle
+    {
+        /// <summary>The ship's prefab id (DeathMatchController's ship pool) and its ItemShip component id.</summary>
+        public const int ShipPrefabId = PrefabTable.OtherPrefabsFrom;
+        const byte ShipComponent = 0;
+        /// <summary>How near a player comes to a crate to pick it.</summary>
+        const float PickRadius = 1f;
+        const int MaxCrates = 3;
+
+        readonly Dictionary<int, Crate> _crates = new Dictionary<int, Crate>();
+        readonly Dictionary<int, HeldItem[]> _held = new Dictionary<int, HeldItem[]>();
+        float _nextCrate = -1;
+        readonly System.Random _random = new System.Random();
+
+        public IEnumerable<Crate> crates => _crates.Values;
+
+        /// <summary>The two item slots of a player.</summary>
+        public HeldItem[] Held(BattlePlayer p)
+        {
+            if (!_held.TryGetValue(p.netId, out var slots))
+                _held[p.netId] = slots = new HeldItem[2];
+            return slots;
+        }
+
+        // ---------------------------------------------------------------- commands and GM commands
+
+        /// <summary>56: pu netId, pu compId, pu code + args, from the client that owns the object.</summary>
+        partial void OnCommand(Connection conn, NetworkReader reader)
+        {
+            var p = FindNet(reader.ReadPackedInt32());
+            byte componentId = (byte)reader.ReadPackedUInt32();
+            int code = (int)reader.ReadPackedUInt32();
+            if (p == null || p.conn != conn)
+                return;
+            switch (componentId)
+            {
+                case PrefabTable.Skill1:
+                case PrefabTable.Skill2:
+                    OnSkillCommand(p, componentId, code, reader);
+                    break;
+            }
+        }
+
+        /// <summary>1031: str cmd + arg (GoldenFinger). GfCreateItem i32 itemId: a crate of that item at the player's feet.</summary>
+        partial void OnFinger(Connection conn, NetworkReader reader)
+        {
+            var p = Find(conn);
+            string command = reader.ReadString();
+            if (p == null)
+                return;
+            switch (command)
+            {
+                case "GfCreateItem":
+                    var item = ConfigObject<ItemConfig>.Find(reader.ReadInt32());
+                    if (item != null)
+                        SpawnCrate(item, p.position);
+                    break;
+            }
+        }
+
+        // ---------------------------------------------------------------- the world's tick
+
+        partial void TickWorld()
+        {
+            TickCrates();
+        }
+
+        /// <summary>While the battle runs a crate comes every propSpawnTime (up to MaxCrates); a live player near one picks it.</summary>
+        void TickCrates()
+        {
+            if (state == GameState.Battle && config != null && _now >= _nextCrate)
+            {
+                if (_nextCrate >= 0 && _crates.Count < MaxCrates && ConfigObject<ItemConfig>.configs.Length > 0)
+                {
+                    var items = ConfigObject<ItemConfig>.configs;
+                    var at = new Vector2((float)(_random.NextDouble() - 0.5) * config.mapWidth, (float)(_random.NextDouble() - 0.5) * config.mapHeight);
+                    SpawnCrate(items[_random.Next(items.Length)], at);
+                }
+                _nextCrate = _now + config.propSpawnTime;
+            }
+            foreach (var crate in _crates.Values.ToArray())
+            {
+                var p = _players.Values.FirstOrDefault(o => o.state == BattlePlayer.Alive && (o.position - crate.position).magnitude <= PickRadius);
+                if (p != null)
+                    Pick(p, crate);
+            }
+        }
+
+        /// <summary>Spawn of a ship: its ItemShip init var (pu itemId), no lists.</summary>
+        void SpawnCrate(ItemConfig item, Vector2 at)
+        {
+            var crate = new Crate { netId = _nextNetId++, item = item, position = at };
+            _crates[crate.netId] = crate;
+            var block = new NetworkWriter();
+            block.Write(Wire.Payloads(new[] { Wire.Entry(ShipComponent, w => w.WritePackedUInt32((uint)item.configId)) }));
+            block.Write(Wire.Payloads(new Payload[0]));
+            Broadcast(Wire.Spawn(ShipPrefabId, crate.netId, at, block.ToArray(), Array.Empty<byte>()));
+            _log($"crate netId={crate.netId} item={item.configId} {item.itemName} at ({at.x:0.##}, {at.y:0.##})");
+        }
+
+        /// <summary>
+        /// A trigger item acts at once (ItemShip RPC 1 with the player); a carried one goes into the first empty slot
+        /// (none empty: the crate stays). Then the crate goes.
+        /// </summary>
+        void Pick(BattlePlayer p, Crate crate)
+        {
+            if (crate.item.UseType == ItemUseType.Trigger)
+            {
+                Broadcast(Wire.Rpc(crate.netId, ShipComponent, 1, w => w.WritePackedUInt32((uint)p.netId)));
+                ItemEffect(p, crate.item, default);
+            }
+            else
+            {
+                var slots = Held(p);
+                int slot = Array.FindIndex(slots, s => s == null);
+                if (slot < 0)
+                    return;
+                slots[slot] = new HeldItem { item = crate.item, quantity = (byte)Math.Max(1, crate.item.useTimes), netId = _nextNetId++ };
+                Broadcast(ItemVars(p, slot, true));
+            }
+            _crates.Remove(crate.netId);
+            Broadcast(Wire.ObjectOnly(Krowten.Core.Msg.Destroy, crate.netId));
+            _log($"pick uid={p.uid} item={crate.item.configId} {crate.item.itemName}");
+        }
+
+        /// <summary>
+        /// ItemComponent's pub vars update: [b1] slot 0 / [b3] slot 1 as pu itemId, u8 quantity, pu item netId (added),
+        /// or [b2] / [b4] u8 quantity (changed; 0 empties the slot).
+        /// </summary>
+        byte[] ItemVars(BattlePlayer p, int slot, bool added)
+        {
+            var held = Held(p)[slot];
+            var entry = Wire.Entry(PrefabTable.Item, w =>
+            {
+                int bit = added ? (slot == 0 ? 1 : 3) : (slot == 0 ? 2 : 4);
+                w.WritePackedUInt32(1u << bit);
+                if (added)
+                {
+                    w.WritePackedUInt32((uint)held.item.configId);
+                    w.Write(held.quantity);
+                    w.WritePackedUInt32((uint)held.netId);
+                }
+                else
+                    w.Write(held != null ? held.quantity : (byte)0);
+            });
+            return Wire.Vars(Krowten.Core.Msg.PubVar, p.netId, Wire.Payloads(new[] { entry }));
+        }
+
+        /// <summary>
+        /// An item slot's operation bit: Player RPC 5 (u8 slot + what the item's skill reads) to every client, then
+        /// one use less (the slot empties at 0).
+        /// </summary>
+        partial void UseItem(BattlePlayer p, int slot, PlayerInput input)
+        {
+            var held = Held(p)[slot];
+            if (held == null)
+                return;
+            var from = p.position;
+            ItemEffect(p, held.item, input);
+            Broadcast(Wire.Rpc(p.netId, PrefabTable.Player, 5, w =>
+            {
+                w.Write((byte)slot);
+                // ItemBlink.OnStartCast reads where the blink started; the other items read nothing.
+                if (held.item.itemName == "Blink")
+                    w.Write(from);
+            }));
+            held.quantity--;
+            Broadcast(ItemVars(p, slot, false));
+            if (held.quantity == 0)
+                Held(p)[slot] = null;
+            _log($"use uid={p.uid} slot={slot} item={held.item.configId} {held.item.itemName}, {held.quantity} left");
+        }
+
+        /// <summary>What an item does on the server: Blink moves the player value units along its aim (else its facing);
+        /// HealHerb gives value hit points back. The others only play on the clients.</summary>
+        void ItemEffect(BattlePlayer p, ItemConfig item, PlayerInput input)
+        {
+            switch (item.itemName)
+            {
+                case "Blink":
+                    var dir = input.HasInput2() ? input.Vector2() : p.facing;
+                    if (dir == Vector2.zero)
+                        dir = Vector2.right;
+                    p.position += dir.normalized * item.value;
+                    break;
+                case "HealHerb":
+                    p.hitpoint = Math.Min(p.maxHitpoint, p.hitpoint + (int)item.value);
+                    Broadcast(HitpointVars(p));
+                    break;
+            }
+        }
+    }
+}

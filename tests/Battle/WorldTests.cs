@@ -1,0 +1,81 @@
+using System;
+using System.Linq;
+using EvviDor.Client;
+using EvviDor.Stubs.Battle;
+using EvviDor.UI;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace EvviDor.Tests
+{
+    /// The battle's world as a user runs it (items, beans, bushes, emoji, the chat barrage, the tower, talents):
+    /// straight into battle against the battle server stand-in, as BattleTests, with another player on the wire.
+    public class WorldTests : IDisposable
+    {
+        readonly LoginHarness run = new LoginHarness();
+        readonly BattleServer battleServer = new BattleServer(line => System.Console.WriteLine("[BattleServer] " + line));
+
+        public WorldTests()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_PORT", battleServer.Start(0).ToString());
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", "1");
+            OtherClient.Port = battleServer.port;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
+            BattleClient.instance?.StopClient();
+            battleServer.Stop();
+            run.Dispose();
+            Test.startFromBattle = false;
+        }
+
+        void Join()
+        {
+            SceneManager.LoadScene(0);
+            run.Until(() => Player.local != null, "the player's own character", 15);
+        }
+
+        static void Typed(string line) => Assert.True(UnityPlayer.Commands.Run(line));
+
+        /// Reads the other player's frames until one of that type passes the test.
+        static void Sees(OtherClient other, short type, Func<NetworkReader, bool> test)
+        {
+            for (var frame = other.Read(); ; frame = other.Read())
+                if (frame.type == type && test(new NetworkReader(frame.body)))
+                    return;
+        }
+
+        [Fact]
+        public void AnItemCrateFromTheGmPanelIsPickedAndTheItemUsedWithItsStick()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            // The GM panel's CreateItem with item 1 (Blink): a crate at the player's feet, picked into slot 0.
+            Typed("type GoldenFinger/input 1");
+            var grid = UnityEngine.Object.FindObjectOfType<GoldenFinger>().grid.transform;
+            int nth = Enumerable.Range(0, grid.childCount).Single(i => grid.GetChild(i).GetComponentInChildren<UnityEngine.UI.Text>().text == "CreateItem") + 1;
+            Typed("click GoldenFinger/grid/button(Clone)#" + nth);
+            var slot = Player.local.GetComponent<ItemComponent>().FindSlotOfIndex(0);
+            run.Until(() => slot.HasItem(), "the item in slot 0", 5);
+            Assert.IsType<ItemBlink>(slot.behaviour);
+            Assert.Equal("2", BaseUiew<PadUiew>.current.itemJoystick1.PropCount.text);
+            // Aimed right with the item stick and let go: the server blinks the player and the client plays the item.
+            var start = Player.local.transform.position.x;
+            var stick = BaseUiew<PadUiew>.current.itemJoystick1;
+            var at = stick.Pad.position;
+            Typed($"drag PadUiew(Clone)/itemJoystick1 {at.x + 100} {at.y}");
+            run.Until(() => true, "a frame");
+            Typed("drag PadUiew(Clone)/itemJoystick1 up");
+            run.Until(() => slot.quantity == 1, "one use less", 5);
+            Assert.Equal("1", stick.PropCount.text);
+            run.Until(() => Player.local.transform.position.x > start + 2, "the blink", 5);
+            // The other player is told of the use: Player RPC 5 for slot 0 of the player's character.
+            int netId = Player.local.identity.netId;
+            Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == netId && r.ReadPackedUInt32() == PrefabTable.Player && r.ReadPackedUInt32() == 5 && r.ReadByte() == 0);
+        }
+    }
+}
