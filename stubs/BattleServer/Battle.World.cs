@@ -12,6 +12,7 @@ using UnityEngine.Networking;
 using EvviDor.Shared.Config;
 using EvviDor.Shared.Tool;
 using EvviDor.Shared.Type;
+using GameMsg = EvviDor.Shared.Type.Msg;
 
 namespace EvviDor.Stubs.Battle
 {
@@ -29,6 +30,14 @@ namespace EvviDor.Stubs.Battle
         public ItemConfig item;
         public byte quantity;
         public int netId;
+    }
+
+    /// <summary>A bean on the map: what a player sucking it scores.</summary>
+    public sealed class MapBean
+    {
+        public short id;
+        public byte score;
+        public Vector2 position;
     }
 
     public sealed partial class Battle
@@ -74,7 +83,10 @@ namespace EvviDor.Stubs.Battle
             }
         }
 
-        /// <summary>1031: str cmd + arg (GoldenFinger). GfCreateItem i32 itemId: a crate of that item at the player's feet.</summary>
+        /// <summary>
+        /// 1031: str cmd + arg (GoldenFinger). GfCreateItem i32 itemId: a crate of that item at the player's feet;
+        /// GfSuicide: the player loses all its hit points.
+        /// </summary>
         partial void OnFinger(Connection conn, NetworkReader reader)
         {
             var p = Find(conn);
@@ -83,6 +95,9 @@ namespace EvviDor.Stubs.Battle
                 return;
             switch (command)
             {
+                case "GfSuicide":
+                    Damage(p, p.hitpoint, null);
+                    break;
                 case "GfCreateItem":
                     var item = ConfigObject<ItemConfig>.Find(reader.ReadInt32());
                     if (item != null)
@@ -96,6 +111,132 @@ namespace EvviDor.Stubs.Battle
         partial void TickWorld()
         {
             TickCrates();
+            TickBeans();
+        }
+
+        // ---------------------------------------------------------------- beans
+
+        /// <summary>The beans laid out at the start: one every BeanSpacing units across the map.</summary>
+        const float BeanSpacing = 4f;
+        /// <summary>How near a player comes to a bean to suck it.</summary>
+        const float SuckRadius = 1f;
+        /// <summary>At most as many beans as the map starts with: popcorn over that pushes the oldest out.</summary>
+        int _maxBeans;
+        short _nextBeanId = 1;
+        /// <summary>The beans on the map, oldest first.</summary>
+        readonly List<MapBean> _beans = new List<MapBean>();
+        /// <summary>The players told of the beans, and their hit points when last seen (a loss pops beans out).</summary>
+        readonly Dictionary<int, int> _beanWatch = new Dictionary<int, int>();
+
+        public IEnumerable<MapBean> beans => _beans;
+
+        /// <summary>
+        /// Lays out the beans once; tells a newly joined player of them all (1040); a live player near a bean sucks it
+        /// (1043) and scores it in hit points; hit points lost pop out as beans round the player (1042).
+        /// </summary>
+        void TickBeans()
+        {
+            if (config == null)
+                return;
+            if (_maxBeans == 0)
+            {
+                for (float x = -config.mapWidth / 2 + BeanSpacing / 2; x < config.mapWidth / 2; x += BeanSpacing)
+                    for (float y = -config.mapHeight / 2 + BeanSpacing / 2 + 1; y < config.mapHeight / 2; y += BeanSpacing)
+                        _beans.Add(NewBean(new Vector2(x, y), 1));
+                _maxBeans = _beans.Count;
+            }
+            foreach (var p in _players.Values)
+            {
+                if (!_beanWatch.ContainsKey(p.netId))
+                {
+                    _beanWatch[p.netId] = p.hitpoint;
+                    p.conn.Send(SpawnBeans(_beans));
+                }
+                if (p.hitpoint < _beanWatch[p.netId])
+                    Popcorn(p, _beanWatch[p.netId] - p.hitpoint);
+                if (p.state == BattlePlayer.Alive)
+                    foreach (var bean in _beans.Where(b => (b.position - p.position).magnitude <= SuckRadius).ToArray())
+                        Suck(p, bean);
+                _beanWatch[p.netId] = p.hitpoint;
+            }
+            foreach (var gone in _beanWatch.Keys.Where(id => !_players.ContainsKey(id)).ToArray())
+                _beanWatch.Remove(gone);
+        }
+
+        MapBean NewBean(Vector2 at, int score)
+        {
+            var bean = new MapBean { id = _nextBeanId, score = (byte)Math.Min(255, score), position = at };
+            _nextBeanId = (short)(_nextBeanId == short.MaxValue ? 1 : _nextBeanId + 1);
+            return bean;
+        }
+
+        /// <summary>1043: i16 id, obj sucker; the sucker's hit points (its score) grow by the bean's.</summary>
+        void Suck(BattlePlayer p, MapBean bean)
+        {
+            _beans.Remove(bean);
+            Broadcast(BeanMessage(GameMsg.SuckBeans, w =>
+            {
+                w.Write(bean.id);
+                w.WritePackedUInt32((uint)p.netId);
+            }));
+            p.hitpoint += bean.score;
+            p.maxHitpoint = Math.Max(p.maxHitpoint, p.hitpoint);
+            Broadcast(HitpointVars(p));
+        }
+
+        /// <summary>
+        /// 1042: v2 origin, pu n × BEAN: the lost hit points as up to 10 beans on a ring round the player; the oldest beans
+        /// over the map's number go (1041: i16 id).
+        /// </summary>
+        void Popcorn(BattlePlayer p, int lost)
+        {
+            int n = Math.Min(10, Math.Max(1, lost / 10));
+            var popped = new List<MapBean>();
+            for (int i = 0; i < n; i++)
+            {
+                double angle = 2 * Math.PI * i / n;
+                var at = p.position + new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle)) * 2f;
+                popped.Add(NewBean(new Vector2((float)Math.Round(at.x, 1), (float)Math.Round(at.y, 1)), Math.Max(1, lost / n)));
+            }
+            _beans.AddRange(popped);
+            Broadcast(BeanMessage(GameMsg.Popcorn, w =>
+            {
+                w.Write(p.position);
+                w.WritePackedUInt32((uint)popped.Count);
+                foreach (var bean in popped)
+                    WriteBean(w, bean);
+            }));
+            while (_beans.Count > _maxBeans)
+            {
+                var oldest = _beans[0];
+                _beans.RemoveAt(0);
+                Broadcast(BeanMessage(GameMsg.DestroyBeans, w => w.Write(oldest.id)));
+            }
+        }
+
+        /// <summary>1040: i32 n × BEAN.</summary>
+        static byte[] SpawnBeans(IList<MapBean> beans) => BeanMessage(GameMsg.SpawnBeans, w =>
+        {
+            w.Write(beans.Count);
+            foreach (var bean in beans)
+                WriteBean(w, bean);
+        });
+
+        /// <summary>BEAN: i16 id, u8 score, sv2 position (BeansManager.ReadBeanData).</summary>
+        static void WriteBean(NetworkWriter w, MapBean bean)
+        {
+            w.Write(bean.id);
+            w.Write(bean.score);
+            w.WriteShortVector2(bean.position);
+        }
+
+        static byte[] BeanMessage(short type, Action<NetworkWriter> body)
+        {
+            var w = new NetworkWriter();
+            w.StartMessage(type);
+            body(w);
+            w.FinishMessage();
+            return w.ToArray();
         }
 
         /// <summary>While the battle runs a crate comes every propSpawnTime (up to MaxCrates); a live player near one picks it.</summary>

@@ -138,9 +138,26 @@ namespace UnityPlayer
             var effects = root("ScreenEffect").AddComponent<ScreenEffect>();
             Resources.Fill(effects);
             foreach (var image in new[] { effects.eraserVfx.image, effects.blinkVfx.image, effects.soapVfx.image, effects.mosaicsVfx.image }) image.gameObject.SetActive(false);
+            // The map (its config: its size), then the beans on it, plain and panda, with their icons.
+            root("Map").AddComponent<MapController>().mapConfigId = 1;
+            var beans = root("BeansManager").AddComponent<BeansManager>();
+            beans.beanPrefab = Bean("Bean");
+            beans.pandaBeanPrefab = Bean("PandaBean");
+            beans.beanIcons = new[] { "bean_0", "bean_1" }.Select(name => { var icon = (Sprite)System.Activator.CreateInstance(typeof(Sprite), true); icon.name = name; return icon; }).ToArray();
             var finger = root("GoldenFinger").AddComponent<GoldenFinger>();
             Resources.Fill(finger);
             Child(finger.button.transform, "label").AddComponent<Text>();
+        }
+
+        /// A bean prefab: its sprite, and the plain and panda looks.
+        static EvviDor.Client.Bean Bean(string name)
+        {
+            var root = new GameObject(name);
+            Host.MarkPrefab(root);
+            root.AddComponent<SpriteRenderer>();
+            var bean = root.AddComponent<EvviDor.Client.Bean>();
+            Resources.Fill(bean);
+            return bean;
         }
 
         /// The DeathMatch scene's camera: the main camera that follows the player within the map's corners.

@@ -49,6 +49,45 @@ namespace EvviDor.Tests
                     return;
         }
 
+        /// Clicks the GM panel's button of that command.
+        static void Gm(string command)
+        {
+            var grid = UnityEngine.Object.FindObjectOfType<GoldenFinger>().grid.transform;
+            int nth = Enumerable.Range(0, grid.childCount).Single(i => grid.GetChild(i).GetComponentInChildren<UnityEngine.UI.Text>().text == command) + 1;
+            Typed("click GoldenFinger/grid/button(Clone)#" + nth);
+        }
+
+        /// Whether the beans shown are the server's.
+        bool SameBeans()
+        {
+            short[] server = null;
+            var done = new System.Threading.ManualResetEventSlim();
+            battleServer.Post(() => { server = battleServer.battle.beans.Select(b => b.id).ToArray(); done.Set(); });
+            done.Wait(2000);
+            var shown = UnityEngine.Object.FindObjectsOfType<EvviDor.Client.Bean>().Select(b => b.id);
+            return server.Length > 0 && shown.OrderBy(i => i).SequenceEqual(server.OrderBy(i => i));
+        }
+
+        [Fact]
+        public void BeansShowAreSuckedForTheScoreAndPopOutOfLostHitPoints()
+        {
+            Join();
+            run.Until(SameBeans, "the map's beans", 5);
+            using var other = new OtherClient(4242);
+            // Walking right into a bean sucks it to the character; the hit points, the score, grow by it.
+            Typed("key D down");
+            run.Until(() => Player.local.hitpoint > 100, "a bean sucked", 10);
+            Typed("key D up");
+            run.Until(() => LoginHarness.Says(Player.local.hitpoint.ToString()), "the score", 5);
+            int netId = Player.local.identity.netId;
+            Sees(other, EvviDor.Shared.Type.Msg.SuckBeans, r => r.ReadInt16() > 0 && r.ReadPackedUInt32() == netId);
+            // The GM panel's Suicide: the hit points lost pop out as beans round the character; the oldest beans go.
+            int before = UnityEngine.Object.FindObjectsOfType<EvviDor.Client.Bean>().Max(b => b.id);
+            Gm("Suicide");
+            run.Until(() => Player.local.hitpoint == 0 && SameBeans(), "the popcorn", 5);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<EvviDor.Client.Bean>(), b => b.id > before);
+        }
+
         [Fact]
         public void AnItemCrateFromTheGmPanelIsPickedAndTheItemUsedWithItsStick()
         {
@@ -56,9 +95,7 @@ namespace EvviDor.Tests
             using var other = new OtherClient(4242);
             // The GM panel's CreateItem with item 1 (Blink): a crate at the player's feet, picked into slot 0.
             Typed("type GoldenFinger/input 1");
-            var grid = UnityEngine.Object.FindObjectOfType<GoldenFinger>().grid.transform;
-            int nth = Enumerable.Range(0, grid.childCount).Single(i => grid.GetChild(i).GetComponentInChildren<UnityEngine.UI.Text>().text == "CreateItem") + 1;
-            Typed("click GoldenFinger/grid/button(Clone)#" + nth);
+            Gm("CreateItem");
             var slot = Player.local.GetComponent<ItemComponent>().FindSlotOfIndex(0);
             run.Until(() => slot.HasItem(), "the item in slot 0", 5);
             Assert.IsType<ItemBlink>(slot.behaviour);
