@@ -131,8 +131,9 @@ namespace UnityPlayer
             Set(controller, "tutorial", tutorial.GetComponent<BattleTutorial>());
         }
 
-        /// The DeathMatch scene's world (root: a root object of the scene by name): the screen effects, and the GM panel
-        /// (GoldenFinger) with its input, the grid of command buttons, and the button template with its label.
+        /// The DeathMatch scene's world (root: a root object of the scene by name): the screen effects, the map, its beans
+        /// and bushes, and the GM panel (GoldenFinger) with its input, the grid of command buttons, and the button
+        /// template with its label.
         public static void World(System.Func<string, GameObject> root)
         {
             var effects = root("ScreenEffect").AddComponent<ScreenEffect>();
@@ -144,6 +145,16 @@ namespace UnityPlayer
             beans.beanPrefab = Bean("Bean");
             beans.pandaBeanPrefab = Bean("PandaBean");
             beans.beanIcons = new[] { "bean_0", "bean_1" }.Select(name => { var icon = (Sprite)System.Activator.CreateInstance(typeof(Sprite), true); icon.name = name; return icon; }).ToArray();
+            // A bush of 4 by 4 round (2, 6), in its group.
+            var bushes = root("BushManager");
+            var group = Child(bushes.transform, "group");
+            group.transform.position = new Vector3(2, 6, 0);
+            group.AddComponent<BoxCollider2D>().size = new Vector2(4, 4);
+            Child(group.transform, "bush").AddComponent<BoxCollider2D>().size = new Vector2(4, 4);
+            group.transform.Find("bush").gameObject.AddComponent<Bush>();
+            var bushGroup = new BushManager.BushGroup();
+            Set(bushGroup, "group", group.GetComponent<BoxCollider2D>());
+            Set(bushes.AddComponent<BushManager>(), "_bushGroups", new[] { bushGroup });
             var finger = root("GoldenFinger").AddComponent<GoldenFinger>();
             Resources.Fill(finger);
             Child(finger.button.transform, "label").AddComponent<Text>();

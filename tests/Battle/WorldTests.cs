@@ -89,6 +89,20 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void AnotherPlayerInABushIsHiddenAndShownAgainWhenOut()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
+            var them = BattleClient.instance.FindPlayer(4242);
+            // Up from (2, 3.5) into the bush round (2, 6): hidden from this hostile player; further up, out, shown.
+            for (int i = 0; i < 4; i++) other.Move(0, 100, i * 0.2f);
+            run.Until(() => them.bodyAlpha.value == 0, "the other player hidden", 10);
+            for (int i = 4; i < 10; i++) other.Move(0, 100, i * 0.2f);
+            run.Until(() => them.bodyAlpha.value == 1, "the other player shown", 10);
+        }
+
+        [Fact]
         public void AnItemCrateFromTheGmPanelIsPickedAndTheItemUsedWithItsStick()
         {
             Join();

@@ -304,6 +304,7 @@ namespace EvviDor.Client
       PlayHitEffect(Color.yellow, 10);
       behaviour.EnabledOutline(true);
       BattleController.instance.OnPlayerSpawn(this);
+      BushManager.Instance?.AddBushit(this);
     }
 
     public override void OnAuthority()
