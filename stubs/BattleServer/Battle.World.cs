@@ -80,6 +80,14 @@ namespace EvviDor.Stubs.Battle
                 case PrefabTable.Skill2:
                     OnSkillCommand(p, componentId, code, reader);
                     break;
+                case PrefabTable.Emoji:
+                    if (code == PaintCommand)
+                        Paint(p, reader.ReadInt32(), reader.ReadVector2());
+                    break;
+                case PrefabTable.Bullshit:
+                    if (code == BullshitCommand)
+                        Barrage(p, reader.ReadString());
+                    break;
             }
         }
 
@@ -110,8 +118,220 @@ namespace EvviDor.Stubs.Battle
 
         partial void TickWorld()
         {
+            if (_maxBeans == 0 && config != null)
+                LayOutBeans();
+            foreach (var p in _players.Values.Where(o => !_greeted.Contains(o.netId)).ToArray())
+                Greet(p);
+            _greeted.RemoveWhere(id => !_players.ContainsKey(id));
             TickCrates();
             TickBeans();
+            TickBarrage();
+            TickTower();
+        }
+
+        /// <summary>The players told of the world since they joined.</summary>
+        readonly HashSet<int> _greeted = new HashSet<int>();
+
+        /// <summary>
+        /// A newly joined player: the beans (1040) and the tower to it; its doodles to everybody and the others' to it
+        /// (the spawn's init vars hold none).
+        /// </summary>
+        void Greet(BattlePlayer p)
+        {
+            _greeted.Add(p.netId);
+            p.conn.Send(SpawnBeans(_beans));
+            if (_tower != null)
+                p.conn.Send(TowerSpawn());
+            Broadcast(EmojiVars(p));
+            foreach (var other in _players.Values)
+                if (other != p)
+                    p.conn.Send(EmojiVars(other));
+        }
+
+        // ---------------------------------------------------------------- emoji painting
+
+        /// <summary>EmojiComponent's command (Cmd.Basic) and RPC (Cmd.Paint) codes.</summary>
+        const int PaintCommand = 1, PaintRpc = 2;
+        /// <summary>EmojiComponent's pub var bits: PaintCount (1 &lt;&lt; 0) and PaintEquip (1 &lt;&lt; 1), taken as bit offsets.</summary>
+        const int PaintCountBit = 1, PaintEquipBit = 2;
+        /// <summary>The doodle slots (the pad's paint pallete).</summary>
+        const int EmojiSlots = 4;
+
+        /// <summary>The doodles of every player: the first painting emoji (type 0, not animated) in each slot.</summary>
+        static EmojiConfig[] Doodles => ConfigObject<EmojiConfig>.configs.Where(e => e.type == 0 && !e.animation).Take(EmojiSlots).ToArray();
+
+        /// <summary>EmojiComponent's pub vars update: [b1] pu paintTimes, [b2] pu n × {u8 slot, i32 emojiId}.</summary>
+        static byte[] EmojiVars(BattlePlayer p)
+        {
+            var doodles = Doodles;
+            var entry = Wire.Entry(PrefabTable.Emoji, w =>
+            {
+                w.WritePackedUInt32((1u << PaintCountBit) | (1u << PaintEquipBit));
+                w.WritePackedInt32(p.emojiPaintTimes);
+                w.WritePackedUInt32((uint)doodles.Length);
+                for (int i = 0; i < doodles.Length; i++)
+                {
+                    w.Write((byte)i);
+                    w.Write(doodles[i].configId);
+                }
+            });
+            return Wire.Vars(Krowten.Core.Msg.PubVar, p.netId, Wire.Payloads(new[] { entry }));
+        }
+
+        /// <summary>Cmd.Basic (i32 emojiId, v2 pos): one paint less, and the painting (RPC Cmd.Paint, same args) to everybody.</summary>
+        void Paint(BattlePlayer p, int emojiId, Vector2 at)
+        {
+            if (p.emojiPaintTimes <= 0 || !Doodles.Any(e => e.configId == emojiId))
+                return;
+            p.emojiPaintTimes--;
+            var entry = Wire.Entry(PrefabTable.Emoji, w =>
+            {
+                w.WritePackedUInt32(1u << PaintCountBit);
+                w.WritePackedInt32(p.emojiPaintTimes);
+            });
+            Broadcast(Wire.Vars(Krowten.Core.Msg.PubVar, p.netId, Wire.Payloads(new[] { entry })));
+            Broadcast(Wire.Rpc(p.netId, PrefabTable.Emoji, PaintRpc, w =>
+            {
+                w.Write(emojiId);
+                w.Write(at);
+            }));
+            _log($"paint uid={p.uid} emoji={emojiId} at ({at.x:0.##}, {at.y:0.##}), {p.emojiPaintTimes} left");
+        }
+
+        // ---------------------------------------------------------------- the chat barrage
+
+        /// <summary>BullshitComponent's command code and pri var bit; the barrage's prefab id and its Bullshit component id.</summary>
+        const int BullshitCommand = 1, BullshitCountBit = 1;
+        public const int BullshitPrefabId = PrefabTable.OtherPrefabsFrom + 10;
+        const byte BullshitComponent = 0;
+        /// <summary>A line scrolls left at this speed for this long, from this far right of the sender.</summary>
+        const float BarrageSpeed = 3f, BarrageLife = 8f, BarrageFrom = 10f;
+
+        /// <summary>The lines on screen: their net ids and when they go.</summary>
+        readonly Dictionary<int, float> _barrage = new Dictionary<int, float>();
+
+        /// <summary>
+        /// BullshitComponent command 1 (str text): one line less for the sender (pri var [b1] pu count), and the line
+        /// spawned for everybody (Bullshit init: f32 speed, f32 size, f32 life, str text).
+        /// </summary>
+        void Barrage(BattlePlayer p, string text)
+        {
+            if (p.bullshitCount == 0 || string.IsNullOrEmpty(text))
+                return;
+            p.bullshitCount--;
+            var entry = Wire.Entry(PrefabTable.Bullshit, w =>
+            {
+                w.WritePackedUInt32(1u << BullshitCountBit);
+                w.WritePackedUInt32(p.bullshitCount);
+            });
+            p.conn.Send(Wire.Vars(Krowten.Core.Msg.PriVar, p.netId, Wire.Payloads(new[] { entry })));
+            int netId = _nextNetId++;
+            var block = new NetworkWriter();
+            block.Write(Wire.Payloads(new[] { Wire.Entry(BullshitComponent, w =>
+            {
+                w.Write(BarrageSpeed);
+                w.Write(1f);
+                w.Write(BarrageLife);
+                w.Write(text);
+            }) }));
+            block.Write(Wire.Payloads(new Payload[0]));
+            var at = p.position + new Vector2(BarrageFrom, (float)Math.Round(_random.NextDouble() * 4 - 2, 1));
+            Broadcast(Wire.Spawn(BullshitPrefabId, netId, at, block.ToArray(), Array.Empty<byte>()));
+            _barrage[netId] = _now + BarrageLife;
+            _log($"barrage uid={p.uid} \"{text}\", {p.bullshitCount} left");
+        }
+
+        /// <summary>A line whose life is over goes.</summary>
+        void TickBarrage()
+        {
+            foreach (var gone in _barrage.Where(b => b.Value <= _now).Select(b => b.Key).ToArray())
+            {
+                _barrage.Remove(gone);
+                Broadcast(Wire.ObjectOnly(Krowten.Core.Msg.Destroy, gone));
+            }
+        }
+
+        // ---------------------------------------------------------------- the tower
+
+        /// <summary>The tower (a scene object of the mode scene): its scene id, its Tower component id, where it stands and how
+        /// near a player comes to hold it.</summary>
+        public const int TowerSceneId = 1;
+        const byte TowerComponent = 0;
+        public static readonly Vector2 TowerAt = new Vector2(2, 1);
+        const float TowerRadius = 1.5f;
+        /// <summary>Held alone this long, the tower is taken and cools down this long (Tower's ActiveDuration, CdDuration).</summary>
+        const float TowerHold = 4f, TowerCooldown = 5f;
+
+        sealed class TowerState
+        {
+            public int netId;
+            public bool ready = true;
+            public BattlePlayer holder;
+            public float since;
+        }
+
+        TowerState _tower;
+
+        public bool towerReady => _tower == null || _tower.ready;
+
+        byte[] TowerSpawn()
+        {
+            var block = new NetworkWriter();
+            block.Write(Wire.Payloads(new[] { Wire.Entry(TowerComponent, w => w.Write(_tower.ready)) }));
+            block.Write(Wire.Payloads(new Payload[0]));
+            // 53 SceneSpawn: pu sceneId, pu netId, v2 position, bytes payload1, bytes payload2 (only payload1 is read).
+            var w = new NetworkWriter();
+            w.StartMessage(Krowten.Core.Msg.SceneSpawn);
+            w.WritePackedUInt32(TowerSceneId);
+            w.WritePackedUInt32((uint)_tower.netId);
+            w.Write(TowerAt);
+            w.WriteBytesFull(block.ToArray());
+            w.WriteBytesFull(Array.Empty<byte>());
+            w.FinishMessage();
+            return w.ToArray();
+        }
+
+        /// <summary>
+        /// The tower: one live player alone within its radius for TowerHold takes it (Tower pub var ready = false);
+        /// after TowerCooldown it is ready again.
+        /// </summary>
+        void TickTower()
+        {
+            if (_tower == null)
+            {
+                _tower = new TowerState { netId = _nextNetId++, since = _now };
+                Broadcast(TowerSpawn());
+            }
+            if (_tower.ready)
+            {
+                var near = _players.Values.Where(o => o.state == BattlePlayer.Alive && (o.position - TowerAt).magnitude <= TowerRadius).ToArray();
+                var holder = near.Length == 1 ? near[0] : null;
+                if (holder != _tower.holder)
+                {
+                    _tower.holder = holder;
+                    _tower.since = _now;
+                }
+                else if (holder != null && _now - _tower.since >= TowerHold)
+                {
+                    SetTower(false);
+                    _log($"tower taken by uid={holder.uid}");
+                }
+            }
+            else if (_now - _tower.since >= TowerCooldown)
+                SetTower(true);
+        }
+
+        void SetTower(bool ready)
+        {
+            _tower.ready = ready;
+            _tower.holder = null;
+            _tower.since = _now;
+            var entry = Wire.Entry(TowerComponent, w =>
+            {
+                w.WritePackedUInt32(1u);
+                w.Write(ready);
+            });
+            Broadcast(Wire.Vars(Krowten.Core.Msg.PubVar, _tower.netId, Wire.Payloads(new[] { entry })));
         }
 
         // ---------------------------------------------------------------- beans
@@ -125,33 +345,23 @@ namespace EvviDor.Stubs.Battle
         short _nextBeanId = 1;
         /// <summary>The beans on the map, oldest first.</summary>
         readonly List<MapBean> _beans = new List<MapBean>();
-        /// <summary>The players told of the beans, and their hit points when last seen (a loss pops beans out).</summary>
+        /// <summary>The players' hit points when last seen (a loss pops beans out).</summary>
         readonly Dictionary<int, int> _beanWatch = new Dictionary<int, int>();
 
         public IEnumerable<MapBean> beans => _beans;
 
         /// <summary>
-        /// Lays out the beans once; tells a newly joined player of them all (1040); a live player near a bean sucks it
-        /// (1043) and scores it in hit points; hit points lost pop out as beans round the player (1042).
+        /// The beans (laid out once; Greet tells each player of them: 1040): a live player near a bean sucks it (1043) and
+        /// scores it in hit points; hit points lost pop out as beans round the player (1042).
         /// </summary>
         void TickBeans()
         {
             if (config == null)
                 return;
-            if (_maxBeans == 0)
-            {
-                for (float x = -config.mapWidth / 2 + BeanSpacing / 2; x < config.mapWidth / 2; x += BeanSpacing)
-                    for (float y = -config.mapHeight / 2 + BeanSpacing / 2 + 1; y < config.mapHeight / 2; y += BeanSpacing)
-                        _beans.Add(NewBean(new Vector2(x, y), 1));
-                _maxBeans = _beans.Count;
-            }
             foreach (var p in _players.Values)
             {
                 if (!_beanWatch.ContainsKey(p.netId))
-                {
                     _beanWatch[p.netId] = p.hitpoint;
-                    p.conn.Send(SpawnBeans(_beans));
-                }
                 if (p.hitpoint < _beanWatch[p.netId])
                     Popcorn(p, _beanWatch[p.netId] - p.hitpoint);
                 if (p.state == BattlePlayer.Alive)
@@ -161,6 +371,14 @@ namespace EvviDor.Stubs.Battle
             }
             foreach (var gone in _beanWatch.Keys.Where(id => !_players.ContainsKey(id)).ToArray())
                 _beanWatch.Remove(gone);
+        }
+
+        void LayOutBeans()
+        {
+            for (float x = -config.mapWidth / 2 + BeanSpacing / 2; x < config.mapWidth / 2; x += BeanSpacing)
+                for (float y = -config.mapHeight / 2 + BeanSpacing / 2 + 1; y < config.mapHeight / 2; y += BeanSpacing)
+                    _beans.Add(NewBean(new Vector2(x, y), 1));
+            _maxBeans = _beans.Count;
         }
 
         MapBean NewBean(Vector2 at, int score)

@@ -56,7 +56,7 @@ namespace UnityPlayer
             // The two item slots (ids 0 and 1, as the item stick of each), and the sound the items play on.
             Net<ItemComponent>(root, ItemId, items => items.slots = new[] { new ItemSlot { slotId = 0 }, new ItemSlot { slotId = 1 } });
             root.AddComponent<AudioSource>();
-            Net<EmojiComponent>(root, EmojiId);
+            Net<EmojiComponent>(root, EmojiId, emoji => Set(emoji, "_gushSfx", new AudioAsset("gushSfx")));
             Net<SyncStamina>(root, StaminaId).watch = Krowten.Core.WatchType.Public;
             Net<BullshitComponent>(root, BullshitId);
             Net<BuffComponent>(Child(root.transform, "buff"), BuffId);
@@ -132,8 +132,8 @@ namespace UnityPlayer
         }
 
         /// The DeathMatch scene's world (root: a root object of the scene by name): the screen effects, the map, its beans
-        /// and bushes, and the GM panel (GoldenFinger) with its input, the grid of command buttons, and the button
-        /// template with its label.
+        /// and bushes, the doodles' painter, the chat barrage, the tower, and the GM panel (GoldenFinger) with its input,
+        /// the grid of command buttons, and the button template with its label.
         public static void World(System.Func<string, GameObject> root)
         {
             var effects = root("ScreenEffect").AddComponent<ScreenEffect>();
@@ -155,6 +155,27 @@ namespace UnityPlayer
             var bushGroup = new BushManager.BushGroup();
             Set(bushGroup, "group", group.GetComponent<BoxCollider2D>());
             Set(bushes.AddComponent<BushManager>(), "_bushGroups", new[] { bushGroup });
+            // The doodles painted on the map: a pool of decals, each a sprite under one mask.
+            var painter = root("GraffitiPainter").AddComponent<GraffitiPainter>();
+            var decal = new GameObject("Graffiti");
+            Host.MarkPrefab(decal);
+            var graffiti = decal.AddComponent<Graffiti>();
+            Resources.Fill(graffiti);
+            Set(painter, "_prefab", graffiti);
+            Set(painter, "_masks", new[] { new GraffitiPainter.Mask { texture = (Texture2D)System.Activator.CreateInstance(typeof(Texture2D), true), border = 1 } });
+            // The chat barrage: its lines, spawned by the battle.
+            root("BullshitManager").AddComponent<BullshitManager>().bullshit = Spawnable<Bullshit>("Bullshit", OtherPrefabsFrom + 10);
+            // The tower (scene id 1) at (2, 1): held inside its trigger circle of 1.5.
+            var tower = root("Tower");
+            tower.transform.position = new Vector3(2, 1, 0);
+            var towerIdentity = tower.AddComponent<SceneObject>();
+            towerIdentity.sceneId = 1;
+            tower.AddComponent<SpriteRenderer>();
+            var circle = tower.AddComponent<CircleCollider2D>();
+            circle.radius = 1.5f;
+            var towerBehaviour = tower.AddComponent<Tower>();
+            Set(towerBehaviour, "_identity", towerIdentity);
+            Resources.Fill(towerBehaviour);
             var finger = root("GoldenFinger").AddComponent<GoldenFinger>();
             Resources.Fill(finger);
             Child(finger.button.transform, "label").AddComponent<Text>();
@@ -202,6 +223,9 @@ namespace UnityPlayer
                     };
                     pallete.selectors[i].polygon.gameObject.SetActive(false);
                 }
+                // The paint button paints with the selected doodle; the chat barrage's send button sends the input's line.
+                Child(pallete.transform, "paintButton").AddComponent<Button>().onClick.AddPersistentListener(pallete, "OnPaintButtonClick");
+                Child(root.transform, "sendBullshit").AddComponent<Button>().onClick.AddPersistentListener(root.GetComponent<PadUiew>(), "SendBullshit");
                 // The item sticks place their drag in their group's rectangle.
                 foreach (var item in new[] { root.GetComponent<PadUiew>().itemJoystick1, root.GetComponent<PadUiew>().itemJoystick2 })
                     if (item.Group && !item.Group.GetComponent<RectTransform>()) item.Group.gameObject.AddComponent<RectTransform>();

@@ -95,11 +95,47 @@ namespace EvviDor.Tests
             using var other = new OtherClient(4242);
             run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
             var them = BattleClient.instance.FindPlayer(4242);
-            // Up from (2, 3.5) into the bush round (2, 6): hidden from this hostile player; further up, out, shown.
+            // Up from (2, 3.5) into the bush round (2, 6): hidden from this hostile player; back down, out, shown.
             for (int i = 0; i < 4; i++) other.Move(0, 100, i * 0.2f);
             run.Until(() => them.bodyAlpha.value == 0, "the other player hidden", 10);
-            for (int i = 4; i < 10; i++) other.Move(0, 100, i * 0.2f);
+            for (int i = 4; i < 8; i++) other.Move(0, -100, i * 0.2f);
             run.Until(() => them.bodyAlpha.value == 1, "the other player shown", 10);
+        }
+
+        [Fact]
+        public void ThePaintButtonPaintsTheSelectedDoodleForEveryPlayer()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            var pallete = BaseUiew<PadUiew>.current.paintPallete;
+            run.Until(() => pallete.selectors[0].data != null, "the doodles in the pallete", 5);
+            Typed("click PadUiew(Clone)/paintPallete/paintButton");
+            run.Until(() => UnityEngine.Object.FindObjectsOfType<Graffiti>().Length == 1, "the doodle on the map", 5);
+            int netId = Player.local.identity.netId, emojiId = pallete.selectors[0].data.emojiId;
+            Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == netId && r.ReadPackedUInt32() == PrefabTable.Emoji && r.ReadPackedUInt32() == 2 && r.ReadInt32() == emojiId);
+        }
+
+        [Fact]
+        public void AChatLineSentFromThePadScrollsAcrossEveryScreen()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            Typed("type PadUiew(Clone)/bullshitInput 你好");
+            Typed("click PadUiew(Clone)/sendBullshit");
+            run.Until(() => LoginHarness.Says("你好"), "the line on the screen", 5);
+            Sees(other, Krowten.Core.Msg.Spawn, r => r.ReadPackedUInt32() == Battle.BullshitPrefabId);
+        }
+
+        [Fact]
+        public void APlayerHoldingTheTowerAloneTakesItAndItCoolsDown()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            var tower = UnityEngine.Object.FindObjectOfType<Tower>();
+            Assert.True(tower.ready);
+            // Down from (2, 3.5) onto the tower at (2, 1), alone there: taken after its hold time.
+            for (int i = 0; i < 4; i++) other.Move(0, -100, i * 0.2f);
+            run.Until(() => !tower.ready && tower.ProgressText.text == "冷却中", "the tower cooling down", 10);
         }
 
         [Fact]
