@@ -88,6 +88,10 @@ namespace EvviDor.Stubs.Battle
                     if (code == BullshitCommand)
                         Barrage(p, reader.ReadString());
                     break;
+                case PrefabTable.Talent:
+                    if (code == RpcCode.SelectTalent)
+                        ChooseTalent(p, reader.ReadPackedInt32(), reader.ReadPackedInt32());
+                    break;
             }
         }
 
@@ -134,7 +138,7 @@ namespace EvviDor.Stubs.Battle
 
         /// <summary>
         /// A newly joined player: the beans (1040) and the tower to it; its doodles to everybody and the others' to it
-        /// (the spawn's init vars hold none).
+        /// (the spawn's init vars hold none); its first talent point.
         /// </summary>
         void Greet(BattlePlayer p)
         {
@@ -146,6 +150,51 @@ namespace EvviDor.Stubs.Battle
             foreach (var other in _players.Values)
                 if (other != p)
                     p.conn.Send(EmojiVars(other));
+            TalentPoint(p);
+        }
+
+        // ---------------------------------------------------------------- talents
+
+        /// <summary>The talent points given and not chosen yet: by the point's uid, its player and the talents offered.</summary>
+        readonly Dictionary<int, (BattlePlayer player, int[] talents)> _talentPoints = new Dictionary<int, (BattlePlayer, int[])>();
+        int _nextTalentPoint = 1;
+        /// <summary>How many talents a point offers (TalentBar's buttons).</summary>
+        const int TalentChoices = 3;
+        static readonly MsgPckSerializer _messagePack = new MsgPckSerializer();
+
+        /// <summary>
+        /// A talent point (each player starts with one): TalentMonitor RPC TalentPoint to its owner, pu uid then
+        /// pu n × pu talentId, the talents of the lowest level.
+        /// </summary>
+        void TalentPoint(BattlePlayer p)
+        {
+            var talents = ConfigObject<TalentConfig>.configs.OrderBy(t => t.level).Take(TalentChoices).Select(t => t.configId).ToArray();
+            if (talents.Length == 0)
+                return;
+            int uid = _nextTalentPoint++;
+            _talentPoints[uid] = (p, talents);
+            p.conn.Send(Wire.Rpc(p.netId, PrefabTable.Talent, RpcCode.TalentPoint, w =>
+            {
+                w.WritePackedUInt32((uint)uid);
+                w.WritePackedUInt32((uint)talents.Length);
+                foreach (var id in talents)
+                    w.WritePackedUInt32((uint)id);
+            }));
+        }
+
+        /// <summary>
+        /// TalentChoose (pu uid, pu talentId) for one of the point's talents: the talent (RPC SelectTalent) and its
+        /// effect (RPC TalentEffect), each mp(int), to everybody.
+        /// </summary>
+        void ChooseTalent(BattlePlayer p, int uid, int talentId)
+        {
+            if (!_talentPoints.TryGetValue(uid, out var point) || point.player != p || !point.talents.Contains(talentId))
+                return;
+            _talentPoints.Remove(uid);
+            var id = _messagePack.Serialize(talentId, SerializeType.Compress);
+            Broadcast(Wire.Rpc(p.netId, PrefabTable.Talent, RpcCode.SelectTalent, w => w.WriteBytesFull(id)));
+            Broadcast(Wire.Rpc(p.netId, PrefabTable.Talent, RpcCode.TalentEffect, w => w.WriteBytesFull(id)));
+            _log($"talent uid={p.uid} point={uid} talent={talentId}");
         }
 
         // ---------------------------------------------------------------- emoji painting

@@ -60,7 +60,8 @@ namespace UnityPlayer
             Net<SyncStamina>(root, StaminaId).watch = Krowten.Core.WatchType.Public;
             Net<BullshitComponent>(root, BullshitId);
             Net<BuffComponent>(Child(root.transform, "buff"), BuffId);
-            Net<TalentMonitor>(Child(root.transform, "talent"), TalentId);
+            // On the root, where TalentBar looks for it (Player.local.GetComponent).
+            Net<TalentMonitor>(root, TalentId);
             // The role's attack: close range fights hand to hand, the others shoot.
             var attack = Child(root.transform, "attack");
             if (role.attackRange <= 2) Net<AttackMelee>(attack, AttackId);
@@ -226,6 +227,23 @@ namespace UnityPlayer
                 // The paint button paints with the selected doodle; the chat barrage's send button sends the input's line.
                 Child(pallete.transform, "paintButton").AddComponent<Button>().onClick.AddPersistentListener(pallete, "OnPaintButtonClick");
                 Child(root.transform, "sendBullshit").AddComponent<Button>().onClick.AddPersistentListener(root.GetComponent<PadUiew>(), "SendBullshit");
+                // The talent bar: its grid of three talent buttons in a row, each an icon and a text.
+                var bar = Child(root.transform, "TalentBar");
+                bar.AddComponent<RectTransform>();
+                var grid = Child(bar.transform, "TalentGrid").AddComponent<RectTransform>();
+                var talents = new RectTransform[3];
+                for (int i = 0; i < talents.Length; i++)
+                {
+                    talents[i] = Child(grid.transform, "talent" + i).AddComponent<RectTransform>();
+                    talents[i].localPosition = new Vector3(i * 100, 0, 0);
+                    var icon = Child(talents[i].transform, "icon");
+                    icon.AddComponent<RectTransform>();
+                    icon.AddComponent<UnityEngine.UI.Image>();
+                    Child(talents[i].transform, "text").AddComponent<Text>();
+                }
+                var talentBar = bar.AddComponent<TalentBar>();
+                talentBar.TalentBtnRectTransforms = talents;
+                talentBar.TalentGrid = grid;
                 // The item sticks place their drag in their group's rectangle.
                 foreach (var item in new[] { root.GetComponent<PadUiew>().itemJoystick1, root.GetComponent<PadUiew>().itemJoystick2 })
                     if (item.Group && !item.Group.GetComponent<RectTransform>()) item.Group.gameObject.AddComponent<RectTransform>();

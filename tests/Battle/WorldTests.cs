@@ -139,6 +139,24 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void TheTalentPointOffersTalentsOnTheBarAndThePressedOneIsTaken()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            run.Until(() => LoginHarness.Shown("PadUiew(Clone)/TalentBar/TalentGrid"), "the talents offered", 5);
+            Assert.True(LoginHarness.Says("额外获得1.5射程"));
+            // The bar pressed on its first talent: the choice goes to the server, which gives the talent to everybody.
+            Typed("click PadUiew(Clone)/TalentBar");
+            Assert.False(LoginHarness.Shown("PadUiew(Clone)/TalentBar/TalentGrid"));
+            var taken = (System.Collections.IList)typeof(TalentMonitor).GetField("_talents", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(Player.local.GetComponentInChildren<TalentMonitor>());
+            run.Until(() => taken.Count == 1, "the talent taken", 5);
+            int netId = Player.local.identity.netId;
+            Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == netId && r.ReadPackedUInt32() == PrefabTable.Talent
+                && r.ReadPackedUInt32() == EvviDor.Shared.Type.RpcCode.SelectTalent && Krowten.Core.Extension.Deserialize<int>(r.ReadBytesAndSize()) == 1);
+        }
+
+        [Fact]
         public void AnItemCrateFromTheGmPanelIsPickedAndTheItemUsedWithItsStick()
         {
             Join();

@@ -35,7 +35,14 @@ namespace EvviDor.Client
         [Rpc((int)RpcCode.TalentPoint)]
         private void RpcTalentPoint(NetworkMessage netMsg)
         {
-            
+            // The point's uid and the talents it offers (pu n × pu id), for the talent bar to choose from.
+            var uid = (int)netMsg.reader.ReadPackedUInt32();
+            var tids = new int[netMsg.reader.ReadPackedUInt32()];
+            for (int i = 0; i < tids.Length; i++)
+            {
+                tids[i] = (int)netMsg.reader.ReadPackedUInt32();
+            }
+            FindObjectOfType<TalentBar>().SetTalentId(uid, tids);
         }
 
         public void CommandSelectTalent(int uid, int tid)
