@@ -128,6 +128,7 @@ namespace EvviDor.Stubs.Battle
                 Greet(p);
             _greeted.RemoveWhere(id => !_players.ContainsKey(id));
             TickCrates();
+            TickSoaps();
             TickBeans();
             TickBarrage();
             TickTower();
@@ -598,6 +599,8 @@ namespace EvviDor.Stubs.Battle
                 return;
             var from = p.position;
             ItemEffect(p, held.item, input);
+            if (held.item.itemName == "Soap")
+                _soaps.Add(new SoapTrail { player = p, itemNetId = held.netId, until = _now + held.item.value });
             Broadcast(Wire.Rpc(p.netId, PrefabTable.Player, 5, w =>
             {
                 w.Write((byte)slot);
@@ -613,7 +616,7 @@ namespace EvviDor.Stubs.Battle
         }
 
         /// <summary>What an item does on the server: Blink moves the player value units along its aim (else its facing);
-        /// HealHerb gives value hit points back. The others only play on the clients.</summary>
+        /// HealHerb gives value hit points back. The others only play on the clients (Soap with its trail: TickSoaps).</summary>
         void ItemEffect(BattlePlayer p, ItemConfig item, PlayerInput input)
         {
             switch (item.itemName)
@@ -628,6 +631,46 @@ namespace EvviDor.Stubs.Battle
                     p.hitpoint = Math.Min(p.maxHitpoint, p.hitpoint + (int)item.value);
                     Broadcast(HitpointVars(p));
                     break;
+            }
+        }
+
+        /// <summary>The soap's trail: its point list on the item's skill (ItemSoap, component 0, list 1).</summary>
+        const byte SoapComponent = 0;
+        const int SoapListId = 1;
+        /// <summary>A point of the trail every this far.</summary>
+        const float SoapStep = 0.5f;
+
+        sealed class SoapTrail
+        {
+            public BattlePlayer player;
+            public int itemNetId;
+            public float until;
+            public Vector2 last;
+        }
+
+        readonly List<SoapTrail> _soaps = new List<SoapTrail>();
+
+        /// <summary>While a soap lasts (its value in seconds), the player's way adds points to its trail (SyncListAdd: v2).</summary>
+        void TickSoaps()
+        {
+            foreach (var soap in _soaps.ToArray())
+            {
+                if (_now >= soap.until || !_players.ContainsKey(soap.player.netId))
+                {
+                    _soaps.Remove(soap);
+                    continue;
+                }
+                if (soap.last != default && (soap.player.position - soap.last).magnitude < SoapStep)
+                    continue;
+                soap.last = soap.player.position;
+                var w = new NetworkWriter();
+                w.StartMessage(Krowten.Core.Msg.SyncListAdd);
+                w.WritePackedUInt32((uint)soap.itemNetId);
+                w.WritePackedUInt32(SoapComponent);
+                w.WritePackedUInt32(SoapListId);
+                w.Write(soap.last);
+                w.FinishMessage();
+                Broadcast(w.ToArray());
             }
         }
     }

@@ -306,6 +306,27 @@ namespace UnityPlayer
                     for (var t = skillType; t != typeof(SkillBehaviour); t = t.BaseType)
                         foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
                             if (f.FieldType == typeof(AudioAsset)) f.SetValue(skill, new AudioAsset(f.Name.TrimStart('_')));
+                    // The vibrator's range circle and the shadow maker's light show a sprite; the light plays on an animator.
+                    if (skill is ItemVibrator)
+                    {
+                        // The range circle is a prefab of its own (it hides itself when it wakes).
+                        Object.DestroyImmediate(skillObject.transform.Find("_ranger").gameObject);
+                        var ranger = new GameObject("TexasRanger");
+                        Host.MarkPrefab(ranger);
+                        ranger.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Main/Misc/ranger");
+                        Set(skill, "_ranger", ranger.AddComponent<TexasRanger>());
+                    }
+                    if (skill is ItemShadowMaker shadow)
+                    {
+                        shadow.dyingLight.gameObject.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Main/Misc/light");
+                        shadow.dyingLight.gameObject.AddComponent<Animator>();
+                    }
+                    // The soap draws its trail with a line, and pops bubbles now and then.
+                    if (skill is ItemSoap)
+                    {
+                        skillObject.AddComponent<LineRenderer>();
+                        Set(skill, "_popcd", new EvviDor.Shared.Type.Cooldown { length = 0.3f });
+                    }
                     // The heal effect follows the player and ends itself.
                     if (skill is ItemHealHerb herb)
                     {
