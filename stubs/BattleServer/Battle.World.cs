@@ -138,8 +138,8 @@ namespace EvviDor.Stubs.Battle
         readonly HashSet<int> _greeted = new HashSet<int>();
 
         /// <summary>
-        /// A newly joined player: the beans (1040) and the tower to it; its doodles to everybody and the others' to it
-        /// (the spawn's init vars hold none); its first talent point.
+        /// A newly joined player: the beans (1040), the tower and the crates to it; its doodles to everybody, and the
+        /// others' doodles and items to it (the spawn's init vars hold none); its first talent point.
         /// </summary>
         void Greet(BattlePlayer p)
         {
@@ -150,7 +150,14 @@ namespace EvviDor.Stubs.Battle
             Broadcast(EmojiVars(p));
             foreach (var other in _players.Values)
                 if (other != p)
+                {
                     p.conn.Send(EmojiVars(other));
+                    for (int slot = 0; slot < 2; slot++)
+                        if (Held(other)[slot] != null)
+                            p.conn.Send(ItemVars(other, slot, true));
+                }
+            foreach (var crate in _crates.Values)
+                p.conn.Send(CrateSpawn(crate));
             TalentPoint(p);
         }
 
@@ -533,11 +540,16 @@ namespace EvviDor.Stubs.Battle
         {
             var crate = new Crate { netId = _nextNetId++, item = item, position = at };
             _crates[crate.netId] = crate;
-            var block = new NetworkWriter();
-            block.Write(Wire.Payloads(new[] { Wire.Entry(ShipComponent, w => w.WritePackedUInt32((uint)item.configId)) }));
-            block.Write(Wire.Payloads(new Payload[0]));
-            Broadcast(Wire.Spawn(ShipPrefabId, crate.netId, at, block.ToArray(), Array.Empty<byte>()));
+            Broadcast(CrateSpawn(crate));
             _log($"crate netId={crate.netId} item={item.configId} {item.itemName} at ({at.x:0.##}, {at.y:0.##})");
+        }
+
+        static byte[] CrateSpawn(Crate crate)
+        {
+            var block = new NetworkWriter();
+            block.Write(Wire.Payloads(new[] { Wire.Entry(ShipComponent, w => w.WritePackedUInt32((uint)crate.item.configId)) }));
+            block.Write(Wire.Payloads(new Payload[0]));
+            return Wire.Spawn(ShipPrefabId, crate.netId, crate.position, block.ToArray(), Array.Empty<byte>());
         }
 
         /// <summary>
