@@ -70,13 +70,15 @@ namespace UnityPlayer
             var skin = ConfigObject<SkinConfig>.configs.FirstOrDefault(s => s.owner == role.configId && s.isDefault);
             if (skin != null) Set(player, "_skinId", skin.configId);
             Resources.Fill(root.AddComponent<EvviDor.Client.MoveBehaviour>());
-            Net<ItemComponent>(root, ItemId);
-            Net<EmojiComponent>(root, EmojiId);
+            // The two item slots (ids 0 and 1, as the item stick of each).
+            Net<ItemComponent>(root, ItemId, items => items.slots = new[] { new ItemSlot { slotId = 0 }, new ItemSlot { slotId = 1 } });
+            Net<EmojiComponent>(root, EmojiId, emoji => Set(emoji, "_gushSfx", new AudioAsset("gushSfx")));
             Net<SyncStamina>(root, StaminaId).watch = Krowten.Core.WatchType.Public;
             Net<BullshitComponent>(root, BullshitId);
             Net<BuffComponent>(Child(root.transform, "buff"), BuffId);
-            Net<TalentMonitor>(Child(root.transform, "talent"), TalentId);
-            // The sounds of its attacks and skills play on the character (Player.sound).
+            // On the root, where TalentBar looks for it (Player.local.GetComponent).
+            Net<TalentMonitor>(root, TalentId);
+            // The sounds of its attacks, skills, items and emoji play on the character (Player.sound).
             root.AddComponent<AudioSource>();
             // The role's attack: close range fights hand to hand, the others shoot.
             var attack = Child(root.transform, "attack");
@@ -208,6 +210,67 @@ namespace UnityPlayer
             root.AddComponent<JumpTextManager>().jumpPrefab = text.AddComponent<JumpText>();
         }
 
+        /// The DeathMatch scene's world (root: a root object of the scene by name): the screen effects, the map, its beans
+        /// and bushes, the doodles' painter, the chat barrage, the tower, and the GM panel (GoldenFinger) with its input,
+        /// the grid of command buttons, and the button template with its label.
+        public static void World(System.Func<string, GameObject> root)
+        {
+            var effects = root("ScreenEffect").AddComponent<ScreenEffect>();
+            Resources.Fill(effects);
+            foreach (var image in new[] { effects.eraserVfx.image, effects.blinkVfx.image, effects.soapVfx.image, effects.mosaicsVfx.image }) image.gameObject.SetActive(false);
+            // The map (its config: its size), then the beans on it, plain and panda, with their icons.
+            root("Map").AddComponent<MapController>().mapConfigId = 1;
+            var beans = root("BeansManager").AddComponent<BeansManager>();
+            beans.beanPrefab = Bean("Bean");
+            beans.pandaBeanPrefab = Bean("PandaBean");
+            beans.beanIcons = new[] { "bean_0", "bean_1" }.Select(name => { var icon = (Sprite)System.Activator.CreateInstance(typeof(Sprite), true); icon.name = name; return icon; }).ToArray();
+            // A bush of 4 by 4 round (2, 6), in its group.
+            var bushes = root("BushManager");
+            var group = Child(bushes.transform, "group");
+            group.transform.position = new Vector3(2, 6, 0);
+            group.AddComponent<BoxCollider2D>().size = new Vector2(4, 4);
+            Child(group.transform, "bush").AddComponent<BoxCollider2D>().size = new Vector2(4, 4);
+            group.transform.Find("bush").gameObject.AddComponent<Bush>();
+            var bushGroup = new BushManager.BushGroup();
+            Set(bushGroup, "group", group.GetComponent<BoxCollider2D>());
+            Set(bushes.AddComponent<BushManager>(), "_bushGroups", new[] { bushGroup });
+            // The doodles painted on the map: a pool of decals, each a sprite under one mask.
+            var painter = root("GraffitiPainter").AddComponent<GraffitiPainter>();
+            var decal = new GameObject("Graffiti");
+            Host.MarkPrefab(decal);
+            var graffiti = decal.AddComponent<Graffiti>();
+            Resources.Fill(graffiti);
+            Set(painter, "_prefab", graffiti);
+            Set(painter, "_masks", new[] { new GraffitiPainter.Mask { texture = (Texture2D)System.Activator.CreateInstance(typeof(Texture2D), true), border = 1 } });
+            // The chat barrage: its lines, spawned by the battle.
+            root("BullshitManager").AddComponent<BullshitManager>().bullshit = Spawnable<Bullshit>("Bullshit", OtherPrefabsFrom + 10);
+            // The tower (scene id 1) at (2, 1): held inside its trigger circle of 1.5.
+            var tower = root("Tower");
+            tower.transform.position = new Vector3(2, 1, 0);
+            var towerIdentity = tower.AddComponent<SceneObject>();
+            towerIdentity.sceneId = 1;
+            tower.AddComponent<SpriteRenderer>();
+            var circle = tower.AddComponent<CircleCollider2D>();
+            circle.radius = 1.5f;
+            var towerBehaviour = tower.AddComponent<Tower>();
+            Set(towerBehaviour, "_identity", towerIdentity);
+            Resources.Fill(towerBehaviour);
+            var finger = root("GoldenFinger").AddComponent<GoldenFinger>();
+            Resources.Fill(finger);
+            Child(finger.button.transform, "label").AddComponent<Text>();
+        }
+
+        /// A bean prefab: its sprite, and the plain and panda looks.
+        static EvviDor.Client.Bean Bean(string name)
+        {
+            var root = new GameObject(name);
+            Host.MarkPrefab(root);
+            root.AddComponent<SpriteRenderer>();
+            var bean = root.AddComponent<EvviDor.Client.Bean>();
+            Resources.Fill(bean);
+            return bean;
+        }
+
         /// The DeathMatch scene's camera: the main camera that follows the player within the map's corners.
         public static void Camera(GameObject root)
         {
@@ -239,6 +302,26 @@ namespace UnityPlayer
                     };
                     pallete.selectors[i].polygon.gameObject.SetActive(false);
                 }
+                // The paint button paints with the selected doodle; the chat barrage's send button sends the input's line.
+                Child(pallete.transform, "paintButton").AddComponent<Button>().onClick.AddPersistentListener(pallete, "OnPaintButtonClick");
+                Child(root.transform, "sendBullshit").AddComponent<Button>().onClick.AddPersistentListener(root.GetComponent<PadUiew>(), "SendBullshit");
+                // The talent bar: its grid of three talent buttons in a row, each an icon and a text.
+                var bar = Child(root.transform, "TalentBar");
+                bar.AddComponent<RectTransform>();
+                var grid = Child(bar.transform, "TalentGrid").AddComponent<RectTransform>();
+                var talents = new RectTransform[3];
+                for (int i = 0; i < talents.Length; i++)
+                {
+                    talents[i] = Child(grid.transform, "talent" + i).AddComponent<RectTransform>();
+                    talents[i].localPosition = new Vector3(i * 100, 0, 0);
+                    var icon = Child(talents[i].transform, "icon");
+                    icon.AddComponent<RectTransform>();
+                    icon.AddComponent<UnityEngine.UI.Image>();
+                    Child(talents[i].transform, "text").AddComponent<Text>();
+                }
+                var talentBar = bar.AddComponent<TalentBar>();
+                talentBar.TalentBtnRectTransforms = talents;
+                talentBar.TalentGrid = grid;
                 // The sticks are one group on the pad: pressing one cancels another held.
                 var group = Child(root.transform, "JoystickGroup");
                 group.AddComponent<RectTransform>();
@@ -331,6 +414,57 @@ namespace UnityPlayer
                 Child(root.transform, "OnClickReturn").AddComponent<Button>().onClick.AddPersistentListener(recall, "OnClickReturn");
                 Child(root.transform, "OnClickAgain").AddComponent<Button>().onClick.AddPersistentListener(recall, "OnClickAgain");
             }
+            if (type == typeof(ItemObject))
+            {
+                // An item (Main/Item/<its config's name>): a net object of its own, and the item's skill, the class
+                // Item<name> with the skill config 100 + the item's id.
+                var config = ConfigObject<ItemConfig>.configs.FirstOrDefault(c => c.Name == root.name);
+                var skillType = typeof(ItemObject).Assembly.GetType("EvviDor.Client.Item" + root.name);
+                var identity = root.AddComponent<ClientObject>();
+                identity.localAuthority = true;
+                var item = root.GetComponent<ItemObject>();
+                var blank = root.transform.Find("_identity");
+                if (blank) Object.DestroyImmediate(blank.gameObject);
+                Set(item, "_identity", identity);
+                if (config != null && skillType != null)
+                {
+                    item.itemId = config.configId;
+                    var skillObject = Child(root.transform, "skill");
+                    skillObject.AddComponent<AudioSource>();
+                    var skill = (SkillBehaviour)skillObject.AddComponent(skillType);
+                    Set(skill, "skillId", 100 + config.configId);
+                    Set(skill, "_identity", identity);
+                    Resources.Fill(skill);
+                    Sounds(skill);
+                    // The vibrator's range circle and the shadow maker's light show a sprite; the light plays on an animator.
+                    if (skill is ItemVibrator)
+                    {
+                        // The range circle is a prefab of its own (it hides itself when it wakes).
+                        Object.DestroyImmediate(skillObject.transform.Find("_ranger").gameObject);
+                        var ranger = new GameObject("TexasRanger");
+                        Host.MarkPrefab(ranger);
+                        ranger.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Main/Misc/ranger");
+                        Set(skill, "_ranger", ranger.AddComponent<TexasRanger>());
+                    }
+                    if (skill is ItemShadowMaker shadow)
+                    {
+                        shadow.dyingLight.gameObject.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Main/Misc/light");
+                        shadow.dyingLight.gameObject.AddComponent<Animator>();
+                    }
+                    // The soap draws its trail with a line, and pops bubbles now and then.
+                    if (skill is ItemSoap)
+                    {
+                        skillObject.AddComponent<LineRenderer>();
+                        Set(skill, "_popcd", new EvviDor.Shared.Type.Cooldown { length = 0.3f });
+                    }
+                    // The heal effect follows the player and ends itself.
+                    if (skill is ItemHealHerb herb)
+                    {
+                        herb.healVfx.AddComponent<Destroyer>().lifeTime = 1;
+                        herb.healVfx.AddComponent<Follower>();
+                    }
+                }
+            }
             if (type == typeof(Destroyer))
             {
                 // An effect: gone a second after it shows.
@@ -372,8 +506,11 @@ namespace UnityPlayer
         {
             var root = new GameObject(name);
             Host.MarkPrefab(root);
-            root.AddComponent<ClientObject>().prefabId = prefabId;
+            var identity = root.AddComponent<ClientObject>();
+            identity.prefabId = prefabId;
             var made = root.AddComponent<T>();
+            // Its identity is the root's ClientObject (the placeholder would make one of its own).
+            Set(made, "_identity", identity);
             Resources.Fill(made);
             return made;
         }

@@ -291,9 +291,10 @@ namespace EvviDor.Client
             // cooldown passed, RTT was acceptable and some input was set.
             if (HandleInput(time))
             {
-                // PreUseItem returns early unless that slot's op bit (Item1 3, Item2 4) is set.
-                PreUseItem(PlayerInput.Item1, 0);
-                PreUseItem(PlayerInput.Item2, 1);
+                // Each item slot has its op bit (3 and 4); PreUseItem returns early unless that op
+                // bit is set.
+                PreUseItem(3, 0);
+                PreUseItem(4, 1);
 
                 PrePlaySkill(PlayerInput.Skill1);
                 PrePlaySkill(PlayerInput.Skill2);

@@ -1,0 +1,186 @@
+using System;
+using System.Linq;
+using EvviDor.Client;
+using EvviDor.Stubs.Battle;
+using EvviDor.UI;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace EvviDor.Tests
+{
+    /// The battle's world as a user runs it (items, beans, bushes, emoji, the chat barrage, the tower, talents):
+    /// straight into battle against the battle server stand-in, as BattleTests, with another player on the wire.
+    public class WorldTests : IDisposable
+    {
+        readonly LoginHarness run = new LoginHarness();
+        readonly BattleServer battleServer = new BattleServer(line => System.Console.WriteLine("[BattleServer] " + line));
+
+        public WorldTests()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_PORT", battleServer.Start(0).ToString());
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", "1");
+            OtherClient.Port = battleServer.port;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
+            BattleClient.instance?.StopClient();
+            battleServer.Stop();
+            run.Dispose();
+            Test.startFromBattle = false;
+        }
+
+        void Join()
+        {
+            SceneManager.LoadScene(0);
+            run.Until(() => Player.local != null, "the player's own character", 15);
+        }
+
+        static void Typed(string line) => Assert.True(UnityPlayer.Commands.Run(line));
+
+        /// Reads the other player's frames until one of that type passes the test.
+        static void Sees(OtherClient other, short type, Func<NetworkReader, bool> test)
+        {
+            for (var frame = other.Read(); ; frame = other.Read())
+                if (frame.type == type && test(new NetworkReader(frame.body)))
+                    return;
+        }
+
+        /// Clicks the GM panel's button of that command.
+        static void Gm(string command)
+        {
+            var grid = UnityEngine.Object.FindObjectOfType<GoldenFinger>().grid.transform;
+            int nth = Enumerable.Range(0, grid.childCount).Single(i => grid.GetChild(i).GetComponentInChildren<UnityEngine.UI.Text>().text == command) + 1;
+            Typed("click GoldenFinger/grid/button(Clone)#" + nth);
+        }
+
+        /// Whether the beans shown are the server's.
+        bool SameBeans()
+        {
+            short[] server = null;
+            var done = new System.Threading.ManualResetEventSlim();
+            battleServer.Post(() => { server = battleServer.battle.beans.Select(b => b.id).ToArray(); done.Set(); });
+            done.Wait(2000);
+            var shown = UnityEngine.Object.FindObjectsOfType<EvviDor.Client.Bean>().Select(b => b.id);
+            return server.Length > 0 && shown.OrderBy(i => i).SequenceEqual(server.OrderBy(i => i));
+        }
+
+        [Fact]
+        public void BeansShowAreSuckedForTheScoreAndPopOutOfLostHitPoints()
+        {
+            Join();
+            run.Until(SameBeans, "the map's beans", 5);
+            using var other = new OtherClient(4242);
+            // Walking right into a bean sucks it to the character; the hit points, the score, grow by it.
+            Typed("key D down");
+            run.Until(() => Player.local.hitpoint > 100, "a bean sucked", 10);
+            Typed("key D up");
+            run.Until(() => LoginHarness.Says(Player.local.hitpoint.ToString()), "the score", 5);
+            int netId = Player.local.identity.netId;
+            Sees(other, EvviDor.Shared.Type.Msg.SuckBeans, r => r.ReadInt16() > 0 && r.ReadPackedUInt32() == netId);
+            // The GM panel's Suicide: the hit points lost pop out as beans round the character; the oldest beans go.
+            int before = UnityEngine.Object.FindObjectsOfType<EvviDor.Client.Bean>().Max(b => b.id);
+            Gm("Suicide");
+            run.Until(() => Player.local.hitpoint == 0 && SameBeans(), "the popcorn", 5);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<EvviDor.Client.Bean>(), b => b.id > before);
+        }
+
+        [Fact]
+        public void AnotherPlayerInABushIsHiddenAndShownAgainWhenOut()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
+            var them = BattleClient.instance.FindPlayer(4242);
+            // Up from (2, 3.5) into the bush round (2, 6): hidden from this hostile player; back down, out, shown.
+            for (int i = 0; i < 4; i++) other.Move(0, 100, i * 0.2f);
+            run.Until(() => them.bodyAlpha.value == 0, "the other player hidden", 10);
+            for (int i = 4; i < 8; i++) other.Move(0, -100, i * 0.2f);
+            run.Until(() => them.bodyAlpha.value == 1, "the other player shown", 10);
+        }
+
+        [Fact]
+        public void ThePaintButtonPaintsTheSelectedDoodleForEveryPlayer()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            var pallete = BaseUiew<PadUiew>.current.paintPallete;
+            run.Until(() => pallete.selectors[0].data != null, "the doodles in the pallete", 5);
+            Typed("click PadUiew(Clone)/paintPallete/paintButton");
+            run.Until(() => UnityEngine.Object.FindObjectsOfType<Graffiti>().Length == 1, "the doodle on the map", 5);
+            int netId = Player.local.identity.netId, emojiId = pallete.selectors[0].data.emojiId;
+            Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == netId && r.ReadPackedUInt32() == PrefabTable.Emoji && r.ReadPackedUInt32() == 2 && r.ReadInt32() == emojiId);
+        }
+
+        [Fact]
+        public void AChatLineSentFromThePadScrollsAcrossEveryScreen()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            Typed("type PadUiew(Clone)/bullshitInput 你好");
+            Typed("click PadUiew(Clone)/sendBullshit");
+            run.Until(() => LoginHarness.Says("你好"), "the line on the screen", 5);
+            Sees(other, Krowten.Core.Msg.Spawn, r => r.ReadPackedUInt32() == Battle.BullshitPrefabId);
+        }
+
+        [Fact]
+        public void APlayerHoldingTheTowerAloneTakesItAndItCoolsDown()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            var tower = UnityEngine.Object.FindObjectOfType<Tower>();
+            Assert.True(tower.ready);
+            // Down from (2, 3.5) onto the tower at (2, 1), alone there: taken after its hold time.
+            for (int i = 0; i < 4; i++) other.Move(0, -100, i * 0.2f);
+            run.Until(() => !tower.ready && tower.ProgressText.text == "冷却中", "the tower cooling down", 10);
+        }
+
+        [Fact]
+        public void TheTalentPointOffersTalentsOnTheBarAndThePressedOneIsTaken()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            run.Until(() => LoginHarness.Shown("PadUiew(Clone)/TalentBar/TalentGrid"), "the talents offered", 5);
+            Assert.True(LoginHarness.Says("额外获得1.5射程"));
+            // The bar pressed on its first talent: the choice goes to the server, which gives the talent to everybody.
+            Typed("click PadUiew(Clone)/TalentBar");
+            Assert.False(LoginHarness.Shown("PadUiew(Clone)/TalentBar/TalentGrid"));
+            var taken = (System.Collections.IList)typeof(TalentMonitor).GetField("_talents", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(Player.local.GetComponentInChildren<TalentMonitor>());
+            run.Until(() => taken.Count == 1, "the talent taken", 5);
+            int netId = Player.local.identity.netId;
+            Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == netId && r.ReadPackedUInt32() == PrefabTable.Talent
+                && r.ReadPackedUInt32() == EvviDor.Shared.Type.RpcCode.SelectTalent && Krowten.Core.Extension.Deserialize<int>(r.ReadBytesAndSize()) == 1);
+        }
+
+        [Fact]
+        public void AnItemCrateFromTheGmPanelIsPickedAndTheItemUsedWithItsStick()
+        {
+            Join();
+            using var other = new OtherClient(4242);
+            // The GM panel's CreateItem with item 1 (Blink): a crate at the player's feet, picked into slot 0.
+            Typed("type GoldenFinger/input 1");
+            Gm("CreateItem");
+            var slot = Player.local.GetComponent<ItemComponent>().FindSlotOfIndex(0);
+            run.Until(() => slot.HasItem(), "the item in slot 0", 5);
+            Assert.IsType<ItemBlink>(slot.behaviour);
+            Assert.Equal("2", BaseUiew<PadUiew>.current.itemJoystick1.PropCount.text);
+            // Aimed right with the item stick and let go: the server blinks the player and the client plays the item.
+            var start = Player.local.transform.position.x;
+            var stick = BaseUiew<PadUiew>.current.itemJoystick1;
+            var at = stick.Pad.position;
+            Typed($"drag PadUiew(Clone)/itemJoystick1 {at.x + 100} {at.y}");
+            run.Until(() => true, "a frame");
+            Typed("drag PadUiew(Clone)/itemJoystick1 up");
+            run.Until(() => slot.quantity == 1, "one use less", 5);
+            Assert.Equal("1", stick.PropCount.text);
+            run.Until(() => Player.local.transform.position.x > start + 2, "the blink", 5);
+            // The other player is told of the use: Player RPC 5 for slot 0 of the player's character.
+            int netId = Player.local.identity.netId;
+            Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == netId && r.ReadPackedUInt32() == PrefabTable.Player && r.ReadPackedUInt32() == 5 && r.ReadByte() == 0);
+        }
+    }
+}
