@@ -214,7 +214,8 @@ namespace UnityPlayer
             }
             if (type == typeof(PlayerDoodleUiew))
             {
-                // A browser cell: its button, and the emoji's icon; and the doodle slots, each a toggle with its emoji.
+                // A browser cell: its button, and the emoji's icon; and the doodle slots, each a toggle with its emoji,
+                // which picks its slot (OnClickEmojiSlot with the slot's index).
                 var doodle = root.GetComponent<PlayerDoodleUiew>();
                 UnityEngine.Object.DestroyImmediate(doodle.emojiSelector);
                 doodle.emojiSelector = new GameObject("emojiSelector");
@@ -226,6 +227,7 @@ namespace UnityPlayer
                 {
                     var slot = Child(root.transform, "emojiSlot" + i);
                     slot.AddComponent<Toggle>().isOn = false;
+                    slot.GetComponent<Toggle>().onValueChanged.AddPersistentListener(doodle, "OnClickEmojiSlot", i);
                     Child(slot.transform, "Emoji").AddComponent<Image>();
                     doodle.emojiSlots[i] = new PlayerDoodleUiew.EmojiSlot { index = i, transform = slot.transform };
                 }

@@ -134,14 +134,15 @@ namespace EvviDor.Tests
             var cells = UnityEngine.Object.FindObjectsOfType<PlayerDoodleUiew>().Single().emojiBrowserGrid.transform;
             Assert.Equal(6, cells.childCount);
             cells.GetChild(2).name = "third";
+            run.Click(Doodle + "emojiSlot2");
             run.Click(Doodle + "emojiBrowserGrid/third");
             run.Until(() => run.server.Account(Models.player.id).emojis.Count == 1, "the saved loadout");
-            Assert.Equal(3, run.server.Account(Models.player.id).emojis[0]);
-            run.Until(() => LoginHarness.Find(Doodle + "emojiSlot0/Emoji").GetComponent<Image>().sprite?.name == "emoji_003", "the slot's emoji");
+            Assert.Equal(3, run.server.Account(Models.player.id).emojis[2]);
+            run.Until(() => LoginHarness.Find(Doodle + "emojiSlot2/Emoji").GetComponent<Image>().sprite?.name == "emoji_003", "the slot's emoji");
 
             run.Click(Doodle + "Closing");
             run.Click(Lobby + "OnClickDoodle");
-            run.Until(() => LoginHarness.Find(Doodle + "emojiSlot0/Emoji")?.GetComponent<Image>().sprite?.name == "emoji_003", "the loadout read again");
+            run.Until(() => LoginHarness.Find(Doodle + "emojiSlot2/Emoji")?.GetComponent<Image>().sprite?.name == "emoji_003", "the loadout read again");
         }
 
         [Fact]
