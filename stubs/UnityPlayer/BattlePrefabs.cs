@@ -52,6 +52,8 @@ namespace UnityPlayer
             var identity = root.AddComponent<ClientObject>();
             identity.prefabId = role.configId;
             identity.localAuthority = true;
+            // On the Player layer, whose colliders the lock-on search looks for (PlayerBehaviour.SearchNearPlayer).
+            root.layer = Layer.player;
             root.AddComponent<CircleCollider2D>();
             // The body: the armature under an anchor that ChangeSkin puts new bodies under.
             var anchor = Child(root.transform, "body");
@@ -257,6 +259,12 @@ namespace UnityPlayer
                         button.AddComponent<ShotButton>().SwitchJoystick = target;
                     }
                 }
+                // The targeting buttons: the lock button (shown at first, with the attack stick) turns to lock-on shots
+                // with the switch stick, the free button back.
+                var pad = root.GetComponent<PadUiew>();
+                pad.lockAttackButton.AddComponent<Button>().onClick.AddPersistentListener(pad, "OnLockTargeting", true);
+                pad.freeAttackButton.AddComponent<Button>().onClick.AddPersistentListener(pad, "OnFreeTargeting", true);
+                pad.freeAttackButton.SetActive(false);
             }
             // An indicator is a UI object; the arrow shows an image, red while the stick is over its cancel button.
             if (type.IsSubclassOf(typeof(BaseIndicator)))

@@ -100,6 +100,23 @@ namespace EvviDor.Tests
             run.Until(() => Player.local.hud.hitpointValue.text == (Player.local.maxHitpoint - them.playerConfig.damage).ToString(), "the own HP bar", 5);
         }
 
+        [Fact]
+        public void ClickingLockAndHoldingTheShotButtonAttacksTheNearestPlayer()
+        {
+            var them = Join(1, out var other);
+            using var _ = other;
+            int full = ServerHitpoint(4242);
+            Approach(them, other);
+            Typed("click PadUiew(Clone)/lockAttackButton");
+            Assert.False(LoginHarness.Shown("PadUiew(Clone)/AttackJoystick"));
+            // The switch stick marks the nearest player, and the held shot button attacks towards them.
+            run.Until(() => PadUiew.current.SwitchJoystick.SelectMark.parent == them.canvas.transform, "the lock on them", 5);
+            var at = LoginHarness.Find("ShotButton").transform.position;
+            Typed($"drag ShotButton {at.x} {at.y}");
+            run.Until(() => ServerHitpoint(4242) < full, "the server's hit points of the other player to drop", 5);
+            Typed("drag ShotButton up");
+        }
+
         [Theory]
         [InlineData(1)]
         [InlineData(2)]
