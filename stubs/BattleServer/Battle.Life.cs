@@ -196,7 +196,7 @@ namespace EvviDor.Stubs.Battle
 
         /// <summary>
         /// The end: GameState End to every client, then each player's result (1017 BattleResult: pu rank from 1,
-        /// u16 n × pu member netIds, the player alone in a death match).
+        /// u16 n × pu member netIds, the player alone in a death match), and the standing to the master server.
         /// </summary>
         void End()
         {
@@ -212,6 +212,20 @@ namespace EvviDor.Stubs.Battle
                     w.WritePackedUInt32((uint)p.netId);
                 }));
             }
+            // The room's standing to the master server, if it handed the seats: pu n × {i32 uid, str name, i32 kills}.
+            master?.Send(Message(BattleServer.StandingMsgType, w =>
+            {
+                w.WritePackedUInt32((uint)standing.Count);
+                foreach (var p in standing)
+                {
+                    w.Write(p.uid);
+                    w.Write(p.name);
+                    w.Write(RecordOf(p).kills);
+                }
+            }));
         }
+
+        /// <summary>The master server's link that handed the seats (BattleServer.ReadSeats), null for none.</summary>
+        public Connection master;
     }
 }

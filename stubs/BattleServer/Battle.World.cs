@@ -449,7 +449,7 @@ namespace EvviDor.Stubs.Battle
         void Suck(BattlePlayer p, MapBean bean)
         {
             _beans.Remove(bean);
-            Broadcast(BeanMessage(GameMsg.SuckBeans, w =>
+            Broadcast(Message(GameMsg.SuckBeans, w =>
             {
                 w.Write(bean.id);
                 w.WritePackedUInt32((uint)p.netId);
@@ -474,7 +474,7 @@ namespace EvviDor.Stubs.Battle
                 popped.Add(NewBean(new Vector2((float)Math.Round(at.x, 1), (float)Math.Round(at.y, 1)), Math.Max(1, lost / n)));
             }
             _beans.AddRange(popped);
-            Broadcast(BeanMessage(GameMsg.Popcorn, w =>
+            Broadcast(Message(GameMsg.Popcorn, w =>
             {
                 w.Write(p.position);
                 w.WritePackedUInt32((uint)popped.Count);
@@ -485,12 +485,12 @@ namespace EvviDor.Stubs.Battle
             {
                 var oldest = _beans[0];
                 _beans.RemoveAt(0);
-                Broadcast(BeanMessage(GameMsg.DestroyBeans, w => w.Write(oldest.id)));
+                Broadcast(Message(GameMsg.DestroyBeans, w => w.Write(oldest.id)));
             }
         }
 
         /// <summary>1040: i32 n × BEAN.</summary>
-        static byte[] SpawnBeans(IList<MapBean> beans) => BeanMessage(GameMsg.SpawnBeans, w =>
+        static byte[] SpawnBeans(IList<MapBean> beans) => Message(GameMsg.SpawnBeans, w =>
         {
             w.Write(beans.Count);
             foreach (var bean in beans)
@@ -503,15 +503,6 @@ namespace EvviDor.Stubs.Battle
             w.Write(bean.id);
             w.Write(bean.score);
             w.WriteShortVector2(bean.position);
-        }
-
-        static byte[] BeanMessage(short type, Action<NetworkWriter> body)
-        {
-            var w = new NetworkWriter();
-            w.StartMessage(type);
-            body(w);
-            w.FinishMessage();
-            return w.ToArray();
         }
 
         /// <summary>While the battle runs a crate comes every propSpawnTime (up to MaxCrates); a live player near one picks it.</summary>

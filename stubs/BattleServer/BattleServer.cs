@@ -102,7 +102,7 @@ namespace EvviDor.Stubs.Battle
                     (c, type, body) => _events.Add(() =>
                     {
                         if (type == SeatsMsgType)
-                            ReadSeats(body);
+                            ReadSeats(c, body);
                         else
                             battle.OnMessage(c, type, body);
                     }),
@@ -115,19 +115,23 @@ namespace EvviDor.Stubs.Battle
             }
         }
 
-        /// <summary>The master server's message of a room's seats (stubs/MasterServer/Team.cs SendSeats).</summary>
-        public const short SeatsMsgType = 2001;
+        /// <summary>The messages of the master server's link (stubs/MasterServer/Team.cs SendSeats): a room's seats, and the
+        /// battle's standing sent back at its end.</summary>
+        public const short SeatsMsgType = 2001, StandingMsgType = 2002;
 
-        /// <summary>pu count × {i32 uid, i32 role, i32 skin, str name}: each player's seat for when it joins.</summary>
-        void ReadSeats(byte[] body)
+        /// <summary>i32 roomId, pu count × {i32 uid, i32 role, i32 skin, str name}: each player's seat for when it joins;
+        /// the link gets the standing at the end.</summary>
+        void ReadSeats(Connection master, byte[] body)
         {
             var reader = new UnityEngine.Networking.NetworkReader(body);
+            int roomId = reader.ReadInt32();
+            battle.master = master;
             for (uint n = reader.ReadPackedUInt32(); n > 0; n--)
             {
                 int uid = reader.ReadInt32();
                 var seat = new Seat { roleId = reader.ReadInt32(), skinId = reader.ReadInt32(), name = reader.ReadString() };
                 battle.SetSeat(uid, seat);
-                _log($"seat uid={uid} role={seat.roleId} skin={seat.skinId} name={seat.name}");
+                _log($"room {roomId}: seat uid={uid} role={seat.roleId} skin={seat.skinId} name={seat.name}");
             }
         }
 

@@ -279,20 +279,24 @@ namespace EvviDor.Stubs
                     RoomId = team.roomId, BattleSrvIp = string.IsNullOrEmpty(host) ? "127.0.0.1" : host, BattleSrvPort = port,
                     RoomTeams = { roomTeam },
                 });
-                SendSeats(string.IsNullOrEmpty(host) ? "127.0.0.1" : host, port, roomTeam);
+                SendSeats(string.IsNullOrEmpty(host) ? "127.0.0.1" : host, port, team.roomId, roomTeam);
             }
         }
 
-        /// The battle server's message of the room's seats (a message of the two stand-ins, not of the client).
-        public const short SeatsMsgType = 2001;
+        /// The messages of the two stand-ins (not of the client): the room's seats to the battle server, and the
+        /// battle's standing back from it.
+        public const short SeatsMsgType = 2001, StandingMsgType = 2002;
 
         /// Hands the room's seats to the battle server, so that each player joins with the role, skin and name picked
-        /// in the team room: one frame of the UNET stand-in's framing, pu count × {i32 uid, i32 role, i32 skin, str name}.
-        /// A battle server that is not listening misses them, and gives its players roles by join order.
-        private static void SendSeats(string host, int port, RoomTeam team)
+        /// in the team room (a frame of the UNET stand-in's framing: i32 roomId, pu count × {i32 uid, i32 role, i32
+        /// skin, str name}), and keeps the link until the battle's standing comes back (pu count × {i32 uid, str name,
+        /// i32 score}, best first), which makes the room's result. A battle server that is not listening misses the
+        /// seats, gives its players roles by join order, and the room gets no result.
+        private void SendSeats(string host, int port, int roomId, RoomTeam team)
         {
             var w = new UnityEngine.Networking.NetworkWriter();
             w.StartMessage(SeatsMsgType);
+            w.Write(roomId);
             w.WritePackedUInt32((uint)team.TeamPlayers.Count);
             foreach (var p in team.TeamPlayers)
             {
@@ -310,14 +314,26 @@ namespace EvviDor.Stubs
                     using var tcp = new TcpClient(host, port);
                     var stream = tcp.GetStream();
                     stream.Write(frame, 0, frame.Length);
-                    // Half-closed, the battle server reads the seats to the end and closes its side.
-                    tcp.Client.Shutdown(SocketShutdown.Send);
-                    var rest = new byte[256];
-                    while (stream.Read(rest, 0, rest.Length) > 0) { }
+                    // The battle server's frames: [u16 body length][i16 type][body]; all but the standing are skipped.
+                    var head = new byte[4];
+                    while (true)
+                    {
+                        stream.ReadExactly(head);
+                        var body = new byte[BitConverter.ToUInt16(head, 0)];
+                        stream.ReadExactly(body);
+                        if (BitConverter.ToInt16(head, 2) != StandingMsgType)
+                            continue;
+                        var reader = new UnityEngine.Networking.NetworkReader(body);
+                        var standing = new List<(int, string, int)>();
+                        for (uint n = reader.ReadPackedUInt32(); n > 0; n--)
+                            standing.Add((reader.ReadInt32(), reader.ReadString(), reader.ReadInt32()));
+                        RoomResult(roomId, standing);
+                        return;
+                    }
                 }
                 catch (Exception e) when (e is SocketException || e is System.IO.IOException)
                 {
-                    Console.WriteLine("seats not handed to the battle server at " + host + ":" + port + ": " + e.Message);
+                    Console.WriteLine("room " + roomId + ": no standing from the battle server at " + host + ":" + port + ": " + e.Message);
                 }
             });
         }

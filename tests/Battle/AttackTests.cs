@@ -14,37 +14,14 @@ namespace EvviDor.Tests
 {
     /// Attacks and skills in battle as a user runs them: the attack and skill sticks dragged on the pad, against the
     /// battle server stand-in, with another player on the wire (OtherClient) to hit and to see the RPCs.
-    public class AttackTests : IDisposable
+    public class AttackTests : BattleRun
     {
-        readonly LoginHarness run = new LoginHarness();
-        readonly BattleServer battleServer = new BattleServer(line => System.Console.WriteLine("[BattleServer] " + line));
-
-        public AttackTests()
-        {
-            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_PORT", battleServer.Start(0).ToString());
-            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", "1");
-            OtherClient.Port = battleServer.port;
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
-            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_ROLE", null);
-            BattleClient.instance?.StopClient();
-            battleServer.Stop();
-            run.Dispose();
-            Test.startFromBattle = false;
-        }
-
         /// Joins as the given role, then another player (the same role) joins on the wire.
-        Player Join(int role, out OtherClient other)
+        Player Join(int role)
         {
             Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_ROLE", role.ToString());
-            SceneManager.LoadScene(0);
-            run.Until(() => Player.local != null, "the player's own character", 15);
-            other = new OtherClient(4242);
-            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
-            return BattleClient.instance.FindPlayer(4242);
+            Join();
+            return Another();
         }
 
         /// The other player walks up to this one (within 2); returns the direction from them to it (x100).
@@ -65,14 +42,10 @@ namespace EvviDor.Tests
             Typed($"drag PadUiew(Clone)/{stick} {at.x + dir.x} {at.y + dir.y}");
         }
 
-        static void Typed(string line) => Assert.True(UnityPlayer.Commands.Run(line));
-
         int ServerHitpoint(int uid)
         {
             int hp = 0;
-            var done = new System.Threading.ManualResetEventSlim();
-            battleServer.Post(() => { hp = battleServer.battle.players.Single(p => p.uid == uid).hitpoint; done.Set(); });
-            done.Wait(2000);
+            OnLoop(() => hp = battleServer.battle.players.Single(p => p.uid == uid).hitpoint);
             return hp;
         }
 
@@ -82,7 +55,7 @@ namespace EvviDor.Tests
         [InlineData(2)]
         public void DraggingTheAttackStickHitsTheOtherPlayerInRangeAndTheyHitBack(int role)
         {
-            var them = Join(role, out var other);
+            var them = Join(role);
             using var _ = other;
             int full = ServerHitpoint(4242);
             var aim = Approach(them, other);
@@ -103,7 +76,7 @@ namespace EvviDor.Tests
         [Fact]
         public void ClickingLockAndHoldingTheShotButtonAttacksTheNearestPlayer()
         {
-            var them = Join(1, out var other);
+            var them = Join(1);
             using var _ = other;
             int full = ServerHitpoint(4242);
             Approach(them, other);
@@ -122,7 +95,7 @@ namespace EvviDor.Tests
         [InlineData(2)]
         public void DraggingASkillStickCastsTheRolesSkillAndTheOtherPlayerSeesIt(int role)
         {
-            var them = Join(role, out var other);
+            var them = Join(role);
             using var _ = other;
             var skill = Player.local.GetComponentsInChildren<SkillBehaviour>().Single(s => s.id == PrefabTable.Skill1);
             Assert.Equal(ConfigObject<PlayerConfig>.Find(role).skill1Id, skill.skillId);

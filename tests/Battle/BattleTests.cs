@@ -15,43 +15,13 @@ namespace EvviDor.Tests
 {
     /// The battle jobs as a user runs them: the program started straight into battle (EVVIDOR_START_FROM_BATTLE)
     /// against the battle server stand-in on a free loopback port, through the player's scene and prefab tables.
-    public class BattleTests : IDisposable
+    public class BattleTests : BattleRun
     {
-        readonly LoginHarness run = new LoginHarness();
-        readonly BattleServer battleServer = new BattleServer(line => System.Console.WriteLine("[BattleServer] " + line));
-
-        public BattleTests()
-        {
-            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_PORT", battleServer.Start(0).ToString());
-            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", "1");
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
-            BattleClient.instance?.StopClient();
-            battleServer.Stop();
-            run.Dispose();
-            Test.startFromBattle = false;
-        }
-
-        /// Starts the program and runs it until its own character has spawned with authority.
-        void Join()
-        {
-            SceneManager.LoadScene(0);
-            run.Until(() => Player.local != null, "the player's own character", 15);
-        }
-
-        /// Runs a typed line of the player (key, drag, screen) in this frame.
-        static void Typed(string line) => Assert.True(UnityPlayer.Commands.Run(line));
-
         /// The server's position of the player's character.
         Vector2 ServerPosition()
         {
             Vector2 at = default;
-            var done = new System.Threading.ManualResetEventSlim();
-            battleServer.Post(() => { at = battleServer.battle.players.Single().position; done.Set(); });
-            done.Wait(2000);
+            OnLoop(() => at = battleServer.battle.players.Single().position);
             return at;
         }
 
@@ -74,9 +44,7 @@ namespace EvviDor.Tests
         {
             Join();
             OtherClient.Port = battleServer.port;
-            using var other = new OtherClient(4242);
-            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
-            var them = BattleClient.instance.FindPlayer(4242);
+            var them = Another();
             Assert.False(them.identity.authority);
             var start = (Vector2)them.transform.position;
             for (int i = 0; i < 5; i++) other.Move(0, 100, i * 0.2f);

@@ -13,50 +13,10 @@ namespace EvviDor.Tests
     /// Deaths, kills, the end of a battle and its results, and a lost battle connection, as a user runs them: the
     /// program against the battle server stand-in (BattleTests' pattern) with another player on the wire, whose hits
     /// come as the attack code makes them (Battle.Damage on the server's loop).
-    public class EndTests : IDisposable
+    public class EndTests : BattleRun
     {
-        readonly LoginHarness run = new LoginHarness();
-        readonly BattleServer battleServer = new BattleServer(line => System.Console.WriteLine("[BattleServer] " + line));
-        OtherClient other;
-
-        public EndTests()
-        {
-            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_PORT", battleServer.Start(0).ToString());
-            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", "1");
-            OtherClient.Port = battleServer.port;
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
-            other?.Dispose();
-            BattleClient.instance?.StopClient();
-            battleServer.Stop();
-            run.Dispose();
-            Test.startFromBattle = false;
-        }
-
-        static void Typed(string line) => Assert.True(UnityPlayer.Commands.Run(line));
-
-        /// Starts straight into battle, then the other player (uid 4242) joins.
-        void JoinWithAnother()
-        {
-            SceneManager.LoadScene(0);
-            run.Until(() => Player.local != null, "the player's own character", 15);
-            other = new OtherClient(4242);
-            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
-        }
-
-        /// Runs an action on the battle server's loop and waits for it.
-        void OnLoop(Action action)
-        {
-            var done = new System.Threading.ManualResetEventSlim();
-            battleServer.Post(() => { action(); done.Set(); });
-            Assert.True(done.Wait(2000));
-        }
-
-        /// Login, lobby, the team room and matchmaking into battle (the room's seat for the player given to the
-        /// battle server), then the other player joins; returns the player's id.
+        /// Login, lobby, the team room and matchmaking into battle (the room's seat for the player handed to the
+        /// battle server by the master server), then the other player joins; returns the player's id.
         int MatchWithAnother()
         {
             Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
@@ -64,12 +24,10 @@ namespace EvviDor.Tests
             run.Click("LobbyUiew(Clone)/StartMatchMaking");
             PickTheGunner();
             int uid = EvviDor.Model.Models.player.id;
-            battleServer.Post(() => battleServer.battle.SetSeat(uid, new Seat { roleId = 2, name = "Alice" }));
             run.server.matchWait = TimeSpan.Zero;
             run.Click("StartMatchUiew(Clone)/roomConfig/matchButton");
             run.Until(() => Player.local != null, "the player's own character", 20);
-            other = new OtherClient(4242);
-            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
+            Another();
             return uid;
         }
 
@@ -97,7 +55,8 @@ namespace EvviDor.Tests
         [Fact]
         public void KilledThePlayerPicksAnotherRoleOnTheDeathScreenAndIsRebornAsIt()
         {
-            JoinWithAnother();
+            Join();
+            Another();
             int uid = Player.local.uid;
             OtherKills(uid);
             run.Until(() => BaseUiew<DeathUiew>.isShown, "the death screen", 5);
@@ -117,7 +76,8 @@ namespace EvviDor.Tests
         [Fact]
         public void AKillShowsInTheKillFeedTheCountsAndTheRanking()
         {
-            JoinWithAnother();
+            Join();
+            Another();
             run.Until(() => BattleController.instance.state == EvviDor.Shared.Type.GameState.Battle, "the battle to start", 10);
             OtherKills(Player.local.uid);
             var report = BaseUiew<BattleReportUiew>.current;
@@ -151,9 +111,6 @@ namespace EvviDor.Tests
             });
             OtherKills(uid);
             run.Until(() => BaseUiew<BattleEndUiew>.isShown && BaseUiew<BattleEndUiew>.current.rankText.text == "NO.2", "the end screen with the rank", 5);
-            int roomId = run.server.TeamOf(uid).roomId;
-            OnLoop(() => run.server.RoomResult(roomId, battleServer.battle.Standing()
-                .Select(p => (p.uid, p.name, battleServer.battle.RecordOf(p).kills))));
             run.Until(() => LoginHarness.Shown("BattleEndUiew(Clone)/continueButton"), "the continue button", 10);
             run.Click("BattleEndUiew(Clone)/continueButton");
             run.Until(() => BaseUiew<BattleTotalRecall>.isShown && BaseUiew<BattleTotalRecall>.current.selfRank.text == "2/2", "the results", 10);

@@ -12,35 +12,8 @@ namespace EvviDor.Tests
 {
     /// The battle's world as a user runs it (items, beans, bushes, emoji, the chat barrage, the tower, talents):
     /// straight into battle against the battle server stand-in, as BattleTests, with another player on the wire.
-    public class WorldTests : IDisposable
+    public class WorldTests : BattleRun
     {
-        readonly LoginHarness run = new LoginHarness();
-        readonly BattleServer battleServer = new BattleServer(line => System.Console.WriteLine("[BattleServer] " + line));
-
-        public WorldTests()
-        {
-            Environment.SetEnvironmentVariable("EVVIDOR_BATTLE_PORT", battleServer.Start(0).ToString());
-            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", "1");
-            OtherClient.Port = battleServer.port;
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
-            BattleClient.instance?.StopClient();
-            battleServer.Stop();
-            run.Dispose();
-            Test.startFromBattle = false;
-        }
-
-        void Join()
-        {
-            SceneManager.LoadScene(0);
-            run.Until(() => Player.local != null, "the player's own character", 15);
-        }
-
-        static void Typed(string line) => Assert.True(UnityPlayer.Commands.Run(line));
-
         /// Reads the other player's frames until one of that type passes the test.
         static void Sees(OtherClient other, short type, Func<NetworkReader, bool> test)
         {
@@ -61,9 +34,7 @@ namespace EvviDor.Tests
         bool SameBeans()
         {
             short[] server = null;
-            var done = new System.Threading.ManualResetEventSlim();
-            battleServer.Post(() => { server = battleServer.battle.beans.Select(b => b.id).ToArray(); done.Set(); });
-            done.Wait(2000);
+            OnLoop(() => server = battleServer.battle.beans.Select(b => b.id).ToArray());
             var shown = UnityEngine.Object.FindObjectsOfType<EvviDor.Client.Bean>().Select(b => b.id);
             return server.Length > 0 && shown.OrderBy(i => i).SequenceEqual(server.OrderBy(i => i));
         }
@@ -73,7 +44,7 @@ namespace EvviDor.Tests
         {
             Join();
             run.Until(SameBeans, "the map's beans", 5);
-            using var other = new OtherClient(4242);
+            Another();
             // Walking right into a bean sucks it to the character; the hit points, the score, grow by it.
             Typed("key D down");
             run.Until(() => Player.local.hitpoint > 100, "a bean sucked", 10);
@@ -92,9 +63,7 @@ namespace EvviDor.Tests
         public void AnotherPlayerInABushIsHiddenAndShownAgainWhenOut()
         {
             Join();
-            using var other = new OtherClient(4242);
-            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
-            var them = BattleClient.instance.FindPlayer(4242);
+            var them = Another();
             // Up from (2, 3.5) into the bush round (2, 6): hidden from this hostile player; back down, out, shown.
             for (int i = 0; i < 4; i++) other.Move(0, 100, i * 0.2f);
             run.Until(() => them.bodyAlpha.value == 0, "the other player hidden", 10);
@@ -106,7 +75,7 @@ namespace EvviDor.Tests
         public void ThePaintButtonPaintsTheSelectedDoodleForEveryPlayer()
         {
             Join();
-            using var other = new OtherClient(4242);
+            Another();
             var pallete = BaseUiew<PadUiew>.current.paintPallete;
             run.Until(() => pallete.selectors[0].data != null, "the doodles in the pallete", 5);
             Typed("click PadUiew(Clone)/paintPallete/paintButton");
@@ -119,7 +88,7 @@ namespace EvviDor.Tests
         public void AChatLineSentFromThePadScrollsAcrossEveryScreen()
         {
             Join();
-            using var other = new OtherClient(4242);
+            Another();
             Typed("type PadUiew(Clone)/bullshitInput 你好");
             Typed("click PadUiew(Clone)/sendBullshit");
             run.Until(() => LoginHarness.Says("你好"), "the line on the screen", 5);
@@ -130,7 +99,7 @@ namespace EvviDor.Tests
         public void APlayerHoldingTheTowerAloneTakesItAndItCoolsDown()
         {
             Join();
-            using var other = new OtherClient(4242);
+            Another();
             var tower = UnityEngine.Object.FindObjectOfType<Tower>();
             Assert.True(tower.ready);
             // Down from (2, 3.5) onto the tower at (2, 1), alone there: taken after its hold time.
@@ -142,7 +111,7 @@ namespace EvviDor.Tests
         public void TheTalentPointOffersTalentsOnTheBarAndThePressedOneIsTaken()
         {
             Join();
-            using var other = new OtherClient(4242);
+            Another();
             run.Until(() => LoginHarness.Shown("PadUiew(Clone)/TalentBar/TalentGrid"), "the talents offered", 5);
             Assert.True(LoginHarness.Says("额外获得1.5射程"));
             // The bar pressed on its first talent: the choice goes to the server, which gives the talent to everybody.
@@ -160,7 +129,7 @@ namespace EvviDor.Tests
         public void AnItemCrateFromTheGmPanelIsPickedAndTheItemUsedWithItsStick()
         {
             Join();
-            using var other = new OtherClient(4242);
+            Another();
             // The GM panel's CreateItem with item 1 (Blink): a crate at the player's feet, picked into slot 0.
             Typed("type GoldenFinger/input 1");
             Gm("CreateItem");
