@@ -604,18 +604,54 @@ namespace EvviDor.Stubs.Battle
             ItemEffect(p, held.item, input);
             if (held.item.itemName == "Soap")
                 _soaps.Add(new SoapTrail { player = p, itemNetId = held.netId, until = _now + held.item.value });
+            var aim = input.HasInput2() ? input.Vector2().normalized : p.facing.normalized;
+            if (aim == Vector2.zero)
+                aim = Vector2.right;
+            bool thrown = held.item.itemName == "CatLover" || held.item.itemName == "CaptainHook";
             Broadcast(Wire.Rpc(p.netId, PrefabTable.Player, 5, w =>
             {
                 w.Write((byte)slot);
-                // ItemBlink.OnStartCast reads where the blink started; the other items read nothing.
-                if (held.item.itemName == "Blink")
+                // ItemBlink.OnStartCast reads where the blink started; the cat lover and the hook read where they are
+                // thrown from and the aim; the other items read nothing.
+                if (held.item.itemName == "Blink" || thrown)
                     w.Write(from);
+                if (thrown)
+                    w.Write(aim);
             }));
+            if (held.item.itemName == "CaptainHook")
+                Hook(p, held, aim);
             held.quantity--;
             Broadcast(ItemVars(p, slot, false));
             if (held.quantity == 0)
                 Held(p)[slot] = null;
             _log($"use uid={p.uid} slot={slot} item={held.item.configId} {held.item.itemName}, {held.quantity} left");
+        }
+
+        /// <summary>The hook's component id on its item, and its RPCs: a player caught, nobody caught.</summary>
+        const byte HookComponent = 0;
+        const int HookCaught = 1, HookMissed = 2;
+
+        /// <summary>
+        /// The hook: the nearest other live player along the aim within the hook skill's launch radius is caught (RPC 1:
+        /// obj, v2 the point it is pulled back to, a body's width before the thrower) and is put there; else RPC 2.
+        /// </summary>
+        void Hook(BattlePlayer p, HeldItem held, Vector2 aim)
+        {
+            var skill = ConfigObject<SkillConfig>.Find(100 + held.item.configId);
+            var sinner = AlongAim(p, aim, skill.launchRadius).Select(h => h.player).FirstOrDefault();
+            if (sinner == null)
+            {
+                Broadcast(Wire.Rpc(held.netId, HookComponent, HookMissed, w => { }));
+                return;
+            }
+            var back = p.position + aim * BodyRadius * 2;
+            Broadcast(Wire.Rpc(held.netId, HookComponent, HookCaught, w =>
+            {
+                w.WritePackedUInt32((uint)sinner.netId);
+                w.Write(back);
+            }));
+            sinner.position = back;
+            _log($"hook uid={p.uid} caught uid={sinner.uid}, pulled to ({back.x:0.##}, {back.y:0.##})");
         }
 
         /// <summary>What an item does on the server: Blink moves the player value units along its aim (else its facing);

@@ -442,17 +442,15 @@ namespace UnityPlayer
                     var skill = (SkillBehaviour)skillObject.AddComponent(skillType);
                     Set(skill, "skillId", 100 + config.configId);
                     Set(skill, "_identity", identity);
+                    // The cat lover throws a cat.
+                    if (skill is ItemCatLover cat) cat.proj = Cat();
                     Resources.Fill(skill);
                     Sounds(skill);
                     // The vibrator's range circle and the shadow maker's light show a sprite; the light plays on an animator.
                     if (skill is ItemVibrator)
                     {
-                        // The range circle is a prefab of its own (it hides itself when it wakes).
                         Object.DestroyImmediate(skillObject.transform.Find("_ranger").gameObject);
-                        var ranger = new GameObject("TexasRanger");
-                        Host.MarkPrefab(ranger);
-                        ranger.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Main/Misc/ranger");
-                        Set(skill, "_ranger", ranger.AddComponent<TexasRanger>());
+                        Set(skill, "_ranger", Ranger());
                     }
                     if (skill is ItemShadowMaker shadow)
                     {
@@ -465,6 +463,8 @@ namespace UnityPlayer
                         skillObject.AddComponent<LineRenderer>();
                         Set(skill, "_popcd", new EvviDor.Shared.Type.Cooldown { length = 0.3f });
                     }
+                    // The hook shows its sprite on the hook's head.
+                    if (skill is ItemCaptainHook) skillObject.transform.Find("hook").gameObject.AddComponent<SpriteRenderer>();
                     // The heal effect follows the player and ends itself.
                     if (skill is ItemHealHerb herb)
                     {
@@ -488,6 +488,46 @@ namespace UnityPlayer
                 root.GetComponent<BattleStartCdUiew>().numbers = numbers;
                 root.AddComponent<Animator>();
             }
+        }
+
+        static TexasRanger _ranger;
+
+        /// A range circle, a prefab of its own (it hides itself when it wakes).
+        static TexasRanger Ranger()
+        {
+            if (_ranger) return _ranger;
+            var ranger = new GameObject("TexasRanger");
+            Host.MarkPrefab(ranger);
+            ranger.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Main/Misc/ranger");
+            return _ranger = ranger.AddComponent<TexasRanger>();
+        }
+
+        static Pussy _cat;
+
+        /// The cat lover's cat (a prefab of its own): thrown along the aim as far as its bullet's flight (BulletConfig 2,
+        /// in its fly time), it lands with its dirt, its spread and its range circle, and goes when its life ends.
+        static Pussy Cat()
+        {
+            if (_cat) return _cat;
+            var root = new GameObject("Pussy");
+            Host.MarkPrefab(root);
+            root.AddComponent<CircleCollider2D>();
+            root.AddComponent<SpriteRenderer>();
+            root.AddComponent<AudioSource>();
+            root.AddComponent<Rigidbody2D>();
+            root.AddComponent<LandMover>().moveBy = MoveBy.Time;
+            root.AddComponent<Destroyer>().type = LifeType.Destroy;
+            _cat = root.AddComponent<Pussy>();
+            Set(_cat, "_config", 2);
+            Set(_cat, "_multiplyDistance", true);
+            Set(_cat, "_ranger", Ranger());
+            Sounds(_cat);
+            Resources.Fill(_cat);
+            // Its shadow on the ground grows to the landing point and hides when the flight ends.
+            var landShadow = root.GetComponentInChildren<LandShadow>(true).gameObject;
+            landShadow.AddComponent<SpriteRenderer>();
+            landShadow.AddComponent<Destroyer>().type = LifeType.Disable;
+            return _cat;
         }
 
         /// A component's sounds: each AudioAsset field names its file under the sound folder (a placeholder clip).

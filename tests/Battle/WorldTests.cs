@@ -151,5 +151,40 @@ namespace EvviDor.Tests
             int netId = Player.local.identity.netId;
             Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == netId && r.ReadPackedUInt32() == PrefabTable.Player && r.ReadPackedUInt32() == 5 && r.ReadByte() == 0);
         }
+
+        [Fact]
+        public void TheCatLoverThrowsACatAlongTheAimAndTheHookPullsThePlayerAimedAt()
+        {
+            Join();
+            var them = Another();
+            // The GM panel's CreateItem with items 9 (CatLover) and 10 (CaptainHook): picked into slots 0 and 1.
+            var items = Player.local.GetComponent<ItemComponent>();
+            foreach (var id in new[] { 9, 10 })
+            {
+                Typed($"type GoldenFinger/input {id}");
+                Gm("CreateItem");
+                run.Until(() => items.FindSlotOfIndex(id - 9).HasItem(), "item " + id, 5);
+            }
+            // Item stick 1 aimed right and let go: the cat lands as far as its flight along the aim, with its range.
+            var start = Player.local.transform.position;
+            Aim("itemJoystick1", Vector2.right);
+            run.Until(() => UnityEngine.Object.FindObjectOfType<Pussy>()?.transform.position.x >= start.x + 5.9f
+                && UnityEngine.Object.FindObjectOfType<TexasRanger>() != null, "the cat landed", 5);
+            // Item stick 2 aimed at the other player: the hook catches them and pulls them before the character.
+            int hook = items.FindSlotOfIndex(1).item.identity.netId;
+            Aim("itemJoystick2", them.transform.position - start);
+            run.Until(() => Vector2.Distance(them.transform.position, start) < 1.5f, "them pulled", 5);
+            Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == hook && r.ReadPackedUInt32() == 0 && r.ReadPackedUInt32() == 1 && r.ReadPackedUInt32() == other.netId);
+        }
+
+        /// Drags an item stick of the pad that way and lets it go.
+        void Aim(string stick, Vector2 dir)
+        {
+            var at = LoginHarness.Find("PadUiew(Clone)/" + stick).GetComponent<BaseJoystick>().Pad.position;
+            dir = dir.normalized * 100;
+            Typed($"drag PadUiew(Clone)/{stick} {at.x + dir.x} {at.y + dir.y}");
+            run.Until(() => true, "a frame");
+            Typed($"drag PadUiew(Clone)/{stick} up");
+        }
     }
 }
