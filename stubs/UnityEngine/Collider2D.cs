@@ -5,6 +5,9 @@ namespace UnityEngine
 {
     public abstract class Collider2D : Behaviour
     {
+        /// A trigger reports overlaps and stops nothing: casts pass through it unless their filter uses triggers.
+        public bool isTrigger;
+
         /// Half the size of the shape's bounds, in world units.
         internal abstract Vector2 Extents { get; }
 
@@ -17,14 +20,14 @@ namespace UnityEngine
         public int Cast(Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results,
             float distance = float.PositiveInfinity)
         {
-            return Physics2D.Sweep(this, transform.position, Extents, direction, distance, contactFilter.Mask, results);
+            return Physics2D.Sweep(this, transform.position, Extents, direction, distance, contactFilter, results);
         }
 
         /// A ray from this shape's position along direction, this shape left out.
         public int Raycast(Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results,
             float distance = float.PositiveInfinity)
         {
-            return Physics2D.Sweep(this, transform.position, Vector2.zero, direction, distance, contactFilter.Mask, results);
+            return Physics2D.Sweep(this, transform.position, Vector2.zero, direction, distance, contactFilter, results);
         }
     }
 }

@@ -50,12 +50,13 @@ namespace UnityEngine
         /// colliders' bounds (a ray when extents is zero). A collider already overlapping at the start is hit
         /// at distance 0 with the normal against the direction. Hits go into results nearest first.
         internal static int Sweep(Collider2D self, Vector2 origin, Vector2 extents, Vector2 direction, float distance,
-            int layerMask, RaycastHit2D[] results)
+            ContactFilter2D filter, RaycastHit2D[] results)
         {
             Vector2 dir = direction.normalized;
             var hits = new List<(float, RaycastHit2D)>();
-            foreach (var col in Colliders(layerMask, self))
+            foreach (var col in Colliders(filter.Mask, self))
             {
+                if (col.isTrigger && !filter.useTriggers) continue;
                 Vector2 center = col.transform.position, reach = col.Extents + extents;
                 float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
                 Vector2 normal = -dir;

@@ -151,7 +151,7 @@ namespace UnityPlayer
             if (_bullet) return _bullet;
             var root = new GameObject("Bullet");
             Host.MarkPrefab(root);
-            root.AddComponent<CircleCollider2D>();
+            root.AddComponent<CircleCollider2D>().isTrigger = true;
             root.AddComponent<SpriteRenderer>();
             root.AddComponent<AudioSource>();
             // It flies on a line (BulletConfig 1's speed and life) and goes back to its pool when its life ends.
@@ -230,8 +230,13 @@ namespace UnityPlayer
             var bushes = root("BushManager");
             var group = Child(bushes.transform, "group");
             group.transform.position = new Vector3(2, 6, 0);
-            group.AddComponent<BoxCollider2D>().size = new Vector2(4, 4);
-            Child(group.transform, "bush").AddComponent<BoxCollider2D>().size = new Vector2(4, 4);
+            // Triggers: players walk into bushes and onto the tower.
+            var groupArea = group.AddComponent<BoxCollider2D>();
+            groupArea.size = new Vector2(4, 4);
+            groupArea.isTrigger = true;
+            var bushArea = Child(group.transform, "bush").AddComponent<BoxCollider2D>();
+            bushArea.size = new Vector2(4, 4);
+            bushArea.isTrigger = true;
             group.transform.Find("bush").gameObject.AddComponent<Bush>();
             var bushGroup = new BushManager.BushGroup();
             Set(bushGroup, "group", group.GetComponent<BoxCollider2D>());
@@ -254,6 +259,7 @@ namespace UnityPlayer
             tower.AddComponent<SpriteRenderer>();
             var circle = tower.AddComponent<CircleCollider2D>();
             circle.radius = 1.5f;
+            circle.isTrigger = true;
             var towerBehaviour = tower.AddComponent<Tower>();
             Set(towerBehaviour, "_identity", towerIdentity);
             Resources.Fill(towerBehaviour);
@@ -511,7 +517,7 @@ namespace UnityPlayer
             if (_cat) return _cat;
             var root = new GameObject("Pussy");
             Host.MarkPrefab(root);
-            root.AddComponent<CircleCollider2D>();
+            root.AddComponent<CircleCollider2D>().isTrigger = true;
             root.AddComponent<SpriteRenderer>();
             root.AddComponent<AudioSource>();
             root.AddComponent<Rigidbody2D>();

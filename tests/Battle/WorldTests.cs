@@ -105,6 +105,10 @@ namespace EvviDor.Tests
             // Down from (2, 3.5) onto the tower at (2, 1), alone there: taken after its hold time.
             for (int i = 0; i < 4; i++) other.Move(0, -100, i * 0.2f);
             run.Until(() => !tower.ready && tower.ProgressText.text == "冷却中", "the tower cooling down", 10);
+            // This player walks left from (4, 0) onto the tower too: its circle stops nobody.
+            Typed("key A down");
+            run.Until(() => Player.local.transform.position.x < 2.5f, "the own character on the tower", 10);
+            Typed("key A up");
         }
 
         [Fact]
