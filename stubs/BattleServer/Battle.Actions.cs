@@ -38,6 +38,8 @@ namespace EvviDor.Stubs.Battle
         sealed class Actions
         {
             public float regain;
+            /// <summary>The stamina the clients were last told (-1: not yet).</summary>
+            public int sentStamina = -1;
             public float nextAttack;
             public byte nextBulletId;
             public readonly SkillState[] skills = new SkillState[2];
@@ -119,6 +121,15 @@ namespace EvviDor.Stubs.Battle
                 a.regain = p.stamina < p.maxStamina ? a.regain + p.staminaSpeed / BattleServer.TickRate : 0;
                 for (; a.regain >= 1 && p.stamina < p.maxStamina; a.regain--)
                     p.stamina++;
+                // The stamina spent and regained goes out as SyncStamina's value ([b1] pu value), which the clients
+                // take over their own guess (a client stops its regain while fighting).
+                if (p.stamina != a.sentStamina)
+                {
+                    a.sentStamina = p.stamina;
+                    var entry = Wire.Entry(PrefabTable.Stamina, w => { w.WritePackedUInt32(1u << 1); w.WritePackedUInt32((uint)p.stamina); });
+                    var vars = Wire.Vars(PrefabTable.StaminaPublic ? Krowten.Core.Msg.PubVar : Krowten.Core.Msg.PriVar, p.netId, Wire.Payloads(new[] { entry }));
+                    if (PrefabTable.StaminaPublic) Broadcast(vars); else p.conn.Send(vars);
+                }
                 foreach (var skill in a.skills)
                 {
                     bool usable = skill != null && p.stamina >= skill.config.cost;

@@ -90,6 +90,17 @@ namespace EvviDor.Tests
             Typed("drag ShotButton up");
         }
 
+        [Fact]
+        public void StaminaSpentOnAttacksComesBackAsTheServerRegainsIt()
+        {
+            var them = Join(1);
+            int cost = Player.local.playerConfig.attackStaminaCost;
+            DragTowards("AttackJoystick", them);
+            run.Until(() => Player.local.stamina < cost, "the stamina spent", 15);
+            Typed("drag PadUiew(Clone)/AttackJoystick up");
+            run.Until(() => Player.local.stamina >= 2 * cost, "the stamina back", 10);
+        }
+
         [Theory]
         [InlineData(1)]
         [InlineData(2)]
