@@ -56,7 +56,6 @@ namespace EvviDor.Tests
         public void DraggingTheAttackStickHitsTheOtherPlayerInRangeAndTheyHitBack(int role)
         {
             var them = Join(role);
-            using var _ = other;
             int full = ServerHitpoint(4242);
             var aim = Approach(them, other);
             DragTowards("AttackJoystick", them);
@@ -77,7 +76,6 @@ namespace EvviDor.Tests
         public void ClickingLockAndHoldingTheShotButtonAttacksTheNearestPlayer()
         {
             var them = Join(1);
-            using var _ = other;
             int full = ServerHitpoint(4242);
             Approach(them, other);
             Typed("click PadUiew(Clone)/lockAttackButton");
@@ -107,7 +105,6 @@ namespace EvviDor.Tests
         public void DraggingASkillStickCastsTheRolesSkillAndTheOtherPlayerSeesIt(int role)
         {
             var them = Join(role);
-            using var _ = other;
             var skill = Player.local.GetComponentsInChildren<SkillBehaviour>().Single(s => s.id == PrefabTable.Skill1);
             Assert.Equal(ConfigObject<PlayerConfig>.Find(role).skill1Id, skill.skillId);
             var aim = Approach(them, other);

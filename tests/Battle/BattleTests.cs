@@ -1,13 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Net.Sockets;
 using EvviDor.Client;
 using EvviDor.Stubs.Battle;
 using EvviDor.UI;
-using Krowten.Core;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Xunit;
 

@@ -169,10 +169,6 @@ namespace EvviDor.Tests
             Assert.True(mail.Awarded);
             Assert.Equal(100, account.gold);
             Assert.True(MailListModel.Instance.SysMailDic[mail.MailId].Awarded);
-            // The prize may show in the frame that opened the panel, whose Start (adding the buttons' listeners) comes
-            // in the next frame.
-            var shown = Time.frameCount;
-            run.Until(() => Time.frameCount > shown, "the panel's start");
             run.Click("GetPrizePanel(Clone)/OkBtn");
             Assert.False(LoginHarness.Shown("GetPrizePanel(Clone)/OkBtn"));
 

@@ -54,12 +54,6 @@ namespace EvviDor.Tests
             run.Until(() => Models.player.roleConfig != null && Models.player.roleConfig.id == index + 1 && Skins().Length > 0, "the role");
         }
 
-        void Frames(int n)
-        {
-            int frame = 0;
-            run.Until(() => frame++ >= n, n + " frames");
-        }
-
         /// Clicks an object that has no unique path (a clone among clones), in a frame as a click would.
         void ClickOn(GameObject target)
         {
@@ -123,8 +117,6 @@ namespace EvviDor.Tests
                 new InviteFriendReq { FriendId = Models.player.id, From = EFromType.Friend, GameMode = EGameMode.Noraml }, InviteFriendRes.Parser).Result);
             run.Until(() => LoginHarness.Text("InviteMessagePanel(Clone)/NameText") == "Bob", "the invitation");
             Assert.Equal("来自：好友", LoginHarness.Text("InviteMessagePanel(Clone)/FromText"));
-            // A panel just shown gets its Start (which adds its buttons' listeners) in the next frame.
-            Frames(1);
             run.Click("InviteMessagePanel(Clone)/AgreeBtn");
             run.Until(() => LoginHarness.Text(Room + "hostSlot/user_info/name_rank/nick_name") == "Bob", "the room as guest");
             Assert.Equal("Alice", LoginHarness.Text(Room + "friendSlot1/user_info/name_rank/nick_name"));
@@ -156,7 +148,6 @@ namespace EvviDor.Tests
             run.Click(Room + "friendSlot1/btn_invite");
             run.Until(() => LoginHarness.Text("InviteFriendPanel(Clone)/Grid/InviteFriendBar(Clone)/NameText") == "Bob", "the invite list");
             Assert.Equal("好友在线 1/1", LoginHarness.Text("InviteFriendPanel(Clone)/StatText"));
-            Frames(1);
             run.Click("InviteFriendPanel(Clone)/Grid/InviteFriendBar(Clone)/InviteBtn");
             var invitation = run.Pushed(EMsgType.MsgBeFriendInviteBrd, BeFriendInviteBrd.Parser);
             Assert.Equal((Models.player.id, "Alice", EFromType.Friend), (invitation.FriendId, invitation.FriendNick, invitation.From));
@@ -184,7 +175,6 @@ namespace EvviDor.Tests
             var bob = Bob();
             run.Click(Room + "friendSlot1/btn_invite");
             run.Until(() => LoginHarness.Shown("InviteFriendPanel(Clone)/Grid/InviteFriendBar(Clone)/InviteBtn"), "the invite list");
-            Frames(1);
             run.Click("InviteFriendPanel(Clone)/Grid/InviteFriendBar(Clone)/InviteBtn");
             run.Pushed(EMsgType.MsgBeFriendInviteBrd, BeFriendInviteBrd.Parser);
             run.Click("InviteFriendPanel(Clone)/CloseBtn");
