@@ -69,7 +69,8 @@ namespace EvviDor.Stubs
             return team;
         }
 
-        /// Takes the player out of the team; when the host leaves, the next member hosts.
+        /// Takes the player out of the team; when the host leaves, the next member hosts, and a team left empty stops
+        /// matching.
         private void LeaveTeam(Account account)
         {
             if (!_teams.Remove(account.id, out var team))
@@ -78,6 +79,11 @@ namespace EvviDor.Stubs
             team.ready.Remove(account.id);
             if (team.hostId == account.id && team.members.Count > 0)
                 team.hostId = team.members[0];
+            if (team.members.Count == 0)
+            {
+                team.matching?.Dispose();
+                team.matching = null;
+            }
         }
 
         private void SendToTeam(Team team, int except, EMsgType opCode, IMessage message)
