@@ -13,6 +13,12 @@ namespace UnityEngine
 
         public static Callbacks For(Type type)
         {
+            lock (cache)
+                return Cached(type);
+        }
+
+        static Callbacks Cached(Type type)
+        {
             if (!cache.TryGetValue(type, out var cb))
                 cache[type] = cb = new Callbacks
                 {

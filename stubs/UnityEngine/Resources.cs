@@ -47,8 +47,15 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => Load<T>(Root, path);
 
-        /// The asset at path under folder (the Resources folder, or an AssetBundle's).
+        /// The asset at path under folder (the Resources folder, or an AssetBundle's). One load at a time: the battle
+        /// server stand-in reads the shared configs on its own thread when it runs in one process with the player.
         internal static T Load<T>(string folder, string path) where T : Object
+        {
+            lock (assets)
+                return LoadOne<T>(folder, path);
+        }
+
+        static T LoadOne<T>(string folder, string path) where T : Object
         {
             path = path.Replace('\\', '/').Trim('/');
             string id = folder == Root ? path : Path.Combine(folder, path);
