@@ -165,11 +165,12 @@ namespace EvviDor.Tests
         {
             Host.onFrame -= Typed;
             wire?.Close();
+            var controller = UnityEngine.Object.FindObjectOfType<GameController>();
             MasterClient.instance.StopClient();
             server.Stop();
-            // The closed link's callback queues its disconnect on this test's dispatcher: it runs here, and goes with
-            // this test's objects and scene loads.
-            for (var clock = Stopwatch.StartNew(); clock.ElapsedMilliseconds < 300; Thread.Sleep(10)) Host.Frame();
+            // The closed link's callback queues its disconnect on this test's dispatcher, and its reboot ends the
+            // controller: it runs here, with this test's objects, and not in the next test.
+            for (var clock = Stopwatch.StartNew(); controller && clock.ElapsedMilliseconds < 3000; Thread.Sleep(10)) Host.Frame();
             Host.Reset();
             Directory.Delete(prefs, true);
         }
