@@ -26,6 +26,13 @@ namespace EvviDor.Stubs
             public Timer matching;
             /// The room the team was put in, 0 before.
             public int roomId;
+
+            /// Ends the matching, if the team is matching.
+            public void StopMatching()
+            {
+                matching?.Dispose();
+                matching = null;
+            }
         }
 
         /// How long a matching team waits before it is put in a room (the time the search screen shows).
@@ -80,10 +87,7 @@ namespace EvviDor.Stubs
             if (team.hostId == account.id && team.members.Count > 0)
                 team.hostId = team.members[0];
             if (team.members.Count == 0)
-            {
-                team.matching?.Dispose();
-                team.matching = null;
-            }
+                team.StopMatching();
         }
 
         private void SendToTeam(Team team, int except, EMsgType opCode, IMessage message)
@@ -251,8 +255,7 @@ namespace EvviDor.Stubs
                 return new CancelOpponentRes { Result = CancelOpponentRes.Types.EResult.UnknowError };
             if (team.matching == null)
                 return new CancelOpponentRes { Result = CancelOpponentRes.Types.EResult.AlreadyCancel };
-            team.matching.Dispose();
-            team.matching = null;
+            team.StopMatching();
             SendToTeam(team, me.id, EMsgType.MsgCancelOpponentBrd, new CancelOpponentBrd { PlayerId = me.id });
             return new CancelOpponentRes { Result = CancelOpponentRes.Types.EResult.Succeed };
         }
@@ -263,8 +266,7 @@ namespace EvviDor.Stubs
             {
                 if (team.matching == null)
                     return;
-                team.matching.Dispose();
-                team.matching = null;
+                team.StopMatching();
                 team.roomId = _nextRoomId++;
                 var host = Environment.GetEnvironmentVariable("EVVIDOR_BATTLE_HOST");
                 if (!int.TryParse(Environment.GetEnvironmentVariable("EVVIDOR_BATTLE_PORT"), out var port))
