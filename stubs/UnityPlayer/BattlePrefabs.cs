@@ -29,6 +29,13 @@ namespace UnityPlayer
         public static List<ClientObject> Characters()
         {
             Resources.prefabType = Indicator;
+            // Every skin's body (named by its file, blank art), which Player.OnSkinChange puts in place of the first.
+            foreach (var skin in ConfigObject<SkinConfig>.configs)
+            {
+                skin.prefab = new GameObject(skin.file);
+                Host.MarkPrefab(skin.prefab);
+                skin.prefab.AddComponent<UnityArmatureComponent>();
+            }
             return ConfigObject<PlayerConfig>.configs.Select(role => Character(role)).ToList();
         }
 

@@ -62,6 +62,17 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void AnotherPlayerInTheRolesSecondSkinSpawnsInItsBodyWithItsNameLabel()
+        {
+            // The other player's seat: the fighter in 斗士·夜 (skin 2, not the role's first).
+            OnLoop(() => battleServer.battle.SetSeat(4242, new Seat { roleId = 1, skinId = 2, name = "Yoru" }));
+            Join();
+            var them = Another();
+            run.Until(() => LoginHarness.Says("Yoru"), "their name label", 5);
+            Assert.NotNull(them.transform.Find("body/Skin_002(Clone)"));
+        }
+
+        [Fact]
         public void TheBattleTutorialShowsItsTipsOnTheFirstBattle()
         {
             Join();
