@@ -73,6 +73,16 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void TheScoreLabelShowsTheOwnHitPointsWhenAnotherPlayersChange()
+        {
+            Join();
+            var them = Another();
+            OnLoop(() => battleServer.battle.Damage(battleServer.battle.players.Single(p => p.uid == 4242), 30, null));
+            run.Until(() => them.hitpoint == them.maxHitpoint - 30, "their hit points lost", 5);
+            Assert.Equal(Player.local.hitpoint.ToString(), LoginHarness.Text("BattleInfoUiew(Clone)/score"));
+        }
+
+        [Fact]
         public void TheBattleTutorialShowsItsTipsOnTheFirstBattle()
         {
             Join();

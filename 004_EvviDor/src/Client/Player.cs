@@ -359,7 +359,7 @@ namespace EvviDor.Client
     void OnHitpointChange(int hp)
     {
       hitpoint = hp;
-      BattleController.instance.UpdateScore(hp);
+      if (authority) BattleController.instance.UpdateScore(hp);
       onHitpointChange?.Invoke(this);
     }
 
