@@ -382,6 +382,24 @@ namespace UnityPlayer
                 view.AddComponent<Text>();
                 Set(clock, "timeView", view);
             }
+            if (type == typeof(MiniMapUiew))
+            {
+                // The map's extents round its centre (left, right, top, bottom of the 40 by 30 map), the icons' sprites,
+                // and the player icon and the crate's blast (shown 3 s, then back to its pool) as prefabs of their own.
+                var map = root.GetComponent<MiniMapUiew>();
+                Set(map, "_mapRect", new Vector4(20, 20, 15, 15));
+                map.LocalSprite = Blank<Sprite>("minimap_local");
+                map.EnimySprite = Blank<Sprite>("minimap_enemy");
+                map.TeammateSprite = Blank<Sprite>("minimap_teammate");
+                map.iconPrefab = Prefabs.Detach(map.iconPrefab);
+                map.iconPrefab.name = "playerIcon";
+                map.itemBlast = Prefabs.Detach(map.itemBlast);
+                map.itemBlast.name = "itemBlast";
+                map.itemBlast.gameObject.AddComponent<UnityEngine.UI.Image>();
+                var blast = map.itemBlast.gameObject.AddComponent<Destroyer>();
+                blast.type = LifeType.Pool;
+                blast.lifeTime = 3;
+            }
             if (type == typeof(BattleReportUiew))
             {
                 // The kill banner plays on an animator of its own and a sound on the screen.

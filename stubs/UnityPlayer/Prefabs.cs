@@ -278,7 +278,7 @@ namespace UnityPlayer
         const int DoodleSlots = 4;
 
         /// A prefab of its own in place of the template child that the placeholder made for the field.
-        static T Detach<T>(T child) where T : Component
+        internal static T Detach<T>(T child) where T : Component
         {
             var root = new GameObject(child.GetType().Name);
             Host.MarkPrefab(root);

@@ -130,6 +130,17 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void TheMinimapShowsEveryPlayersIconAndMarksACratesSpawn()
+        {
+            Join();
+            Another();
+            run.Until(() => LoginHarness.Find("MiniMapUiew(Clone)/iconRoot")?.transform.childCount == 2, "an icon for each player", 5);
+            Typed("type GoldenFinger/input 1");
+            Gm("CreateItem");
+            run.Until(() => LoginHarness.Shown("MiniMapUiew(Clone)/mapRect/itemBlast(Clone)"), "the crate's mark", 5);
+        }
+
+        [Fact]
         public void AnItemCrateFromTheGmPanelIsPickedAndTheItemUsedWithItsStick()
         {
             Join();

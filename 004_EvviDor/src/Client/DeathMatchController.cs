@@ -63,6 +63,7 @@ namespace EvviDor.Client
 			BaseUiew<PadUiew>.Open();
 			BaseUiew<BattleInfoUiew>.Open();
             BaseUiew<BattleReportUiew>.Open();
+            BaseUiew<MiniMapUiew>.Open();
             tutorial.TryStart(BaseUiew<PadUiew>.current.transform);
         }
 
@@ -86,6 +87,7 @@ namespace EvviDor.Client
         {
             var ship = this.shipool.Spawn();
             ship.transform.position = spawnData.Position;
+            BaseUiew<MiniMapUiew>.current.SpawnItem(spawnData.Position);
             return ship.identity;
         }
 

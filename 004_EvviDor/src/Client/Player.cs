@@ -305,6 +305,7 @@ namespace EvviDor.Client
       behaviour.EnabledOutline(true);
       BattleController.instance.OnPlayerSpawn(this);
       BushManager.Instance?.AddBushit(this);
+      MiniMapUiew.current?.AddPlayer(this);
     }
 
     public override void OnAuthority()
