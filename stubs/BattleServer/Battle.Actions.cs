@@ -177,7 +177,7 @@ namespace EvviDor.Stubs.Battle
 
         /// <summary>The attack on the role's prefab: hand to hand up to a range of 2, else a shooter (as the player
         /// program's prefab table gives it).</summary>
-        static bool Shoots(BattlePlayer p) => p.attackRange > 2;
+        static bool Shoots(BattlePlayer p) => p.role.attackRange > 2;
 
         /// <summary>
         /// Player RPC 3 Skill to every client: u8 the skill's component id, then its args; the owner gets the cooldown

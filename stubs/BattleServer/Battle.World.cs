@@ -192,7 +192,7 @@ namespace EvviDor.Stubs.Battle
 
         /// <summary>
         /// TalentChoose (pu uid, pu talentId) for one of the point's talents: the talent (RPC SelectTalent) and its
-        /// effect (RPC TalentEffect), each mp(int), to everybody.
+        /// effect (RPC TalentEffect), each mp(int), to everybody, and the effect on the player's values.
         /// </summary>
         void ChooseTalent(BattlePlayer p, int uid, int talentId)
         {
@@ -202,7 +202,40 @@ namespace EvviDor.Stubs.Battle
             var id = _messagePack.Serialize(talentId, SerializeType.Compress);
             Broadcast(Wire.Rpc(p.netId, PrefabTable.Talent, RpcCode.SelectTalent, w => w.WriteBytesFull(id)));
             Broadcast(Wire.Rpc(p.netId, PrefabTable.Talent, RpcCode.TalentEffect, w => w.WriteBytesFull(id)));
+            TalentEffect(p, ConfigObject<TalentConfig>.Find(talentId));
             _log($"talent uid={p.uid} point={uid} talent={talentId}");
+        }
+
+        /// <summary>
+        /// A talent's value added to the attack's range (AttackBehaviour's pub vars [b1] f32) or to the hit points and
+        /// their maximum (HitpointVars), or as a fraction more move speed (Player's pri vars [b4] f32, to its owner).
+        /// </summary>
+        void TalentEffect(BattlePlayer p, TalentConfig talent)
+        {
+            switch (talent.Type)
+            {
+                case TalentType.BonusAttackRange:
+                    p.attackRange += talent.value;
+                    Broadcast(Wire.Vars(Krowten.Core.Msg.PubVar, p.netId, Wire.Payloads(new[] { Wire.Entry(PrefabTable.Attack, w =>
+                    {
+                        w.WritePackedUInt32(1u << 1);
+                        w.Write(p.attackRange);
+                    }) })));
+                    break;
+                case TalentType.BonusHitpoint:
+                    p.hitpoint += (int)talent.value;
+                    p.maxHitpoint += (int)talent.value;
+                    Broadcast(HitpointVars(p));
+                    break;
+                case TalentType.BonusMoveSpeed:
+                    p.moveSpeed *= 1 + talent.value;
+                    p.conn.Send(Wire.Vars(Krowten.Core.Msg.PriVar, p.netId, Wire.Payloads(new[] { Wire.Entry(PrefabTable.Player, w =>
+                    {
+                        w.WritePackedUInt32(1u << 4);
+                        w.Write(p.moveSpeed);
+                    }) })));
+                    break;
+            }
         }
 
         // ---------------------------------------------------------------- emoji painting

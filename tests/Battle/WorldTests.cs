@@ -130,6 +130,17 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void TakingTheHitPointTalentAddsItsHitPoints()
+        {
+            Join();
+            Another();
+            run.Until(() => LoginHarness.Text("PadUiew(Clone)/TalentBar/TalentGrid/talent1/text") == "额外增加200点生命值", "the talents offered", 5);
+            int hitpoint = Player.local.hitpoint, max = Player.local.maxHitpoint;
+            Typed("click PadUiew(Clone)/TalentBar/TalentGrid/talent1");
+            run.Until(() => Player.local.hitpoint == hitpoint + 200 && Player.local.maxHitpoint == max + 200, "the talent's hit points", 5);
+        }
+
+        [Fact]
         public void TheMinimapShowsEveryPlayersIconAndMarksACratesSpawn()
         {
             Join();
