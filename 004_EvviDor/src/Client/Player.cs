@@ -305,6 +305,7 @@ namespace EvviDor.Client
       behaviour.EnabledOutline(true);
       BattleController.instance.OnPlayerSpawn(this);
       BushManager.Instance?.AddBushit(this);
+      MiniMapUiew.current?.AddPlayer(this);
     }
 
     public override void OnAuthority()
@@ -359,7 +360,7 @@ namespace EvviDor.Client
     void OnHitpointChange(int hp)
     {
       hitpoint = hp;
-      BattleController.instance.UpdateScore(hp);
+      if (authority) BattleController.instance.UpdateScore(hp);
       onHitpointChange?.Invoke(this);
     }
 
