@@ -196,7 +196,7 @@ namespace EvviDor.Stubs.Battle
 
         /// <summary>
         /// The end: GameState End to every client, then each player's result (1017 BattleResult: pu rank from 1,
-        /// u16 n × pu member netIds, the player alone in a death match), and the standing to the master server.
+        /// u16 n × pu member netIds, the player alone in a death match), and the standing to each room's master link.
         /// </summary>
         void End()
         {
@@ -212,8 +212,8 @@ namespace EvviDor.Stubs.Battle
                     w.WritePackedUInt32((uint)p.netId);
                 }));
             }
-            // The room's standing to the master server, if it handed the seats: pu n × {i32 uid, str name, i32 kills}.
-            master?.Send(Message(BattleServer.StandingMsgType, w =>
+            // The standing on each master server link that handed a room's seats: pu n × {i32 uid, str name, i32 kills}.
+            var frame = Message(BattleServer.StandingMsgType, w =>
             {
                 w.WritePackedUInt32((uint)standing.Count);
                 foreach (var p in standing)
@@ -222,10 +222,13 @@ namespace EvviDor.Stubs.Battle
                     w.Write(p.name);
                     w.Write(RecordOf(p).kills);
                 }
-            }));
+            });
+            foreach (var master in masters)
+                master.Send(frame);
+            masters.Clear();
         }
 
-        /// <summary>The master server's link that handed the seats (BattleServer.ReadSeats), null for none.</summary>
-        public Connection master;
+        /// <summary>The master server's links that handed seats (BattleServer.ReadSeats), one per room of this battle.</summary>
+        public readonly List<Connection> masters = new List<Connection>();
     }
 }

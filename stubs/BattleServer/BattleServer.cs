@@ -125,7 +125,8 @@ namespace EvviDor.Stubs.Battle
         {
             var reader = new UnityEngine.Networking.NetworkReader(body);
             int roomId = reader.ReadInt32();
-            battle.master = master;
+            if (!battle.masters.Contains(master))
+                battle.masters.Add(master);
             for (uint n = reader.ReadPackedUInt32(); n > 0; n--)
             {
                 int uid = reader.ReadInt32();

@@ -40,12 +40,12 @@ namespace EvviDor.Tests
             run.Until(() => Player.local != null, "the player's own character", 15);
         }
 
-        /// Another player (uid 4242) joins on the wire; returns its character on this client.
-        protected Player Another()
+        /// Another player (uid 4242 or the one given) joins on the wire; returns its character on this client.
+        protected Player Another(int uid = 4242)
         {
-            other = new OtherClient(4242);
-            run.Until(() => BattleClient.instance.FindPlayer(4242) != null, "the other player's character", 5);
-            return BattleClient.instance.FindPlayer(4242);
+            other = new OtherClient(uid);
+            run.Until(() => BattleClient.instance.FindPlayer(uid) != null, "the other player's character", 5);
+            return BattleClient.instance.FindPlayer(uid);
         }
 
         /// Runs a typed line of the player (click, key, drag, screen) in this frame.

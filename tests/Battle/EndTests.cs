@@ -4,6 +4,7 @@ using EvviDor.Client;
 using EvviDor.Shared.Config;
 using EvviDor.Stubs.Battle;
 using EvviDor.UI;
+using Fennono;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -17,7 +18,7 @@ namespace EvviDor.Tests
     {
         /// Login, lobby, the team room and matchmaking into battle (the room's seat for the player handed to the
         /// battle server by the master server), then the other player joins; returns the player's id.
-        int MatchWithAnother()
+        int MatchWithAnother(int otherUid)
         {
             Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
             run.EnterLobby("Alice");
@@ -27,7 +28,7 @@ namespace EvviDor.Tests
             run.server.matchWait = TimeSpan.Zero;
             run.Click("StartMatchUiew(Clone)/roomConfig/matchButton");
             run.Until(() => Player.local != null, "the player's own character", 20);
-            Another();
+            Another(otherUid);
             return uid;
         }
 
@@ -48,7 +49,7 @@ namespace EvviDor.Tests
             {
                 var battle = battleServer.battle;
                 var target = battle.players.Single(p => p.uid == uid);
-                battle.Damage(target, target.hitpoint, battle.players.Single(p => p.uid == 4242));
+                battle.Damage(target, target.hitpoint, battle.players.Single(p => p.uid != uid));
             });
         }
 
@@ -99,9 +100,9 @@ namespace EvviDor.Tests
 
         /// Into battle by matchmaking; the other player's kill ends it (the room's game config: one kill), the
         /// battle reports the room's standing to the master server, and the player continues to the results.
-        BattleTotalRecall EndToTheResults()
+        BattleTotalRecall EndToTheResults(int otherUid = 4242)
         {
-            int uid = MatchWithAnother();
+            int uid = MatchWithAnother(otherUid);
             OnLoop(() =>
             {
                 var config = ScriptableObject.CreateInstance<GameConfig>();
@@ -138,6 +139,31 @@ namespace EvviDor.Tests
             PickTheGunner();
             run.Click("StartMatchUiew(Clone)/roomConfig/matchButton");
             run.Until(() => Player.local != null && BattleController.instance.state == EvviDor.Shared.Type.GameState.Prepare, "the new battle", 20);
+        }
+
+        /// Bob, a guest with that nickname on the test's own link to the master server; returns his id.
+        int Bob()
+        {
+            var bob = run.Ask(EMsgType.MsgLogin, new LoginReq { LoginType = LoginReq.Types.ELoginType.Guest }, LoginRes.Parser).PlayerId;
+            run.Ask(EMsgType.MsgSetNickName, new SetNickNameReq { NickName = "Bob" }, SetNickNameRes.Parser);
+            return bob;
+        }
+
+        [Fact]
+        public void TwoRoomsInOneBattleBothGetTheResultsAndAreCleared()
+        {
+            // Bob's team matches first and gets a room of its own; the player's room follows into the same battle.
+            int bob = Bob();
+            run.server.matchWait = TimeSpan.Zero;
+            run.Ask(EMsgType.MsgMatchOpponent, new MatchOpponentReq { RoleId = 1 }, MatchOpponentRes.Parser);
+            int room = run.Pushed(EMsgType.MsgRoomBrd, RoomBrd.Parser).RoomId;
+            var recall = EndToTheResults(bob);
+            Assert.Equal(("Bob", "10"), (recall.leaderCell.nickName.text, recall.coinText.text));
+            var balance = run.Ask(EMsgType.MsgGameBalanceReq, new GameBalanceReq { RoomId = room }, GameBalanceRes.Parser);
+            Assert.Equal((GameBalanceRes.Types.EResult.Succeed, 20), (balance.Result, balance.GoldAdd));
+            // Bob's team, its room cleared, matches into a new one.
+            run.Ask(EMsgType.MsgMatchOpponent, new MatchOpponentReq { RoleId = 1 }, MatchOpponentRes.Parser);
+            Assert.NotEqual(room, run.Pushed(EMsgType.MsgRoomBrd, RoomBrd.Parser).RoomId);
         }
 
         [Fact]
