@@ -425,6 +425,9 @@ namespace UnityPlayer
                 Resources.Fill(made);
                 Object.DestroyImmediate(recall.cellPrefab.gameObject);
                 recall.cellPrefab = made;
+                // A player cell's avatar opens that player's profile.
+                foreach (var cell in new[] { recall.leaderCell, made })
+                    cell.avatar.gameObject.AddComponent<Button>().onClick.AddPersistentListener(cell, "OnClickPlayerInfo");
                 Child(root.transform, "OnClickReturn").AddComponent<Button>().onClick.AddPersistentListener(recall, "OnClickReturn");
                 Child(root.transform, "OnClickAgain").AddComponent<Button>().onClick.AddPersistentListener(recall, "OnClickAgain");
             }

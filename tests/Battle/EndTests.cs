@@ -167,6 +167,16 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void TheResultsOpenABattleMatesProfileToFollow()
+        {
+            EndToTheResults(Bob());
+            run.Click("BattleTotalRecall(Clone)/leaderCell/avatar");
+            run.Until(() => LoginHarness.Text("YourPersonalInfoUiew(Clone)/nickName") == "Bob", "Bob's profile");
+            run.Click("YourPersonalInfoUiew(Clone)/followButton");
+            run.Until(() => LoginHarness.Text("YourPersonalInfoUiew(Clone)/followCount") == "2", "the follow (Evvi follows every new player)");
+        }
+
+        [Fact]
         public void StoppingTheBattleServerMidBattleBringsTheNoticeAndTheRebootToLogin()
         {
             SceneManager.LoadScene(0);
