@@ -107,15 +107,21 @@ namespace EvviDor.Tests
             Assert.Equal(2, run.server.TeamOf(Models.player.id).skins[Models.player.id]);
         }
 
-        [Fact]
-        public void AnswerAnInvitationThenReadyAndCancelReady()
+        /// Alice in the lobby, and Bob's invitation shown to her.
+        void BobInvites()
         {
             run.EnterLobby("Alice");
             Bob();
-            // Bob invites Alice: the invitation shows; she agrees and joins Bob's room as his guest.
             Assert.Equal(InviteFriendRes.Types.EResult.Succeed, run.Ask(EMsgType.MsgInviteFriend,
                 new InviteFriendReq { FriendId = Models.player.id, From = EFromType.Friend, GameMode = EGameMode.Noraml }, InviteFriendRes.Parser).Result);
             run.Until(() => LoginHarness.Text("InviteMessagePanel(Clone)/NameText") == "Bob", "the invitation");
+        }
+
+        [Fact]
+        public void AnswerAnInvitationThenReadyAndCancelReady()
+        {
+            // Bob invites Alice: the invitation shows; she agrees and joins Bob's room as his guest.
+            BobInvites();
             Assert.Equal("来自：好友", LoginHarness.Text("InviteMessagePanel(Clone)/FromText"));
             run.Click("InviteMessagePanel(Clone)/AgreeBtn");
             run.Until(() => LoginHarness.Text(Room + "hostSlot/user_info/name_rank/nick_name") == "Bob", "the room as guest");
@@ -138,6 +144,22 @@ namespace EvviDor.Tests
             Assert.False(LoginHarness.Shown(Room + "friendSlot1/role_back/ready"));
             Assert.True(Roles()[1].IsInteractable());
             Assert.Equal(Models.player.id, run.Pushed(EMsgType.MsgCancelGameReadyBrd, CancelGameReadyBrd.Parser).PlayerId);
+        }
+
+        [Fact]
+        public void TheHostsCancelClosesTheGuestsMatchingScreen()
+        {
+            BobInvites();
+            run.Click("InviteMessagePanel(Clone)/AgreeBtn");
+            run.Until(() => LoginHarness.Shown(Room + "roomConfig/readyButon"), "the room as guest");
+            PickRole(0);
+            run.Click(Room + "roomConfig/readyButon");
+            run.Until(() => LoginHarness.Shown(Room + "roomConfig/cancelReadyButton"), "ready");
+            run.server.matchWait = TimeSpan.FromMinutes(1);
+            run.Ask(EMsgType.MsgMatchOpponent, new MatchOpponentReq { RoleId = 2 }, MatchOpponentRes.Parser);
+            run.Until(() => LoginHarness.Shown(Matching + "matchTimer"), "the matching screen");
+            run.Ask(EMsgType.MsgCancelOpponent, new CancelOpponentReq(), CancelOpponentRes.Parser);
+            run.Until(() => !LoginHarness.Shown(Matching + "matchTimer"), "the matching screen closed");
         }
 
         [Fact]

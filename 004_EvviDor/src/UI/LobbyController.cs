@@ -27,8 +27,18 @@ namespace EvviDor.UI
         public void TryCreateOneMatch()
         {
             MasterClient.Register(EMsgType.MsgMatchPlayerListBrd, new MsHandler(this, data => BaseUiew<MatchMakingUiew>.current.OnAddMatchPlayers(data)));
-            MasterClient.Register(EMsgType.MsgCancelOpponentBrd, new MsHandler(this, data => BaseUiew<MatchMakingUiew>.current.OnRemoveMatchPlayers(CancelOpponentBrd.Parser.ParseFrom(data))));
+            MasterClient.Register(EMsgType.MsgCancelOpponentBrd, new MsHandler(this, OnCancelOpponentBrd));
             MasterClient.Register(EMsgType.MsgRoomBrd, new MsHandler(this, OnRoomBrd));
+        }
+
+        /// <summary>
+        /// A member cancelled the team's matching: the others' matching screens close too.
+        /// </summary>
+        void OnCancelOpponentBrd(byte[] data)
+        {
+            var matching = BaseUiew<MatchMakingUiew>.current;
+            matching.OnRemoveMatchPlayers(CancelOpponentBrd.Parser.ParseFrom(data));
+            matching.OnMatchCanceled(data);
         }
 
         /// <summary>

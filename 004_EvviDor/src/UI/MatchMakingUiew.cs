@@ -173,7 +173,7 @@ namespace EvviDor.UI
             }
         }
 
-        private void OnMatchCanceled(byte[] data)
+        public void OnMatchCanceled(byte[] data)
         {
             Close();
             Singleton<Muhammad>.Instance.FinishLoading(this);
