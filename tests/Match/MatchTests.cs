@@ -147,6 +147,14 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void ARefusedInvitationGoesAway()
+        {
+            BobInvites();
+            run.Click("InviteMessagePanel(Clone)/RefuseBtn");
+            run.Until(() => !LoginHarness.Shown("InviteMessagePanel(Clone)/NameText"), "the invitation to go");
+        }
+
+        [Fact]
         public void TheHostsCancelClosesTheGuestsMatchingScreen()
         {
             BobInvites();

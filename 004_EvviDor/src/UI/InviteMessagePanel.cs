@@ -61,12 +61,15 @@ namespace EvviDor.UI
             controller.SendRequest(EMsgType.MsgAgreeInvite, req.ToByteArray());
         }
 
+        // The protocol has no refusal: refusing or ignoring only closes the invitation.
         private void OnRefuseBtnClicked()
         {
+            CloseUIPanel(UIPanelName.InviteMessage);
         }
 
         private void OnIgnoreBtnClicked()
         {
+            CloseUIPanel(UIPanelName.InviteMessage);
         }
 
         private void ShowInvitorInfo(object obj)
