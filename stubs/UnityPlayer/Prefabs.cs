@@ -154,9 +154,9 @@ namespace UnityPlayer
             {
                 // The team room: the host's slot and three friend slots, each a root with the role icon, the ready mark,
                 // the name and rank, the host mark and the kick button; the role toggle (a template beside its
-                // clones, active: SpawnRoleSlots finds its label before activating a clone) and the skin slot (a hidden
-                // template in the screen, as its clicks call the screen), whose clicks call the screen with the toggle
-                // or slot.
+                // clones, active: SpawnRoleSlots finds its label before activating a clone; all in one toggle group on
+                // their parent) and the skin slot (a hidden template in the screen, as its clicks call the screen),
+                // whose clicks call the screen with the toggle or slot.
                 var room = root.GetComponent<StartMatchUiew>();
                 var fields = typeof(StartMatchUiew);
                 foreach (var name in new[] { "hostSlot", "friendSlot1", "friendSlot2", "friendSlot3" })
@@ -168,6 +168,7 @@ namespace UnityPlayer
                 var roles = Child(root.transform, "roles").transform;
                 room.roleToggle.transform.SetParent(roles, false);
                 room.roleToggle.isOn = false;
+                room.roleToggle.group = roles.gameObject.AddComponent<ToggleGroup>();
                 Child(room.roleToggle.transform, "role_icon").AddComponent<Image>();
                 Child(room.roleToggle.transform, "name").AddComponent<Text>();
                 room.roleToggle.onValueChanged.AddPersistentListener(room, "OnSelectCharacter", room.roleToggle);
@@ -342,10 +343,18 @@ namespace UnityPlayer
                 if (component is MyPersonalInfoUiew mine)
                     foreach (var sex in new[] { "保密", "男", "女" })
                         mine.gender.options.Add(new Dropdown.OptionData { text = sex });
-                // Tab and choice toggles start off; the screens turn on the one that the saved setting or the list
-                // shown picks.
-                if (component is SettingUiew setting) setting.lock1.isOn = setting.lock2.isOn = false;
-                if (component is SocialUiew social) social.followToggle.isOn = social.followerToggle.isOn = false;
+                // Tab and choice toggles start off, each pair in a toggle group on the screen; the screens turn on the
+                // one that the saved setting or the list shown picks.
+                if (component is SettingUiew setting)
+                {
+                    setting.lock1.isOn = setting.lock2.isOn = false;
+                    setting.lock1.group = setting.lock2.group = setting.gameObject.AddComponent<ToggleGroup>();
+                }
+                if (component is SocialUiew social)
+                {
+                    social.followToggle.isOn = social.followerToggle.isOn = false;
+                    social.followToggle.group = social.followerToggle.group = social.gameObject.AddComponent<ToggleGroup>();
+                }
                 // The follow button shows its state by its image's sprite.
                 if (component is YourPersonalInfoUiew yours)
                 {

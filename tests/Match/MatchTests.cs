@@ -108,6 +108,19 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void RoleTogglesAreOneGroupSoTheFirstRolePickedAgainBringsItsSkinsBack()
+        {
+            StartRoom("Alice");
+            // The gunner, the fighter, then the gunner again: each click turns the other role off and shows its skins.
+            foreach (var (nth, skin) in new[] { (2, "枪手"), (1, "斗士·夜"), (2, "枪手") })
+            {
+                Assert.True(UnityPlayer.Commands.Run("click " + Room + "roles/roleToggle(Clone)#" + nth));
+                run.Until(() => Skins().Any(s => s.transform.Find("border/name").GetComponent<Text>().text == skin), "the skins of role " + nth);
+            }
+            Assert.Equal(new[] { false, true }, Roles().Select(t => t.isOn));
+        }
+
+        [Fact]
         public void AnswerAnInvitationThenReadyAndCancelReady()
         {
             run.EnterLobby("Alice");
