@@ -13,6 +13,7 @@ using EvviDor.Shared.Type;
 using EvviDor.Shared.Component;
 using EvviDor.UI;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 namespace UnityPlayer
 {
@@ -295,12 +296,15 @@ namespace UnityPlayer
         {
             if (type == typeof(PadUiew))
             {
-                // The paint pallete: one selector per doodle slot, each an icon, a mask and the polygon it is hit in.
+                // The paint pallete: its board (hidden until opened) with one selector per doodle slot in a row over the
+                // pallete, each an icon, a mask and the polygon it is hit in (a square of 80).
                 var pallete = root.GetComponent<PadUiew>().paintPallete;
+                pallete.paintBoard.SetActive(false);
                 pallete.selectors = new EmojiPallete.Selector[EmojiSlots];
                 for (int i = 0; i < EmojiSlots; i++)
                 {
-                    var slot = Child(pallete.transform, "selector" + i);
+                    var slot = Child(pallete.paintBoard.transform, "selector" + i);
+                    slot.transform.localPosition = new Vector3(i * 100 - 150, 100, 0);
                     pallete.selectors[i] = new EmojiPallete.Selector
                     {
                         index = i,
@@ -308,10 +312,22 @@ namespace UnityPlayer
                         polygon = Child(slot.transform, "polygon").AddComponent<PolygonCollider2D>(),
                         mask = Child(slot.transform, "mask").AddComponent<UnityEngine.UI.Image>(),
                     };
+                    pallete.selectors[i].polygon.points = new[] { new Vector2(-40, -40), new Vector2(40, -40), new Vector2(40, 40), new Vector2(-40, 40) };
                     pallete.selectors[i].polygon.gameObject.SetActive(false);
                 }
-                // The paint button paints with the selected doodle; the chat barrage's send button sends the input's line.
-                Child(pallete.transform, "paintButton").AddComponent<Button>().onClick.AddPersistentListener(pallete, "OnPaintButtonClick");
+                // The paint button paints with the selected doodle; held or dragged it opens the board, and let go over
+                // one of its doodles it picks and paints that one (its EventTrigger). The chat barrage's send button
+                // sends the input's line.
+                var paint = Child(pallete.transform, "paintButton");
+                paint.AddComponent<Button>().onClick.AddPersistentListener(pallete, "OnPaintButtonClick");
+                var trigger = paint.AddComponent<EventTrigger>();
+                foreach (var (id, method) in new[] { (EventTriggerType.PointerDown, "OnPaintButtonDown"), (EventTriggerType.BeginDrag, "OnPaintButtonBeginDrag"),
+                    (EventTriggerType.Drag, "OnPalleteDrag"), (EventTriggerType.EndDrag, "OnPalleteEndDrag") })
+                {
+                    var entry = new EventTrigger.Entry { eventID = id };
+                    entry.callback.AddPersistentListener(pallete, method);
+                    trigger.triggers.Add(entry);
+                }
                 Child(root.transform, "sendBullshit").AddComponent<Button>().onClick.AddPersistentListener(root.GetComponent<PadUiew>(), "SendBullshit");
                 // The talent bar: its grid of three talent buttons in a row, each an icon and a text.
                 var bar = Child(root.transform, "TalentBar");

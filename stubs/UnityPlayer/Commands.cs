@@ -1,12 +1,15 @@
 // The input and screen stand-in of the player: typed lines act as a user's taps, typing, keys and drags would,
 // through the EventSystems handlers of the components at an object path (a hierarchy path of an active object, or
 // the end of one that is unique; `path#N` picks the N-th of several), and `screen` prints the UI shown.
-//   click <path>            pointer down, up and click on the object (Button.onClick, Toggle, ...)
+//   click <path>            pointer down, up and click on the object (Button.onClick, Toggle, Dropdown, ...); the
+//                           path may hold spaces (a dropdown's items)
 //   type <path> <text>      sets the InputField's text (onValueChanged) and ends the edit (onEndEdit)
 //   key <KeyCode> down|up   holds or lets go a key: arrows and WASD drive the Horizontal and Vertical axes
-//   drag <path> <x> <y>     presses the object (once) and drags the pointer to that screen point
-//   drag <path> up          lets go of it
-//   screen                  the active scene, then its active UI objects by depth, with their widgets and texts
+//   drag <path> <x> <y>     presses the object (once, then begins the drag) and drags the pointer to that screen point
+//   drag <path> <to path>   the same, to where the object at the other path is
+//   drag <path> up          lets go of it and ends the drag there
+//   screen                  the active scene, then its active UI objects by depth, with their widgets, texts and
+//                           values (a slider's, a dropdown's choice, a canvas group's alpha below 1)
 //   quit                    stops the player
 using System;
 using System.Collections.Generic;
@@ -33,7 +36,7 @@ namespace UnityPlayer
                 {
                     case "quit": return false;
                     case "screen": PrintScreen(); return true;
-                    case "click" when words.Length == 2: Click(Find(words[1])); return true;
+                    case "click" when words.Length >= 2: Click(Find(string.Join(' ', words.Skip(1)))); return true;
                     case "type" when words.Length >= 2: Type(Find(words[1]), words.Length > 2 ? words[2] : ""); return true;
                     case "key" when words.Length == 3: Key(words[1], words[2] == "down"); return true;
                     case "drag" when words.Length == 3: Drag(Find(words[1]), words[2].Split(' ')); return true;
@@ -80,14 +83,18 @@ namespace UnityPlayer
         {
             if (to[0] == "up")
             {
-                if (pressed.Remove(target, out var last)) Send<IPointerUpHandler>(target, h => h.OnPointerUp(last));
+                if (!pressed.Remove(target, out var last)) return;
+                Send<IPointerUpHandler>(target, h => h.OnPointerUp(last));
+                Send<IEndDragHandler>(target, h => h.OnEndDrag(last));
                 return;
             }
-            var point = new Vector2(float.Parse(to[0]), float.Parse(to[1]));
+            var point = to.Length == 1 ? (Vector2)Find(to[0]).transform.position : new Vector2(float.Parse(to[0]), float.Parse(to[1]));
             if (!pressed.TryGetValue(target, out var data))
             {
                 pressed[target] = data = Pointer(target, target.transform.position);
                 Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+                data.position = point;
+                Send<IBeginDragHandler>(target, h => h.OnBeginDrag(data));
             }
             data.position = point;
             Send<IDragHandler>(target, h => h.OnDrag(data));
@@ -158,7 +165,7 @@ namespace UnityPlayer
             for (int i = 0; i < t.childCount; i++) Print(t.GetChild(i), depth + 1);
         }
 
-        static bool IsUi(Component c) => c is Canvas || c is Graphic || c is Selectable;
+        static bool IsUi(Component c) => c is Canvas || c is Graphic || c is Selectable || c is CanvasGroup group && group.alpha < 1f;
 
         static string Describe(Component c)
         {
@@ -166,11 +173,25 @@ namespace UnityPlayer
             switch (c)
             {
                 case Text text: return name + " \"" + text.text + "\"";
-                case InputField field: return name + " \"" + field.text + "\"" + (field.IsInteractable() ? "" : " disabled");
-                case Toggle toggle: return name + (toggle.isOn ? " on" : " off") + (toggle.IsInteractable() ? "" : " disabled");
-                case Selectable selectable: return name + (selectable.IsInteractable() ? "" : " disabled");
+                case CanvasGroup group: return name + " alpha " + Number(group.alpha);
+                case Selectable selectable: return name + Value(selectable) + (selectable.IsInteractable() ? "" : " disabled");
                 default: return name;
             }
         }
+
+        /// What a control holds: a field's text, a toggle's state, a slider's value, the text of a dropdown's choice.
+        static string Value(Selectable c)
+        {
+            switch (c)
+            {
+                case InputField field: return " \"" + field.text + "\"";
+                case Toggle toggle: return toggle.isOn ? " on" : " off";
+                case Slider slider: return " " + Number(slider.value);
+                case Dropdown dropdown: return " \"" + (dropdown.options.Count > 0 ? dropdown.options[dropdown.value].text : "") + "\"";
+                default: return "";
+            }
+        }
+
+        static string Number(float value) => value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
     }
 }

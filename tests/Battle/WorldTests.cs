@@ -85,6 +85,23 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void ThePaintButtonDraggedOntoADoodleOfItsBoardPicksAndPaintsIt()
+        {
+            Join();
+            Another();
+            var pallete = BaseUiew<PadUiew>.current.paintPallete;
+            run.Until(() => pallete.selectors[2].data != null, "the doodles in the pallete", 5);
+            // Dragged, the paint button opens the board; let go over its third doodle, it paints that one.
+            const string Paint = "PadUiew(Clone)/paintPallete/paintButton";
+            Typed($"drag {Paint} {Paint}");
+            Typed($"drag {Paint} PadUiew(Clone)/paintPallete/paintBoard/selector2");
+            Typed($"drag {Paint} up");
+            Assert.False(pallete.paintBoard.activeSelf);
+            int netId = Player.local.identity.netId, emojiId = pallete.selectors[2].data.emojiId;
+            Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == netId && r.ReadPackedUInt32() == PrefabTable.Emoji && r.ReadPackedUInt32() == 2 && r.ReadInt32() == emojiId);
+        }
+
+        [Fact]
         public void AChatLineSentFromThePadScrollsAcrossEveryScreen()
         {
             Join();

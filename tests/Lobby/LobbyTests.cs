@@ -49,8 +49,9 @@ namespace EvviDor.Tests
         {
             run.EnterLobby("Alice");
             run.Click(Top + "OnClickSetting");
-            // No typed line drags a slider: the value is set as a drag would.
-            LoginHarness.Find(Setting + "volumeSlider").GetComponent<Slider>().value = 0.25f;
+            // The volume slider (100 wide round the screen's middle) dragged to a quarter of its width.
+            run.Drag(Setting + "volumeSlider", "-25 0");
+            run.Drag(Setting + "volumeSlider", "up");
             run.Click(Setting + "lock2");
             run.Click(Setting + "Closing");
 
@@ -117,12 +118,18 @@ namespace EvviDor.Tests
             run.Until(() => LoginHarness.Text(Mine + "nickName") == "Alice", "the own profile");
 
             run.Type(Mine + "signature", "Hi there");
+            // The gender dropdown opened, and its third option (女) picked.
+            run.Click(Mine + "gender");
+            run.Click(Mine + "gender/Dropdown List/Item 2: 女");
             run.Click(Mine + "OnClickEditConfirm");
             run.Until(() => !LoginHarness.Shown(Mine + "nickName"), "the edit's reply");
             Assert.Equal("Hi there", run.server.Account(Models.player.id).signature);
+            Assert.Equal(2, run.server.Account(Models.player.id).gender);
 
             run.Click(Lobby + "OnClickCharacter");
             run.Until(() => LoginHarness.Shown(Mine + "signature") && LoginHarness.Input(Mine + "signature") == "Hi there", "the edited profile");
+            var gender = LoginHarness.Find(Mine + "gender").GetComponent<Dropdown>();
+            Assert.Equal("女", gender.options[gender.value].text);
         }
 
         [Fact]

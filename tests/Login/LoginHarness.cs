@@ -97,6 +97,9 @@ namespace EvviDor.Tests
 
         public void Type(string path, string text) => Do("type " + path + " " + text, path);
 
+        /// Drags the object at that path to a screen point ("x y"), or lets it go ("up").
+        public void Drag(string path, string to) => Do("drag " + path + " " + to, path);
+
         string typed;
 
         /// Runs the line in the next frame, after a scene load due, as the player hands typed lines to the game.

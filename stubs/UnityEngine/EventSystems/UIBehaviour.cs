@@ -7,5 +7,8 @@ namespace UnityEngine.EventSystems
         protected virtual void Start() { }
 
         public virtual bool IsActive() => isActiveAndEnabled;
+
+        /// The RectTransform (a plain Transform is made one, as every UI object has one).
+        internal RectTransform Rect => transform as RectTransform ?? gameObject.AddComponent<RectTransform>();
     }
 }

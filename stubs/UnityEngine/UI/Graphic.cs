@@ -9,8 +9,7 @@ namespace UnityEngine.UI
 
         public virtual Color color { get => tint; set => tint = value; }
 
-        /// The RectTransform (a plain Transform is made one, as every UI object has one).
-        public RectTransform rectTransform => transform as RectTransform ?? gameObject.AddComponent<RectTransform>();
+        public RectTransform rectTransform => Rect;
 
         /// Would fade the drawn alpha (not the color) over duration: nothing is drawn.
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }

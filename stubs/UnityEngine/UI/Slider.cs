@@ -1,10 +1,13 @@
-// Stand-in for Unity's Slider: holds a value in Unity's default range 0..1 and raises onValueChanged when it changes.
+// Stand-in for Unity's Slider: holds a value in Unity's default range 0..1 and raises onValueChanged when it changes;
+// a drag (from the player's input stand-in, through IDragHandler) sets it from where the pointer is along the
+// slider's width, left to right, when active and interactable.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Slider : Selectable
+    public class Slider : Selectable, IDragHandler
     {
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
@@ -24,6 +27,14 @@ namespace UnityEngine.UI
                 current = value;
                 changed.Invoke(current);
             }
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            var rect = Rect;
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, eventData.position, eventData.pressEventCamera, out var local);
+            value = (local.x - rect.rect.x) / rect.rect.width;
         }
     }
 }
