@@ -52,6 +52,7 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 Time.inFixedStep = true;
                 Each(cb => cb.FixedUpdate);
+                Physics2D.Step();
                 Time.inFixedStep = false;
             }
             RunStarts();

@@ -1,5 +1,7 @@
 // Stand-in for Unity's Physics2D: queries test against the bounds of the Collider2D components present
-// (enabled, on active objects, in the layer mask): boxes, no rotation. Nothing moves by physics.
+// (enabled, on active objects, in the layer mask): boxes, no rotation. Nothing moves by physics. Each physics step
+// (after FixedUpdate) tells the scripts on the objects of two colliders, one a trigger and one with a Rigidbody2D
+// (not the same), that they began (OnTriggerEnter2D) or stopped (OnTriggerExit2D) overlapping, by the same bounds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,11 +18,47 @@ namespace UnityEngine
         {
             Vector2 extents = new Vector2(Mathf.Abs(size.x), Mathf.Abs(size.y)) / 2f;
             foreach (var col in Colliders(layerMask, null))
-            {
-                Vector2 gap = (Vector2)col.transform.position - point, reach = col.Extents + extents;
-                if (Mathf.Abs(gap.x) < reach.x && Mathf.Abs(gap.y) < reach.y) return col;
-            }
+                if (Overlaps(point, extents, col)) return col;
             return null;
+        }
+
+        static bool Overlaps(Vector2 point, Vector2 extents, Collider2D col)
+        {
+            Vector2 gap = (Vector2)col.transform.position - point, reach = col.Extents + extents;
+            return Mathf.Abs(gap.x) < reach.x && Mathf.Abs(gap.y) < reach.y;
+        }
+
+        /// The pairs of colliders that overlapped at the last step (trigger and body as Step asks).
+        static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+
+        /// The trigger callbacks of one physics step: exits first, then enters; a destroyed collider's pair ends with
+        /// an exit to the other only.
+        internal static void Step()
+        {
+            var all = Object.FindObjectsOfType<Collider2D>().Where(col => col.enabled)
+                .Select(col => (col, body: col.GetComponentInParent<Rigidbody2D>())).ToArray();
+            var now = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < all.Length; i++)
+                for (int j = i + 1; j < all.Length; j++)
+                {
+                    var (a, b) = (all[i], all[j]);
+                    if ((a.col.isTrigger || b.col.isTrigger) && (a.body || b.body) && a.body != b.body
+                        && Overlaps(a.col.transform.position, a.col.Extents, b.col))
+                        now.Add((a.col, b.col));
+                }
+            foreach (var (a, b) in touching)
+                if (!now.Contains((a, b))) Tell(a, b, c => c.OnTriggerExit2D);
+            foreach (var (a, b) in now)
+                if (!touching.Contains((a, b))) Tell(a, b, c => c.OnTriggerEnter2D);
+            touching = now;
+        }
+
+        static void Tell(Collider2D a, Collider2D b, Func<Callbacks, System.Reflection.MethodInfo> message)
+        {
+            foreach (var (self, other) in new[] { (a, b), (b, a) })
+                if (self)
+                    foreach (var mb in self.gameObject.GetComponents<MonoBehaviour>())
+                        if (mb.awoken) Callbacks.Call(mb, message(mb.callbacks), other);
         }
 
         /// The colliders whose bounds overlap the circle, into results (as many as fit); returns how many.

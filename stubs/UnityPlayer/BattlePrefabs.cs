@@ -56,6 +56,8 @@ namespace UnityPlayer
             // On the Player layer, whose colliders the lock-on search looks for (PlayerBehaviour.SearchNearPlayer).
             root.layer = Layer.player;
             root.AddComponent<CircleCollider2D>();
+            // A body (moved by the game, not by physics), so that the triggers it meets (the tower) tell of it.
+            root.AddComponent<Rigidbody2D>();
             // The body: the armature under an anchor that ChangeSkin puts new bodies under.
             var anchor = Child(root.transform, "body");
             Child(anchor.transform, "armature").AddComponent<UnityArmatureComponent>();

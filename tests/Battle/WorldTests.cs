@@ -129,6 +129,17 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void TheTowersCaptureBarShowsWhileThePlayerIsOnItAlone()
+        {
+            Join();
+            Assert.False(LoginHarness.Shown("Tower/ProgressBar"));
+            // Left from (4, 0) onto the tower at (2, 1): its trigger tells of the player, alone there.
+            Typed("key A down");
+            run.Until(() => LoginHarness.Shown("Tower/ProgressBar"), "the capture bar", 10);
+            Typed("key A up");
+        }
+
+        [Fact]
         public void TheTalentPointOffersTalentsOnTheBarAndThePressedOneIsTaken()
         {
             Join();
