@@ -1,5 +1,6 @@
 // Stand-in for the battle server's side of one client's TCP stream: reads [u16 body length][i16 msgType][body]
-// frames (the UNET stand-in's framing) and sends finished NetworkWriter messages whole.
+// frames (the UNET stand-in's framing) and sends finished NetworkWriter messages whole; the transport's pings go
+// straight back, as UNET's transport answers them.
 using System;
 using System.Buffers.Binary;
 using System.IO;
@@ -30,7 +31,7 @@ namespace EvviDor.Stubs.Battle
             address = tcp.Client.RemoteEndPoint?.ToString() ?? "?";
         }
 
-        /// <summary>Socket thread: hands each frame to onMessage until the stream ends, then calls onClosed once.</summary>
+        /// <summary>Socket thread: hands each frame but pings to onMessage until the stream ends, then calls onClosed once.</summary>
         internal void Run(Action<Connection, short, byte[]> onMessage, Action<Connection> onClosed)
         {
             try
@@ -43,7 +44,10 @@ namespace EvviDor.Stubs.Battle
                     short msgType = BinaryPrimitives.ReadInt16LittleEndian(head.AsSpan(2));
                     var body = new byte[length];
                     _stream.ReadExactly(body, 0, length);
-                    onMessage(this, msgType, body);
+                    if (msgType == NetworkTransport.PingMsgType)
+                        Send([.. head, .. body]);
+                    else
+                        onMessage(this, msgType, body);
                 }
             }
             catch (Exception e) when (e is IOException || e is EndOfStreamException || e is ObjectDisposedException || e is SocketException)

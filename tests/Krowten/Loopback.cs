@@ -46,12 +46,13 @@ namespace EvviDor.Tests
             _stream.Write(bytes, 0, bytes.Length);
         }
 
-        /// <summary>Reads one message: [u16 body length][i16 type][body].</summary>
+        /// <summary>Reads one message: [u16 body length][i16 type][body]; the transport's pings are passed over.</summary>
         public NetworkReader Receive(out short msgType)
         {
             var head = ReadExactly(4);
             msgType = BitConverter.ToInt16(head, 2);
-            return new NetworkReader(ReadExactly(BitConverter.ToUInt16(head, 0)));
+            var body = ReadExactly(BitConverter.ToUInt16(head, 0));
+            return msgType == NetworkTransport.PingMsgType ? Receive(out msgType) : new NetworkReader(body);
         }
 
         private byte[] ReadExactly(int count)

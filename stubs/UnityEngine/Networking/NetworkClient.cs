@@ -1,4 +1,5 @@
 // Stand-in for Unity's UNET NetworkClient: TCP to the battle server; each received message is handed to its handler on the main thread through Host.Post.
+// The round-trip time is measured over the running connection by the transport's ping (NetworkTransport).
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
@@ -13,7 +14,8 @@ namespace UnityEngine.Networking
         // Touched on the main thread only; the socket thread reaches game code through Host.Post alone.
         readonly Dictionary<short, NetworkMessageDelegate> _handlers = new Dictionary<short, NetworkMessageDelegate>();
         NetworkConnection _connection;
-        volatile int _rtt;
+        volatile float _rtt;
+        readonly System.Diagnostics.Stopwatch _clock = System.Diagnostics.Stopwatch.StartNew();
 
         /// <summary>Held only: the local port is left to the system.</summary>
         public int hostPort { get; set; }
@@ -27,8 +29,9 @@ namespace UnityEngine.Networking
         /// <summary>One handler per type; a later registration replaces it and takes effect at once.</summary>
         public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { _handlers[msgType] = handler; }
 
-        /// <summary>The time the TCP connect took, in ms (at least 1 once connected).</summary>
-        public int GetRTT() { return _rtt; }
+        /// <summary>The round-trip time in ms (at least 1 once connected): the TCP connect's, then each ping's echo moves it an
+        /// eighth of the way to that ping's.</summary>
+        public int GetRTT() { return (int)Math.Ceiling(_rtt); }
 
         public bool SendWriter(NetworkWriter writer, int channelId)
         {
@@ -87,6 +90,7 @@ namespace UnityEngine.Networking
             if (!conn.Attach(tcp))
                 return; // Disconnect was called while connecting.
             Host.Post(() => OnConnected(conn));
+            new Thread(() => Ping(conn)) { IsBackground = true, Name = "NetworkClient ping " + conn }.Start();
 
             try
             {
@@ -99,12 +103,29 @@ namespace UnityEngine.Networking
                     short msgType = BinaryPrimitives.ReadInt16LittleEndian(head.AsSpan(2));
                     var body = new byte[length];
                     stream.ReadExactly(body, 0, length);
-                    Host.Post(() => OnData(conn, msgType, body));
+                    if (msgType == NetworkTransport.PingMsgType)
+                        _rtt += ((int)_clock.ElapsedMilliseconds - BinaryPrimitives.ReadInt32LittleEndian(body) - _rtt) / 8;
+                    else
+                        Host.Post(() => OnData(conn, msgType, body));
                 }
             }
             catch (Exception)
             {
                 Host.Post(() => OnLost(conn));
+            }
+        }
+
+        // Ping thread: a ping with the clock every PingInterval until the connection ends (none goes before Connect is raised).
+        void Ping(NetworkConnection conn)
+        {
+            while (!conn.ended)
+            {
+                Thread.Sleep(NetworkTransport.PingInterval);
+                var writer = new NetworkWriter();
+                writer.StartMessage(NetworkTransport.PingMsgType);
+                writer.Write((int)_clock.ElapsedMilliseconds);
+                writer.FinishMessage();
+                conn.SendWriter(writer, 0);
             }
         }
 
