@@ -96,7 +96,7 @@ namespace EvviDor.Tests
             Typed($"drag {Paint} {Paint}");
             Typed($"drag {Paint} PadUiew(Clone)/paintPallete/paintBoard/selector2");
             Typed($"drag {Paint} up");
-            Assert.False(pallete.paintBoard.activeSelf);
+            run.Until(() => UnityEngine.Object.FindObjectsOfType<Graffiti>().Length == 1, "the doodle on the map", 5);
             int netId = Player.local.identity.netId, emojiId = pallete.selectors[2].data.emojiId;
             Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == netId && r.ReadPackedUInt32() == PrefabTable.Emoji && r.ReadPackedUInt32() == 2 && r.ReadInt32() == emojiId);
         }
