@@ -85,6 +85,23 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void ThePaintButtonDraggedOntoADoodleOfItsBoardPicksAndPaintsIt()
+        {
+            Join();
+            Another();
+            var pallete = BaseUiew<PadUiew>.current.paintPallete;
+            run.Until(() => pallete.selectors[2].data != null, "the doodles in the pallete", 5);
+            // Dragged, the paint button opens the board; let go over its third doodle, it paints that one.
+            const string Paint = "PadUiew(Clone)/paintPallete/paintButton";
+            Typed($"drag {Paint} {Paint}");
+            Typed($"drag {Paint} PadUiew(Clone)/paintPallete/paintBoard/selector2");
+            Typed($"drag {Paint} up");
+            run.Until(() => UnityEngine.Object.FindObjectsOfType<Graffiti>().Length == 1, "the doodle on the map", 5);
+            int netId = Player.local.identity.netId, emojiId = pallete.selectors[2].data.emojiId;
+            Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == netId && r.ReadPackedUInt32() == PrefabTable.Emoji && r.ReadPackedUInt32() == 2 && r.ReadInt32() == emojiId);
+        }
+
+        [Fact]
         public void AChatLineSentFromThePadScrollsAcrossEveryScreen()
         {
             Join();
@@ -108,6 +125,17 @@ namespace EvviDor.Tests
             // This player walks left from (4, 0) onto the tower too: its circle stops nobody.
             Typed("key A down");
             run.Until(() => Player.local.transform.position.x < 2.5f, "the own character on the tower", 10);
+            Typed("key A up");
+        }
+
+        [Fact]
+        public void TheTowersCaptureBarShowsWhileThePlayerIsOnItAlone()
+        {
+            Join();
+            Assert.False(LoginHarness.Shown("Tower/ProgressBar"));
+            // Left from (4, 0) onto the tower at (2, 1): its trigger tells of the player, alone there.
+            Typed("key A down");
+            run.Until(() => LoginHarness.Shown("Tower/ProgressBar"), "the capture bar", 10);
             Typed("key A up");
         }
 
