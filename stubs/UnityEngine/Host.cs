@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -35,12 +36,17 @@ namespace UnityEngine
             public Invocation(MonoBehaviour target, string method, float at) { this.target = target; this.method = method; this.at = at; }
         }
 
+        /// The thread that runs the frames (the one that last ran Frame or Reset), Unity's main thread: the only one
+        /// that may look objects up.
+        internal static Thread mainThread = Thread.CurrentThread;
+
         /// Queues an action from any thread; it runs on the main thread at the start of the next frame.
         public static void Post(Action action) => posted.Enqueue(action);
 
         /// Runs one frame, in Unity's order.
         public static void Frame()
         {
+            mainThread = Thread.CurrentThread;
             Time.Advance(frameDelta);
             while (posted.TryDequeue(out var action)) Run(action);
             // Input is handled after the Starts of objects made in the last frame, as Unity's EventSystem does in its Update.
@@ -75,6 +81,7 @@ namespace UnityEngine
         /// Destroys every object at once (DontDestroyOnLoad ones too), empties the queues and resets Time.
         public static void Reset()
         {
+            mainThread = Thread.CurrentThread;
             foreach (var go in objects.ToArray())
                 if (go.transform.parent == null) DestroyNow(go);
             objects.Clear();

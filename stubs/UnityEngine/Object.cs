@@ -49,8 +49,11 @@ namespace UnityEngine
         }
 
         /// The active GameObjects of the type, or the components of the type on active GameObjects.
+        /// Only on the main thread, as in Unity (another thread, such as a socket's callback, gets an exception).
         public static T[] FindObjectsOfType<T>() where T : Object
         {
+            if (System.Threading.Thread.CurrentThread != Host.mainThread)
+                throw new System.InvalidOperationException("FindObjectsOfType can only be called from the main thread.");
             var found = new List<T>();
             foreach (var go in Host.objects)
             {
