@@ -38,6 +38,8 @@ namespace EvviDor.Client
         public string serverAddress;
 
         private event Action onConnected;
+        // Taken to queue a send while connecting and to run the queue once connected.
+        private readonly object _queueLock = new object();
         /// <summary>
         /// While this is true, SendRequest sends nothing; with retry set, it queues the request to
         /// run after the connect.
@@ -95,10 +97,15 @@ namespace EvviDor.Client
             _clientSocket.BeginReceive(_buffer, 0, _buffer.Length, SocketFlags.None, _callback, _clientSocket);
             // Queued retry sends run once after a successful connect, and then the list is
             // cleared.
-            if (onConnected != null)
+            Action queued;
+            lock (_queueLock)
             {
-                onConnected();
+                queued = onConnected;
                 onConnected = null;
+            }
+            if (queued != null)
+            {
+                queued();
             }
         }
 
@@ -180,7 +187,15 @@ namespace EvviDor.Client
                 Muhammad.Notice("重新连接中");
                 if (retry)
                 {
-                    onConnected += () => SendRequest(opCode, data);
+                    lock (_queueLock)
+                    {
+                        // The connect may have finished and run its queue meanwhile: then it is sent now.
+                        if (!_isConnecting)
+                        {
+                            return SendRequest(opCode, data);
+                        }
+                        onConnected += () => SendRequest(opCode, data);
+                    }
                 }
                 return false;
             }
@@ -191,11 +206,11 @@ namespace EvviDor.Client
             {
                 Debug.LogError("连接异常");
                 Muhammad.Notice("连接异常");
-                StartClient();
                 if (retry)
                 {
                     onConnected += () => SendRequest(opCode, data);
                 }
+                StartClient();
                 return false;
             }
             // The opcode is cast to short for packing, so opcode values must fit in 16 bits.
