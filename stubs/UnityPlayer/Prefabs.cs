@@ -24,8 +24,8 @@ namespace UnityPlayer
                 ("smsVerify/button", typeof(Button), "onClick", "OnVerifyCodeBtnClicked", false),
                 ("smsVerify/input", typeof(InputField), "onEndEdit", "OnVerifyCodeIpfEndEdit", false),
                 ("login/ClickReset", typeof(Button), "onClick", "ClickReset", false),
-                ("login/ClickLogout", typeof(Button), "onClick", "ClickLogout", false),
                 ("login/ClickRegister", typeof(Button), "onClick", "ClickRegister", false),
+                ("server/ClickLogout", typeof(Button), "onClick", "ClickLogout", false),
             },
             [typeof(SelectServerPanel)] = new[]
             {

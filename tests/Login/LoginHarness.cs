@@ -97,6 +97,23 @@ namespace EvviDor.Tests
 
         public void Type(string path, string text) => Do("type " + path + " " + text, path);
 
+        TextWriter console, printed;
+        readonly StringWriter log = new StringWriter();
+
+        /// Keeps from now on what the program and the server print, until Dispose.
+        public void Listen()
+        {
+            console = System.Console.Out;
+            printed = TextWriter.Synchronized(log);
+            System.Console.SetOut(printed);
+        }
+
+        /// How many lines printed since Listen hold that text.
+        public int Printed(string text)
+        {
+            lock (printed) return log.ToString().Split('\n').Count(line => line.Contains(text));
+        }
+
         string typed;
 
         /// Runs the line in the next frame, after a scene load due, as the player hands typed lines to the game.
@@ -172,6 +189,7 @@ namespace EvviDor.Tests
             // controller: it runs here, with this test's objects, and not in the next test.
             for (var clock = Stopwatch.StartNew(); controller && clock.ElapsedMilliseconds < 3000; Thread.Sleep(10)) Host.Frame();
             Host.Reset();
+            if (console != null) System.Console.SetOut(console);
             Directory.Delete(prefs, true);
         }
     }

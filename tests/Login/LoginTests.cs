@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using EvviDor.Model;
 using Fennono;
 using UnityEngine;
@@ -83,19 +82,38 @@ namespace EvviDor.Tests
         }
 
         [Fact]
-        public void LogoutAsksThenEndsTheTokenAndRestartsAsANewGuest()
+        public void LogoutFromTheServerChoiceAsksThenEndsTheTokenAndRestartsAsANewGuest()
         {
+            PlayerPrefs.SetString("LoginToken", Account("leaver"));
             run.Start();
-            run.Until(() => LoginHarness.Shown(Nick + "nameInput"), "the guest's login");
-            var guest = Models.player.id;
+            run.Until(() => LoginHarness.Shown(Servers + "ClickLogout"), "the server choice");
+            var player = Models.player.id;
 
-            run.Click(Login + "login/ClickLogout");
+            run.Click(Servers + "ClickLogout");
             Assert.Equal("确认注销?", LoginHarness.Text("Muhammad/_messageBox/message"));
             run.Click("Muhammad/_messageBox/okay");
 
             // The login screen comes back, the old token is refused, and the next automatic login is a new guest.
             run.Until(() => LoginHarness.Text(Login + "hintText/hint") == "身份过期", "the expired token's hint");
-            run.Until(() => Models.player.id != guest, "a new guest");
+            run.Until(() => Models.player.id != player && LoginHarness.Shown(Nick + "nameInput"), "a new guest");
+        }
+
+        [Fact]
+        public void LogoutCancelledThenConfirmedLogsOutOnce()
+        {
+            PlayerPrefs.SetString("LoginToken", Account("leaver"));
+            run.Listen();
+            run.Start();
+            run.Until(() => LoginHarness.Shown(Servers + "ClickLogout"), "the server choice");
+
+            run.Click(Servers + "ClickLogout");
+            run.Click("Muhammad/_messageBox/cancel");
+            run.Click(Servers + "ClickLogout");
+            run.Click("Muhammad/_messageBox/okay");
+
+            run.Until(() => LoginHarness.Text(Login + "hintText/hint") == "身份过期", "the expired token's hint");
+            // The server logs each request it answers after the link's name.
+            Assert.Equal(1, run.Printed("] MsgLogout "));
         }
 
         [Fact]
@@ -155,20 +173,10 @@ namespace EvviDor.Tests
         [Fact]
         public void HeartBeatReachesTheServer()
         {
-            var log = new StringWriter();
-            var console = Console.Out;
-            var shared = TextWriter.Synchronized(log);
-            Console.SetOut(shared);
-            try
-            {
-                run.Start();
-                // The server logs each request it answers.
-                run.Until(() => { lock (shared) return log.ToString().Contains("MsgHeartBeat"); }, "a heartbeat", 12);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            run.Listen();
+            run.Start();
+            // The server logs each request it answers.
+            run.Until(() => run.Printed("MsgHeartBeat") > 0, "a heartbeat", 12);
         }
 
         /// Looks at the screen at the end of each frame, where a notice shown just before a reboot still shows.

@@ -31,13 +31,15 @@ namespace EvviDor.UI
 
 		public void ActionOkay(Action action)
 		{
-			// Listeners add up, so a pooled box reused without clearing fires earlier actions too.
+			// A pooled box is reused: it drops the earlier question's action.
+			okay.onClick.RemoveAllListeners();
 			if (action != null)
 				okay.onClick.AddListener(action.Invoke);
 		}
 
 		public void ActionCancel(Action action)
 		{
+			cancel.onClick.RemoveAllListeners();
 			if (action != null)
 				cancel.onClick.AddListener(action.Invoke);
 		}
