@@ -152,7 +152,7 @@ namespace EvviDor.Tests
         }
 
         [Fact]
-        public void NicknameIsCheckedThenSetAndGoesOnToTheLobby()
+        public void NicknameIsCheckedAndRefusedThenAnotherIsSetAndGoesOnToTheLobby()
         {
             Account("taken");
             run.Start();
@@ -160,6 +160,9 @@ namespace EvviDor.Tests
 
             run.Type(Nick + "nameInput", "taken");
             run.Until(() => LoginHarness.Text(Nick + "hintText/hint") == "该昵称已存在", "the check's hint");
+            // Sent anyway, the taken name is refused, and the loading mask goes so that the user tries another.
+            run.Click(Nick + "confirmButton");
+            run.Until(() => !LoginHarness.Shown("Muhammad/_frontier/mask"), "the refusal");
             run.Type(Nick + "nameInput", "Alice");
             run.Until(() => LoginHarness.Text(Nick + "hintText/hint") == "可以使用的昵称", "the check's hint");
             run.Click(Nick + "confirmButton");

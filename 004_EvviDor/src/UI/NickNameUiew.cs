@@ -78,11 +78,11 @@ namespace EvviDor.UI
         }
 
         /// <summary>
-        /// The loading started in ClickNameConfirm is finished only when the result is Succeed;
-        /// error results show a hint but leave loading on.
+        /// Every answer finishes the loading started in ClickNameConfirm; error results show a hint.
         /// </summary>
         void OnSetNickNameResponse(byte[] data)
         {
+            Singleton<Muhammad>.Instance.FinishLoading(this);
             SetNickNameRes ret = SetNickNameRes.Parser.ParseFrom(data);
             // Result values not listed here do nothing.
             switch(ret.Result)
@@ -156,7 +156,6 @@ namespace EvviDor.UI
         /// </summary>
         void SetNickNameFinish()
         {
-            Singleton<Muhammad>.Instance.FinishLoading(this);
             Models.player.nickName = nameInput.text;
             Singleton<SceneController>.instance.LoginToLobby();
         }
