@@ -192,10 +192,15 @@ namespace UnityPlayer
             Host.MarkPrefab(tutorial);
             var tips = tutorial.AddComponent<BattleTutorial>();
             Resources.Fill(tips);
-            // Shown once: its PlayerPrefs key; the tips show a second after the pad opens, hidden until then.
+            // Shown once: its PlayerPrefs key; the tips show a second after the pad opens, hidden until then, and are
+            // tapped away.
             tips.key = "BattleTutorial";
             tips.delay = 1;
-            foreach (var tip in new[] { tips.moveTip, tips.attackTip, tips.targetTip, tips.itemTip, tips.doodleTip }) tip.gameObject.SetActive(false);
+            foreach (var tip in new[] { tips.moveTip, tips.attackTip, tips.targetTip, tips.itemTip, tips.doodleTip })
+            {
+                tip.gameObject.SetActive(false);
+                Prefabs.Tip(tips, tip);
+            }
             Set(controller, "tutorial", tutorial.GetComponent<BattleTutorial>());
         }
 

@@ -321,6 +321,11 @@ namespace UnityPlayer
                 // A hint is hidden until shown (HintText.isOn starts false).
                 if (component is LoginUiew login) login.hintText.hint.gameObject.SetActive(false);
                 if (component is NickNameUiew nickName) nickName.hintText.hint.gameObject.SetActive(false);
+                if (component is LobbyTutorial lobbyTips)
+                {
+                    lobbyTips.selectRole = Tip(lobbyTips, lobbyTips.selectRole);
+                    lobbyTips.startMatch = Tip(lobbyTips, lobbyTips.startMatch);
+                }
                 // The message box in its OK-only form (SingleBtnMsg, the one the panel config names): no cancel button,
                 // and the OK button's label.
                 if (component is MessagePanel box)
@@ -379,6 +384,17 @@ namespace UnityPlayer
                 dynamic unityEvent = widgetType.GetProperty(evt).GetValue(widget);
                 unityEvent.AddPersistentListener(component, method, self ? at : null);
             }
+        }
+
+        /// A tutorial's tip as its prefab holds it: a blank image, tapped away by its click (the tutorial's
+        /// OnClickElement with the tip).
+        public static RectTransform Tip(TutorialController tutorial, Component tip)
+        {
+            var rect = tip.gameObject.AddComponent<RectTransform>();
+            rect.gameObject.AddComponent<Image>().sprite = Blank<Sprite>(tip.name);
+            var button = rect.GetComponent<Button>() ?? rect.gameObject.AddComponent<Button>();
+            button.onClick.AddPersistentListener(tutorial, "OnClickElement", rect);
+            return rect;
         }
 
         // The prefabs that the battle spawns by prefab id, with their NetBehaviour component ids, go here (the battle
