@@ -158,6 +158,18 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void TheGmPanelSendsACommandAndShowsItsAnswer()
+        {
+            run.Listen();
+            run.EnterLobby("Alice");
+            run.Type("TestPM/PmCmdIpf", "level 7");
+            run.Click("TestPM/SendBtn");
+            // The level, not the gold, which the lobby's own claim of the welcome mail's prize also changes, before or
+            // after the command.
+            run.Until(() => run.server.Account(Models.player.id).level == 7 && run.Printed("PM命令成功") > 0, "the command's answer");
+        }
+
+        [Fact]
         public void MailPrizeIsClaimedAndTheMailAndFriendModelsAreFilled()
         {
             run.EnterLobby("Alice");

@@ -241,25 +241,5 @@ namespace EvviDor.Tests
                 battle.Stop();
             }
         }
-
-        [Fact]
-        public void TheGmPanelSendsACommand()
-        {
-            run.EnterLobby("Alice");
-            // No scene of the player holds the GM panel: it is put up here, with its button and input.
-            var panel = new GameObject("TestPM");
-            var pm = panel.AddComponent<TestPM>();
-            pm.SendBtn = new GameObject("SendBtn").AddComponent<Button>();
-            pm.SendBtn.transform.SetParent(panel.transform, false);
-            pm.PmCmdIpf = new GameObject("PmCmdIpf").AddComponent<InputField>();
-            pm.PmCmdIpf.transform.SetParent(panel.transform, false);
-            run.Until(() => !LoginHarness.Interactable("TestPM/SendBtn"), "the panel's start");
-            run.Type("TestPM/PmCmdIpf", "level 7");
-            Assert.True(LoginHarness.Interactable("TestPM/SendBtn"));
-            run.Click("TestPM/SendBtn");
-            // The level, not the gold: the lobby claims the welcome mail's gold by itself (GetPrizePanel's quick claim
-            // once the mail list comes back), before or after the command.
-            run.Until(() => run.server.Account(Models.player.id).level == 7, "the command");
-        }
     }
 }
