@@ -100,6 +100,23 @@ namespace EvviDor.Tests
         /// Drags the object at that path to a screen point ("x y"), or lets it go ("up").
         public void Drag(string path, string to) => Do("drag " + path + " " + to, path);
 
+        TextWriter console, printed;
+        readonly StringWriter log = new StringWriter();
+
+        /// Keeps from now on what the program and the server print, until Dispose.
+        public void Listen()
+        {
+            console = System.Console.Out;
+            printed = TextWriter.Synchronized(log);
+            System.Console.SetOut(printed);
+        }
+
+        /// How many lines printed since Listen hold that text.
+        public int Printed(string text)
+        {
+            lock (printed) return log.ToString().Split('\n').Count(line => line.Contains(text));
+        }
+
         string typed;
 
         /// Runs the line in the next frame, after a scene load due, as the player hands typed lines to the game.
@@ -175,6 +192,7 @@ namespace EvviDor.Tests
             // controller: it runs here, with this test's objects, and not in the next test.
             for (var clock = Stopwatch.StartNew(); controller && clock.ElapsedMilliseconds < 3000; Thread.Sleep(10)) Host.Frame();
             Host.Reset();
+            if (console != null) System.Console.SetOut(console);
             Directory.Delete(prefs, true);
         }
     }
