@@ -141,19 +141,11 @@ namespace EvviDor.Tests
             run.Until(() => Player.local != null && BattleController.instance.state == EvviDor.Shared.Type.GameState.Prepare, "the new battle", 20);
         }
 
-        /// Bob, a guest with that nickname on the test's own link to the master server; returns his id.
-        int Bob()
-        {
-            var bob = run.Ask(EMsgType.MsgLogin, new LoginReq { LoginType = LoginReq.Types.ELoginType.Guest }, LoginRes.Parser).PlayerId;
-            run.Ask(EMsgType.MsgSetNickName, new SetNickNameReq { NickName = "Bob" }, SetNickNameRes.Parser);
-            return bob;
-        }
-
         [Fact]
         public void TwoRoomsInOneBattleBothGetTheResultsAndAreCleared()
         {
             // Bob's team matches first and gets a room of its own; the player's room follows into the same battle.
-            int bob = Bob();
+            int bob = run.Guest("Bob").PlayerId;
             run.server.matchWait = TimeSpan.Zero;
             run.Ask(EMsgType.MsgMatchOpponent, new MatchOpponentReq { RoleId = 1 }, MatchOpponentRes.Parser);
             int room = run.Pushed(EMsgType.MsgRoomBrd, RoomBrd.Parser).RoomId;
@@ -169,7 +161,7 @@ namespace EvviDor.Tests
         [Fact]
         public void TheResultsOpenABattleMatesProfileToFollow()
         {
-            EndToTheResults(Bob());
+            EndToTheResults(run.Guest("Bob").PlayerId);
             run.Click("BattleTotalRecall(Clone)/leaderCell/avatar");
             run.Until(() => LoginHarness.Text("YourPersonalInfoUiew(Clone)/nickName") == "Bob", "Bob's profile");
             run.Click("YourPersonalInfoUiew(Clone)/followButton");

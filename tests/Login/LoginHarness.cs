@@ -143,6 +143,15 @@ namespace EvviDor.Tests
             return parser.ParseFrom(Next(opCode));
         }
 
+        /// A new guest logged in on the test's own link, as another client would, with that nickname unless null.
+        public LoginRes Guest(string nickName)
+        {
+            var login = Ask(EMsgType.MsgLogin, new LoginReq { LoginType = LoginReq.Types.ELoginType.Guest }, LoginRes.Parser);
+            if (nickName != null)
+                Ask(EMsgType.MsgSetNickName, new SetNickNameReq { NickName = nickName }, SetNickNameRes.Parser);
+            return login;
+        }
+
         readonly System.Collections.Generic.List<(EMsgType, byte[])> pushed = new System.Collections.Generic.List<(EMsgType, byte[])>();
 
         /// The next message of that opcode that the server pushed to the test's link (waiting up to 5 s for it).

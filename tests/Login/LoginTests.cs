@@ -20,13 +20,7 @@ namespace EvviDor.Tests
         public void Dispose() => run.Dispose();
 
         /// A player account made by another client: a guest, with that nickname unless null; its login token.
-        string Account(string nickName)
-        {
-            var login = run.Ask(EMsgType.MsgLogin, new LoginReq { LoginType = LoginReq.Types.ELoginType.Guest }, LoginRes.Parser);
-            if (nickName != null)
-                run.Ask(EMsgType.MsgSetNickName, new SetNickNameReq { NickName = nickName }, SetNickNameRes.Parser);
-            return login.Token;
-        }
+        string Account(string nickName) => run.Guest(nickName).Token;
 
         [Fact]
         public void StartOpensTheLoginScreenAndLogsInAsAGuest()

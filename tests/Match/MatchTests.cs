@@ -32,8 +32,7 @@ namespace EvviDor.Tests
         /// Bob, another guest on the test's own link, a friend of the client's player (they follow each other).
         int Bob()
         {
-            var bob = run.Ask(EMsgType.MsgLogin, new LoginReq { LoginType = LoginReq.Types.ELoginType.Guest }, LoginRes.Parser).PlayerId;
-            run.Ask(EMsgType.MsgSetNickName, new SetNickNameReq { NickName = "Bob" }, SetNickNameRes.Parser);
+            var bob = run.Guest("Bob").PlayerId;
             run.Ask(EMsgType.MsgPlayerFollow, new PlayerFollowReq { TargetPlayerId = Models.player.id }, PlayerFollowRes.Parser);
             run.server.Account(Models.player.id).follows.Add(bob);
             return bob;
