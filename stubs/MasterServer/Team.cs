@@ -1,7 +1,8 @@
 // Stand-in for the master server's team rooms and matchmaking: teams of connected accounts (a host and the players who
-// agreed to the host's invitation), their roles, skins and ready marks, kicks, matching (after matchWait the team is
-// put in a room of its own and every member gets the room broadcast with the battle server's address and port from
-// EVVIDOR_BATTLE_HOST / EVVIDOR_BATTLE_PORT, and the battle server gets the room's seats), and the GM commands.
+// agreed to the host's invitation, which lapses after inviteLifetime unanswered), their roles, skins and ready marks,
+// kicks, matching (after matchWait the team is put in a room of its own and every member gets the room broadcast with
+// the battle server's address and port from EVVIDOR_BATTLE_HOST / EVVIDOR_BATTLE_PORT, and the battle server gets the
+// room's seats), and the GM commands.
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -39,8 +40,11 @@ namespace EvviDor.Stubs
         public TimeSpan matchWait = TimeSpan.FromSeconds(2);
 
         private readonly Dictionary<int, Team> _teams = new Dictionary<int, Team>();
-        /// Invitations not yet answered: the inviters of each invited player.
-        private readonly Dictionary<int, HashSet<int>> _invites = new Dictionary<int, HashSet<int>>();
+        /// How long an invitation that is not answered stands; after it the invitation has lapsed.
+        public TimeSpan inviteLifetime = TimeSpan.FromSeconds(30);
+
+        /// Invitations not yet answered: the inviters of each invited player, with when each invited.
+        private readonly Dictionary<int, Dictionary<int, DateTime>> _invites = new Dictionary<int, Dictionary<int, DateTime>>();
         private int _nextRoomId = 1;
 
         private void OnTeams()
@@ -138,9 +142,10 @@ namespace EvviDor.Stubs
             if (theirs != null && theirs.members.Count > 1)
                 return new InviteFriendRes { Result = InviteFriendRes.Types.EResult.AlreadyBeInvite };
             if (!_invites.TryGetValue(friend.id, out var inviters))
-                _invites[friend.id] = inviters = new HashSet<int>();
-            if (!inviters.Add(me.id))
+                _invites[friend.id] = inviters = new Dictionary<int, DateTime>();
+            if (inviters.TryGetValue(me.id, out var sentAt) && DateTime.UtcNow - sentAt < inviteLifetime)
                 return new InviteFriendRes { Result = InviteFriendRes.Types.EResult.AlreadyInvite };
+            inviters[me.id] = DateTime.UtcNow;
             OwnTeam(me);
             SendTo(friend.id, EMsgType.MsgBeFriendInviteBrd, new BeFriendInviteBrd
             {
@@ -158,7 +163,8 @@ namespace EvviDor.Stubs
             var team = TeamOf(req.FriendId);
             if (team != null && team.members.Contains(me.id))
                 return new AgreeInviteRes { Result = AgreeInviteRes.Types.EResult.AlreadyAgree };
-            if (team == null || !_invites.TryGetValue(me.id, out var inviters) || !inviters.Remove(req.FriendId))
+            if (team == null || !_invites.TryGetValue(me.id, out var inviters) || !inviters.Remove(req.FriendId, out var sentAt)
+                || DateTime.UtcNow - sentAt >= inviteLifetime)
                 return new AgreeInviteRes { Result = AgreeInviteRes.Types.EResult.InviteNotExist };
             LeaveTeam(me);
             SendToTeam(team, me.id, EMsgType.MsgAgreeInviteBrd, new AgreeInviteBrd { FriendPlayer = FriendPlayerOf(me, team) });

@@ -167,6 +167,38 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void AnInvitationLeftUnansweredLapsesAndTheHostInvitesAgain()
+        {
+            const string invite = "InviteFriendPanel(Clone)/Grid/InviteFriendBar(Clone)/InviteBtn";
+            StartRoom("Alice");
+            Bob();
+            run.server.inviteLifetime = TimeSpan.FromMinutes(1);
+            run.Click(Room + "friendSlot1/btn_invite");
+            run.Until(() => LoginHarness.Shown(invite), "the invite list");
+            run.Click(invite);
+            run.Pushed(EMsgType.MsgBeFriendInviteBrd, BeFriendInviteBrd.Parser);
+            // Bob refuses, which sends nothing: the invitation stands, and the host's next one (the list opened
+            // again, which ends the button's own wait) is too frequent.
+            run.Click("InviteFriendPanel(Clone)/CloseBtn");
+            run.Click(Room + "friendSlot1/btn_invite");
+            run.Until(() => LoginHarness.Interactable(invite), "the invite list again");
+            run.Click(invite);
+            run.Until(() => LoginHarness.Text("MessagePanel(Clone)/MsgText") == "操作太频繁，请稍后再试", "too frequent");
+            run.Click("MessagePanel(Clone)/OkBtn");
+            // Lapsed, it goes again, and Bob agrees and joins the room.
+            run.server.inviteLifetime = TimeSpan.Zero;
+            run.Click("InviteFriendPanel(Clone)/CloseBtn");
+            run.Click(Room + "friendSlot1/btn_invite");
+            run.Until(() => LoginHarness.Interactable(invite), "the invite list again");
+            run.Click(invite);
+            run.Pushed(EMsgType.MsgBeFriendInviteBrd, BeFriendInviteBrd.Parser);
+            run.server.inviteLifetime = TimeSpan.FromMinutes(1);
+            Assert.Equal(AgreeInviteRes.Types.EResult.Succeed,
+                run.Ask(EMsgType.MsgAgreeInvite, new AgreeInviteReq { FriendId = Models.player.id }, AgreeInviteRes.Parser).Result);
+            run.Until(() => LoginHarness.Text(Room + "friendSlot1/user_info/name_rank/nick_name") == "Bob", "Bob in the room");
+        }
+
+        [Fact]
         public void TheHostsCancelClosesTheGuestsMatchingScreen()
         {
             BobInvites();
