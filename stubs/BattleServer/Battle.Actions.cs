@@ -1,5 +1,5 @@
 // Stand-in for the battle server's game, continued: the players' actions. An input's attack bit plays the role's
-// attack (Player RPC 1) and hits the first player in range along the aim (AttackBehaviour RPC HitAt, hit points
+// attack (Player RPC 1) and hits the first hostile player in range along the aim (AttackBehaviour RPC HitAt, hit points
 // through Damage); a skill bit casts the role's skill (Player RPC 3 with the skill's args, its cooldown in the skill's
 // private vars) and hits as the skill does (SkillBehaviour RPC 9). Attacks and skills cost stamina, which comes back
 // at the role's stamina speed. The item bits go to UseItem.
@@ -145,7 +145,7 @@ namespace EvviDor.Stubs.Battle
 
         /// <summary>
         /// Player RPC 1 Attack to every client: sv2 pos, sb2 dir, then the attack's args (a shooter's u8 bullet id);
-        /// the first other player along the aim within the attack's range takes the role's damage, and its point goes
+        /// the first hostile player along the aim within the attack's range takes the role's damage, and its point goes
         /// out as the attack's HitAt.
         /// </summary>
         void Attack(BattlePlayer p, Actions a, Vector2 aim)
@@ -214,7 +214,7 @@ namespace EvviDor.Stubs.Battle
             switch (kind)
             {
                 case SkillKind.Storm:
-                    hits = _players.Values.Where(o => o != p && o.state == BattlePlayer.Alive
+                    hits = _players.Values.Where(o => o != p && o.state == BattlePlayer.Alive && TeamConfig.IsHostile(p.teamId, o.teamId)
                         && (o.position - p.position).magnitude <= skill.config.skillRadius + BodyRadius)
                         .Select(o => (o, o.position));
                     break;
@@ -241,12 +241,13 @@ namespace EvviDor.Stubs.Battle
             }
         }
 
-        /// <summary>The other live players within range along the aim from p (off the line by a body's width at
-        /// most), nearest first, each with the point on the aimed line where it is hit.</summary>
+        /// <summary>The other live players hostile to p (TeamConfig.IsHostile: its allies are passed through) within
+        /// range along the aim from p (off the line by a body's width at most), nearest first, each with the point on
+        /// the aimed line where it is hit.</summary>
         IEnumerable<(BattlePlayer player, Vector2 point)> AlongAim(BattlePlayer p, Vector2 aim, float range)
         {
             return _players.Values
-                .Where(o => o != p && o.state == BattlePlayer.Alive)
+                .Where(o => o != p && o.state == BattlePlayer.Alive && TeamConfig.IsHostile(p.teamId, o.teamId))
                 .Select(o =>
                 {
                     var to = o.position - p.position;

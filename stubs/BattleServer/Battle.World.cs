@@ -665,7 +665,7 @@ namespace EvviDor.Stubs.Battle
         const int HookCaught = 1, HookMissed = 2;
 
         /// <summary>
-        /// The hook: the nearest other live player along the aim within the hook skill's launch radius is caught (RPC 1:
+        /// The hook: the nearest hostile live player along the aim within the hook skill's launch radius is caught (RPC 1:
         /// obj, v2 the point it is pulled back to, a body's width before the thrower) and is put there; else RPC 2.
         /// </summary>
         void Hook(BattlePlayer p, HeldItem held, Vector2 aim)

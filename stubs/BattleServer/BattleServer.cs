@@ -8,6 +8,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using EvviDor.Shared.Config;
 
 namespace EvviDor.Stubs.Battle
 {
@@ -120,19 +121,22 @@ namespace EvviDor.Stubs.Battle
         public const short SeatsMsgType = 2001, StandingMsgType = 2002;
 
         /// <summary>i32 roomId, pu count × {i32 uid, i32 role, i32 skin, str name}: each player's seat for when it joins;
-        /// the link gets the standing at the end.</summary>
+        /// the link gets the standing at the end. Each room is one team of the battle: its first room team 1, its
+        /// second team 2, a later room (no such team in Configs/TeamConfig) team 0.</summary>
         void ReadSeats(Connection master, byte[] body)
         {
             var reader = new UnityEngine.Networking.NetworkReader(body);
             int roomId = reader.ReadInt32();
             if (!battle.masters.Contains(master))
                 battle.masters.Add(master);
+            int team = battle.masters.IndexOf(master) + 1;
+            sbyte teamId = (sbyte)(TeamConfig.FindTeam(team) != null ? team : 0);
             for (uint n = reader.ReadPackedUInt32(); n > 0; n--)
             {
                 int uid = reader.ReadInt32();
-                var seat = new Seat { roleId = reader.ReadInt32(), skinId = reader.ReadInt32(), name = reader.ReadString() };
+                var seat = new Seat { roleId = reader.ReadInt32(), skinId = reader.ReadInt32(), name = reader.ReadString(), teamId = teamId };
                 battle.SetSeat(uid, seat);
-                _log($"room {roomId}: seat uid={uid} role={seat.roleId} skin={seat.skinId} name={seat.name}");
+                _log($"room {roomId}: seat uid={uid} role={seat.roleId} skin={seat.skinId} team={seat.teamId} name={seat.name}");
             }
         }
 

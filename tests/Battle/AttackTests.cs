@@ -33,15 +33,6 @@ namespace EvviDor.Tests
             return aim;
         }
 
-        /// Presses a stick of the pad at its centre and drags it towards the other player (held until Typed up).
-        static void DragTowards(string stick, Player them)
-        {
-            var at = LoginHarness.Find("PadUiew(Clone)/" + stick).GetComponent<BaseJoystick>().Pad.position;
-            var dir = ((Vector2)(them.transform.position - Player.local.transform.position)).normalized * 100;
-            Typed($"drag PadUiew(Clone)/{stick} {at.x} {at.y}");
-            Typed($"drag PadUiew(Clone)/{stick} {at.x + dir.x} {at.y + dir.y}");
-        }
-
         int ServerHitpoint(int uid)
         {
             int hp = 0;

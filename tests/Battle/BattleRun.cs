@@ -1,6 +1,8 @@
 using System;
 using EvviDor.Client;
 using EvviDor.Stubs.Battle;
+using EvviDor.UI;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -50,6 +52,15 @@ namespace EvviDor.Tests
 
         /// Runs a typed line of the player (click, key, drag, screen) in this frame.
         protected static void Typed(string line) => Assert.True(UnityPlayer.Commands.Run(line));
+
+        /// Presses a stick of the pad at its centre and drags it towards the other player (held until Typed up).
+        protected static void DragTowards(string stick, Player them)
+        {
+            var at = LoginHarness.Find("PadUiew(Clone)/" + stick).GetComponent<BaseJoystick>().Pad.position;
+            var dir = ((Vector2)(them.transform.position - Player.local.transform.position)).normalized * 100;
+            Typed($"drag PadUiew(Clone)/{stick} {at.x} {at.y}");
+            Typed($"drag PadUiew(Clone)/{stick} {at.x + dir.x} {at.y + dir.y}");
+        }
 
         /// Runs an action on the battle server's loop and waits for it.
         protected void OnLoop(Action action)
