@@ -78,7 +78,8 @@ namespace EvviDor.Tests
             Join();
             var them = Another();
             OnLoop(() => battleServer.battle.Damage(battleServer.battle.players.Single(p => p.uid == 4242), 30, null));
-            run.Until(() => them.hitpoint == them.maxHitpoint - 30, "their hit points lost", 5);
+            // Less than their maximum: the bean beside their spawn point may be sucked before or after the damage.
+            run.Until(() => them.hitpoint < them.maxHitpoint, "their hit points lost", 5);
             Assert.Equal(Player.local.hitpoint.ToString(), LoginHarness.Text("BattleInfoUiew(Clone)/score"));
         }
 

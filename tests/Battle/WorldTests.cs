@@ -176,7 +176,8 @@ namespace EvviDor.Tests
             run.Until(() => LoginHarness.Find("MiniMapUiew(Clone)/iconRoot")?.transform.childCount == 2, "an icon for each player", 5);
             Typed("type GoldenFinger/input 1");
             Gm("CreateItem");
-            run.Until(() => LoginHarness.Shown("MiniMapUiew(Clone)/mapRect/itemBlast(Clone)"), "the crate's mark", 5);
+            // Any crate's mark: the battle's own crate timer may spawn one beside the GM panel's.
+            run.Until(() => UnityEngine.Object.FindObjectsOfType<GameObject>().Any(go => go.name == "itemBlast(Clone)" && go.transform.parent.name == "mapRect"), "the crate's mark", 5);
         }
 
         [Fact]
