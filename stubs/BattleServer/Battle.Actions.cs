@@ -214,8 +214,7 @@ namespace EvviDor.Stubs.Battle
             switch (kind)
             {
                 case SkillKind.Storm:
-                    hits = _players.Values.Where(o => o != p && o.state == BattlePlayer.Alive && TeamConfig.IsHostile(p.teamId, o.teamId)
-                        && (o.position - p.position).magnitude <= skill.config.skillRadius + BodyRadius)
+                    hits = Foes(p).Where(o => (o.position - p.position).magnitude <= skill.config.skillRadius + BodyRadius)
                         .Select(o => (o, o.position));
                     break;
                 case SkillKind.Shooter:
@@ -241,13 +240,16 @@ namespace EvviDor.Stubs.Battle
             }
         }
 
-        /// <summary>The other live players hostile to p (TeamConfig.IsHostile: its allies are passed through) within
-        /// range along the aim from p (off the line by a body's width at most), nearest first, each with the point on
-        /// the aimed line where it is hit.</summary>
+        /// <summary>The players p's hits may reach: the other live players hostile to it (TeamConfig.IsHostile: its
+        /// allies are passed through).</summary>
+        IEnumerable<BattlePlayer> Foes(BattlePlayer p)
+            => _players.Values.Where(o => o != p && o.state == BattlePlayer.Alive && TeamConfig.IsHostile(p.teamId, o.teamId));
+
+        /// <summary>p's foes within range along the aim from p (off the line by a body's width at most), nearest first,
+        /// each with the point on the aimed line where it is hit.</summary>
         IEnumerable<(BattlePlayer player, Vector2 point)> AlongAim(BattlePlayer p, Vector2 aim, float range)
         {
-            return _players.Values
-                .Where(o => o != p && o.state == BattlePlayer.Alive && TeamConfig.IsHostile(p.teamId, o.teamId))
+            return Foes(p)
                 .Select(o =>
                 {
                     var to = o.position - p.position;

@@ -143,7 +143,7 @@ namespace EvviDor.Stubs
                 return new InviteFriendRes { Result = InviteFriendRes.Types.EResult.AlreadyBeInvite };
             if (!_invites.TryGetValue(friend.id, out var inviters))
                 _invites[friend.id] = inviters = new Dictionary<int, DateTime>();
-            if (inviters.TryGetValue(me.id, out var sentAt) && DateTime.UtcNow - sentAt < inviteLifetime)
+            if (inviters.TryGetValue(me.id, out var sentAt) && !Lapsed(sentAt))
                 return new InviteFriendRes { Result = InviteFriendRes.Types.EResult.AlreadyInvite };
             inviters[me.id] = DateTime.UtcNow;
             OwnTeam(me);
@@ -154,6 +154,9 @@ namespace EvviDor.Stubs
             return new InviteFriendRes { Result = InviteFriendRes.Types.EResult.Succeed };
         }
 
+        /// Whether an invitation sent then has lapsed unanswered.
+        private bool Lapsed(DateTime sentAt) => DateTime.UtcNow - sentAt >= inviteLifetime;
+
         /// Joins the inviter's team; the members already there get the new member.
         private IMessage AgreeInvite(Connection connection, AgreeInviteReq req)
         {
@@ -163,8 +166,7 @@ namespace EvviDor.Stubs
             var team = TeamOf(req.FriendId);
             if (team != null && team.members.Contains(me.id))
                 return new AgreeInviteRes { Result = AgreeInviteRes.Types.EResult.AlreadyAgree };
-            if (team == null || !_invites.TryGetValue(me.id, out var inviters) || !inviters.Remove(req.FriendId, out var sentAt)
-                || DateTime.UtcNow - sentAt >= inviteLifetime)
+            if (team == null || !_invites.TryGetValue(me.id, out var inviters) || !inviters.Remove(req.FriendId, out var sentAt) || Lapsed(sentAt))
                 return new AgreeInviteRes { Result = AgreeInviteRes.Types.EResult.InviteNotExist };
             LeaveTeam(me);
             SendToTeam(team, me.id, EMsgType.MsgAgreeInviteBrd, new AgreeInviteBrd { FriendPlayer = FriendPlayerOf(me, team) });

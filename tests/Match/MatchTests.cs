@@ -177,20 +177,21 @@ namespace EvviDor.Tests
             run.Until(() => LoginHarness.Shown(invite), "the invite list");
             run.Click(invite);
             run.Pushed(EMsgType.MsgBeFriendInviteBrd, BeFriendInviteBrd.Parser);
-            // Bob refuses, which sends nothing: the invitation stands, and the host's next one (the list opened
-            // again, which ends the button's own wait) is too frequent.
-            run.Click("InviteFriendPanel(Clone)/CloseBtn");
-            run.Click(Room + "friendSlot1/btn_invite");
-            run.Until(() => LoginHarness.Interactable(invite), "the invite list again");
-            run.Click(invite);
+            // The list opened again (which ends the button's own wait) and the invitation sent again.
+            void InviteAgain()
+            {
+                run.Click("InviteFriendPanel(Clone)/CloseBtn");
+                run.Click(Room + "friendSlot1/btn_invite");
+                run.Until(() => LoginHarness.Interactable(invite), "the invite list again");
+                run.Click(invite);
+            }
+            // Bob refuses, which sends nothing: the invitation stands, and the host's next one is too frequent.
+            InviteAgain();
             run.Until(() => LoginHarness.Text("MessagePanel(Clone)/MsgText") == "操作太频繁，请稍后再试", "too frequent");
             run.Click("MessagePanel(Clone)/OkBtn");
             // Lapsed, it goes again, and Bob agrees and joins the room.
             run.server.inviteLifetime = TimeSpan.Zero;
-            run.Click("InviteFriendPanel(Clone)/CloseBtn");
-            run.Click(Room + "friendSlot1/btn_invite");
-            run.Until(() => LoginHarness.Interactable(invite), "the invite list again");
-            run.Click(invite);
+            InviteAgain();
             run.Pushed(EMsgType.MsgBeFriendInviteBrd, BeFriendInviteBrd.Parser);
             run.server.inviteLifetime = TimeSpan.FromMinutes(1);
             Assert.Equal(AgreeInviteRes.Types.EResult.Succeed,
