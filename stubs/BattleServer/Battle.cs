@@ -117,7 +117,13 @@ namespace EvviDor.Stubs.Battle
             Broadcast(Wire.ObjectOnly(Krowten.Core.Msg.Destroy, p.netId));
             _log($"leave uid={p.uid} netId={p.netId} role={p.roleId} ({conn}); {_players.Count} left");
             if (_players.Count == 0)
+            {
+                // Left before its end, the battle forgets its rooms too; after it, a room that has since handed its
+                // seats (End cleared the old ones) stays for the next battle.
+                if (state != GameState.End)
+                    masters.Clear();
                 SetState(GameState.None);
+            }
         }
 
         public void OnMessage(Connection conn, short msgType, byte[] body)
