@@ -131,7 +131,7 @@ namespace EvviDor.Tests
         }
 
         [Fact]
-        public void ChoosingAServerEntersTheLobby()
+        public void ChoosingAServerEntersTheLobbyAndIsOfferedAfterARestart()
         {
             PlayerPrefs.SetString("LoginToken", Account("chooser"));
             run.Start();
@@ -143,6 +143,11 @@ namespace EvviDor.Tests
             Assert.Equal("2区", LoginHarness.Text(Servers + "startGame/selected/name"));
             run.Click(Servers + "startGame/ClickEnterGame");
             run.Until(() => SceneManager.GetActiveScene().name == "Lobby", "the lobby");
+
+            // The program quits and starts again with the same PlayerPrefs; its new link replaces the old one.
+            Host.Reset();
+            run.Start();
+            run.Until(() => LoginHarness.Text(Servers + "startGame/selected/name") == "2区", "the server entered, offered");
         }
 
         [Fact]

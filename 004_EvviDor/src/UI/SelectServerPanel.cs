@@ -41,7 +41,8 @@ namespace EvviDor.UI
             _refreshServerOp = GetInstanceID();
             _svrBtnPool = new ComponentPool<Button>(btnServer);
             var recentSvr = PlayerPrefs.GetString(RecentServerCache);
-            _recents = JsonUtility.FromJson<List<int>>(recentSvr);
+            var recents = JsonUtility.FromJson<RecentServers>(recentSvr);
+            _recents = recents != null ? recents.datas : null;
             RemoteServerList();
         }
 
@@ -252,8 +253,15 @@ namespace EvviDor.UI
                 _recents[0] = _currentSelect;
                 _recents[index] = temp;
             }
-            PlayerPrefs.SetString(RecentServerCache, JsonUtility.ToJson(_recents));
+            PlayerPrefs.SetString(RecentServerCache, JsonUtility.ToJson(new RecentServers { datas = _recents }));
         }
 
+    }
+
+    // JsonUtility cannot write or read a top-level list, so the recent ids stand in a "datas" field.
+    [Serializable]
+    public class RecentServers
+    {
+        public List<int> datas;
     }
 }
