@@ -196,6 +196,13 @@ namespace EvviDor.Stubs.Battle
                 conn.Send(Wire.Response(requestId, 2, "already joined as netId " + already.netId, NetIdPayload(already.netId)));
                 return;
             }
+            if (state == GameState.End)
+            {
+                // A join after the end starts the next battle, as if the ended one's players had left: those still on
+                // its end screen keep their connections and results, and get nothing of the new battle.
+                _players.Clear();
+                SetState(GameState.None);
+            }
             var p = NewPlayer(conn, uid);
             if (p == null)
             {
