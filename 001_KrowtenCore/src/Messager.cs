@@ -53,10 +53,9 @@ namespace Krowten.Core
         {
             ushort id = RegisterMessage(handler);
 
-            // Requests go out under Msg.Response followed by the id and then the real msgType.
-            _writer.StartMessage(Msg.Response);
+            // Requests go out under their own msgType followed by the id, which the reply carries back.
+            _writer.StartMessage(msgType);
 			_writer.Write(id);
-			_writer.Write(msgType);
             _writer.Write(content);
             _writer.FinishMessage();
 
@@ -71,9 +70,8 @@ namespace Krowten.Core
         {
             ushort id = RegisterMessage(handler);
             
-            _writer.StartMessage(Msg.Response);
+            _writer.StartMessage(msgType);
 			_writer.Write(id);
-            _writer.Write(msgType);
             _writer.WriteBytesFull(bytes);
             _writer.FinishMessage();
             
@@ -88,9 +86,8 @@ namespace Krowten.Core
         {
             ushort id = RegisterMessage(handler);
             
-            _writer.StartMessage(Msg.Response);
+            _writer.StartMessage(msgType);
 			_writer.Write(id);
-            _writer.Write(msgType);
 
             return _writer;
         }

@@ -13,7 +13,7 @@ namespace Krowten.Core
         public const short Destroy = 55;
         public const short Rpc = 56;
         /// <summary>
-        /// Carries both requests and replies, told apart by the registered id.
+        /// Carries the replies, matched to their requests by the registered id.
         /// </summary>
         public const short Response = 57;
         /// <summary>

@@ -21,15 +21,15 @@ namespace Krowten.Core
 		public virtual T Deserialize<T>(byte[] bytes, int type)
         {
 			Debug.Log("Json Deserialize");
-            // Both ends must use the same encoding, here Encoding.Default.
-            return JsonUtility.FromJson<T>(Encoding.Default.GetString(bytes));
+            // Both ends must use the same encoding, here UTF-8.
+            return JsonUtility.FromJson<T>(Encoding.UTF8.GetString(bytes));
         }
 
 
         public virtual byte[] Serialize<T>(T entry, int type)
         {
 			Debug.Log("Json Serialize");
-            return Encoding.Default.GetBytes(JsonUtility.ToJson(entry));
+            return Encoding.UTF8.GetBytes(JsonUtility.ToJson(entry));
         }
 	}
 }

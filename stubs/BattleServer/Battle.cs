@@ -131,9 +131,6 @@ namespace EvviDor.Stubs.Battle
             var reader = new NetworkReader(body);
             switch (msgType)
             {
-                case Krowten.Core.Msg.Response:
-                    OnRequest(conn, reader);
-                    break;
                 case GameMsg.Input:
                     OnInput(conn, reader);
                     break;
@@ -142,6 +139,9 @@ namespace EvviDor.Stubs.Battle
                     break;
                 case GameMsg.Finger:
                     OnFinger(conn, reader);
+                    break;
+                default:
+                    OnRequest(conn, msgType, reader);
                     break;
             }
         }
@@ -167,10 +167,10 @@ namespace EvviDor.Stubs.Battle
 
         // ---------------------------------------------------------------- requests
 
-        void OnRequest(Connection conn, NetworkReader reader)
+        /// <summary>A request (Messager.Request): under its own type, u16 reqId + body; the reply goes under 57.</summary>
+        void OnRequest(Connection conn, short type, NetworkReader reader)
         {
             ushort requestId = reader.ReadUInt16();
-            short type = reader.ReadInt16();
             switch (type)
             {
                 case GameMsg.JoinBattle:

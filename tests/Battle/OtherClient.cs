@@ -16,9 +16,8 @@ namespace EvviDor.Tests
         public OtherClient(int uid)
         {
             var w = new NetworkWriter();
-            w.StartMessage(Krowten.Core.Msg.Response);
+            w.StartMessage(EvviDor.Shared.Type.Msg.JoinBattle);
             w.Write((ushort)0);
-            w.Write(EvviDor.Shared.Type.Msg.JoinBattle);
             w.WritePackedUInt32((uint)uid);
             w.FinishMessage();
             Send(w);

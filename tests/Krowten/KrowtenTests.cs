@@ -264,9 +264,8 @@ namespace EvviDor.Tests
             Messager.FinishPost(ClientSimple.clientConnection);
 
             var request = _peer.Receive(out var msgType);
-            Assert.Equal(Msg.Response, msgType);
+            Assert.Equal((short)1011, msgType);
             var id = request.ReadUInt16();
-            Assert.Equal((short)1011, request.ReadInt16());
             Assert.Equal(12u, request.ReadPackedUInt32());
 
             _peer.Send(Msg.Response, w => { w.Write(id); w.Write(new ResponseData { message = "joined", payload = new byte[] { 7 } }); });
