@@ -238,6 +238,7 @@ namespace Krowten
                 return handler.spawn(spawn);
 
             var obj = FindRegObject(spawn.SpawnId);
+            if (!obj) return null;
             return Instantiate(obj, spawn.Position, spawn.Rotation);
         }
 

@@ -57,8 +57,10 @@ namespace Krowten
         {
             if (LogFilter.logDebug) { Debug.Log("StartClient"); }
             // Restarting shuts down the previous client and clears every lookup table first, so no
-            // object or handler carries over between sessions.
+            // spawned object or handler carries over between sessions.
             if (isClientActive) StopClient();
+            // Scene objects register only in their Awake, so those of a scene still loaded are taken again.
+            foreach (var obj in FindObjectsOfType<SceneObject>()) _scenedObjects[obj.sceneId] = obj;
             isClientActive = true;
             // NetworkTransport has to be initialised before the NetworkClient is created and
             // configured.

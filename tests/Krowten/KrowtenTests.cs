@@ -277,6 +277,29 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void SceneSpawn_FindsTheSceneObjectAfterARestart()
+        {
+            var tower = new GameObject("Tower").AddComponent<SceneObject>();
+
+            _client.StopClient();
+            ClientSimple.clientConnection = null;
+            _client.StartClient();
+            _peer.Accept();
+            LoopbackPeer.PumpUntil(() => ClientSimple.clientConnection != null, "reconnect");
+            _peer.Send(Msg.SceneSpawn, w =>
+            {
+                w.WritePackedUInt32((uint)tower.sceneId);
+                w.WritePackedUInt32(49);
+                w.Write(new Vector2(2, 1));
+                w.WriteBytesFull(new byte[0]);
+                w.WriteBytesFull(new byte[0]);
+            });
+            LoopbackPeer.PumpUntil(() => ClientSimple.Find(49), "the scene spawn");
+
+            Assert.Same(tower, ClientSimple.Find(49));
+        }
+
+        [Fact]
         public void Destroy_RemovesTheObject()
         {
             var probe = Spawn(45);

@@ -31,6 +31,7 @@ namespace EvviDor.Tests
         {
             var accept = _listener.AcceptTcpClientAsync();
             Assert.True(accept.Wait(5000), "the client did not connect");
+            _socket?.Close();
             _socket = accept.Result;
             _stream = _socket.GetStream();
             _stream.ReadTimeout = 5000;
