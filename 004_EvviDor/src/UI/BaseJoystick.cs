@@ -140,7 +140,7 @@ namespace EvviDor.UI
         
         //被外部调用
         public virtual void OnUpdate() {
-            if (IsPressed()) {
+            if (IsPressed() && _isPressingDown) {
                 PressTime += Time.deltaTime;
                 if(PressTime >= LongPressTime) {
                     if (!_isLongPressDown) {
@@ -196,6 +196,8 @@ namespace EvviDor.UI
         
         public override void OnPointerUp(PointerEventData eventData) {
             base.OnPointerUp(eventData);
+            // A press that the group cancelled, or that never started, ends with no up events.
+            if (!_isPressingDown) return;
             if (Group != null) {
                 // Clears the group's control before the up events, so a handler that presses
                 // another joystick is not cancelled by this one.
@@ -250,7 +252,7 @@ namespace EvviDor.UI
 
             if (factor >= 1) {
                 Axis = Axis / mag;
-            } else {
+            } else if (mag > 0) {
                 Axis = Axis / mag * factor;
             }
             OldAxis = Axis;
