@@ -16,17 +16,23 @@ namespace EvviDor.Tests
     /// come as the attack code makes them (Battle.Damage on the server's loop).
     public class EndTests : BattleRun
     {
-        /// Login, lobby, the team room and matchmaking into battle (the room's seat for the player handed to the
-        /// battle server by the master server), then the other player joins; returns the player's id.
-        int MatchWithAnother(int otherUid)
+        /// Login, lobby, the team room and matchmaking (the room's seat for the player handed to the battle server by
+        /// the master server); returns the player's id.
+        int Match()
         {
             Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
             run.EnterLobby("Alice");
             run.Click("LobbyUiew(Clone)/StartMatchMaking");
             PickTheGunner();
-            int uid = EvviDor.Model.Models.player.id;
             run.server.matchWait = TimeSpan.Zero;
             run.Click("StartMatchUiew(Clone)/roomConfig/matchButton");
+            return EvviDor.Model.Models.player.id;
+        }
+
+        /// Matchmaking into battle, then the other player joins; returns the player's id.
+        int MatchWithAnother(int otherUid)
+        {
+            int uid = Match();
             run.Until(() => Player.local != null, "the player's own character", 20);
             Another(otherUid);
             return uid;
@@ -166,6 +172,21 @@ namespace EvviDor.Tests
             run.Until(() => LoginHarness.Text("YourPersonalInfoUiew(Clone)/nickName") == "Bob", "Bob's profile");
             run.Click("YourPersonalInfoUiew(Clone)/followButton");
             run.Until(() => LoginHarness.Text("YourPersonalInfoUiew(Clone)/followCount") == "2", "the follow (Evvi follows every new player)");
+        }
+
+        [Fact]
+        public void ConfirmingTheBattleConnectionsTimeoutWaitsForItAnotherThirtySeconds()
+        {
+            battleServer.Stop();
+            Match();
+            run.Until(() => BaseUiew<LoadBattleUiew>.isShown, "the loading screen", 10);
+            // The game's time runs 15 times faster: 30 s in 2.
+            Time.timeScale = 15;
+            run.Until(() => LoginHarness.Says("连接超时"), "the timeout", 10);
+            run.Click("Muhammad/_messageBox/okay");
+            float confirmed = Time.time;
+            run.Until(() => LoginHarness.Says("连接超时"), "the timeout again", 10);
+            Assert.True(Time.time - confirmed >= 29, "the timeout again after " + (Time.time - confirmed) + " s");
         }
 
         [Fact]

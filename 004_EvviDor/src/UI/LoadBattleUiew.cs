@@ -88,6 +88,7 @@ namespace EvviDor.UI
 
         private void Reconnect()
         {
+            _connectBattleTime = 0;
             enabled = true;
         }
         
