@@ -104,11 +104,17 @@ namespace EvviDor.Tests
             run.Until(() => LoginHarness.Shown("BattleInfoUiew(Clone)/no1Arrow(Clone)"), "the leader's arrow", 5);
         }
 
-        /// Into battle by matchmaking; the other player's kill ends it (the room's game config: one kill), the
-        /// battle reports the room's standing to the master server, and the player continues to the results.
-        BattleTotalRecall EndToTheResults(int otherUid = 4242)
+        /// Into battle by matchmaking (with a friend, who follows the player and is followed back, as the other player
+        /// if asked); the other player's kill ends it (the room's game config: one kill), the battle reports the room's
+        /// standing to the master server, and the player continues to the results.
+        BattleTotalRecall EndToTheResults(int otherUid = 4242, bool friend = false)
         {
             int uid = MatchWithAnother(otherUid);
+            if (friend)
+            {
+                run.server.Account(uid).follows.Add(otherUid);
+                run.server.Account(otherUid).follows.Add(uid);
+            }
             OnLoop(() =>
             {
                 var config = ScriptableObject.CreateInstance<GameConfig>();
@@ -155,8 +161,10 @@ namespace EvviDor.Tests
             run.server.matchWait = TimeSpan.Zero;
             run.Ask(EMsgType.MsgMatchOpponent, new MatchOpponentReq { RoleId = 1 }, MatchOpponentRes.Parser);
             int room = run.Pushed(EMsgType.MsgRoomBrd, RoomBrd.Parser).RoomId;
-            var recall = EndToTheResults(bob);
+            var recall = EndToTheResults(bob, friend: true);
             Assert.Equal(("Bob", "10"), (recall.leaderCell.nickName.text, recall.coinText.text));
+            // Bob, a friend, has the first friend cell, with his place counted from 1.
+            Assert.Equal(("Bob", "1"), (LoginHarness.Text("BattleTotalRecall(Clone)/friendCell1/Name"), LoginHarness.Text("BattleTotalRecall(Clone)/friendCell1/Rank")));
             var balance = run.Ask(EMsgType.MsgGameBalanceReq, new GameBalanceReq { RoomId = room }, GameBalanceRes.Parser);
             Assert.Equal((GameBalanceRes.Types.EResult.Succeed, 20), (balance.Result, balance.GoldAdd));
             // Bob's team, its room cleared, matches into a new one.

@@ -152,10 +152,10 @@ namespace EvviDor.UI
 
         public void SetFriendCell(Transform cell, int rank, string alias, string avatar)
         {
-            // The avatar is cleared rather than loaded, and the rank written here is the
-            // zero-based server value, unlike the one-based player cells.
+            // The avatar is cleared rather than loaded; the zero-based server rank is shown
+            // one-based, as in the player cells.
             cell.Find("AvatarMask/Avatar").GetComponent<Image>().sprite = null;
-            cell.Find("Rank").GetComponent<Text>().text = rank.ToString();
+            cell.Find("Rank").GetComponent<Text>().text = (rank + 1).ToString();
             cell.Find("Name").GetComponent<Text>().text = alias;
             cell.gameObject.SetActive(true);
         }
