@@ -34,8 +34,8 @@ namespace EvviDor.UI {
         }
 
         /// <summary>
-        /// Only entries whose id resolves to a team are kept in _records, but the bars are filled
-        /// from the full incoming array.
+        /// Only entries whose id resolves to a team are kept in _records, and the bars are filled
+        /// from those records.
         /// </summary>
         public void ApplyData (RankData[] datas) {
             for (int i = 0; i < datas.Length; i++) {
@@ -50,7 +50,7 @@ namespace EvviDor.UI {
             // of by rank.
             OrderRecords ();
             CleanOutsider ();
-            UpdateStatistic (datas);
+            UpdateStatistic (_records.ToArray ());
         }
 
         /// <summary>
