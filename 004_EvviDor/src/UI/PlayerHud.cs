@@ -39,7 +39,7 @@ namespace EvviDor.UI
         public Transform statusGroup;
         public GameObject statusPrefab;
 
-        private float _nextStamina;
+        private float _nextStamina = -1f;
 
         private System.Collections.Generic.List<StatusInfo> _statusInfos;
 
@@ -147,6 +147,7 @@ namespace EvviDor.UI
                 _statusInfos[i].Update();
             }
             StaminaTracer();
+            HitpointTracing();
         }
 
         private void StaminaTracer()
