@@ -77,6 +77,8 @@ namespace EvviDor.UI
 
         public override void OnDrag(PointerEventData eventData)
         {
+            // Drags of presses that started outside the thumb are ignored, as their releases are.
+            if (!_isShowPad) return;
             Vector2 vec = CalcUguiLocalPos(Pad, eventData);
             if (!_isLeaveThumb)
             {
