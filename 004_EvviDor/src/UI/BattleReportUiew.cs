@@ -37,9 +37,9 @@ namespace EvviDor.UI
         {
             if (!enabled)
             {
-                enabled = true;
-                _animator.gameObject.SetActive(true);
+                // The banner comes up only if PlayKill found both players and showed it.
                 PlayKill(killData);
+                enabled = _animator.gameObject.activeSelf;
                 return;
             }
             _killQueue.Enqueue(killData);
