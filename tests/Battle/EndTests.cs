@@ -11,9 +11,9 @@ using Xunit;
 
 namespace EvviDor.Tests
 {
-    /// Deaths, kills, the end of a battle and its results, and a lost battle connection, as a user runs them: the
-    /// program against the battle server stand-in (BattleTests' pattern) with another player on the wire, whose hits
-    /// come as the attack code makes them (Battle.Damage on the server's loop).
+    /// Deaths, kills, the end of a battle and its results, and a battle connection lost or never made, as a user runs
+    /// them: the program against the battle server stand-in (BattleTests' pattern) with another player on the wire,
+    /// whose hits come as the attack code makes them (Battle.Damage on the server's loop).
     public class EndTests : BattleRun
     {
         /// Login, lobby, the team room and matchmaking (the room's seat for the player handed to the battle server by
@@ -104,9 +104,9 @@ namespace EvviDor.Tests
             run.Until(() => LoginHarness.Shown("BattleInfoUiew(Clone)/no1Arrow(Clone)"), "the leader's arrow", 5);
         }
 
-        /// Into battle by matchmaking (with a friend, who follows the player and is followed back, as the other player
-        /// if asked); the other player's kill ends it (the room's game config: one kill), the battle reports the room's
-        /// standing to the master server, and the player continues to the results.
+        /// Into battle by matchmaking (the other player a friend, each following the other, if asked); the other
+        /// player's kill ends it (the room's game config: one kill), the battle reports the room's standing to the
+        /// master server, and the player continues to the results.
         BattleTotalRecall EndToTheResults(int otherUid = 4242, bool friend = false)
         {
             int uid = MatchWithAnother(otherUid);
