@@ -11,22 +11,28 @@ using Xunit;
 
 namespace EvviDor.Tests
 {
-    /// Deaths, kills, the end of a battle and its results, and a lost battle connection, as a user runs them: the
-    /// program against the battle server stand-in (BattleTests' pattern) with another player on the wire, whose hits
-    /// come as the attack code makes them (Battle.Damage on the server's loop).
+    /// Deaths, kills, the end of a battle and its results, and a battle connection lost or never made, as a user runs
+    /// them: the program against the battle server stand-in (BattleTests' pattern) with another player on the wire,
+    /// whose hits come as the attack code makes them (Battle.Damage on the server's loop).
     public class EndTests : BattleRun
     {
-        /// Login, lobby, the team room and matchmaking into battle (the room's seat for the player handed to the
-        /// battle server by the master server), then the other player joins; returns the player's id.
-        int MatchWithAnother(int otherUid)
+        /// Login, lobby, the team room and matchmaking (the room's seat for the player handed to the battle server by
+        /// the master server); returns the player's id.
+        int Match()
         {
             Environment.SetEnvironmentVariable("EVVIDOR_START_FROM_BATTLE", null);
             run.EnterLobby("Alice");
             run.Click("LobbyUiew(Clone)/StartMatchMaking");
             PickTheGunner();
-            int uid = EvviDor.Model.Models.player.id;
             run.server.matchWait = TimeSpan.Zero;
             run.Click("StartMatchUiew(Clone)/roomConfig/matchButton");
+            return EvviDor.Model.Models.player.id;
+        }
+
+        /// Matchmaking into battle, then the other player joins; returns the player's id.
+        int MatchWithAnother(int otherUid)
+        {
+            int uid = Match();
             run.Until(() => Player.local != null, "the player's own character", 20);
             Another(otherUid);
             return uid;
@@ -98,11 +104,17 @@ namespace EvviDor.Tests
             run.Until(() => LoginHarness.Shown("BattleInfoUiew(Clone)/no1Arrow(Clone)"), "the leader's arrow", 5);
         }
 
-        /// Into battle by matchmaking; the other player's kill ends it (the room's game config: one kill), the
-        /// battle reports the room's standing to the master server, and the player continues to the results.
-        BattleTotalRecall EndToTheResults(int otherUid = 4242)
+        /// Into battle by matchmaking (the other player a friend, each following the other, if asked); the other
+        /// player's kill ends it (the room's game config: one kill), the battle reports the room's standing to the
+        /// master server, and the player continues to the results.
+        BattleTotalRecall EndToTheResults(int otherUid = 4242, bool friend = false)
         {
             int uid = MatchWithAnother(otherUid);
+            if (friend)
+            {
+                run.server.Account(uid).follows.Add(otherUid);
+                run.server.Account(otherUid).follows.Add(uid);
+            }
             OnLoop(() =>
             {
                 var config = ScriptableObject.CreateInstance<GameConfig>();
@@ -149,8 +161,10 @@ namespace EvviDor.Tests
             run.server.matchWait = TimeSpan.Zero;
             run.Ask(EMsgType.MsgMatchOpponent, new MatchOpponentReq { RoleId = 1 }, MatchOpponentRes.Parser);
             int room = run.Pushed(EMsgType.MsgRoomBrd, RoomBrd.Parser).RoomId;
-            var recall = EndToTheResults(bob);
+            var recall = EndToTheResults(bob, friend: true);
             Assert.Equal(("Bob", "10"), (recall.leaderCell.nickName.text, recall.coinText.text));
+            // Bob, a friend, has the first friend cell, with his place counted from 1.
+            Assert.Equal(("Bob", "1"), (LoginHarness.Text("BattleTotalRecall(Clone)/friendCell1/Name"), LoginHarness.Text("BattleTotalRecall(Clone)/friendCell1/Rank")));
             var balance = run.Ask(EMsgType.MsgGameBalanceReq, new GameBalanceReq { RoomId = room }, GameBalanceRes.Parser);
             Assert.Equal((GameBalanceRes.Types.EResult.Succeed, 20), (balance.Result, balance.GoldAdd));
             // Bob's team, its room cleared, matches into a new one.
@@ -166,6 +180,21 @@ namespace EvviDor.Tests
             run.Until(() => LoginHarness.Text("YourPersonalInfoUiew(Clone)/nickName") == "Bob", "Bob's profile");
             run.Click("YourPersonalInfoUiew(Clone)/followButton");
             run.Until(() => LoginHarness.Text("YourPersonalInfoUiew(Clone)/followCount") == "2", "the follow (Evvi follows every new player)");
+        }
+
+        [Fact]
+        public void ConfirmingTheBattleConnectionsTimeoutWaitsForItAnotherThirtySeconds()
+        {
+            battleServer.Stop();
+            Match();
+            run.Until(() => BaseUiew<LoadBattleUiew>.isShown, "the loading screen", 10);
+            // The game's time runs 15 times faster: 30 s in 2.
+            Time.timeScale = 15;
+            run.Until(() => LoginHarness.Says("连接超时"), "the timeout", 10);
+            run.Click("Muhammad/_messageBox/okay");
+            float confirmed = Time.time;
+            run.Until(() => LoginHarness.Says("连接超时"), "the timeout again", 10);
+            Assert.True(Time.time - confirmed >= 29, "the timeout again after " + (Time.time - confirmed) + " s");
         }
 
         [Fact]
