@@ -1,4 +1,5 @@
 using System;
+using EvviDor.Client;
 using EvviDor.Model;
 using Fennono;
 using UnityEngine;
@@ -179,6 +180,18 @@ namespace EvviDor.Tests
             run.Start();
             // The server logs each request it answers.
             run.Until(() => run.Printed("MsgHeartBeat") > 0, "a heartbeat", 12);
+        }
+
+        [Fact]
+        public void AConnectThatCannotStartLetsTheNextSendConnect()
+        {
+            run.Start();
+            // An empty host makes the connect throw at once; the next send connects to the host set since.
+            MasterClient.instance.StartClient("", run.server.Port);
+            MasterClient.instance.serverAddress = "127.0.0.1";
+            run.Listen();
+            MasterClient.Send(EMsgType.MsgHeartBeat, new HeartBeatReq());
+            run.Until(() => run.Printed("MsgHeartBeat") > 0, "the heartbeat");
         }
 
         /// Looks at the screen at the end of each frame, where a notice shown just before a reboot still shows.

@@ -62,6 +62,8 @@ namespace EvviDor.Client
             }
             catch (Exception e)
             {
+                // No connect is under way, so the next send tries again.
+                _isConnecting = false;
                 Debug.LogWarning("无法连接到服务器，请检查网络:" + e.Message);
             }
         }
