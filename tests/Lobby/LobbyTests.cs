@@ -103,6 +103,34 @@ namespace EvviDor.Tests
             Assert.DoesNotContain(run.server.house.id, FindAccount().follows);
         }
 
+        /// Clicks both tabs in one frame, the second before the first one's list comes.
+        static void Switch(string first, string then)
+        {
+            UnityPlayer.Commands.Run("click " + Social + first);
+            UnityPlayer.Commands.Run("click " + Social + then);
+        }
+
+        [Fact]
+        public void AListThatComesAfterItsTabWasLeftIsNotShown()
+        {
+            run.EnterLobby("Alice");
+            run.Click(Top + "OnClickFriend");
+            run.Until(() => LoginHarness.Find(Social + "followToggle").GetComponent<Toggle>().isOn, "the follow list");
+            // Alice follows no one: the follower list (Evvi) that comes after the switch back is not shown.
+            Switch("followerToggle", "followToggle");
+            run.Until(() => !LoginHarness.Shown("Muhammad/_frontier/mask"), "both lists");
+            Assert.False(LoginHarness.Shown(Social + "slotLayout/SocialFriendSlot(Clone)"));
+            Assert.True(LoginHarness.Find(Social + "followToggle").GetComponent<Toggle>().isOn);
+
+            run.Click(Social + "followerToggle");
+            run.Until(() => LoginHarness.Shown(Social + "slotLayout/SocialFriendSlot(Clone)"), "the follower list");
+            // The follow list that comes after the switch back to the followers turns its tab on no more.
+            Switch("followToggle", "followerToggle");
+            run.Until(() => !LoginHarness.Shown("Muhammad/_frontier/mask"), "both lists");
+            Assert.Equal("Evvi", LoginHarness.Text(Social + "slotLayout/SocialFriendSlot(Clone)/nickName"));
+            Assert.True(LoginHarness.Find(Social + "followerToggle").GetComponent<Toggle>().isOn);
+        }
+
         EvviDor.Stubs.Account FindAccount()
         {
             var info = run.Ask(EMsgType.MsgPlayerOtherInfo, new PlayerOtherInfoReq { PlayerId = Models.player.id }, PlayerOtherInfoRes.Parser);

@@ -52,7 +52,8 @@ namespace EvviDor.UI
             Muhammad.Loaded("follow");
 
             var res = Fennono.PlayerFollowListRes.Parser.ParseFrom(data);
-            if (res.Result == Fennono.PlayerFollowListRes.Types.EResult.Succeed)
+            // A reply that comes after the user switched to the follower view is not shown.
+            if (res.Result == Fennono.PlayerFollowListRes.Types.EResult.Succeed && _currView == 1)
             {
                 // Turning the tab toggle on here keeps the tab in step with the list the server
                 // returned, not only the one clicked.
@@ -79,7 +80,7 @@ namespace EvviDor.UI
             Muhammad.Loaded("follower");
 
             var res = Fennono.PlayerFollowerListRes.Parser.ParseFrom(data);
-            if (res.Result == Fennono.PlayerFollowerListRes.Types.EResult.Succeed)
+            if (res.Result == Fennono.PlayerFollowerListRes.Types.EResult.Succeed && _currView == 2)
             {
                 followerToggle.isOn = true;
                 foreach (var p in res.FollowPlayers)
@@ -103,8 +104,8 @@ namespace EvviDor.UI
             // 1 marks the follow view, 2 the follower view; the click handlers skip a request for
             // the view already shown.
             _currView = 1;
-            // Old slots are removed before the request, so a late reply for the previous view adds
-            // its slots to the new one.
+            // Old slots are removed before the request; a late reply for the previous view adds
+            // none.
             ClearCurrentSlots();
             Muhammad.Loading("follow");
             MasterClient.Send(Fennono.EMsgType.MsgPlayerFollowList, new Fennono.PlayerFollowListReq() { MaxCnt = 100 });
