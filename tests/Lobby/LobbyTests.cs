@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using EvviDor.Model;
 using EvviDor.UI;
 using Fennono;
@@ -88,6 +89,9 @@ namespace EvviDor.Tests
             run.Click(Yours + "followButton");
             run.Until(() => LoginHarness.Text(Yours + "followCount") == "1", "the follow");
             Assert.Contains(run.server.house.id, FindAccount().follows);
+            // The like's notice ends first; the follow's, shown after it, still shows.
+            run.Until(() => !LoginHarness.Says("+1"), "the like's notice to end");
+            Assert.True(LoginHarness.Says("关注成功"));
             run.Click(Yours + "OnClickConfirm");
 
             // The follow list now holds Evvi, followed both ways; its profile shows the like and the follow.
@@ -101,6 +105,15 @@ namespace EvviDor.Tests
             run.Click(Yours + "followButton");
             run.Until(() => LoginHarness.Text(Yours + "followCount") == "0", "the unfollow");
             Assert.DoesNotContain(run.server.house.id, FindAccount().follows);
+
+            // The like's, follow's and unfollow's loadings (timed) have ended; a message box shown now keeps the mask
+            // past the last one's time, until it is answered.
+            Muhammad.Instance.MessageBoxLite("你被房主踢出房间");
+            var frontier = (Muhammad.Frontier)typeof(Muhammad).GetField("_frontier", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Muhammad.Instance);
+            run.Until(() => frontier.life.timer == float.MinValue, "the timed mask's end");
+            Assert.True(LoginHarness.Shown("Muhammad/_frontier/mask") && LoginHarness.Shown("Muhammad/_messageBox/okay"));
+            run.Click("Muhammad/_messageBox/okay");
+            Assert.False(LoginHarness.Shown("Muhammad/_messageBox/okay"));
         }
 
         /// Clicks both tabs in one frame, the second before the first one's list comes.

@@ -57,10 +57,11 @@ namespace EvviDor.UI
 
             public void Stop()
             {
-                // Each Start must be paired with a Stop. The mask hides only when the count drops
-                // to zero or below.
+                // Each Start must be paired with a Stop. The mask hides when the count drops to
+                // zero; a Stop with no counted holder (a timed Start adds none) leaves it at zero.
                 if (--count <= 0)
                 {
+                    count = 0;
                     Enabled(false);
                 }
             }
@@ -343,7 +344,7 @@ namespace EvviDor.UI
         {
             StopNotice(id);
             // Releases one mask hold. When the loading was started with a timeout, no count was
-            // added, so this call can push count below zero.
+            // added; the count never drops below zero.
             StopFrontier();
         }
 
@@ -399,10 +400,6 @@ namespace EvviDor.UI
                 {
                     _noticePool.Recycle(notice.host);
                     _notices.RemoveAt(ind--);
-                    if (ind < 0)
-                    {
-                        break;
-                    }
                 }
                 else
                 {
