@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using EvviDor.Client;
 using EvviDor.Model;
 using EvviDor.UI;
 using Fennono;
@@ -229,6 +230,10 @@ namespace EvviDor.Tests
             Assert.True(mail.Awarded);
             Assert.Equal(100, account.gold);
             Assert.True(MailListModel.Instance.SysMailDic[mail.MailId].Awarded);
+            // A message over the prize goes with its OK, and the prize shows again.
+            UnityEngine.Object.FindObjectOfType<GameController>().MessageBox("?");
+            run.Click("MessagePanel(Clone)/OkBtn");
+            Assert.Equal(UIState.Display, UnityEngine.Object.FindObjectOfType<GetPrizePanel>().uiewState);
             run.Click("GetPrizePanel(Clone)/OkBtn");
             Assert.False(LoginHarness.Shown("GetPrizePanel(Clone)/OkBtn"));
 

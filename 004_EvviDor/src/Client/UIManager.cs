@@ -372,6 +372,8 @@ namespace EvviDor.Client {
             if (_panelStack.Count >= 2) {
                 BaseUiew panel = _panelStack.Pop();
                 panel.OnExit();
+                // The panel below, paused when this one was pushed, is resumed.
+                _panelStack.Peek().OnResume();
             } else if (_panelStack.Count == 1) {
                 BaseUiew panel = _panelStack.Pop();
                 panel.OnExit();

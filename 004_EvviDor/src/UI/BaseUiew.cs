@@ -55,6 +55,8 @@ namespace EvviDor.UI
         }
         public virtual void OnResume()
         {   
+            // Undoes OnPause: the panel is shown again.
+            uiewState = UIState.Display;
         }
         /// <summary>
         /// 进入
