@@ -80,6 +80,7 @@ namespace EvviDor.Client
 
         public void LogException(System.Exception exception, Object context)
         {
+            Log(exception.ToString());
         }
 
         #endregion ILogHandler
