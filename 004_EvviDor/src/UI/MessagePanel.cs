@@ -47,7 +47,7 @@ namespace EvviDor.UI
             OkBtn.onClick.AddListener(OnOkBtnClicked);
             if (CancelBtn != null)
             {
-                _cancelBtnText = CancelBtn.GetComponent<Text>();
+                _cancelBtnText = CancelBtn.GetComponentInChildren<Text>();
                 CancelBtn.onClick.AddListener(OnCancelBtnClicked);
             }
         }
