@@ -117,11 +117,10 @@ namespace EvviDor.Tests
             Assert.False(LoginHarness.Shown("Muhammad/_messageBox/okay"));
         }
 
-        /// Clicks both tabs in one frame, the second before the first one's list comes.
-        static void Switch(string first, string then)
+        /// Clicks the tabs in one frame, each before the list of the one before it comes.
+        static void Switch(params string[] tabs)
         {
-            UnityPlayer.Commands.Run("click " + Social + first);
-            UnityPlayer.Commands.Run("click " + Social + then);
+            foreach (var tab in tabs) UnityPlayer.Commands.Run("click " + Social + tab);
         }
 
         [Fact]
@@ -136,11 +135,10 @@ namespace EvviDor.Tests
             Assert.False(LoginHarness.Shown(Social + "slotLayout/SocialFriendSlot(Clone)"));
             Assert.True(LoginHarness.Find(Social + "followToggle").GetComponent<Toggle>().isOn);
 
-            run.Click(Social + "followerToggle");
-            run.Until(() => LoginHarness.Shown(Social + "slotLayout/SocialFriendSlot(Clone)"), "the follower list");
-            // The follow list that comes after the switch back to the followers turns its tab on no more.
-            Switch("followToggle", "followerToggle");
-            run.Until(() => !LoginHarness.Shown("Muhammad/_frontier/mask"), "both lists");
+            // The follow list that comes after the switch back to the followers turns its tab on no more, and the
+            // first follower list is replaced by the second.
+            Switch("followerToggle", "followToggle", "followerToggle");
+            run.Until(() => !LoginHarness.Shown("Muhammad/_frontier/mask"), "the lists");
             Assert.Equal("Evvi", LoginHarness.Text(Social + "slotLayout/SocialFriendSlot(Clone)/nickName"));
             Assert.True(LoginHarness.Find(Social + "followerToggle").GetComponent<Toggle>().isOn);
         }

@@ -58,7 +58,9 @@ namespace EvviDor.UI
                 // Turning the tab toggle on here keeps the tab in step with the list the server
                 // returned, not only the one clicked.
                 followToggle.isOn = true;
-                // On a failed result no slots are added, so the cleared view stays empty.
+                // The list replaces what an earlier reply for this view added; on a failed result
+                // no slots are added, so the cleared view stays empty.
+                ClearCurrentSlots();
                 foreach (var p in res.FollowPlayers)
                 {
                     var slot = Instantiate(friendSlot, slotLayout, false);
@@ -83,6 +85,7 @@ namespace EvviDor.UI
             if (res.Result == Fennono.PlayerFollowerListRes.Types.EResult.Succeed && _currView == 2)
             {
                 followerToggle.isOn = true;
+                ClearCurrentSlots();
                 foreach (var p in res.FollowPlayers)
                 {
                     var slot = Instantiate(friendSlot, slotLayout, false);
@@ -105,7 +108,7 @@ namespace EvviDor.UI
             // the view already shown.
             _currView = 1;
             // Old slots are removed before the request; a late reply for the previous view adds
-            // none.
+            // none, and each reply for this view replaces them.
             ClearCurrentSlots();
             Muhammad.Loading("follow");
             MasterClient.Send(Fennono.EMsgType.MsgPlayerFollowList, new Fennono.PlayerFollowListReq() { MaxCnt = 100 });
