@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using EvviDor.Client;
 using EvviDor.Model;
 using EvviDor.UI;
 using Fennono;
@@ -88,6 +90,9 @@ namespace EvviDor.Tests
             run.Click(Yours + "followButton");
             run.Until(() => LoginHarness.Text(Yours + "followCount") == "1", "the follow");
             Assert.Contains(run.server.house.id, FindAccount().follows);
+            // The like's notice ends first; the follow's, shown after it, still shows.
+            run.Until(() => !LoginHarness.Says("+1"), "the like's notice to end");
+            Assert.True(LoginHarness.Says("关注成功"));
             run.Click(Yours + "OnClickConfirm");
 
             // The follow list now holds Evvi, followed both ways; its profile shows the like and the follow.
@@ -101,6 +106,41 @@ namespace EvviDor.Tests
             run.Click(Yours + "followButton");
             run.Until(() => LoginHarness.Text(Yours + "followCount") == "0", "the unfollow");
             Assert.DoesNotContain(run.server.house.id, FindAccount().follows);
+
+            // The like's, follow's and unfollow's loadings (timed) have ended; a message box shown now keeps the mask
+            // past the last one's time, until it is answered.
+            Muhammad.Instance.MessageBoxLite("你被房主踢出房间");
+            var frontier = (Muhammad.Frontier)typeof(Muhammad).GetField("_frontier", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Muhammad.Instance);
+            run.Until(() => frontier.life.timer == float.MinValue, "the timed mask's end");
+            Assert.True(LoginHarness.Shown("Muhammad/_frontier/mask") && LoginHarness.Shown("Muhammad/_messageBox/okay"));
+            run.Click("Muhammad/_messageBox/okay");
+            Assert.False(LoginHarness.Shown("Muhammad/_messageBox/okay"));
+        }
+
+        /// Clicks the tabs in one frame, each before the list of the one before it comes.
+        static void Switch(params string[] tabs)
+        {
+            foreach (var tab in tabs) UnityPlayer.Commands.Run("click " + Social + tab);
+        }
+
+        [Fact]
+        public void AListThatComesAfterItsTabWasLeftIsNotShown()
+        {
+            run.EnterLobby("Alice");
+            run.Click(Top + "OnClickFriend");
+            run.Until(() => LoginHarness.Find(Social + "followToggle").GetComponent<Toggle>().isOn, "the follow list");
+            // Alice follows no one: the follower list (Evvi) that comes after the switch back is not shown.
+            Switch("followerToggle", "followToggle");
+            run.Until(() => !LoginHarness.Shown("Muhammad/_frontier/mask"), "both lists");
+            Assert.False(LoginHarness.Shown(Social + "slotLayout/SocialFriendSlot(Clone)"));
+            Assert.True(LoginHarness.Find(Social + "followToggle").GetComponent<Toggle>().isOn);
+
+            // The follow list that comes after the switch back to the followers turns its tab on no more, and the
+            // first follower list is replaced by the second.
+            Switch("followerToggle", "followToggle", "followerToggle");
+            run.Until(() => !LoginHarness.Shown("Muhammad/_frontier/mask"), "the lists");
+            Assert.Equal("Evvi", LoginHarness.Text(Social + "slotLayout/SocialFriendSlot(Clone)/nickName"));
+            Assert.True(LoginHarness.Find(Social + "followerToggle").GetComponent<Toggle>().isOn);
         }
 
         EvviDor.Stubs.Account FindAccount()
@@ -188,6 +228,10 @@ namespace EvviDor.Tests
             Assert.True(mail.Awarded);
             Assert.Equal(100, account.gold);
             Assert.True(MailListModel.Instance.SysMailDic[mail.MailId].Awarded);
+            // A message over the prize goes with its OK, and the prize shows again.
+            UnityEngine.Object.FindObjectOfType<GameController>().MessageBox("?");
+            run.Click("MessagePanel(Clone)/OkBtn");
+            Assert.Equal(UIState.Display, UnityEngine.Object.FindObjectOfType<GetPrizePanel>().uiewState);
             run.Click("GetPrizePanel(Clone)/OkBtn");
             Assert.False(LoginHarness.Shown("GetPrizePanel(Clone)/OkBtn"));
 

@@ -52,12 +52,15 @@ namespace EvviDor.UI
             Muhammad.Loaded("follow");
 
             var res = Fennono.PlayerFollowListRes.Parser.ParseFrom(data);
-            if (res.Result == Fennono.PlayerFollowListRes.Types.EResult.Succeed)
+            // A reply that comes after the user switched to the follower view is not shown.
+            if (res.Result == Fennono.PlayerFollowListRes.Types.EResult.Succeed && _currView == 1)
             {
                 // Turning the tab toggle on here keeps the tab in step with the list the server
                 // returned, not only the one clicked.
                 followToggle.isOn = true;
-                // On a failed result no slots are added, so the cleared view stays empty.
+                // The list replaces what an earlier reply for this view added; on a failed result
+                // no slots are added, so the cleared view stays empty.
+                ClearCurrentSlots();
                 foreach (var p in res.FollowPlayers)
                 {
                     var slot = Instantiate(friendSlot, slotLayout, false);
@@ -79,9 +82,10 @@ namespace EvviDor.UI
             Muhammad.Loaded("follower");
 
             var res = Fennono.PlayerFollowerListRes.Parser.ParseFrom(data);
-            if (res.Result == Fennono.PlayerFollowerListRes.Types.EResult.Succeed)
+            if (res.Result == Fennono.PlayerFollowerListRes.Types.EResult.Succeed && _currView == 2)
             {
                 followerToggle.isOn = true;
+                ClearCurrentSlots();
                 foreach (var p in res.FollowPlayers)
                 {
                     var slot = Instantiate(friendSlot, slotLayout, false);
@@ -103,8 +107,8 @@ namespace EvviDor.UI
             // 1 marks the follow view, 2 the follower view; the click handlers skip a request for
             // the view already shown.
             _currView = 1;
-            // Old slots are removed before the request, so a late reply for the previous view adds
-            // its slots to the new one.
+            // Old slots are removed before the request; a late reply for the previous view adds
+            // none, and each reply for this view replaces them.
             ClearCurrentSlots();
             Muhammad.Loading("follow");
             MasterClient.Send(Fennono.EMsgType.MsgPlayerFollowList, new Fennono.PlayerFollowListReq() { MaxCnt = 100 });
