@@ -264,7 +264,7 @@ namespace EvviDor.UI
                     _notices.RemoveAt(ind--);
                     if (ind < 0)
                     {
-                        break;
+                        continue;
                     }
                 }
             }
@@ -400,6 +400,10 @@ namespace EvviDor.UI
                 {
                     _noticePool.Recycle(notice.host);
                     _notices.RemoveAt(ind--);
+                    if (ind < 0)
+                    {
+                        continue;
+                    }
                 }
                 else
                 {
