@@ -8,13 +8,15 @@ using Xunit;
 
 namespace EvviDor.Tests
 {
-    /// <summary>A config type with no asset, whose table the test makes without the column of `missing`.</summary>
+    /// <summary>A config type with no asset, whose table the test makes without the column of `missing` and with a DOUBLE for a float.</summary>
     public class ProbeConfig : ConfigObject<ProbeConfig>
     {
         [Header("缺少")]
         public int missing = 7;
         [Header("名称")]
         public string probeName;
+        [Header("数值")]
+        public float probeValue;
     }
 
     /// <summary>Gives a new asset for each row that has none, and notes that the load completed.</summary>
@@ -67,11 +69,11 @@ namespace EvviDor.Tests
             try
             {
                 Clean(db);
-                Exec(db, "CREATE TABLE probeconfig (Id INT NOT NULL PRIMARY KEY, `名称` VARCHAR(255) NOT NULL) DEFAULT CHARSET=utf8mb4");
+                Exec(db, "CREATE TABLE probeconfig (Id INT NOT NULL PRIMARY KEY, `名称` VARCHAR(255), `数值` DOUBLE) DEFAULT CHARSET=utf8mb4");
                 Exec(db, "INSERT INTO gameconfig (Id, `战斗时长`, `准备时间`, `模式名称`) VALUES (@p0, @p1, @p2, @p3)", 1, 120, 2.5f, "团队");
                 Exec(db, "INSERT INTO gameconfig (Id, `参加人数`) VALUES (@p0, @p1)", 2, 8);
                 Exec(db, "INSERT INTO bulletconfig (Id, `名称`, `伤害值`, `飞行速度`) VALUES (@p0, @p1, @p2, @p3)", 2, "火球", 45, 7.5f);
-                Exec(db, "INSERT INTO probeconfig (Id, `名称`) VALUES (@p0, @p1)", 3, "探针");
+                Exec(db, "INSERT INTO probeconfig (Id, `名称`, `数值`) VALUES (@p0, @p1, @p2), (@p3, NULL, NULL)", 3, "探针", 1.5, 4);
 
                 var reader = new ProbeReader(conn);
                 reader.LoadConfigs();
@@ -81,11 +83,14 @@ namespace EvviDor.Tests
                 Assert.Same(bullet, ConfigObject<BulletConfig>.Find(2));
                 Assert.Equal((1, 120, 2.5f, "团队", 0), (game.configId, game.timeLength, game.prepareTime, game.modeName, game.maxPlayer));
                 Assert.Equal(("火球", 45, 7.5f, 0f), (bullet.bulletName, bullet.damageValue, bullet.speed, bullet.range));
-                // Rows without an asset went through OnFindNull: GameConfig 2, and the probe, whose missing column was skipped.
-                Assert.Equal(new[] { "GameConfig_2", "ProbeConfig_3" }, new SortedSet<string>(reader.made.Keys));
+                // Rows without an asset went through OnFindNull: GameConfig 2, and the probes, whose missing column was
+                // skipped, the DOUBLE converted and the NULLs left as they were.
+                Assert.Equal(new[] { "GameConfig_2", "ProbeConfig_3", "ProbeConfig_4" }, new SortedSet<string>(reader.made.Keys));
                 Assert.Equal(8, ((GameConfig)reader.made["GameConfig_2"]).maxPlayer);
                 var probe = (ProbeConfig)reader.made["ProbeConfig_3"];
-                Assert.Equal((3, 7, "探针"), (probe.configId, probe.missing, probe.probeName));
+                Assert.Equal((3, 7, "探针", 1.5f), (probe.configId, probe.missing, probe.probeName, probe.probeValue));
+                probe = (ProbeConfig)reader.made["ProbeConfig_4"];
+                Assert.Equal((4, (string)null, 0f), (probe.configId, probe.probeName, probe.probeValue));
             }
             finally
             {

@@ -101,9 +101,10 @@ namespace EvviDor.Shared.Tool
                                     Debug.LogWarning("[MySqlConfigReader]column not found:" + atr.header);
                                     continue;
                                 }
-                                // The raw column value is assigned as it is, so its runtime type
-                                // must match the field type exactly or SetValue throws.
-                                field.SetValue(config, dr[ordinal],
+                                // A NULL keeps the field's value; any other value is converted to
+                                // the field type, as a column's type may differ from it.
+                                if (dr.IsDBNull(ordinal)) continue;
+                                field.SetValue(config, Convert.ChangeType(dr[ordinal], field.FieldType, System.Globalization.CultureInfo.InvariantCulture),
                                     BindingFlags.GetField | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null,
                                     System.Globalization.CultureInfo.CurrentCulture);
                             }
