@@ -22,6 +22,12 @@ namespace EvviDor.Tests
         }
     }
 
+    /// <summary>A script whose Awake reads ThreadDispatcher.Instance, as a scene's scripts may before the dispatcher's Awake.</summary>
+    public class DispatcherReader : MonoBehaviour
+    {
+        void Awake() => ThreadDispatcher.Instance.AddCall(() => { });
+    }
+
     public class PoolTests
     {
         static PoolProbe Prefab()
@@ -92,7 +98,7 @@ namespace EvviDor.Tests
         }
 
         [Fact]
-        public void ThreadDispatcher_RunsCallsFromOtherThreadsOnTheMainThread_NoneLost()
+        public void ThreadDispatcher_RunsCallsFromOtherThreadsOnTheMainThread_NoneLost_SurvivesAnEarlyLookup()
         {
             int main = Environment.CurrentManagedThreadId;
             for (var clock = Stopwatch.StartNew(); clock.ElapsedMilliseconds < 1000;)   // a race shows only when adds overlap
@@ -111,6 +117,15 @@ namespace EvviDor.Tests
             ThreadDispatcher.Add(() => ThreadDispatcher.Add(() => later++));   // queued while draining: same pass
             Host.Frame();
             Assert.Equal(1, later);
+
+            Host.Reset();
+            var go = new GameObject("dispatcher");
+            go.SetActive(false);
+            go.AddComponent<DispatcherReader>();                  // awakes first and finds the dispatcher below
+            var found = go.AddComponent<ThreadDispatcher>();
+            go.SetActive(true);
+            Host.Frame();
+            Assert.True(found != null && ThreadDispatcher.Instance == found);   // not taken for its own duplicate
         }
     }
 }

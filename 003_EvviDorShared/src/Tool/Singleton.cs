@@ -46,8 +46,9 @@ namespace EvviDor.Shared.Tool
         
         void Awake()
         {
-            // A second copy destroys its own GameObject, so the first instance always wins.
-            if (instance)
+            // A second copy destroys its own GameObject, so the first instance always wins; the
+            // instance may already be this one, found by Instance before this Awake ran.
+            if (instance && instance != this)
             {
                 Debug.LogErrorFormat("duplicated singleton:{0}", typeof(T));
                 Destroy(gameObject);
