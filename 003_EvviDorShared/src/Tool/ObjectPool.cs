@@ -146,7 +146,7 @@ namespace EvviDor.Shared.Tool
             for (int j = 0; j < pool.Count; j++)
             {
                 T obj = pool[j];
-                if (IsActive(obj))
+                if (IsAlive(obj) && IsActive(obj))
                     SetActive(obj, false);
             }
         }
