@@ -125,6 +125,8 @@ namespace EvviDor.Tests
             Assert.True(section.Hit(now) && !section.Hit(now + 0.75f));
             section.Remove(1);
             Assert.False(section.Hit(now));
+            section.AddTime(5, 1f, 0f, 0.5f);                 // lives 0.5 s from now, a second into the game
+            Assert.True(section.Hit(now + 0.5f));
         }
 
         [Fact]
@@ -145,6 +147,8 @@ namespace EvviDor.Tests
             Assert.False(hash.Hit(15));
             hash.Remove(1);
             Assert.False(hash.Hit(35));
+            hash.Add(4, 50, 60, 0.5f);                        // lives 0.5 s from now, a second into the game
+            Assert.True(hash.Hit(55));
         }
     }
 }

@@ -217,7 +217,7 @@ namespace EvviDor.Shared.Type
                 if (time > 0)
                 {
                     life = time;
-                    tick = 0f;
+                    tick = Time.time;
                 }
             }
 
@@ -229,8 +229,7 @@ namespace EvviDor.Shared.Type
 
             public static implicit operator bool(Value entry)
             {
-                // Life 0 means permanent; tick stays 0, so expiry counts from the start of the
-                // game, not from Add.
+                // Life 0 means permanent; otherwise the life counts from the Add that set it.
                 return entry.life <= 0f || Time.time - entry.tick <= entry.life;
             }
         }

@@ -149,7 +149,7 @@ namespace EvviDor.Shared.Type
 
             public Value(int hash, float left, float right, float center, float life)
             {
-                tick = 0F;
+                tick = Time.time;
                 this.life = life;
                 this.hash = hash;
                 this.left = left;
