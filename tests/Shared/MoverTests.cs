@@ -57,7 +57,7 @@ namespace EvviDor.Tests
         }
 
         [Fact]
-        public void ParaMover_ArcsToItsPeakAndLandsOnTheTarget_MirroredLeftward()
+        public void ParaMover_ArcsToItsPeakAndLandsOnTheTarget_MirroredLeftward_AtItsSpeed()
         {
             Host.Reset();
             foreach (var sign in new[] { 1f, -1f })
@@ -72,6 +72,10 @@ namespace EvviDor.Tests
                 Near(new Vector2(4f * sign, 0f), mover.position);
                 Assert.Equal(1, finished);
             }
+            var fast = Make<ParaMover>(Vector2.zero);
+            fast.moveBy = MoveBy.Speed;
+            fast.StartMovement(Vector2.zero, new Vector2(4f, 0f), 8f);   // 4 units at 8 a second
+            Assert.InRange(Fly(fast), 0.45f, 0.55f);
         }
 
         [Fact]

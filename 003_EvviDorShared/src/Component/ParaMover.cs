@@ -86,7 +86,7 @@ namespace EvviDor.Shared.Component
             switch (moveBy)
             {
                 case MoveBy.Speed:
-                    moveSpeed = value;
+                    moveSpeed = value / vector.magnitude;
                     break;
                 case MoveBy.Time:
                     // For MoveBy.Time, progress per second is 1/duration, e.g. 0.5 s gives 2. A
