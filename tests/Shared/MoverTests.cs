@@ -1,5 +1,6 @@
 using EvviDor.Shared.Component;
 using EvviDor.Shared.Interface;
+using EvviDor.Shared.Tool;
 using UnityEngine;
 using Xunit;
 
@@ -132,6 +133,20 @@ namespace EvviDor.Tests
             Assert.True(mover.DrivePosition(new Vector2(1f, 1f), new DummyDriver(2)));   // an equal level takes over
             Assert.False(mover.IsDriving());
             Near(new Vector2(1f, 1f), mover.position);
+        }
+
+        [Fact]
+        public void MoveBehaviour_JumpsOnlyInsideACircleMap()
+        {
+            Host.Reset();
+            var map = new GameObject("map");
+            map.SetActive(false);
+            map.AddComponent<MapComposer>().mapConfigId = 1;  // 40 by 30, a circle (the shape's default)
+            map.SetActive(true);
+            var mover = Make<MoveBehaviour>(Vector2.zero);
+            Assert.False(mover.Jump(new Vector2(30f, 0f)));   // past the map's half width
+            Assert.True(mover.Jump(new Vector2(19f, 0f)));
+            Near(new Vector2(19f, 0f), mover.position);
         }
 
         [Fact]

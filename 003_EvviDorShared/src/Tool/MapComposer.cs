@@ -32,9 +32,8 @@ public class MapComposer : Singleton<MapComposer>
     {
         mapConfig = ConfigObject<MapConfig>.Find(mapConfigId);
         mapVector = new Vector2(mapConfig.width, mapConfig.height);
-        // The radius is the larger dimension, not half of it; a 40x20 map gives a radius of 40, so
-        // the circle test is looser than the rectangle.
-        radius = mapConfig.width > mapConfig.height ? mapConfig.width : mapConfig.height;
+        // The radius is half the larger dimension; a 40x20 map gives a radius of 20.
+        radius = (mapConfig.width > mapConfig.height ? mapConfig.width : mapConfig.height) / 2;
         // The bounds are centred on the origin; Contains uses z = 0, so a Vector2 point is tested
         // in the XY plane.
         mapBounds = new Bounds(Vector3.zero, mapVector);
