@@ -40,6 +40,7 @@ namespace EvviDor.Tests
             var alpha = new ScaleValue(1f);
             alpha.Adder(1, 5f);
             alpha.Adder(2, 100f, 0f, 1);                      // a higher layer discards the lower ones before it
+            alpha.Adder(3, 7f);                               // and after it
             Assert.Equal(101f, alpha.value, 4);
             Assert.True(alpha.Remove(2) && !alpha.Remove(2));
 

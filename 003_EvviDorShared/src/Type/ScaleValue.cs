@@ -64,8 +64,8 @@ namespace EvviDor.Shared.Type
                 var entry = _scaleList[i];
                 if (entry.Timeout(time))
                     continue;
-                // A higher layer discards everything gathered from lower ones; lower-layer entries
-                // that come later are still added in.
+                // A higher layer discards everything gathered from lower ones, and lower-layer
+                // entries that come later are skipped.
                 if (level < entry.layer)
                 {
                     adder = 0;
@@ -74,6 +74,8 @@ namespace EvviDor.Shared.Type
                     forceVal = 0;
                     level = entry.layer;
                 }
+                else if (entry.layer < level)
+                    continue;
                 switch (entry.type)
                 {
                     case ScaleType.Adder:
