@@ -1,4 +1,5 @@
 using EvviDor.Shared.Config;
+using EvviDor.Shared.Tool;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,14 @@ namespace EvviDor.Tests
             ConfigObject<TeamConfig>.Reload();                // loaded again: the same assets, so edits to them hold
             Assert.Same(blue, ConfigObject<TeamConfig>.Find(2));
             Assert.Same(blue, Resources.Load<ConfigObject>("Configs/TeamConfig/teamconfig_2"));
+        }
+
+        [Fact]
+        public void ResourceLoader_FindsAPreloadedTypeByIdThenByName()
+        {
+            var blue = ConfigObject<TeamConfig>.Find(2);
+            Assert.Equal(2, ResourceLoader.LoadObject<ConfigObject>(2).id);   // the configs of every type
+            Assert.Same(blue, ResourceLoader.LoadObject<ConfigObject>(blue.name));
         }
 
         [Fact]

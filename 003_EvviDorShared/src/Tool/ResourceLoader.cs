@@ -9,11 +9,11 @@ namespace EvviDor.Shared.Tool
     public class ResourceLoader
     {
         /// <summary>
-        /// _loads1 holds full preloads per type; _loads2 caches loads one path at a time. A type
-        /// preloaded by id and by name shares a single _loads1 entry, so whichever runs first
-        /// decides the keys.
+        /// _loads1 holds full preloads per type by id and _loads3 by name; _loads2 caches loads one
+        /// path at a time.
         /// </summary>
         private static Dictionary<System.Type, Dictionary<int, Object>> _loads1 = new Dictionary<System.Type, Dictionary<int, Object>>();
+        private static Dictionary<System.Type, Dictionary<int, Object>> _loads3 = new Dictionary<System.Type, Dictionary<int, Object>>();
         private static Dictionary<System.Type, Dictionary<int, Object>> _loads2 = new Dictionary<System.Type, Dictionary<int, Object>>();
         
         public static T Load<T>(int id, string path) where T : Object
@@ -85,7 +85,7 @@ namespace EvviDor.Shared.Tool
         public static Dictionary<int, Object> PreLoadAllByName<T>() where T : Object
         {
             var type = typeof(T);
-            if (!_loads1.TryGetValue(type, out var dict))
+            if (!_loads3.TryGetValue(type, out var dict))
             {
                 var objs = Resources.LoadAll<T>("");
                 var loaded = new Dictionary<int, Object>();
@@ -102,7 +102,7 @@ namespace EvviDor.Shared.Tool
                     loaded[hash] = equip;
                 }
 
-                _loads1[type] = dict = loaded;
+                _loads3[type] = dict = loaded;
             }
 
             return dict;
