@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using EvviDor.Shared.Component;
 using EvviDor.Shared.Type;
 using UnityEngine;
 using Xunit;
@@ -7,6 +8,13 @@ namespace EvviDor.Tests
 {
     public class TimingTests
     {
+        /// An entry of an update system that counts its updates.
+        public class Ticker : IUpdater
+        {
+            public int calls;
+            public void OnUpdate() => calls++;
+        }
+
         static void Frames(int n)
         {
             for (int i = 0; i < n; i++) Host.Frame();
@@ -48,6 +56,19 @@ namespace EvviDor.Tests
             var copy = new Cooldown(cd);                      // keeps counting seconds, not calls
             Host.Frame();
             Assert.False(copy.Update());
+        }
+
+        [Fact]
+        public void UpdateSystem_UpdatesEachEntryOnce_AfterARemovalOutsideItsLoop()
+        {
+            Host.Reset();
+            var system = new GameObject("updaters").AddComponent<UpdateSystem<Ticker>>();
+            Ticker a = new Ticker(), b = new Ticker();
+            system.AddUpdater(a);
+            system.AddUpdater(b);
+            system.RemoveUpdater(b);                          // as a Destroyer disabled between frames
+            system.Updating();
+            Assert.Equal((1, 0), (a.calls, b.calls));
         }
 
         [Fact]

@@ -59,6 +59,7 @@ namespace EvviDor.Shared.Component
         {
             int cnt = _entities.Count;
             if (cnt <= 0) { _dirty = false; enabled = false; return; }
+            _dirty = false;
             for (int i = 0; i < cnt; i++)
             {
                 _entities[i].OnUpdate();
