@@ -59,6 +59,23 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void SafeEvent_DropsTheEntriesOfDestroyedHosts_CallsTheRest()
+        {
+            Host.Reset();
+            GameObject dead = new GameObject("dead"), live = new GameObject("live");
+            var calls = new List<int>();
+            var safe = new SafeEvent<int>();
+            safe.Add(dead, v => calls.Add(-v));               // the first entry's host is gone
+            safe.Add(live, calls.Add);
+            safe.Add(dead, v => calls.Add(-v));
+            UnityEngine.Object.Destroy(dead);
+            Host.Frame();
+            safe.SafeInvoke(3);
+            Assert.Equal(new[] { 3 }, calls);
+            Assert.Single(safe);
+        }
+
+        [Fact]
         public void RingList_OverwritesTheOldest_WalksNewestFirst_DequeueWraps()
         {
             var ring = new RingList<int>(4);
