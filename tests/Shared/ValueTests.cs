@@ -40,6 +40,7 @@ namespace EvviDor.Tests
             var alpha = new ScaleValue(1f);
             alpha.Adder(1, 5f);
             alpha.Adder(2, 100f, 0f, 1);                      // a higher layer discards the lower ones before it
+            alpha.Adder(3, 7f);                               // and after it
             Assert.Equal(101f, alpha.value, 4);
             Assert.True(alpha.Remove(2) && !alpha.Remove(2));
 
@@ -55,6 +56,23 @@ namespace EvviDor.Tests
             Assert.Equal(4f, alpha.value, 4);
             alpha.ForceClear();
             Assert.True(alpha.value == 1f && !alpha.dirty);
+        }
+
+        [Fact]
+        public void SafeEvent_DropsTheEntriesOfDestroyedHosts_CallsTheRest()
+        {
+            Host.Reset();
+            GameObject dead = new GameObject("dead"), live = new GameObject("live");
+            var calls = new List<int>();
+            var safe = new SafeEvent<int>();
+            safe.Add(dead, v => calls.Add(-v));               // the first entry's host is gone
+            safe.Add(live, calls.Add);
+            safe.Add(dead, v => calls.Add(-v));
+            UnityEngine.Object.Destroy(dead);
+            Host.Frame();
+            safe.SafeInvoke(3);
+            Assert.Equal(new[] { 3 }, calls);
+            Assert.Single(safe);
         }
 
         [Fact]
