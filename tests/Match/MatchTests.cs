@@ -267,6 +267,30 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void AGuestIsReadyOnlyWithARoleAndKickedOpensARoomOfHerOwn()
+        {
+            run.Listen();
+            BobInvites();
+            run.Click("InviteMessagePanel(Clone)/AgreeBtn");
+            run.Until(() => LoginHarness.Shown(Room + "roomConfig/readyButon"), "the room as guest");
+            // Ready before a role is chosen does nothing.
+            run.Click(Room + "roomConfig/readyButon");
+            Assert.Equal(0, run.Printed("Exception"));
+            PickRole(0);
+            run.Click(Room + "roomConfig/readyButon");
+            run.Until(() => LoginHarness.Shown(Room + "roomConfig/cancelReadyButton"), "ready");
+
+            // Kicked while ready, she goes back and opens a room of her own: its roles may be chosen, its friend slot is free.
+            run.Ask(EMsgType.MsgKickTeamPlayer, new KickTeamPlayerReq { PlayerId = Models.player.id }, KickTeamPlayerRes.Parser);
+            run.Until(() => LoginHarness.Says("你被房主踢出房间"), "the kick's notice");
+            run.Click(Room + "OnClickBackward");
+            run.Click(Lobby + "StartMatchMaking");
+            Assert.True(Roles()[0].IsInteractable());
+            Assert.False(LoginHarness.Shown(Room + "friendSlot1/user_info/name_rank"));
+            Assert.True(LoginHarness.Shown(Room + "friendSlot1/btn_invite"));
+        }
+
+        [Fact]
         public void StartMatchingWaitAndCancel()
         {
             StartRoom("Alice");

@@ -52,8 +52,9 @@ namespace EvviDor.UI
             friendSlot2.Awake();
             friendSlot3.Awake();
 
-            // Pooled view: the instance is reused, so OnSpawn, not Awake, has to reset per-room
-            // state.
+            // Pooled view: the instance is reused, so OnSpawn, not Awake, resets per-room state;
+            // UIManager runs it only when the view is made, so AsHost and AsGuest run it again when
+            // the reused view enters a new room.
             uiewType.pool = true;
             uiewType.IsClearOther = true;
 
@@ -272,8 +273,12 @@ namespace EvviDor.UI
         
         public void OnClickReady()
         {
-            // Requires a selected role; _selectedRole is null after OnSpawn until a character is
+            // No ready without a role; _selectedRole is null after OnSpawn until a character is
             // picked.
+            if (_selectedRole == null)
+            {
+                return;
+            }
             var req = new Fennono.GameReadyReq() { RoleId = _selectedRole.config.id };
             MasterClient.Send(Fennono.EMsgType.MsgGameReady, req);
         }
@@ -308,12 +313,21 @@ namespace EvviDor.UI
             // CheckMatchable or the match request.
             _selectedSkin = null;
             _selectedRole = null;
+            // A guest who left while ready gets the roles back.
+            RoleSlotToggle(true);
         }
 
         public void AsHost()
         {
             // Entering a room as host or guest ends the loading started for it.
             Muhammad.Instance.FinishLoading(this);
+
+            // A view left from a room joined as guest (its friend slot holds this client) is reset;
+            // a host's own room, left and entered again, is kept.
+            if (friendSlot1.player != null && friendSlot1.player.PlayerId == Models.player.id)
+            {
+                OnSpawn();
+            }
 
             var player = new Fennono.FriendPlayer() {
                 PlayerId = Models.player.id,
@@ -334,7 +348,8 @@ namespace EvviDor.UI
             // slot. Otherwise the player is the host shown on the host slot.
             if (Models.player.id == player.PlayerId)
             {
-                // It's mine
+                // It's mine: a room joined as guest starts afresh, whatever the reused view showed.
+                OnSpawn();
                 roomConfig.AsGuest();
                 friendSlot1.AddFriend(player);
             }
