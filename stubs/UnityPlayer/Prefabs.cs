@@ -163,7 +163,12 @@ namespace UnityPlayer
                     UnityEngine.Object.DestroyImmediate(root.transform.Find(name).gameObject);
                 fields.GetField("hostSlot", Private).SetValue(room, new StartMatchUiew.HostSlot { root = Slot(root.transform, "hostSlot") });
                 for (int i = 1; i <= 3; i++)
-                    fields.GetField("friendSlot" + i, Private).SetValue(room, new StartMatchUiew.FriendSlot { root = Slot(root.transform, "friendSlot" + i) });
+                {
+                    // A friend slot has the invite button too.
+                    var friend = Slot(root.transform, "friendSlot" + i);
+                    Child(friend, "btn_invite").AddComponent<Button>();
+                    fields.GetField("friendSlot" + i, Private).SetValue(room, new StartMatchUiew.FriendSlot { root = friend });
+                }
                 room.tutorial = Detach(room.tutorial);
                 var roles = Child(root.transform, "roles").transform;
                 room.roleToggle.transform.SetParent(roles, false);

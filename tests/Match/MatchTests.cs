@@ -248,13 +248,26 @@ namespace EvviDor.Tests
         {
             StartRoom("Alice");
             var bob = Bob();
-            run.Click(Room + "friendSlot1/btn_invite");
-            run.Until(() => LoginHarness.Shown("InviteFriendPanel(Clone)/Grid/InviteFriendBar(Clone)/InviteBtn"), "the invite list");
-            run.Click("InviteFriendPanel(Clone)/Grid/InviteFriendBar(Clone)/InviteBtn");
-            run.Pushed(EMsgType.MsgBeFriendInviteBrd, BeFriendInviteBrd.Parser);
-            run.Click("InviteFriendPanel(Clone)/CloseBtn");
-            run.Ask(EMsgType.MsgAgreeInvite, new AgreeInviteReq { FriendId = Models.player.id }, AgreeInviteRes.Parser);
-            run.Until(() => LoginHarness.Text(Room + "friendSlot1/user_info/name_rank/nick_name") == "Bob", "Bob in the room");
+            const string invite = "InviteFriendPanel(Clone)/Grid/InviteFriendBar(Clone)/InviteBtn";
+            void InviteBob()
+            {
+                run.Click(Room + "friendSlot1/btn_invite");
+                // The list opened again ends the button's wait from the last invitation.
+                run.Until(() => LoginHarness.Shown(invite) && LoginHarness.Interactable(invite), "the invite list");
+                run.Click(invite);
+                run.Pushed(EMsgType.MsgBeFriendInviteBrd, BeFriendInviteBrd.Parser);
+                run.Click("InviteFriendPanel(Clone)/CloseBtn");
+                run.Ask(EMsgType.MsgAgreeInvite, new AgreeInviteReq { FriendId = Models.player.id }, AgreeInviteRes.Parser);
+                run.Until(() => LoginHarness.Text(Room + "friendSlot1/user_info/name_rank/nick_name") == "Bob", "Bob in the room");
+            }
+            // Alone with a role, the host may invite and match; with Bob in, not ready, she may kick and not match.
+            PickRole(0);
+            Assert.False(LoginHarness.Shown(Room + "friendSlot1/btn_kick"));
+            InviteBob();
+            Assert.False(LoginHarness.Shown(Room + "friendSlot1/btn_invite"));
+            Assert.False(LoginHarness.Interactable(Room + "roomConfig/matchButton"));
+            run.Ask(EMsgType.MsgGameReady, new GameReadyReq { RoleId = 2 }, GameReadyRes.Parser);
+            run.Until(() => LoginHarness.Shown(Room + "friendSlot1/role_back/ready"), "Bob's ready mark");
 
             run.Click(Room + "friendSlot1/btn_kick");
             run.Until(() => !LoginHarness.Shown(Room + "friendSlot1/user_info/name_rank"), "Bob kicked");
@@ -264,6 +277,11 @@ namespace EvviDor.Tests
             // Only the host kicks.
             Assert.Equal(KickTeamPlayerRes.Types.EResult.TeamNotExist,
                 run.Ask(EMsgType.MsgKickTeamPlayer, new KickTeamPlayerReq { PlayerId = Models.player.id }, KickTeamPlayerRes.Parser).Result);
+            // Alone again she may invite; Bob, back in, is not ready.
+            Assert.False(LoginHarness.Shown(Room + "friendSlot1/btn_kick"));
+            InviteBob();
+            Assert.False(LoginHarness.Shown(Room + "friendSlot1/role_back/ready"));
+            Assert.False(LoginHarness.Interactable(Room + "roomConfig/matchButton"));
         }
 
         [Fact]

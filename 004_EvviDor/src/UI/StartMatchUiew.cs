@@ -404,6 +404,7 @@ namespace EvviDor.UI
             friendSlot1.ClearFriend();
             if (IsHost())
             {
+                friendSlot1.AsHost();
                 CheckMatchable();
             }
         }
@@ -412,6 +413,11 @@ namespace EvviDor.UI
         {
             var player = (Fennono.FriendPlayer)obj;
             friendSlot1.AddFriend(player);
+            if (IsHost())
+            {
+                friendSlot1.AsHost();
+                CheckMatchable();
+            }
 
             // A role id of 0 means the invited player has no role yet, so no role icon is shown.
             if (player.RoldId != 0)
@@ -588,9 +594,7 @@ namespace EvviDor.UI
                 base.Awake();
 
                 kick = root.Find("btn_kick").GetComponent<Button>();
-                // Both fields look up the same child, btn_kick, so invite and kick are the same
-                // Button object.
-                invite = root.Find("btn_kick").GetComponent<Button>();
+                invite = root.Find("btn_invite").GetComponent<Button>();
                 readyMark = root.Find("role_back/ready").gameObject;
             }
 
@@ -620,10 +624,11 @@ namespace EvviDor.UI
 
             public void ClearFriend()
             {
-                // Clearing a friend also hides the role icon so a later friend does not show the
-                // old role.
+                // Clearing a friend also hides the role icon and the ready mark so a later friend
+                // does not show the old role or readiness.
                 AddRole(null);
                 AddPlayer(null);
+                Ready(false);
             }
 
             public void Ready(bool value)
@@ -636,8 +641,7 @@ namespace EvviDor.UI
             {
                 bool has = HasFriend();
                 kick.gameObject.SetActive(has);
-                // The host sees kick when a friend is present and invite otherwise; with invite
-                // and kick being one button, the later call decides its visibility.
+                // The host sees kick when a friend is present and invite otherwise.
                 invite.gameObject.SetActive(!has);
             }
         }
