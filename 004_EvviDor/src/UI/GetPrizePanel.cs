@@ -158,7 +158,8 @@ namespace EvviDor.UI
         }
 
         /// <summary>
-        /// Fills one icon per prize item, so a prize must have no more items than ItemIcons.
+        /// Fills one icon per prize item, so a prize must have no more items than ItemIcons, and
+        /// hides the icons left from a prize with more items.
         /// </summary>
         private void ShowGetPrize(object obj)
         {
@@ -170,6 +171,10 @@ namespace EvviDor.UI
                     _itemNameTexts[i].text = _curPrize.PrizeItemList[i].Name;
                     _cntTexts[i].text = _curPrize.PrizeItemList[i].Count.ToString();
                     ItemIcons[i].gameObject.SetActive(true);
+                }
+                for (int i = count; i < ItemIcons.Length; i++)
+                {
+                    ItemIcons[i].gameObject.SetActive(false);
                 }
                 
                 // Opens the panel only when hidden, so repeated calls just refresh the contents.

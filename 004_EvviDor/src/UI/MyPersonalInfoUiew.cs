@@ -109,7 +109,7 @@ namespace EvviDor.UI
                 {
                     Age = ageDrop.value,
                     City = cityDrop.value,
-                    Head = "avatar_001",
+                    Head = Models.player.avatar,
                     InfoAuth = EInfoAuth.Public,
                     NickName = Models.player.nickName,
                     PlayerId = Models.player.id,
