@@ -130,6 +130,7 @@ namespace UnityPlayer
             [typeof(PlayerTopUiew)] = new[] { ("batteryStatus", 3) },
             [typeof(SocialFriendSlot)] = new[] { ("genders", 2), ("follows", 3) },
             [typeof(YourPersonalInfoUiew)] = new[] { ("genderIcon", 3) },
+            [typeof(EvviDor.Client.BaseEmoji)] = new[] { ("sprites", 2) },
         };
 
         /// Dresses a placeholder prefab just made for the component type (Resources.prefabMade).

@@ -81,6 +81,8 @@ namespace EvviDor.UI
 
         private WaitForSeconds _emojiAnimWait = new WaitForSeconds(0.2f);
 
+        private readonly Dictionary<Image, Coroutine> _emojiAnims = new Dictionary<Image, Coroutine>();
+
         public struct EmojiData
         {
             public int id;
@@ -138,14 +140,18 @@ namespace EvviDor.UI
                 return;
             }
 
+            // The image's earlier animation stops, so only the emoji set last is shown.
+            Coroutine anim;
+            if (_emojiAnims.TryGetValue(image, out anim))
+            {
+                StopCoroutine(anim);
+            }
             // Animated emojis show frame 0 now, and the coroutine cycles frames every 0.2 s while
             // the image stays active in the hierarchy.
             if (config.animation)
             {
                 var emoji = AssetCache.GetEmoji<BaseEmoji>(config.file);
-                // Starts a new coroutine per call, so assigning the same Image twice leaves two
-                // animations writing to it.
-                StartCoroutine(this.PlayEmojiAnimation(image, emoji));
+                _emojiAnims[image] = StartCoroutine(this.PlayEmojiAnimation(image, emoji));
                 image.sprite = emoji.sprites[0];
             }
             else
