@@ -100,10 +100,11 @@ namespace EvviDor.Model
         public void DelItem(int count, int itemId)
         {
             RemoveItemCountFromDic(_allBagItemDic, count, itemId);
-            RemoveItemCountFromDic(_allBagItemDic, count, itemId);
-            RemoveItemCountFromDic(_allBagItemDic, count, itemId);
-            RemoveItemCountFromDic(_allBagItemDic, count, itemId);
-            RemoveItemCountFromDic(_allBagItemDic, count, itemId);
+            // The categories hold the same item, its count already lowered: 0 drops it once spent.
+            RemoveItemCountFromDic(_funcItemDic, 0, itemId);
+            RemoveItemCountFromDic(_rewardItemDic, 0, itemId);
+            RemoveItemCountFromDic(_fragmentItemDic, 0, itemId);
+            RemoveItemCountFromDic(_cardItemDic, 0, itemId);
         }
 
         public void AddNewItem(BagItem item)
