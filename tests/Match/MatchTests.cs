@@ -248,13 +248,26 @@ namespace EvviDor.Tests
         {
             StartRoom("Alice");
             var bob = Bob();
-            run.Click(Room + "friendSlot1/btn_invite");
-            run.Until(() => LoginHarness.Shown("InviteFriendPanel(Clone)/Grid/InviteFriendBar(Clone)/InviteBtn"), "the invite list");
-            run.Click("InviteFriendPanel(Clone)/Grid/InviteFriendBar(Clone)/InviteBtn");
-            run.Pushed(EMsgType.MsgBeFriendInviteBrd, BeFriendInviteBrd.Parser);
-            run.Click("InviteFriendPanel(Clone)/CloseBtn");
-            run.Ask(EMsgType.MsgAgreeInvite, new AgreeInviteReq { FriendId = Models.player.id }, AgreeInviteRes.Parser);
-            run.Until(() => LoginHarness.Text(Room + "friendSlot1/user_info/name_rank/nick_name") == "Bob", "Bob in the room");
+            const string invite = "InviteFriendPanel(Clone)/Grid/InviteFriendBar(Clone)/InviteBtn";
+            void InviteBob()
+            {
+                run.Click(Room + "friendSlot1/btn_invite");
+                // The list opened again ends the button's wait from the last invitation.
+                run.Until(() => LoginHarness.Shown(invite) && LoginHarness.Interactable(invite), "the invite list");
+                run.Click(invite);
+                run.Pushed(EMsgType.MsgBeFriendInviteBrd, BeFriendInviteBrd.Parser);
+                run.Click("InviteFriendPanel(Clone)/CloseBtn");
+                run.Ask(EMsgType.MsgAgreeInvite, new AgreeInviteReq { FriendId = Models.player.id }, AgreeInviteRes.Parser);
+                run.Until(() => LoginHarness.Text(Room + "friendSlot1/user_info/name_rank/nick_name") == "Bob", "Bob in the room");
+            }
+            // Alone with a role, the host may invite and match; with Bob in, not ready, she may kick and not match.
+            PickRole(0);
+            Assert.False(LoginHarness.Shown(Room + "friendSlot1/btn_kick"));
+            InviteBob();
+            Assert.False(LoginHarness.Shown(Room + "friendSlot1/btn_invite"));
+            Assert.False(LoginHarness.Interactable(Room + "roomConfig/matchButton"));
+            run.Ask(EMsgType.MsgGameReady, new GameReadyReq { RoleId = 2 }, GameReadyRes.Parser);
+            run.Until(() => LoginHarness.Shown(Room + "friendSlot1/role_back/ready"), "Bob's ready mark");
 
             run.Click(Room + "friendSlot1/btn_kick");
             run.Until(() => !LoginHarness.Shown(Room + "friendSlot1/user_info/name_rank"), "Bob kicked");
@@ -264,6 +277,35 @@ namespace EvviDor.Tests
             // Only the host kicks.
             Assert.Equal(KickTeamPlayerRes.Types.EResult.TeamNotExist,
                 run.Ask(EMsgType.MsgKickTeamPlayer, new KickTeamPlayerReq { PlayerId = Models.player.id }, KickTeamPlayerRes.Parser).Result);
+            // Alone again she may invite; Bob, back in, is not ready.
+            Assert.False(LoginHarness.Shown(Room + "friendSlot1/btn_kick"));
+            InviteBob();
+            Assert.False(LoginHarness.Shown(Room + "friendSlot1/role_back/ready"));
+            Assert.False(LoginHarness.Interactable(Room + "roomConfig/matchButton"));
+        }
+
+        [Fact]
+        public void AGuestIsReadyOnlyWithARoleAndKickedOpensARoomOfHerOwn()
+        {
+            run.Listen();
+            BobInvites();
+            run.Click("InviteMessagePanel(Clone)/AgreeBtn");
+            run.Until(() => LoginHarness.Shown(Room + "roomConfig/readyButon"), "the room as guest");
+            // Ready before a role is chosen does nothing.
+            run.Click(Room + "roomConfig/readyButon");
+            Assert.Equal(0, run.Printed("Exception"));
+            PickRole(0);
+            run.Click(Room + "roomConfig/readyButon");
+            run.Until(() => LoginHarness.Shown(Room + "roomConfig/cancelReadyButton"), "ready");
+
+            // Kicked while ready, she goes back and opens a room of her own: its roles may be chosen, its friend slot is free.
+            run.Ask(EMsgType.MsgKickTeamPlayer, new KickTeamPlayerReq { PlayerId = Models.player.id }, KickTeamPlayerRes.Parser);
+            run.Until(() => LoginHarness.Says("你被房主踢出房间"), "the kick's notice");
+            run.Click(Room + "OnClickBackward");
+            run.Click(Lobby + "StartMatchMaking");
+            Assert.True(Roles()[0].IsInteractable());
+            Assert.False(LoginHarness.Shown(Room + "friendSlot1/user_info/name_rank"));
+            Assert.True(LoginHarness.Shown(Room + "friendSlot1/btn_invite"));
         }
 
         [Fact]
