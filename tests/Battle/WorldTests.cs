@@ -72,6 +72,27 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void AHostilePlayerInTheSameBushIsSeenAtHalfAlphaAndItsLeavingLeavesTheOwnCharacterSo()
+        {
+            Join();
+            var them = Another();
+            // Up-left into the bush round (2, 6), then the other player up into it too: both at half alpha, and so they stay.
+            var at = LoginHarness.Find("PadUiew(Clone)/MoveJoystick").GetComponent<MoveJoystick>().Pad.position;
+            Typed($"drag PadUiew(Clone)/MoveJoystick {at.x - 30} {at.y + 90}");
+            run.Until(() => Player.local.bodyAlpha.value == 0.5f, "the own character in the bush", 10);
+            Typed("drag PadUiew(Clone)/MoveJoystick up");
+            for (int i = 0; i < 4; i++) other.Move(0, 100, i * 0.2f);
+            run.Until(() => them.bodyAlpha.value == 0.5f, "the other player in the bush", 10);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            run.Until(() => clock.Elapsed.TotalSeconds > 0.5, "half a second in the bush");
+            Assert.Equal((0.5f, 0.5f), (Player.local.bodyAlpha.value, them.bodyAlpha.value));
+            // The other player back down, out: shown, and the own character still at half alpha.
+            for (int i = 4; i < 8; i++) other.Move(0, -100, i * 0.2f);
+            run.Until(() => them.bodyAlpha.value == 1, "the other player shown", 10);
+            Assert.Equal(0.5f, Player.local.bodyAlpha.value);
+        }
+
+        [Fact]
         public void ThePaintButtonPaintsTheSelectedDoodleForEveryPlayer()
         {
             Join();

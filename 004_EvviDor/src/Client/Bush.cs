@@ -48,9 +48,8 @@ namespace EvviDor.Client
                 if (busher.dead)
                 {
                     _bushers.RemoveAt(i);
-                    // Stepping back keeps the index on the element that slid into slot i; if the
-                    // list now starts at the removed slot the whole pass ends early.
-                    if (--i < 0) return;
+                    // Stepping back keeps the index on the element that slid into slot i.
+                    --i;
                     --totalCount;
                     continue;
                 }
@@ -66,8 +65,15 @@ namespace EvviDor.Client
                     busher.bushing = false;
                     busher.bushTime.Reset();
                     busher.bushit.OnExitBush();
+                    // Every live member, the busher included, is told that it left.
+                    for (var j = 0; j < totalCount; ++j)
+                    {
+                        var neighbor = _bushers[j];
+                        if (neighbor.dead) continue;
+                        neighbor.bushit.OnExitedBush(busher.bushit);
+                    }
                     _bushers.RemoveAt(i);
-                    if (--i < 0) return;
+                    --i;
                     --totalCount;
                     continue;
                 }
@@ -77,14 +83,6 @@ namespace EvviDor.Client
                 {
                     busher.bushing = false;
                     busher.bushit.OnExitBush();
-                }
-
-                // Every live member, including the busher itself, is told about it on each tick.
-                for (var j = 0; j < totalCount; ++j)
-                {
-                    var neighbor = _bushers[j];
-                    if (neighbor.dead) continue;
-                    neighbor.bushit.OnExitedBush(busher.bushit);
                 }
             }
         }

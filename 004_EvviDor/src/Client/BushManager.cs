@@ -68,10 +68,7 @@ namespace EvviDor.Client
                     if (bsh.dead)
                     {
                         _bushers.RemoveAt(m);
-                        // If the removal happened at index 0, the whole LateUpdate returns, and
-                        // the remaining bushers and groups are left for the next frame.
-                        if (--m < 0)
-                            return;
+                        --m;
                         k--;
                         continue;
                     }

@@ -707,7 +707,8 @@ namespace EvviDor.Client
 
     public void OnExitedBush(IBushit bushit)
     {
-      if (TeamConfig.IsHostile(bushit.teamId, teamId))
+      // Hidden again from a local viewer it is hostile to, when that viewer or its ally leaves the bush.
+      if (local != null && local.IsHostile(this) && (local == bushit || TeamConfig.IsAlly(local.teamId, bushit.teamId)))
       {
         OnBushState(false);
       }
