@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    [System.Serializable]
     public struct LayerMask
     {
         static readonly Dictionary<string, int> layers = new Dictionary<string, int>

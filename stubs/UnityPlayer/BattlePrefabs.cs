@@ -562,7 +562,8 @@ namespace UnityPlayer
         static Pussy _cat;
 
         /// The cat lover's cat (a prefab of its own): thrown along the aim as far as its bullet's flight (BulletConfig 2,
-        /// in its fly time), it lands with its dirt, its spread and its range circle, and goes when its life ends.
+        /// at its speed), it lands with its dirt, its spread and its range circle, links the hostile players within its
+        /// range to it by a line each, and goes when its life ends.
         static Pussy Cat()
         {
             if (_cat) return _cat;
@@ -572,18 +573,25 @@ namespace UnityPlayer
             root.AddComponent<SpriteRenderer>();
             root.AddComponent<AudioSource>();
             root.AddComponent<Rigidbody2D>();
-            root.AddComponent<LandMover>().moveBy = MoveBy.Time;
+            root.AddComponent<LandMover>().moveBy = MoveBy.Speed;
+            root.AddComponent<CollisionTester>().layer = 1 << Layer.player;
             root.AddComponent<Destroyer>().type = LifeType.Destroy;
             _cat = root.AddComponent<Pussy>();
             Set(_cat, "_config", 2);
             Set(_cat, "_multiplyDistance", true);
             Set(_cat, "_ranger", Ranger());
+            _cat.layer = 1 << Layer.player;
             Sounds(_cat);
             Resources.Fill(_cat);
+            // Its line to a linked player, a prefab of its own, gone when its life ends.
+            var link = Prefabs.Detach(root.transform.Find("_link").GetComponent<LineRenderer>());
+            link.name = "link";
+            link.gameObject.AddComponent<Destroyer>().type = LifeType.Destroy;
+            Set(_cat, "_link", link);
             // Its shadow on the ground grows to the landing point and hides when the flight ends.
             var landShadow = root.GetComponentInChildren<LandShadow>(true).gameObject;
             landShadow.AddComponent<SpriteRenderer>();
-            landShadow.AddComponent<Destroyer>().type = LifeType.Disable;
+            landShadow.AddComponent<Destroyer>().type = LifeType.Pool;
             return _cat;
         }
 

@@ -253,6 +253,27 @@ namespace EvviDor.Tests
             Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == hook && r.ReadPackedUInt32() == 0 && r.ReadPackedUInt32() == 1 && r.ReadPackedUInt32() == other.netId);
         }
 
+        [Fact]
+        public void TheCatThrownAtAnotherPlayerShowsItsShadowAllItsFlightAndLinksThemWhenLanded()
+        {
+            Join();
+            var them = Another();
+            // Right from (4, 0) by 1.5: about 4.9 from the other player, within the cat's range (2) of where it lands, 6
+            // along the aim.
+            Typed("key D down");
+            run.Until(() => Player.local.transform.position.x > 5.5f, "the own character moved", 10);
+            Typed("key D up");
+            Typed("type GoldenFinger/input 9");
+            Gm("CreateItem");
+            run.Until(() => Player.local.GetComponent<ItemComponent>().FindSlotOfIndex(0).HasItem(), "the cat lover", 5);
+            var start = Player.local.transform.position;
+            Aim("itemJoystick1", them.transform.position - start);
+            // Half way, its shadow still grows where it lands; landed, a line links the other player to it.
+            run.Until(() => Vector2.Distance(UnityEngine.Object.FindObjectOfType<Pussy>()?.transform.position ?? start, start) > 3, "the cat half way", 5);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<LandShadow>(), shadow => shadow.transform.parent == null);
+            run.Until(() => LoginHarness.Find("Pussy(Clone)/link(Clone)") != null, "the cat's link", 5);
+        }
+
         /// Drags an item stick of the pad that way and lets it go.
         void Aim(string stick, Vector2 dir)
         {

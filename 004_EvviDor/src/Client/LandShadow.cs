@@ -29,9 +29,9 @@ namespace EvviDor.Client
             var k = size / _size;
             _targetScale = new Vector3(k,k,1);
             // Growth outpaces the lifetime so the full size is reached before removal. For
-            // example, _size 2, size 4 and time 0.5 give k 2 and a rate of 4.8 per second,
-            // reaching full size in about 0.42 s.
-            _scaleDelta = (k / time) * 1.2f;//加一定量来驱使
+            // example, _size 2, size 4 and time 0.5 give k 2: the scale moves 3, from zero to
+            // (2, 2, 1), at 7.2 per second, reaching full size in about 0.42 s.
+            _scaleDelta = (_targetScale.magnitude / time) * 1.2f;//加一定量来驱使
             _destroyer.LifeTime = time;
         }
         void Update()

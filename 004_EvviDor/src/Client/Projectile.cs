@@ -171,6 +171,10 @@ namespace EvviDor.Client
                     // shadow.
                     float value = 0;
                     float shad = 0;
+                    if (_multiplyDistance)
+                    {
+                        vector *= config.distance;
+                    }
                     switch (mover.moveBy)
                     {
                         case MoveBy.Speed:
@@ -181,10 +185,6 @@ namespace EvviDor.Client
                             value = config.flyTime;
                             shad  = config.flyTime;
                             break;
-                    }
-                    if (_multiplyDistance)
-                    {
-                        vector *= config.distance;
                     }
                     mover.StartMovement(from, vector, value);
                     // The shadow goes to the landing point. Its width is the sprite width times

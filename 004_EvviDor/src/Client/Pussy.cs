@@ -83,6 +83,7 @@ namespace EvviDor.Client
             {
                 return;
             }
+            EnchantTester();
         }
 
         /// <summary>
