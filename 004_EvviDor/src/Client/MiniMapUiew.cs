@@ -133,6 +133,8 @@ namespace EvviDor.Client
 
         public void AddPlayer(Player p)
         {
+            // The local player, listed at its spawn before its authority came, is listed anew as the local one.
+            if (p.authority) RemovePlayer(p);
             var icon = Instantiate(iconPrefab, iconRoot, false);
             // Icon size is a tenth of the map, with height and width passed in that order.
             icon.rectTransform.sizeDelta = new Vector2(mapRect.rect.height / 10, mapRect.rect.width / 10);
@@ -184,14 +186,12 @@ namespace EvviDor.Client
             if (lp.IsAlly(mmp.player))
             {
                 mmp.icon.sprite = TeammateSprite;
-                // Teammate hit points are hooked only when the call is not coming from the local
-                // player's arrival.
-                if (!auth)
-                {
-                    OnTeammateHitpoint(mmp.player);
-                    mmp.player.onHitpointChange += OnTeammateHitpoint;
-                    teammateIcon.sprite = Util.Icon(mmp.player.playerConfig);
-                }
+                // Teammate hit points are hooked once, whether the call comes from the teammate's
+                // arrival or from the local player's.
+                OnTeammateHitpoint(mmp.player);
+                mmp.player.onHitpointChange -= OnTeammateHitpoint;
+                mmp.player.onHitpointChange += OnTeammateHitpoint;
+                teammateIcon.sprite = Util.Icon(mmp.player.playerConfig);
             }
         }
 

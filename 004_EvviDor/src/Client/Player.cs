@@ -316,6 +316,8 @@ namespace EvviDor.Client
       CameraBehaviour.instance.SetTarget(this);
       BattleController.instance.OnPlayerAuthority(this);
       PadUiew.current.SwitchJoystick.RegisterPlayer(this);
+      // Its spawn came before its authority: the minimap lists it now as the local player.
+      MiniMapUiew.current?.AddPlayer(this);
     }
 
     public void OnHudSpawn(GameObject obj)
