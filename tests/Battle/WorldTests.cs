@@ -43,6 +43,16 @@ namespace EvviDor.Tests
         public void BeansShowAreSuckedForTheScoreAndPopOutOfLostHitPoints()
         {
             Join();
+            // The map's beans come queued: ten of them grow each frame, until the last few.
+            int Shown() => UnityEngine.Object.FindObjectsOfType<EvviDor.Client.Bean>().Length;
+            run.Until(() => Shown() > 0, "the first beans", 5);
+            var grown = new System.Collections.Generic.List<int> { Shown() };
+            for (int shown = grown[0]; grown[^1] > 0; shown += grown[^1])
+            {
+                Host.Frame();
+                grown.Add(Shown() - shown);
+            }
+            Assert.All(grown.SkipLast(2), frame => Assert.Equal(10, frame));
             run.Until(SameBeans, "the map's beans", 5);
             Another();
             // Walking right into a bean sucks it to the character; the hit points, the score, grow by it.

@@ -106,7 +106,7 @@ namespace EvviDor.Client
         {
             int total = _spawnQueue.Count;
             if (total <= 0) return;
-            for (int spawned = 0; spawned < spawnOneFrame && spawned < total; total--, spawned++)
+            for (int spawned = 0; spawned < spawnOneFrame && spawned < total; spawned++)
             {
                 var beanData = _spawnQueue[0];
                 var bean = SpawnBean(beanData);
