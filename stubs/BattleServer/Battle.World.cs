@@ -129,6 +129,7 @@ namespace EvviDor.Stubs.Battle
             _greeted.RemoveWhere(id => !_players.ContainsKey(id));
             TickCrates();
             TickSoaps();
+            TickColossi();
             TickBeans();
             TickBarrage();
             TickTower();
@@ -688,7 +689,8 @@ namespace EvviDor.Stubs.Battle
         }
 
         /// <summary>What an item does on the server: Blink moves the player value units along its aim (else its facing);
-        /// HealHerb gives value hit points back. The others only play on the clients (Soap with its trail: TickSoaps).</summary>
+        /// HealHerb gives value hit points back; Colossus makes the player twice its size for its skill's time
+        /// (TickColossi). The others only play on the clients (Soap with its trail: TickSoaps).</summary>
         void ItemEffect(BattlePlayer p, ItemConfig item, PlayerInput input)
         {
             switch (item.itemName)
@@ -703,7 +705,33 @@ namespace EvviDor.Stubs.Battle
                     p.hitpoint = Math.Min(p.maxHitpoint, p.hitpoint + (int)item.value);
                     Broadcast(HitpointVars(p));
                     break;
+                case "Colossus":
+                    _colossi[p] = _now + ConfigObject<SkillConfig>.Find(100 + item.configId).timeLength;
+                    SetForm(p, 2);
+                    break;
             }
+        }
+
+        /// <summary>Player RPC 16 (sync var) for its form: pu 2, f32 the body's size.</summary>
+        void SetForm(BattlePlayer p, float form)
+        {
+            Broadcast(Wire.Rpc(p.netId, PrefabTable.Player, 16, w => { w.WritePackedUInt32(2); w.Write(form); }));
+            _log($"form uid={p.uid} {form}");
+        }
+
+        /// <summary>The players grown by a Colossus, until when.</summary>
+        readonly Dictionary<BattlePlayer, float> _colossi = new Dictionary<BattlePlayer, float>();
+
+        /// <summary>A Colossus's time over: the player's size again.</summary>
+        void TickColossi()
+        {
+            foreach (var (p, until) in _colossi.ToArray())
+                if (_now >= until)
+                {
+                    _colossi.Remove(p);
+                    if (_players.ContainsKey(p.netId))
+                        SetForm(p, 1);
+                }
         }
 
         /// <summary>The soap's trail: its point list on the item's skill (ItemSoap, component 0, list 1).</summary>

@@ -239,6 +239,20 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void TheColossusMakesTheCharacterTwiceItsSizeForItsTimeThenItsSizeAgain()
+        {
+            Join();
+            Typed("type GoldenFinger/input 3");
+            Gm("CreateItem");
+            run.Until(() => Player.local.GetComponent<ItemComponent>().FindSlotOfIndex(0).HasItem(), "the colossus", 5);
+            Aim("itemJoystick1", Vector2.right);
+            // Its size exactly, not within Vector3's tolerance.
+            bool Sized(float size) => Player.local.transform.localScale.x == size && Player.local.transform.localScale.y == size;
+            run.Until(() => Sized(2), "the character twice its size", 5);
+            run.Until(() => Sized(1), "the character its size again", 10);
+        }
+
+        [Fact]
         public void TheCatLoverThrowsACatAlongTheAimAndTheHookPullsThePlayerAimedAt()
         {
             Join();

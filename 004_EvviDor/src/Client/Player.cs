@@ -574,10 +574,9 @@ namespace EvviDor.Client
     {
       if (_currentForm != form)
       {
-        // The scale is applied before stepping, so the transform trails _currentForm by one frame.
         // The rate is 1.5 units per second times scale.
-        transform.localScale = new Vector3(_currentForm, _currentForm, 1);
         _currentForm = Mathf.MoveTowards(_currentForm, form, Time.deltaTime * 1.5f * scale);
+        transform.localScale = new Vector3(_currentForm, _currentForm, 1);
       }
     }
 
