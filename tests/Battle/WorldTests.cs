@@ -150,9 +150,13 @@ namespace EvviDor.Tests
             Another();
             var tower = UnityEngine.Object.FindObjectOfType<Tower>();
             Assert.True(tower.ready);
+            // Its cooldown shown longer than the server's (5 s): ready again, its capture bar starts anew all the same.
+            tower.CdDuration = 7;
             // Down from (2, 3.5) onto the tower at (2, 1), alone there: taken after its hold time.
             for (int i = 0; i < 4; i++) other.Move(0, -100, i * 0.2f);
             run.Until(() => !tower.ready && tower.ProgressText.text == "冷却中", "the tower cooling down", 10);
+            run.Until(() => tower.ready, "the tower ready again", 10);
+            Assert.True(tower.ProgressBar.fillAmount < 0.1f);
             // This player walks left from (4, 0) onto the tower too: its circle stops nobody.
             Typed("key A down");
             run.Until(() => Player.local.transform.position.x < 2.5f, "the own character on the tower", 10);

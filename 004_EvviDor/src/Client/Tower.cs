@@ -95,6 +95,8 @@ namespace EvviDor.Client
 
         void OnTowerReady(bool value)
         {
+            // The capture or the cooldown shown starts anew with the server's state.
+            if (ready != value) _curTime = 0;
             ready = value;
         }
 
