@@ -304,8 +304,8 @@ namespace EvviDor.Client
                 return;
             }
 
-            taget.ChangeIndex(index);
             norm.ChangeIndex(skill.index);
+            taget.ChangeIndex(index);
         }
 
         public void ChangeBones(UnityArmatureComponent body)
