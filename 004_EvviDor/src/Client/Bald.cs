@@ -41,7 +41,9 @@ namespace EvviDor.Client
             _anim.enabled = true;
             _anim.Play("LightAnim");
             // Scales the sprite so its half-width equals the radius. For example, range 3 with a
-            // 2-unit-wide sprite gives a scale of 3.
+            // 2-unit-wide sprite gives a scale of 3. The width is measured at scale 1, since the
+            // bounds include the scale of an earlier light.
+            this._light.localScale = Vector3.one;
             var divide = _range / (_lightSprite.bounds.size.x * 0.5f);
             this._light.localScale = new Vector3(divide, divide, 1);
         }
