@@ -51,9 +51,8 @@ namespace EvviDor.Client
         }
 
         /// <summary>
-        /// A face request replaces the current one only at the same or a higher layer.
-        /// _currentLayer is never lowered here, so lower layers are blocked after a higher one is
-        /// shown.
+        /// A face request replaces the current one only at the same or a higher layer; PureFace
+        /// lowers the layer again.
         /// </summary>
         public void PokerFace(int index, float time, int layer = 0)
         {
@@ -73,6 +72,7 @@ namespace EvviDor.Client
         {
             _facecd.Reset();
             _currentIndex = -1;
+            _currentLayer = -1;
             gameObject.SetActive(false);
             if (onFaceChange != null)
                 onFaceChange(-1);
