@@ -48,17 +48,17 @@ namespace EvviDor.Client
         #region emoji
         private int KilledEmoji()
         {
-            return FindEquipEmojiOfSlot(0).emojiId;
+            return FindEquipEmojiOfSlot(0)?.emojiId ?? 0;
         }
 
         private int BirthEmoji()
         {
-            return FindEquipEmojiOfSlot(1).emojiId;
+            return FindEquipEmojiOfSlot(1)?.emojiId ?? 0;
         }
 
         private int KillEmoji()
         {
-            return FindEquipEmojiOfSlot(2).emojiId;
+            return FindEquipEmojiOfSlot(2)?.emojiId ?? 0;
         }
 
         private UserEmoji FindEquipEmojiOfId(int emojiId)
@@ -142,10 +142,12 @@ namespace EvviDor.Client
             return SpawnEmoji(BirthEmoji(), pos);
         }
         /// <summary>
-        /// Only one emoji exists per character; spawning destroys the previous one.
+        /// Only one emoji exists per character; spawning destroys the previous one. Nothing is
+        /// spawned when no emoji sits in that slot (id 0).
         /// </summary>
         private BaseEmoji SpawnEmoji(int emojiId, Vector3 pos)
         {
+            if (emojiId == 0) return null;
             if (_currentEmoji)
             {
                 Destroy(_currentEmoji.gameObject);
