@@ -103,9 +103,10 @@ namespace EvviDor.Client
             var reader = msg.reader;
             var id = (int)reader.ReadPackedUInt32();
             ISyncPosition sync;
-            // The component is looked up once per id and then cached. Ids with no matching object
-            // are dropped unread, and the lookup is retried on the next message.
-            if (!positionMap.TryGetValue(id, out sync))
+            // The component is looked up once per id and then cached while it lives. Ids with no
+            // matching object or component are dropped unread, and the lookup is retried on the
+            // next message.
+            if (!positionMap.TryGetValue(id, out sync) || !(sync as UnityEngine.Object))
             {
                 var cc = Find(id);
                 if (!cc)
@@ -114,7 +115,7 @@ namespace EvviDor.Client
                 }
                 positionMap[id] = sync = cc.GetComponent<ISyncPosition>();
             }
-            sync.OnSyncPosition(reader);
+            sync?.OnSyncPosition(reader);
         }
         void OnExceptionMessage(NetworkMessage msg)
         {

@@ -132,6 +132,7 @@ namespace EvviDor.Client {
         protected override void OnCastComplete() {
             hook.gameObject.SetActive(false);
             chain.gameObject.SetActive(false);
+            _lighter.gameObject.SetActive(false);
         }
 
         protected override void OnShutdown() {

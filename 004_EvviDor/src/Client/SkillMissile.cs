@@ -101,7 +101,7 @@ namespace EvviDor.Client
                 PrepareJunk( junk, localId );
                 junk.RandomSprite();
                 junk.transform.SetParent( _solar, false );
-                junk.transform.localPosition = RotatePlanet( i, i / 3f * zRot );
+                junk.transform.localPosition = RotatePlanet( i, i / 3 * zRot );
                 _junks[i] = junk;
             }
         }
