@@ -35,7 +35,7 @@ namespace EvviDor.Client
         }
 
         /// <summary>
-        /// Drops dead or departed bushers and reports the rest to each other; call once per tick.
+        /// Drops dead or departed bushers and tells the members of each departure; call once per tick.
         /// </summary>
         public void BushTicking()
         {
