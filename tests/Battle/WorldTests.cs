@@ -43,6 +43,16 @@ namespace EvviDor.Tests
         public void BeansShowAreSuckedForTheScoreAndPopOutOfLostHitPoints()
         {
             Join();
+            // The map's beans come queued: ten of them grow each frame, until the last few.
+            int Shown() => UnityEngine.Object.FindObjectsOfType<EvviDor.Client.Bean>().Length;
+            run.Until(() => Shown() > 0, "the first beans", 5);
+            var grown = new System.Collections.Generic.List<int> { Shown() };
+            for (int shown = grown[0]; grown[^1] > 0; shown += grown[^1])
+            {
+                Host.Frame();
+                grown.Add(Shown() - shown);
+            }
+            Assert.All(grown.SkipLast(2), frame => Assert.Equal(10, frame));
             run.Until(SameBeans, "the map's beans", 5);
             Another();
             // Walking right into a bean sucks it to the character; the hit points, the score, grow by it.
@@ -69,6 +79,27 @@ namespace EvviDor.Tests
             run.Until(() => them.bodyAlpha.value == 0, "the other player hidden", 10);
             for (int i = 4; i < 8; i++) other.Move(0, -100, i * 0.2f);
             run.Until(() => them.bodyAlpha.value == 1, "the other player shown", 10);
+        }
+
+        [Fact]
+        public void AHostilePlayerInTheSameBushIsSeenAtHalfAlphaAndItsLeavingLeavesTheOwnCharacterSo()
+        {
+            Join();
+            var them = Another();
+            // Up-left into the bush round (2, 6), then the other player up into it too: both at half alpha, and so they stay.
+            var at = LoginHarness.Find("PadUiew(Clone)/MoveJoystick").GetComponent<MoveJoystick>().Pad.position;
+            Typed($"drag PadUiew(Clone)/MoveJoystick {at.x - 30} {at.y + 90}");
+            run.Until(() => Player.local.bodyAlpha.value == 0.5f, "the own character in the bush", 10);
+            Typed("drag PadUiew(Clone)/MoveJoystick up");
+            for (int i = 0; i < 4; i++) other.Move(0, 100, i * 0.2f);
+            run.Until(() => them.bodyAlpha.value == 0.5f, "the other player in the bush", 10);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            run.Until(() => clock.Elapsed.TotalSeconds > 0.5, "half a second in the bush");
+            Assert.Equal((0.5f, 0.5f), (Player.local.bodyAlpha.value, them.bodyAlpha.value));
+            // The other player back down, out: shown, and the own character still at half alpha.
+            for (int i = 4; i < 8; i++) other.Move(0, -100, i * 0.2f);
+            run.Until(() => them.bodyAlpha.value == 1, "the other player shown", 10);
+            Assert.Equal(0.5f, Player.local.bodyAlpha.value);
         }
 
         [Fact]
@@ -119,9 +150,13 @@ namespace EvviDor.Tests
             Another();
             var tower = UnityEngine.Object.FindObjectOfType<Tower>();
             Assert.True(tower.ready);
+            // Its cooldown shown longer than the server's (5 s): ready again, its capture bar starts anew all the same.
+            tower.CdDuration = 7;
             // Down from (2, 3.5) onto the tower at (2, 1), alone there: taken after its hold time.
             for (int i = 0; i < 4; i++) other.Move(0, -100, i * 0.2f);
             run.Until(() => !tower.ready && tower.ProgressText.text == "冷却中", "the tower cooling down", 10);
+            run.Until(() => tower.ready, "the tower ready again", 10);
+            Assert.True(tower.ProgressBar.fillAmount < 0.1f);
             // This player walks left from (4, 0) onto the tower too: its circle stops nobody.
             Typed("key A down");
             run.Until(() => Player.local.transform.position.x < 2.5f, "the own character on the tower", 10);
@@ -208,6 +243,20 @@ namespace EvviDor.Tests
         }
 
         [Fact]
+        public void TheColossusMakesTheCharacterTwiceItsSizeForItsTimeThenItsSizeAgain()
+        {
+            Join();
+            Typed("type GoldenFinger/input 3");
+            Gm("CreateItem");
+            run.Until(() => Player.local.GetComponent<ItemComponent>().FindSlotOfIndex(0).HasItem(), "the colossus", 5);
+            Aim("itemJoystick1", Vector2.right);
+            // Its size exactly, not within Vector3's tolerance.
+            bool Sized(float size) => Player.local.transform.localScale.x == size && Player.local.transform.localScale.y == size;
+            run.Until(() => Sized(2), "the character twice its size", 5);
+            run.Until(() => Sized(1), "the character its size again", 10);
+        }
+
+        [Fact]
         public void TheCatLoverThrowsACatAlongTheAimAndTheHookPullsThePlayerAimedAt()
         {
             Join();
@@ -230,6 +279,27 @@ namespace EvviDor.Tests
             Aim("itemJoystick2", them.transform.position - start);
             run.Until(() => Vector2.Distance(them.transform.position, start) < 1.5f, "them pulled", 5);
             Sees(other, Krowten.Core.Msg.Rpc, r => r.ReadPackedUInt32() == hook && r.ReadPackedUInt32() == 0 && r.ReadPackedUInt32() == 1 && r.ReadPackedUInt32() == other.netId);
+        }
+
+        [Fact]
+        public void TheCatThrownAtAnotherPlayerShowsItsShadowAllItsFlightAndLinksThemWhenLanded()
+        {
+            Join();
+            var them = Another();
+            // Right from (4, 0) by 1.5: about 4.9 from the other player, within the cat's range (2) of where it lands, 6
+            // along the aim.
+            Typed("key D down");
+            run.Until(() => Player.local.transform.position.x > 5.5f, "the own character moved", 10);
+            Typed("key D up");
+            Typed("type GoldenFinger/input 9");
+            Gm("CreateItem");
+            run.Until(() => Player.local.GetComponent<ItemComponent>().FindSlotOfIndex(0).HasItem(), "the cat lover", 5);
+            var start = Player.local.transform.position;
+            Aim("itemJoystick1", them.transform.position - start);
+            // Half way, its shadow still grows where it lands; landed, a line links the other player to it.
+            run.Until(() => Vector2.Distance(UnityEngine.Object.FindObjectOfType<Pussy>()?.transform.position ?? start, start) > 3, "the cat half way", 5);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<LandShadow>(), shadow => shadow.transform.parent == null);
+            run.Until(() => LoginHarness.Find("Pussy(Clone)/link(Clone)") != null, "the cat's link", 5);
         }
 
         /// Drags an item stick of the pad that way and lets it go.

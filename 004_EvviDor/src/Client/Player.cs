@@ -316,6 +316,8 @@ namespace EvviDor.Client
       CameraBehaviour.instance.SetTarget(this);
       BattleController.instance.OnPlayerAuthority(this);
       PadUiew.current.SwitchJoystick.RegisterPlayer(this);
+      // Its spawn came before its authority: the minimap lists it now as the local player.
+      MiniMapUiew.current?.AddPlayer(this);
     }
 
     public void OnHudSpawn(GameObject obj)
@@ -572,10 +574,9 @@ namespace EvviDor.Client
     {
       if (_currentForm != form)
       {
-        // The scale is applied before stepping, so the transform trails _currentForm by one frame.
         // The rate is 1.5 units per second times scale.
-        transform.localScale = new Vector3(_currentForm, _currentForm, 1);
         _currentForm = Mathf.MoveTowards(_currentForm, form, Time.deltaTime * 1.5f * scale);
+        transform.localScale = new Vector3(_currentForm, _currentForm, 1);
       }
     }
 
@@ -707,7 +708,8 @@ namespace EvviDor.Client
 
     public void OnExitedBush(IBushit bushit)
     {
-      if (TeamConfig.IsHostile(bushit.teamId, teamId))
+      // Hidden again from a local viewer it is hostile to, when that viewer or its ally leaves the bush.
+      if (local != null && local.IsHostile(this) && (local == bushit || TeamConfig.IsAlly(local.teamId, bushit.teamId)))
       {
         OnBushState(false);
       }
