@@ -241,8 +241,8 @@ namespace EvviDor.Stubs.Battle
 
         // ---------------------------------------------------------------- emoji painting
 
-        /// <summary>EmojiComponent's command (Cmd.Basic) and RPC (Cmd.Paint) codes.</summary>
-        const int PaintCommand = 1, PaintRpc = 2;
+        /// <summary>EmojiComponent's command and RPC codes (both Cmd.Paint).</summary>
+        const int PaintCommand = 2, PaintRpc = 2;
         /// <summary>EmojiComponent's pub var bits: PaintCount (1 &lt;&lt; 0) and PaintEquip (1 &lt;&lt; 1), taken as bit offsets.</summary>
         const int PaintCountBit = 1, PaintEquipBit = 2;
         /// <summary>The doodle slots (the pad's paint pallete).</summary>
@@ -269,7 +269,7 @@ namespace EvviDor.Stubs.Battle
             return Wire.Vars(Krowten.Core.Msg.PubVar, p.netId, Wire.Payloads(new[] { entry }));
         }
 
-        /// <summary>Cmd.Basic (i32 emojiId, v2 pos): one paint less, and the painting (RPC Cmd.Paint, same args) to everybody.</summary>
+        /// <summary>Cmd.Paint (i32 emojiId, v2 pos): one paint less, and the painting (RPC Cmd.Paint, same args) to everybody.</summary>
         void Paint(BattlePlayer p, int emojiId, Vector2 at)
         {
             if (p.emojiPaintTimes <= 0 || !Doodles.Any(e => e.configId == emojiId))

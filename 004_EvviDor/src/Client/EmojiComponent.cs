@@ -174,7 +174,7 @@ namespace EvviDor.Client
             UserEmoji equip = FindEquipEmojiOfSlot(slotIndex);
             if (equip != null)
             {
-                NetworkWriter writer = StartCommand((int)Cmd.Basic);
+                NetworkWriter writer = StartCommand((int)Cmd.Paint);
                 writer.Write(equip.emojiId);
                 writer.Write(pos);
                 FinishCommand((int)Graffiti.DefaultChanel);
