@@ -63,9 +63,8 @@ namespace EvviDor.UI
         public override void OnEnter()
         {
             _state = Match;
-            // Old avatars are destroyed on re-entry, but their anchors were already taken from
-            // _cellAnchors and are not put back.
-            _cells.ForEach(c => Destroy(c.gameObject));
+            // Old avatars are destroyed on re-entry, and their anchors are put back in _cellAnchors.
+            _cells.ForEach(c => { _cellAnchors.Add(c.parent); Destroy(c.gameObject); });
             _cells.Clear();
             matchCount.gameObject.SetActive(false);
             matchStatus.gameObject.SetActive(true);
@@ -207,6 +206,7 @@ namespace EvviDor.UI
                 // in-loop RemoveAt safe.
                 if (cell.name.Equals(data.PlayerId.ToString(), StringComparison.OrdinalIgnoreCase))
                 {
+                    _cellAnchors.Add(cell.parent);
                     Destroy(cell.gameObject);
                     _cells.RemoveAt(i);
                     return;
