@@ -100,6 +100,16 @@ namespace EvviDor.Tests
             for (int i = 4; i < 8; i++) other.Move(0, -100, i * 0.2f);
             run.Until(() => them.bodyAlpha.value == 1, "the other player shown", 10);
             Assert.Equal(0.5f, Player.local.bodyAlpha.value);
+            // The own character out, the other player in again (hidden), then the own character in: it sees them.
+            Typed($"drag PadUiew(Clone)/MoveJoystick {at.x + 30} {at.y - 90}");
+            run.Until(() => Player.local.bodyAlpha.value == 1, "the own character out of the bush", 10);
+            Typed("drag PadUiew(Clone)/MoveJoystick up");
+            for (int i = 8; i < 12; i++) other.Move(0, 100, i * 0.2f);
+            run.Until(() => them.bodyAlpha.value == 0, "the other player hidden in the bush", 10);
+            Typed($"drag PadUiew(Clone)/MoveJoystick {at.x - 30} {at.y + 90}");
+            run.Until(() => Player.local.bodyAlpha.value == 0.5f, "the own character in the bush again", 10);
+            Typed("drag PadUiew(Clone)/MoveJoystick up");
+            run.Until(() => them.bodyAlpha.value == 0.5f, "the other player seen in the bush", 10);
         }
 
         [Fact]

@@ -693,8 +693,8 @@ namespace EvviDor.Client
     {
       if (local == null) return;
       if (local == this) return;
-      //self who enter bush is ally to this player
-      if (local.IsHostile(this) && TeamConfig.IsAlly(local.teamId,other.teamId))
+      //self or its ally who enter bush sees this player
+      if (local.IsHostile(this) && (local == other || TeamConfig.IsAlly(local.teamId,other.teamId)))
       {
         OnBushState(true);
       }
