@@ -10,7 +10,7 @@ namespace Krowten.Core
         /// <summary>
         /// One writer is shared by every send, so sends must not interleave.
         /// </summary>
-        private static UnityEngine.Networking.NetworkWriter _writer = new UnityEngine.Networking.NetworkWriter();
+        private static NetworkWriter _writer = new NetworkWriter();
 		/// <summary>
 		/// Pending replies keyed by message id; each entry is removed once its reply arrives.
 		/// </summary>

@@ -14,7 +14,7 @@ namespace Krowten.Core
 	}
 	
 
-	public class Payloads : UnityEngine.Networking.MessageBase
+	public class Payloads : MessageBase
 	{
 		/// <summary>
 		/// Capacity 255, so the count always fits the single length byte.

@@ -5,7 +5,7 @@ namespace Krowten.Core
 	/// <summary>
 	/// Reply body; field order must match between Serialize and Deserialize.
 	/// </summary>
-	public class ResponseData : UnityEngine.Networking.MessageBase
+	public class ResponseData : MessageBase
 	{
 		public byte error;
 		public string message;
