@@ -52,19 +52,19 @@ namespace Krowten
 
         void RegisterHandlers()
         {
-            client.RegisterHandler((short)Msg.Spawn, OnSpawnMessage);
-            client.RegisterHandler((short)Msg.SceneSpawn, OnSceneSpawnMessage);
-            client.RegisterHandler((short)Msg.Rpc, OnRpcMessage);
-            client.RegisterHandler((short)Msg.PubVar, OnPubVarsMessage);
-            client.RegisterHandler((short)Msg.PriVar, OnPriVarsMessage);
-            client.RegisterHandler((short)Msg.Authority, OnAuthorityMessage);
-            client.RegisterHandler((short)Msg.Destroy, OnDestroyMessage);
-            client.RegisterHandler((short)Msg.SyncListAdd, OnSyncListAdd);
-            client.RegisterHandler((short)Msg.SyncListRemove, OnSyncListRemove);
-            client.RegisterHandler((short)Msg.SyncListUpdate, OnSyncListUpdate);
-            client.RegisterHandler((short)Msg.SyncListClear, OnSyncListClear);
+            client.RegisterHandler(Msg.Spawn, OnSpawnMessage);
+            client.RegisterHandler(Msg.SceneSpawn, OnSceneSpawnMessage);
+            client.RegisterHandler(Msg.Rpc, OnRpcMessage);
+            client.RegisterHandler(Msg.PubVar, OnPubVarsMessage);
+            client.RegisterHandler(Msg.PriVar, OnPriVarsMessage);
+            client.RegisterHandler(Msg.Authority, OnAuthorityMessage);
+            client.RegisterHandler(Msg.Destroy, OnDestroyMessage);
+            client.RegisterHandler(Msg.SyncListAdd, OnSyncListAdd);
+            client.RegisterHandler(Msg.SyncListRemove, OnSyncListRemove);
+            client.RegisterHandler(Msg.SyncListUpdate, OnSyncListUpdate);
+            client.RegisterHandler(Msg.SyncListClear, OnSyncListClear);
             // Responses are routed to Messager rather than to a handler on this class.
-            client.RegisterHandler((short)Msg.Response, Messager.OnResponse);
+            client.RegisterHandler(Msg.Response, Messager.OnResponse);
         }
 
         /// <summary>
@@ -421,7 +421,7 @@ namespace Krowten
                 return;
             }
 
-            obj.OnSyncList((int)Msg.SyncListAdd, msg.reader);
+            obj.OnSyncList(Msg.SyncListAdd, msg.reader);
         }
 
         void OnSyncListClear(NetworkMessage msg)
@@ -434,7 +434,7 @@ namespace Krowten
                 return;
             }
 
-            obj.OnSyncList((int)Msg.SyncListClear, msg.reader);
+            obj.OnSyncList(Msg.SyncListClear, msg.reader);
         }
 
         void OnSyncListRemove(NetworkMessage msg)
@@ -447,7 +447,7 @@ namespace Krowten
                 return;
             }
 
-            obj.OnSyncList((int)Msg.SyncListRemove, msg.reader);
+            obj.OnSyncList(Msg.SyncListRemove, msg.reader);
         }
 
         void OnSyncListUpdate(NetworkMessage msg)
@@ -460,7 +460,7 @@ namespace Krowten
                 return;
             }
 
-            obj.OnSyncList((int)Msg.SyncListUpdate, msg.reader);
+            obj.OnSyncList(Msg.SyncListUpdate, msg.reader);
         }
 
         void RegisterSpawnHandlerInternal(ClientObject obj, System.Func<ISpawnData, ClientObject> spawn, System.Action<ClientObject> unspawn)

@@ -82,7 +82,7 @@ namespace Krowten
             for(int i = 0; i < _payloads.datas.Count; ++i)
             {
                 var payload = _payloads.datas[i];
-                var com = behaviours.Find((int)payload.id);
+                var com = behaviours.Find(payload.id);
                 if(!com)
                 {
                     Debug.LogError("update sync var behaviour not found on:" + name + " id:" + payload.id.ToString());
@@ -105,7 +105,7 @@ namespace Krowten
             for(int i = 0; i < _payloads.datas.Count; ++i)
             {
                 var payload = _payloads.datas[i];
-                var com = behaviours.Find((int)payload.id);
+                var com = behaviours.Find(payload.id);
                 if(!com)
                 {
                     Debug.LogError("sync list behaviour not found on:" + name + " id:" + payload.id.ToString());
@@ -206,7 +206,7 @@ namespace Krowten
         {
             if (localAuthority && authority)
             {
-                _commander.StartMessage((short)Msg.Rpc);
+                _commander.StartMessage(Msg.Rpc);
                 _commander.WritePackedUInt32((uint)netId);
                 _commander.WritePackedUInt32((uint)comId);
                 _commander.WritePackedUInt32((uint)code);

@@ -102,19 +102,19 @@ namespace Krowten
             host.RegisterHandler(MsgType.Disconnect, OnClientDisconnectMessage);
             host.RegisterHandler(MsgType.Error, OnClientErrorMessage);
 
-            host.RegisterHandler((short)Msg.Spawn, OnSpawnMessage);
-            host.RegisterHandler((short)Msg.SceneSpawn, OnSceneSpawnMessage);
-            host.RegisterHandler((short)Msg.Rpc, OnRpcMessage);
+            host.RegisterHandler(Msg.Spawn, OnSpawnMessage);
+            host.RegisterHandler(Msg.SceneSpawn, OnSceneSpawnMessage);
+            host.RegisterHandler(Msg.Rpc, OnRpcMessage);
 
-            host.RegisterHandler((short)Msg.PubVar, OnPubVarsMessage);
-            host.RegisterHandler((short)Msg.PriVar, OnPriVarsMessage);
-            host.RegisterHandler((short)Msg.Authority, OnAuthorityMessage);
-            host.RegisterHandler((short)Msg.Destroy, OnDestroyMessage);
-            host.RegisterHandler((short)Msg.SyncListAdd, OnSyncListAdd);
-            host.RegisterHandler((short)Msg.SyncListRemove, OnSyncListRemove);
-            host.RegisterHandler((short)Msg.SyncListUpdate, OnSyncListUpdate);
-            host.RegisterHandler((short)Msg.SyncListClear, OnSyncListClear);
-            host.RegisterHandler((short)Msg.Response, Messager.OnResponse);
+            host.RegisterHandler(Msg.PubVar, OnPubVarsMessage);
+            host.RegisterHandler(Msg.PriVar, OnPriVarsMessage);
+            host.RegisterHandler(Msg.Authority, OnAuthorityMessage);
+            host.RegisterHandler(Msg.Destroy, OnDestroyMessage);
+            host.RegisterHandler(Msg.SyncListAdd, OnSyncListAdd);
+            host.RegisterHandler(Msg.SyncListRemove, OnSyncListRemove);
+            host.RegisterHandler(Msg.SyncListUpdate, OnSyncListUpdate);
+            host.RegisterHandler(Msg.SyncListClear, OnSyncListClear);
+            host.RegisterHandler(Msg.Response, Messager.OnResponse);
         }
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace Krowten
                 }
                 return;
             }
-            o.OnSyncList((int)Msg.SyncListAdd, msg.reader);
+            o.OnSyncList(Msg.SyncListAdd, msg.reader);
         }
 
         private void OnSyncListClear(NetworkMessage msg)
@@ -459,7 +459,7 @@ namespace Krowten
                 }
                 return;
             }
-            o.OnSyncList((int)Msg.SyncListClear, msg.reader);
+            o.OnSyncList(Msg.SyncListClear, msg.reader);
         }
         private void OnSyncListRemove(NetworkMessage msg)
         {
@@ -472,7 +472,7 @@ namespace Krowten
                 }
                 return;
             }
-            o.OnSyncList((int)Msg.SyncListRemove, msg.reader);
+            o.OnSyncList(Msg.SyncListRemove, msg.reader);
         }
         private void OnSyncListUpdate(NetworkMessage msg)
         {
@@ -485,7 +485,7 @@ namespace Krowten
                 }
                 return;
             }
-            o.OnSyncList((int)Msg.SyncListUpdate, msg.reader);
+            o.OnSyncList(Msg.SyncListUpdate, msg.reader);
         }
         #region spawn handler
 

@@ -32,7 +32,7 @@ namespace Krowten
         {
             switch (type)
             {
-                case (int)Msg.SyncListAdd:
+                case Msg.SyncListAdd:
                     {
                         var entry = new T();
                         entry.Deserialize(reader);
@@ -40,7 +40,7 @@ namespace Krowten
                         if (onAdd != null) onAdd(Count - 1, entry);
                         break;
                     }
-                case (int)Msg.SyncListUpdate:
+                case Msg.SyncListUpdate:
                     {
                         int index = (int)reader.ReadPackedUInt32();
                         // An index equal to Count appends, so an update can grow the list by one.
@@ -55,7 +55,7 @@ namespace Krowten
                             onUpdate(index, entry);
                         break;
                     }
-                case (int)Msg.SyncListRemove:
+                case Msg.SyncListRemove:
                     {
                         int index = (int)reader.ReadPackedUInt32();
                         if (index < 0 || index >= Count) { return; }
@@ -65,7 +65,7 @@ namespace Krowten
                         RemoveAt(index);
                         break;
                     }
-                case (int)Msg.SyncListClear:
+                case Msg.SyncListClear:
                     {
                         ClearList();
                         break;
