@@ -205,8 +205,8 @@ namespace Krowten
         }
         public SceneObject FindSceneObject(int sceneId)
         {
-            _scenedObjects.TryGetValue(sceneId, out var no);
-            return no;
+            _scenedObjects.TryGetValue(sceneId, out var obj);
+            return obj;
         }
         public SceneObject FindSceneObjectOfNetId(int netId)
         {
@@ -362,14 +362,14 @@ namespace Krowten
 
         private void OnPubVarsMessage(NetworkMessage msg)
         {
-            var b = msg.reader.ReadObject();
-            if (b) b.OnSpawnPayload(msg.reader, false, true);
+            var obj = msg.reader.ReadObject();
+            if (obj) obj.OnSpawnPayload(msg.reader, false, true);
         }
 
         private void OnPriVarsMessage(NetworkMessage msg)
         {
-            var b = msg.reader.ReadObject();
-            if (b) b.OnSpawnPayload(msg.reader, false, false);
+            var obj = msg.reader.ReadObject();
+            if (obj) obj.OnSpawnPayload(msg.reader, false, false);
         }
 
         private void OnAuthorityMessage(NetworkMessage msg)
