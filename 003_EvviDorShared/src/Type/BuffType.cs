@@ -1,131 +1,57 @@
-using UnityEngine;
 using Krowten.Core;
-using UnityEngine.Networking;
-using System;
 using MessagePack;
+using System;
 
 namespace EvviDor.Shared.Type
 {
-    [Serializable, MessagePackObject()]
-    public struct BuffSeed : IIdentifier
+    /// <summary>
+    /// Buff operations. Values follow declaration order: Add is 0 and Clear is 4.
+    /// </summary>
+    public enum BuffOp : byte
     {
-        [Key(0)]
-        public BuffType type;
-        [Key(1)]
-        public float value;
-        [Key(2)]
-        public float time;
-        [Key(3)]
-        public float percent;
-
-        [IgnoreMember]
-        public int id => (byte)type;
-
-        /// <summary>
-        /// percent is on a 0–100 scale; 0 never passes and 25 passes about a quarter of rolls.
-        /// </summary>
-        public bool True()
-        {
-            return UnityEngine.Random.Range(0f, 100f) < percent;
-        }
+        Add, Upgrade, Timeout, Remove, Clear
     }
-
-    public struct SyncBuff : ISyncEntry
+    /// <summary>
+    /// Union keys 0 to 2 pick the concrete type when deserializing. Changing a key breaks existing
+    /// peers.
+    /// </summary>
+    [Union(0, typeof(Buff))]
+    [Union(1, typeof(ValueBuff))]
+    [Union(2, typeof(PosBuff))]
+    public interface IBuff : IIdentifier
     {
-        public IBuff entry;
-
-        public void Serialize(NetworkWriter writer)
-        {
-            // The 2 passed here must match the one used in Deserialize.
-            writer.WriteBytesFull(entry.Serialize(2));
-        }
-
-        public void Deserialize(NetworkReader reader)
-        {
-            entry = reader.Deserialize<IBuff>(2);
-        }
-    }
-
-    [MessagePackObject()]
-    public class Buff : IBuff, IIdentifier
-    {
+        BuffType type { get; set; }
+        float length { get; set; }
         /// <summary>
-        /// Keys 0–2 are shared by subclasses, which start their own members at key 3.
+        /// Read-only here, unlike length, so only the implementation counts it down.
         /// </summary>
-        [Key(0)]
-        public BuffType type { get; set; }
-
-        [Key(1)]
-        public float length { get; set; }
-
-        [Key(2)]
-        public float timer { get; set; }
-
-        [IgnoreMember]
-        public int id => (byte)type;
-
-        [IgnoreMember]
-        public float left => length - timer;
-
+        float left { get; }
+        void Reset();
         /// <summary>
-        /// Only type and time carry over; the seed's value and percent are not kept here.
+        /// Returns a bool so callers can tell when the buff should stop.
         /// </summary>
-        public Buff(BuffSeed buffSeed)
-        {
-            type = buffSeed.type;
-            length = buffSeed.time;
-        }
-
-        public Buff()
-        {
-        }
-
-        public void Reset()
-        {
-            timer = 0f;
-        }
-
-        /// <summary>
-        /// Meant to be called once per frame. It returns false on the frame that reaches length and
-        /// true from the next call on; left can dip below zero by up to one frame's delta.
-        /// </summary>
-        public bool Update()
-        {
-            if(timer < length)
-            {
-                timer += Time.deltaTime;
-                return false;
-            }
-
-            return true;
-        }
+        bool Update();
     }
-
-    [MessagePackObject()]
-    public class ValueBuff : Buff
+    /// <summary>
+    /// Implicit values run from Slow = 1 to Giant = 14. Inserting a member shifts every later
+    /// value.
+    /// </summary>
+    public enum BuffType : byte
     {
-        [Key(3)]
-        public float value { get; set; }
-
-        public ValueBuff(BuffSeed seed) : base(seed)
-        {
-            value = seed.value;
-        }
-
-        public ValueBuff() { }
-    }
-
-    [MessagePackObject()]
-    public class PosBuff : Buff
-    {
-        [Key(3)]
-        public Vector2 to { get; set; }
-
-        public PosBuff(BuffSeed seed, Vector2 to) : base(seed)
-        {
-            this.to = to;
-        }
-
-        public PosBuff() { }
+        None = 0,
+        Slow,
+        Stun,
+        Crip,
+        Mute,
+        Bleed,
+        Blind,
+        Sick,
+        Heal,
+        HeadShot,
+        Enchant,
+        Invincible,
+        Invisible,
+        Fall,
+        Giant
     }
 }
