@@ -36,13 +36,13 @@ namespace EvviDor.Shared.Type
 
         public void Serialize(NetworkWriter writer)
         {
-            // The 2 passed here must match the one used in Deserialize.
-            writer.WriteBytesFull(entry.Serialize(2));
+            // The type passed here must match the one used in Deserialize.
+            writer.WriteBytesFull(entry.Serialize(SerializeType.Compress));
         }
 
         public void Deserialize(NetworkReader reader)
         {
-            entry = reader.Deserialize<IBuff>(2);
+            entry = reader.Deserialize<IBuff>(SerializeType.Compress);
         }
     }
 

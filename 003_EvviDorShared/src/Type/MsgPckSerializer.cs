@@ -12,12 +12,12 @@ namespace EvviDor.Shared.Type
     {
         public override T Deserialize<T>(byte[] bytes, int type)
         {
-            return type == 2 ? LZ4MessagePackSerializer.Deserialize<T>(bytes) : MessagePackSerializer.Deserialize<T>(bytes);
+            return type == SerializeType.Compress ? LZ4MessagePackSerializer.Deserialize<T>(bytes) : MessagePackSerializer.Deserialize<T>(bytes);
         }
 
         public override byte[] Serialize<T>(T entry, int type)
         {
-            return type == 2 ? LZ4MessagePackSerializer.Serialize(entry) : MessagePackSerializer.Serialize(entry);
+            return type == SerializeType.Compress ? LZ4MessagePackSerializer.Serialize(entry) : MessagePackSerializer.Serialize(entry);
         }
     }
 }
