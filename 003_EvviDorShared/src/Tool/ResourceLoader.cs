@@ -9,19 +9,19 @@ namespace EvviDor.Shared.Tool
     public class ResourceLoader
     {
         /// <summary>
-        /// _loads1 holds full preloads per type by id and _loads3 by name; _loads2 caches loads one
-        /// path at a time.
+        /// _preloadsById holds full preloads per type by id and _preloadsByName by name; _pathLoads
+        /// caches loads one path at a time.
         /// </summary>
-        private static Dictionary<System.Type, Dictionary<int, Object>> _loads1 = new Dictionary<System.Type, Dictionary<int, Object>>();
-        private static Dictionary<System.Type, Dictionary<int, Object>> _loads3 = new Dictionary<System.Type, Dictionary<int, Object>>();
-        private static Dictionary<System.Type, Dictionary<int, Object>> _loads2 = new Dictionary<System.Type, Dictionary<int, Object>>();
+        private static Dictionary<System.Type, Dictionary<int, Object>> _preloadsById = new Dictionary<System.Type, Dictionary<int, Object>>();
+        private static Dictionary<System.Type, Dictionary<int, Object>> _preloadsByName = new Dictionary<System.Type, Dictionary<int, Object>>();
+        private static Dictionary<System.Type, Dictionary<int, Object>> _pathLoads = new Dictionary<System.Type, Dictionary<int, Object>>();
         
         public static T Load<T>(int id, string path) where T : Object
         {
             var type = typeof(T);
-            if (!_loads2.TryGetValue(type, out var dict))
+            if (!_pathLoads.TryGetValue(type, out var dict))
             {
-                dict = _loads2[type] = new Dictionary<int, Object>();
+                dict = _pathLoads[type] = new Dictionary<int, Object>();
             }
 
             if (!dict.TryGetValue(id, out var res))
@@ -38,9 +38,9 @@ namespace EvviDor.Shared.Tool
             var type = typeof(T);
             var file = path + name;
 
-            if (!_loads2.TryGetValue(type, out var dict))
+            if (!_pathLoads.TryGetValue(type, out var dict))
             {
-                dict = _loads2[type] = new Dictionary<int, Object>();
+                dict = _pathLoads[type] = new Dictionary<int, Object>();
             }
 
             // Keyed by string hash, so two different paths with equal hashes would share one
@@ -57,7 +57,7 @@ namespace EvviDor.Shared.Tool
         public static Dictionary<int, Object> PreLoadAll<T>() where T : Object, IIdentifier
         {
             var type = typeof(T);
-            if (!_loads1.TryGetValue(type, out var dict))
+            if (!_preloadsById.TryGetValue(type, out var dict))
             {
                 // Loads every T under Resources once and caches the result even if it is empty.
                 var objs = Resources.LoadAll<T>("");
@@ -76,7 +76,7 @@ namespace EvviDor.Shared.Tool
                     loaded[equip.id] = equip;
                 }
 
-                _loads1[type] = dict = loaded;
+                _preloadsById[type] = dict = loaded;
             }
 
             return dict;
@@ -85,7 +85,7 @@ namespace EvviDor.Shared.Tool
         public static Dictionary<int, Object> PreLoadAllByName<T>() where T : Object
         {
             var type = typeof(T);
-            if (!_loads3.TryGetValue(type, out var dict))
+            if (!_preloadsByName.TryGetValue(type, out var dict))
             {
                 var objs = Resources.LoadAll<T>("");
                 var loaded = new Dictionary<int, Object>();
@@ -102,7 +102,7 @@ namespace EvviDor.Shared.Tool
                     loaded[hash] = equip;
                 }
 
-                _loads3[type] = dict = loaded;
+                _preloadsByName[type] = dict = loaded;
             }
 
             return dict;
