@@ -64,16 +64,16 @@ namespace EvviDor.Shared.Tool
                 var loaded = new Dictionary<int, Object>();
                 for (var index = 0; index < objs.Length; index++)
                 {
-                    var equip = objs[index];
+                    var asset = objs[index];
                     // When two assets share an id, the first one loaded is kept and the others are
                     // logged and skipped.
-                    if (loaded.ContainsKey(equip.id))
+                    if (loaded.ContainsKey(asset.id))
                     {
-                        Debug.LogError("resource id duplicated:" + equip.name);
+                        Debug.LogError("resource id duplicated:" + asset.name);
                         continue;
                     }
 
-                    loaded[equip.id] = equip;
+                    loaded[asset.id] = asset;
                 }
 
                 _preloadsById[type] = dict = loaded;
@@ -91,15 +91,15 @@ namespace EvviDor.Shared.Tool
                 var loaded = new Dictionary<int, Object>();
                 for (var index = 0; index < objs.Length; index++)
                 {
-                    var equip = objs[index];
-                    var hash = equip.name.GetHashCode();
+                    var asset = objs[index];
+                    var hash = asset.name.GetHashCode();
                     if (loaded.ContainsKey(hash))
                     {
-                        Debug.LogError("resource name duplicated:" + equip.name);
+                        Debug.LogError("resource name duplicated:" + asset.name);
                         continue;
                     }
 
-                    loaded[hash] = equip;
+                    loaded[hash] = asset;
                 }
 
                 _preloadsByName[type] = dict = loaded;
