@@ -99,9 +99,9 @@ namespace EvviDor.Shared.Component
             flipX = Util.DirSign(vector.x);
             // The angle uses |x|, so the curve is built for rightward motion and mirrored by
             // flipX.
-            float ddd = Mathf.Atan2(vector.y, Mathf.Abs(vector.x));
-            sin = Mathf.Sin(ddd);
-            cos = Mathf.Cos(ddd);
+            float angle = Mathf.Atan2(vector.y, Mathf.Abs(vector.x));
+            sin = Mathf.Sin(angle);
+            cos = Mathf.Cos(angle);
             float h = mag / 2;
             // A vertical throw has sin = ±1 and so no arc height; a level throw gets the full
             // flatHeight.
@@ -177,11 +177,11 @@ namespace EvviDor.Shared.Component
         {
             if (enabled != state) enabled = state;
         }
-        public abstract void OnStartMovement(Vector2 p1, Vector2 p2, float p3);
+        public abstract void OnStartMovement(Vector2 from, Vector2 vector, float value);
 
-        public void StartMovement(Vector2 p1, Vector2 p2, float p3)
+        public void StartMovement(Vector2 from, Vector2 vector, float value)
         {
-            OnStartMovement(p1, p2, p3);
+            OnStartMovement(from, vector, value);
             Enabled(true);
         }
     }
