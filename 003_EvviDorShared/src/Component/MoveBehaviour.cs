@@ -26,7 +26,7 @@ namespace EvviDor.Shared.Component
         [SerializeField]
         protected bool debug;
         [SerializeField]
-        protected UnityEngine.ContactFilter2D filter;
+        protected ContactFilter2D filter;
         [SerializeField]
         protected float slopeNormal = 0.7f;
         protected Transform body;
@@ -241,9 +241,9 @@ namespace EvviDor.Shared.Component
         /// </summary>
         public bool TestSnapPosition(Vector2 from, Vector2 to, out Vector2 target)
         {
-            var dd = to - from;
-            float dist = dd.magnitude;
-            var dir = dd / dist;
+            var delta = to - from;
+            float dist = delta.magnitude;
+            var dir = delta / dist;
             return TestSnapPosition(from, dir, dist, out target);
         }
         /// <summary>
@@ -258,8 +258,8 @@ namespace EvviDor.Shared.Component
             bool hit = coldr.Cast(dir, filter, castHits, dist) > 0;
             if (hit)
             {
-                var hit_point = castHits[0].point;
-                target = hit_point - dir * coldr.bounds.size.magnitude / 2;
+                var hitPoint = castHits[0].point;
+                target = hitPoint - dir * coldr.bounds.size.magnitude / 2;
             }
             body.position = back;
             return !hit;
@@ -334,8 +334,8 @@ namespace EvviDor.Shared.Component
 
             var pos = body.position;
             var dir = _driverTargetPos - (Vector2)pos;
-            float mag = dir.sqrMagnitude;
-            if (mag < 1e-10f)
+            float sqrMag = dir.sqrMagnitude;
+            if (sqrMag < 1e-10f)
             {
                 StopDriving();
                 return true;
@@ -346,7 +346,7 @@ namespace EvviDor.Shared.Component
             // Keeps the divisor positive once time has run out, so the last step jumps onto the
             // target.
             float timeDelta = Mathf.Max(0.001f, timeLeft);
-            float speed = Mathf.Sqrt(mag) / timeDelta;//get speed to end this move
+            float speed = Mathf.Sqrt(sqrMag) / timeDelta;//get speed to end this move
             OnDriverMoving(Vector2.MoveTowards(pos, _driverTargetPos, speed * Time.deltaTime));//take that speed to move this time
             if (debug) Debug.Log("[move]pos:" + pos.ToString("f3") + " target:" + _driverTargetPos.ToString("f3") + " left:" + timeLeft.ToString("F3"));
             bool finish = timeLeft <= 0;
@@ -363,16 +363,16 @@ namespace EvviDor.Shared.Component
 
             var pos = body.position;
             var dir = _driverTargetPos - (Vector2)pos; //allways use direct way
-            float mag = dir.sqrMagnitude;
-            if (mag < 1e-10f)
+            float sqrMag = dir.sqrMagnitude;
+            if (sqrMag < 1e-10f)
             {
                 StopDriving();
                 return true;
             }
 
             Vector2 next;
-            var dd = _driverTargetPos - (Vector2)pos;
-            float dist = dd.magnitude;
+            var delta = _driverTargetPos - (Vector2)pos;
+            float dist = delta.magnitude;
             // Snaps to the target when it is within one step, to avoid overshooting.
             if (dist <= _driverSpeed || dist <= 0.001f)
             {
@@ -380,7 +380,7 @@ namespace EvviDor.Shared.Component
             }
             else
             {
-                next = (Vector2)pos + (dd / dist) * _driverSpeed;
+                next = (Vector2)pos + (delta / dist) * _driverSpeed;
             }
             OnDriverMoving(next);
             if (debug) Debug.Log("[fsmove]pos:" + pos.ToString("f3") + " target:" + _driverTargetPos.ToString("f3"));
