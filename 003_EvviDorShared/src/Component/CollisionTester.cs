@@ -97,7 +97,7 @@ namespace EvviDor.Shared.Component
 		}
 		bool TeamTest(ITeam other)
 		{
-			return TeamConfig.IsHostile((int)team.teamId, (int)other.teamId);
+			return TeamConfig.IsHostile(team.teamId, other.teamId);
 		}
 	}
 }

@@ -218,7 +218,7 @@ namespace EvviDor.Shared.Tool
                 if (poolSize >= pool.Capacity)
                 {
                     int index = poolIndex;
-                    T entry1 = (T) pool[index];
+                    T entry1 = pool[index];
                     poolIndex++;
                     // The index wraps at the current count, so slots 0..count-1 are handed out in
                     // turn whether or not they are still active.

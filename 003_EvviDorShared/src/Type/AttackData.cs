@@ -28,7 +28,7 @@ namespace EvviDor.Shared.Type
 
         public Vector2 GetPosition()
         {
-            return new Vector2((float)x1 / 100f, (float)y1 / 100f);
+            return new Vector2(x1 / 100f, y1 / 100f);
         }
 
         public void SetDirection(Vector2 dir)
