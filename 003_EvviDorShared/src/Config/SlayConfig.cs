@@ -35,7 +35,7 @@ namespace EvviDor.Shared.Config
 		/// </summary>
 		public static SlayConfig Find(int sort, int kill)
 		{
-			int highestId = -1;
+			int highestIndex = -1;
 			var highest = int.MinValue;
 
 			for (int i = 0; i < configs.Length; i++)
@@ -47,13 +47,13 @@ namespace EvviDor.Shared.Config
 						return slay;
 					else if (slay.kills > highest)
 					{
-						highestId = i;
+						highestIndex = i;
 						highest = slay.kills;
 					}
 				}
 			}
-			if (kill > highest && highestId != -1)
-				return configs[highestId];
+			if (kill > highest && highestIndex != -1)
+				return configs[highestIndex];
 			else
 				return null;
 		}
@@ -63,18 +63,18 @@ namespace EvviDor.Shared.Config
 		/// </summary>
 		public static SlayConfig FindMax(int sort)
 		{
-			int id = -1;
+			int index = -1;
 			int highest = -1;
 			for (int i = 0; i < configs.Length; i++)
 			{
 				var slay = configs[i];
 				if (slay.type == sort && slay.kills > highest)
 				{
-					id = i;
+					index = i;
 					highest = slay.kills;
 				}
 			}
-			return id != -1 ? configs[id] : null;
+			return index != -1 ? configs[index] : null;
 		}
 		public static SlayConfig FindSeries(int kill)
 		{
