@@ -90,9 +90,9 @@ namespace EvviDor.Shared.Type
 		{
 		}
 
-		public Cooldown(bool r)
+		public Cooldown(bool ready)
 		{
-			ready = r;
+			this.ready = ready;
 		}
 
 		public Cooldown(Cooldown cd)
