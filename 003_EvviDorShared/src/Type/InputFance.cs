@@ -31,7 +31,7 @@ namespace EvviDor.Shared.Type
             if (bits == 0) return;
             if (time <= 0f) return;
             // All four bits at once go to the global section alone, not to the four separate ones.
-            if (bits == 0b00001111) // 15
+            if (bits == PlayerInput.All)
             {
                 // Each hook runs before its section gets the time.
                 OnGlobalFance();
@@ -69,7 +69,7 @@ namespace EvviDor.Shared.Type
         {
             if (bits == 0) return;
             if (time <= 0f) return;
-            if (bits == 0b00001111) // 15
+            if (bits == PlayerInput.All)
             {
                 OnGlobalFance();
                 global.RExpand(id, time);
