@@ -61,7 +61,7 @@ namespace EvviDor.Shared.Tool
                             // Configs/<TypeName>/<typename>_<id>, for example
                             // Configs/MapConfig/mapconfig_3.
                             int id = Convert.ToInt32(dr["Id"]);                            
-                            string root = Path.Combine("Configs", type.Name);
+                            string root = Path.Combine(ConfigObject.ResFolder, type.Name);
                             string path = Path.Combine(root, ConfigFileName(type, id));
                             
                             ConfigObject config = Resources.Load<ConfigObject>(path);
