@@ -8,7 +8,7 @@ namespace EvviDor.Shared.Type
         /// <summary>
         /// Runs only while the host Unity object is alive; the handler may be null.
         /// </summary>
-        public System.Action<T> handler;
+        public Action<T> handler;
         public UnityEngine.Object host;
 
         public bool Invoke(T arg)
