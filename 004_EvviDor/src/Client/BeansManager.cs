@@ -86,10 +86,10 @@ namespace EvviDor.Client
             _totalSize = MapComposer.instance.mapVector - volumeCut;
 
             // Message ids 1040 to 1043 must match the ids the server sends.
-            BattleClient.instance.client.RegisterHandler(1040, OnSpawnBeansMessage);
-            BattleClient.instance.client.RegisterHandler(1041, OnDestroyBeansMessage);
-            BattleClient.instance.client.RegisterHandler(1042, OnPopcornMessage);
-            BattleClient.instance.client.RegisterHandler(1043, OnSuckBeansMessage);
+            BattleClient.instance.client.RegisterHandler(Shared.Type.Msg.SpawnBeans, OnSpawnBeansMessage);
+            BattleClient.instance.client.RegisterHandler(Shared.Type.Msg.DestroyBeans, OnDestroyBeansMessage);
+            BattleClient.instance.client.RegisterHandler(Shared.Type.Msg.Popcorn, OnPopcornMessage);
+            BattleClient.instance.client.RegisterHandler(Shared.Type.Msg.SuckBeans, OnSuckBeansMessage);
         }
 
         void Update()
