@@ -76,7 +76,7 @@ namespace EvviDor.Client
         {
             cooldown.Reset();
         }
-        public int state { get { return 20; } }
+        public int state { get { return PlayerState.Attack; } }
         public float stateTime { get { return 0.5f; } }
         public float exclusiveTime { get { return 0; } }
         public int level { get { return 50; } }
@@ -172,7 +172,7 @@ namespace EvviDor.Client
         /// </summary>
         public bool Compatible(int stateId)
         {
-            return stateId == 1 || stateId == 2;
+            return stateId == PlayerState.Idle || stateId == PlayerState.Walk;
         }
 
         public void OnState(int stateId)
