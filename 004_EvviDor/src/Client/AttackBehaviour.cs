@@ -91,13 +91,13 @@ namespace EvviDor.Client
         {
             // An init message carries every field. Later messages carry only the dirty ones,
             // always in this order: range, then cooldown.
-            if (init || IsDirty1((byte)Range))
+            if (init || IsDirty1(Range))
             {
                 // SetRange runs before attackRange is updated, so overrides can compare the old
                 // and new values.
                 SetRange(reader.ReadSingle());
             }
-            if (init || IsDirty1((byte)Cooldown))
+            if (init || IsDirty1(Cooldown))
             {
                 cooldown.length = reader.ReadSingle();
             }
@@ -112,7 +112,7 @@ namespace EvviDor.Client
         {
 
         }
-        [Rpc((byte)RpcCode.AttackHitAt)]
+        [Rpc(RpcCode.AttackHitAt)]
         void RpcAttackHitAt(NetworkMessage netMsg)
         {
             // The point is read first, and the reader is passed on positioned after it for OnHitAt

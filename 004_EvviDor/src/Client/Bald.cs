@@ -68,7 +68,7 @@ namespace EvviDor.Client
                 if (!collder) continue;
                 var role = collder.GetComponent<Player>();
                 if (role && role != player &&
-                    TeamConfig.IsHostile((int)role.teamId, (int)(player.teamId)))
+                    TeamConfig.IsHostile(role.teamId, player.teamId))
                 {
                     _viewerList.Add(role);
                 }
