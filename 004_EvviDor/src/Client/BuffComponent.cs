@@ -204,7 +204,7 @@ namespace EvviDor.Client
 
                         if (authority)
                         {
-                            _player.behaviour.EnabledOutline(true, UnityEngine.Color.green);
+                            _player.behaviour.EnabledOutline(true, Color.green);
                         }
                         if (authority)
                         {
@@ -259,7 +259,7 @@ namespace EvviDor.Client
                     _player.bodyAlpha.Force((int)BuffType.Invisible, 0.0f, buff.left);
                     if (authority)
                     {
-                        _player.behaviour.EnabledOutline(true, UnityEngine.Color.green);
+                        _player.behaviour.EnabledOutline(true, Color.green);
                     }
                     break;
                 case BuffType.Blind:

@@ -9,7 +9,7 @@ namespace EvviDor.Client
     /// Scrolling chat text spawned by the network; it moves left and hides itself after its
     /// lifetime.
     /// </summary>
-    public class Bullshit : Krowten.NetBehaviour, IPoolable
+    public class Bullshit : NetBehaviour, IPoolable
     {
         public Text words;
 
