@@ -138,7 +138,7 @@ namespace EvviDor.Client
             {
                 var assetPath = Path.Combine(folder, BuildTargetName(Application.platform));
                 var streamingAssetsPath = Path.Combine(Application.streamingAssetsPath, assetPath);
-                var bundlePath = Path.Combine(streamingAssetsPath, info.name).ToString();
+                var bundlePath = Path.Combine(streamingAssetsPath, info.name);
                 var bundle = AssetBundle.LoadFromFile(bundlePath);
                 info.assetBundle = bundle;
             }
