@@ -123,25 +123,25 @@ namespace EvviDor.Client
         {
             int i = _suckedBeans.Count;
             if (i <= 0) return;
-            var sDt = Time.deltaTime*suckSpeed;
+            var step = Time.deltaTime*suckSpeed;
             for (int j = 0; j < i; j++)
             {
-                bool range = true;
+                bool recycle = true;
                 var suck = _suckedBeans[j];
                 if (suck.sucker)
                 {
                     var pos = suck.bean.trans.position;
-                    var tPs = suck.sucker.position;
-                    var vec = Vector2.MoveTowards(pos, tPs, sDt);
+                    var targetPos = suck.sucker.position;
+                    var vec = Vector2.MoveTowards(pos, targetPos, step);
                     suck.bean.trans.position = vec;
                     pos = vec;
-                    if (tPs != pos)
+                    if (targetPos != pos)
                     {
-                        range = false;
+                        recycle = false;
                     }
                 }
                 
-                if (range)
+                if (recycle)
                 {
                     i--;
                     _beansPool.Recycle(suck.bean);
@@ -164,9 +164,9 @@ namespace EvviDor.Client
         private BeanData ReadBeanData(NetworkReader reader)
         {
             var id  = reader.ReadInt16();
-            var ds  = reader.ReadByte();
+            var score = reader.ReadByte();
             var pos = reader.ReadShortVector2();
-            return new BeanData(id, pos, ds);
+            return new BeanData(id, pos, score);
         }
 
         private void Vector2Sbytes(Vector2 pos, out sbyte sx, out sbyte sy)
