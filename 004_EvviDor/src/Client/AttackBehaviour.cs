@@ -61,8 +61,8 @@ namespace EvviDor.Client
                 var joystick = BaseUiew<PadUiew>.current.AttackJoystick;
                 // The prefab name uses the enum's numeric value, so a value of 2 loads
                 // "Indicator_2" from "UI/Indicator/".
-                var indicator = AssetCache.GetUiAsset<BaseIndicator>("Indicator_" + ((int)type),"UI/Indicator/");
-                this.indicator = Instantiate(indicator, owner.canvas.transform, false);
+                var prefab = AssetCache.GetUiAsset<BaseIndicator>("Indicator_" + ((int)type),"UI/Indicator/");
+                this.indicator = Instantiate(prefab, owner.canvas.transform, false);
                 this.indicator.SetAttack(this);
                 this.indicator.BindJoystick(joystick);
                 owner.onFormChange += OnFormChange;

@@ -31,8 +31,8 @@ namespace EvviDor.Client
             // Payload order is a local id byte, then a prefab id byte. An id with no pool throws
             // KeyNotFoundException.
             var localId = parameter.reader.ReadByte();
-            var spawner = parameter.reader.ReadByte();
-            var bullet = _bulletsPool[spawner].Spawn();
+            var prefabId = parameter.reader.ReadByte();
+            var bullet = _bulletsPool[prefabId].Spawn();
             bullet.localId = localId;
             BulletMaker(bullet, parameter.pos, parameter.dir);
         }

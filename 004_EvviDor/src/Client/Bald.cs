@@ -44,8 +44,8 @@ namespace EvviDor.Client
             // 2-unit-wide sprite gives a scale of 3. The width is measured at scale 1, since the
             // bounds include the scale of an earlier light.
             this._light.localScale = Vector3.one;
-            var divide = _range / (_lightSprite.bounds.size.x * 0.5f);
-            this._light.localScale = new Vector3(divide, divide, 1);
+            var scale = _range / (_lightSprite.bounds.size.x * 0.5f);
+            this._light.localScale = new Vector3(scale, scale, 1);
         }
 
         public void Shutdown()

@@ -81,8 +81,8 @@ namespace EvviDor.Client
                 phase2mover.moveSpeed = Mathf.Max(0, phase2mover.moveSpeed - moveFadeSpeed * Time.deltaTime);
             }
             // Spin direction follows the throw direction.
-            float absRotate = -Shared.Tool.Util.DirSign(this._direction.x);
-            spriter.transform.Rotate(0f, 0f, absRotate * rotateSpeed * Time.deltaTime);
+            float spinSign = -Shared.Tool.Util.DirSign(this._direction.x);
+            spriter.transform.Rotate(0f, 0f, spinSign * rotateSpeed * Time.deltaTime);
         }
 
         public override void OnTimeout()
