@@ -69,9 +69,9 @@ namespace EvviDor.Client
         /// </summary>
         private void InstantiateVfx(CacheTimeObject cache, float time)
         {
-            var go = cache.entry;
-            go.transform.SetParent(_player.transform, false);
-            go.LifeTime = time;
+            var vfx = cache.entry;
+            vfx.transform.SetParent(_player.transform, false);
+            vfx.LifeTime = time;
         }
 
         private void OnEnchant(PosBuff buff)
@@ -189,17 +189,17 @@ namespace EvviDor.Client
                     {
                         // Alpha, remaining time and start time are captured for the callback
                         // below.
-                        const int Rust = (int)BuffType.Invisible;
+                        const int Invisible = (int)BuffType.Invisible;
                         var alpha = 0.0f;
                         var left = buff.left;
                         var ontime = Time.time;
 
                         _player.EraserVisualize(alpha);
-                        _player.visualizer.onErased[Rust] = a =>
+                        _player.visualizer.onErased[Invisible] = a =>
                         {
                             // The remaining time is recomputed on each erase, e.g. 3 seconds left
                             // and 1 second since onset forces alpha 0 for 2 seconds.
-                            _player.bodyAlpha.Force(Rust, alpha, left - (Time.time - ontime));
+                            _player.bodyAlpha.Force(Invisible, alpha, left - (Time.time - ontime));
                         };
 
                         if (authority)
