@@ -58,7 +58,7 @@ namespace EvviDor.Client
             for (int i = _bushGroups.Length, j = 0; j < i; j++)
             {
                 BushGroup group = _bushGroups[j];
-                int bc = group.bushes.Length;
+                int bushCount = group.bushes.Length;
                 for (int k = _bushers.Count, m = 0; m < k; m++)
                 {
                     Busher bsh = _bushers[m];
@@ -80,7 +80,7 @@ namespace EvviDor.Client
 
                     if (group.bypass || group.bounds.Contains((Vector2)point))
                     {
-                        for (int n = 0; n < bc; n++)
+                        for (int n = 0; n < bushCount; n++)
                         {
                             group.bushes[n].BushEnterTest(point, bsh);
                         }
@@ -88,7 +88,7 @@ namespace EvviDor.Client
                 }
 
                 // Every bush in the group ticks each frame, whether or not any busher was near it.
-                for (int l = 0; l < bc; l++)
+                for (int l = 0; l < bushCount; l++)
                 {
                     group.bushes[l].BushTicking();
                 }
