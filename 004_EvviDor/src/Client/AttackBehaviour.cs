@@ -61,8 +61,8 @@ namespace EvviDor.Client
                 var joystick = BaseUiew<PadUiew>.current.AttackJoystick;
                 // The prefab name uses the enum's numeric value, so a value of 2 loads
                 // "Indicator_2" from "UI/Indicator/".
-                var indicator = AssetCache.GetUiAsset<BaseIndicator>("Indicator_" + ((int)type),"UI/Indicator/");
-                this.indicator = Instantiate(indicator, owner.canvas.transform, false);
+                var prefab = AssetCache.GetUiAsset<BaseIndicator>("Indicator_" + ((int)type),"UI/Indicator/");
+                this.indicator = Instantiate(prefab, owner.canvas.transform, false);
                 this.indicator.SetAttack(this);
                 this.indicator.BindJoystick(joystick);
                 owner.onFormChange += OnFormChange;
@@ -76,7 +76,7 @@ namespace EvviDor.Client
         {
             cooldown.Reset();
         }
-        public int state { get { return 20; } }
+        public int state { get { return PlayerState.Attack; } }
         public float stateTime { get { return 0.5f; } }
         public float exclusiveTime { get { return 0; } }
         public int level { get { return 50; } }
@@ -91,13 +91,13 @@ namespace EvviDor.Client
         {
             // An init message carries every field. Later messages carry only the dirty ones,
             // always in this order: range, then cooldown.
-            if (init || IsDirty1((byte)Range))
+            if (init || IsDirty1(Range))
             {
                 // SetRange runs before attackRange is updated, so overrides can compare the old
                 // and new values.
                 SetRange(reader.ReadSingle());
             }
-            if (init || IsDirty1((byte)Cooldown))
+            if (init || IsDirty1(Cooldown))
             {
                 cooldown.length = reader.ReadSingle();
             }
@@ -112,7 +112,7 @@ namespace EvviDor.Client
         {
 
         }
-        [Rpc((byte)RpcCode.AttackHitAt)]
+        [Rpc(RpcCode.AttackHitAt)]
         void RpcAttackHitAt(NetworkMessage netMsg)
         {
             // The point is read first, and the reader is passed on positioned after it for OnHitAt
@@ -172,7 +172,7 @@ namespace EvviDor.Client
         /// </summary>
         public bool Compatible(int stateId)
         {
-            return stateId == 1 || stateId == 2;
+            return stateId == PlayerState.Idle || stateId == PlayerState.Walk;
         }
 
         public void OnState(int stateId)
