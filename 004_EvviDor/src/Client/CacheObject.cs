@@ -16,7 +16,7 @@ namespace EvviDor.Client
             {
                 if (!instance)
                 {
-                    instance = UnityEngine.Object.Instantiate(prefab) as T;
+                    instance = UnityEngine.Object.Instantiate(prefab);
                 }
                 return instance;
             }

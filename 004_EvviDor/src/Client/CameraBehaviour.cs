@@ -155,7 +155,7 @@ namespace EvviDor.Client
 		private void GetCameraSize(float size)
 		{
 			var height = size;
-			var width = height * ((float)Screen.width / (float)Screen.height);
+			var width = height * ((float)Screen.width / Screen.height);
 			// Orthographic size is half the view height, so both dimensions are doubled.
 			this.height = 2 * height;
 			this.width = 2 * width;

@@ -103,7 +103,7 @@ namespace EvviDor.Client
 
             // The gate starts in Idle, so Start can put the idle animation on screen without a
             // transition.
-            stater = new StateGate((int)PlayerState.Idle);
+            stater = new StateGate(PlayerState.Idle);
             stater.onStateChange += OnMajorStateChange;
 
             item = GetComponent<ItemComponent>();

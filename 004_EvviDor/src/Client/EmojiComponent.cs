@@ -177,7 +177,7 @@ namespace EvviDor.Client
                 NetworkWriter writer = StartCommand((int)Cmd.Paint);
                 writer.Write(equip.emojiId);
                 writer.Write(pos);
-                FinishCommand((int)Graffiti.DefaultChanel);
+                FinishCommand(Graffiti.DefaultChanel);
             }
         }
 
