@@ -16,7 +16,7 @@ namespace EvviDor.Client
             {
                 if (!instance)
                 {
-                    instance = UnityEngine.Object.Instantiate(prefab);
+                    instance = Object.Instantiate(prefab);
                 }
                 return instance;
             }

@@ -915,7 +915,7 @@ namespace EvviDor.Client
 
         public string[] hideBones;
 
-        [SerializeField, EvviDor.Shared.Type.Asset("Main/Misc/")]
+        [SerializeField, Asset("Main/Misc/")]
         public string faceFile;
         public Vector2 faceScale;
 

@@ -14,9 +14,9 @@ using EvviDor.UI;
 
 namespace EvviDor.Client
 {
-    public class EmojiComponent : Krowten.NetBehaviour
+    public class EmojiComponent : NetBehaviour
     {
-        [SerializeField, EvviDor.Shared.Type.AssetAttribute("Emoji/Png")] string _spawner;
+        [SerializeField, AssetAttribute("Emoji/Png")] string _spawner;
         [SerializeField] AudioAsset _gushSfx;
 
         [SerializeField] private int _graffiLimit = 3;
@@ -167,7 +167,7 @@ namespace EvviDor.Client
         {
             if (paintTimes <= 0)
             {
-                UnityEngine.Debug.LogWarning("paint times not enough");
+                Debug.LogWarning("paint times not enough");
                 return;
             }
 

@@ -42,7 +42,7 @@ namespace EvviDor.Client
             
             if (emoji)
             {
-                this.emoji = UnityEngine.Object.Instantiate(emoji, transform, false);
+                this.emoji = Instantiate(emoji, transform, false);
                 _animator.Play(this.emoji.animName);
                 // The spawner lives exactly as long as the emote it shows.
                 _clock.LifeTime = this.emoji.lifeTime;

@@ -120,7 +120,7 @@ namespace EvviDor.Client
         {
         }
 
-        public void MessageBox(string msg, string btnText = "OK", System.Action okAction = null)
+        public void MessageBox(string msg, string btnText = "OK", Action okAction = null)
         {
             ShowUIPanel(UIPanelName.SingleBtnMsg);
             string[] arr = { msg, btnText };

@@ -44,7 +44,7 @@ namespace EvviDor.Client
             controller.UnRegisterHandler(CurHandlerType.HandlerName);
         }
 
-        private void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
+        private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
             controller.HandlerOnScenesLoaded(this);
         }
