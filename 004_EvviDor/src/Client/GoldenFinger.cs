@@ -5,6 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using EvviDor.Shared.Tool;
+using EvviDor.Shared.Type;
 
 namespace EvviDor.Client
 {
@@ -55,14 +56,14 @@ namespace EvviDor.Client
         {
             // Every command shares message id 1031; the server tells commands apart by the string
             // written next.
-            writer.StartMessage((short) 1031);
+            writer.StartMessage(Msg.Finger);
         }
 
         private void FinishMessage()
         {
             writer.FinishMessage();
             // Sent on channel 0 through the current battle client.
-            BattleClient.instance.client.SendWriter(writer, 0);
+            BattleClient.instance.client.SendWriter(writer, Krowten.Core.Channel.Reliable);
         }
 
         private void GfShowFps()
