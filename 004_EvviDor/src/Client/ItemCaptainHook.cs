@@ -93,13 +93,13 @@ namespace EvviDor.Client {
 
         protected override void OnCasting(float time) {
             _timepass = time;
-            var main = owner.position;
+            var ownerPos = owner.position;
             Vector2 pos;
 
             // The hook steps toward its target each frame and the chain is redrawn from owner to
             // hook.
             hook.position = pos = Vector3.MoveTowards(hook.position, targetPosition, moveDelta * Time.deltaTime);
-            chain.SetPosition(0, main);
+            chain.SetPosition(0, ownerPos);
             chain.SetPosition(1, pos);
 
             switch(hookState) {
@@ -110,7 +110,7 @@ namespace EvviDor.Client {
                     }
                     // Return speed covers the full radius in the remaining back time.
                     moveDelta = launchRadius / backTime;
-                    PullBackTheHook(main);
+                    PullBackTheHook(ownerPos);
                     break;
                 case State.PullOff:
                     // While returning, a caught player is dragged along with the hook.
@@ -144,8 +144,8 @@ namespace EvviDor.Client {
             if (!activated) {
                 return;
             }
-            NetworkReader r = msg.reader;
-            ClientObject co = r.ReadObject();
+            NetworkReader reader = msg.reader;
+            ClientObject co = reader.ReadObject();
             if (!co) {
                 return;
             }
@@ -155,7 +155,7 @@ namespace EvviDor.Client {
             }
             // The server sends the point the hook returns to, so the pull ends where the server
             // expects.
-            var masterPoint = r.ReadVector2();
+            var masterPoint = reader.ReadVector2();
             hook.position = sinner.transform.position;
             spriter.sprite = catchSprite;
             PullBackTheHook(masterPoint);

@@ -119,9 +119,9 @@ namespace EvviDor.Client {
 
         public ItemSlot FindSlot(int slotId) {
             for(int i = 0, size = slots.Length; i < size; ++i) {
-                var r = slots[i];
-                if(r.slotId == slotId) {
-                    return r;
+                var slot = slots[i];
+                if(slot.slotId == slotId) {
+                    return slot;
                 }
             }
             return null;
@@ -159,15 +159,15 @@ namespace EvviDor.Client {
             }
         }
 
-        protected override void OnPriVars(NetworkReader r, bool init) {
+        protected override void OnPriVars(NetworkReader reader, bool init) {
             if(init) {
                 // On first sync the dirty mask arrives in the data instead of the normal header.
-                dirtyBits3 = (int)r.ReadPackedUInt32();
+                dirtyBits3 = (int)reader.ReadPackedUInt32();
             }
             if(IsDirty3(ItemCd) || IsDirty2(ItemCd)) {
                 // The bonus travels as a 16-bit value converted to float; the byte is the slot
                 // index.
-                BonusItemCd(r.ReadByte(), r.ReadInt16().ToFloat());
+                BonusItemCd(reader.ReadByte(), reader.ReadInt16().ToFloat());
             }
         }
 
@@ -261,12 +261,12 @@ namespace EvviDor.Client {
             return true;
         }
 
-        public void OnUseItem(ItemSlot item){
+        public void OnUseItem(ItemSlot slot){
             // The cooldown starts only if stock remains after this use.
-            if(item.quantity > 1) {
-                item.OnStartCd();
+            if(slot.quantity > 1) {
+                slot.OnStartCd();
                 if(onItemCd != null) {
-                    onItemCd(item);
+                    onItemCd(slot);
                 }
             }
         }
