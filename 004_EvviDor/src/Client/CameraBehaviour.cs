@@ -142,8 +142,8 @@ namespace EvviDor.Client
 				if (delta <= _shakeLength)
 				{
 					// Intensity falls linearly from 1 to 0 over the shake length.
-					var i = 1 - (delta / _shakeLength);
-					_transform.position += (Vector3)UnityEngine.Random.insideUnitCircle * _shakeAmount * i;
+					var intensity = 1 - (delta / _shakeLength);
+					_transform.position += (Vector3)UnityEngine.Random.insideUnitCircle * _shakeAmount * intensity;
 				}
 				else
 				{

@@ -296,15 +296,15 @@ namespace EvviDor.Client
         public void ChangeIndex(int index, SkillBehaviour skill)
         {
             var taget = FindSkillInfo(skill);
-            var norm = FindSkillInfoOfIndex(index);
+            var occupant = FindSkillInfoOfIndex(index);
 
-            if (taget == null || norm == null)
+            if (taget == null || occupant == null)
             {
                 Debug.LogWarning("skill not found while changing skill index");
                 return;
             }
 
-            norm.ChangeIndex(skill.index);
+            occupant.ChangeIndex(skill.index);
             taget.ChangeIndex(index);
         }
 
@@ -614,8 +614,8 @@ namespace EvviDor.Client
                 return;
             }
             float dist = Mathf.Sqrt(distSqr);
-            float sbDist = dist * interpolateValue * Time.fixedDeltaTime;
-            if (dist > _snapDistance || dist <= sbDist || Mathf.Approximately(dist, 0))
+            float stepDist = dist * interpolateValue * Time.fixedDeltaTime;
+            if (dist > _snapDistance || dist <= stepDist || Mathf.Approximately(dist, 0))
             {
                 mover.DrivePosition(nextPosition, this);
             }
@@ -625,7 +625,7 @@ namespace EvviDor.Client
 
                 // The walk state is marked only when the mover accepted the step; a snap does not
                 // mark walking.
-                if (mover.DrivePosition(mover.position + forward * sbDist, this))
+                if (mover.DrivePosition(mover.position + forward * stepDist, this))
                 {
                     MarkMoving();
                 }

@@ -201,8 +201,8 @@ namespace EvviDor.Client
             var view = BaseUiew<BattleInfoUiew>.current;
             view.SetAsMain(player);
             
-            var rvf = BaseUiew<BattleRoleInfoUiew>.GetOrOpen(true);
-            rvf.RefreshRoleInfo();
+            var roleInfo = BaseUiew<BattleRoleInfoUiew>.GetOrOpen(true);
+            roleInfo.RefreshRoleInfo();
         }
 
         public override void OnPlayerDeath(Player player)

@@ -201,8 +201,8 @@ namespace EvviDor.Client
                 // Keeps at most _graffiLimit sprays, default 3. The oldest one is recycled first.
                 if (_graffitis.Count > _graffiLimit)
                 {
-                    Graffiti orign = _graffitis[0];
-                    Singleton<GraffitiPainter>.instance.Recycle(orign);
+                    Graffiti oldest = _graffitis[0];
+                    Singleton<GraffitiPainter>.instance.Recycle(oldest);
                     _graffitis.RemoveAt(0);
                 }
 

@@ -47,8 +47,8 @@ namespace EvviDor.Client
 
             var position = (Vector2)transform.position + offset;
             
-            var path = MakeSomeSpark(position);
-            path.localScale = new Vector3(dir, 1f, 1f);
+            var spark = MakeSomeSpark(position);
+            spark.localScale = new Vector3(dir, 1f, 1f);
         }
 
         public override void OnTimeout()

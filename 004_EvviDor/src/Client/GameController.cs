@@ -123,8 +123,8 @@ namespace EvviDor.Client
         public void MessageBox(string msg, string btnText = "OK", Action okAction = null)
         {
             ShowUIPanel(UIPanelName.SingleBtnMsg);
-            string[] arr = { msg, btnText };
-            MsgCenter.DispatchMessage("MsgContent", arr);
+            string[] contents = { msg, btnText };
+            MsgCenter.DispatchMessage("MsgContent", contents);
             if (okAction != null) MsgCenter.DispatchMessage("OkEvent", okAction);
         }
 
