@@ -51,7 +51,7 @@ namespace EvviDor.Client
 			_zoomSpeed = zoomSpeed;
 
 			_orthographicSize = mainCamera.orthographicSize;
-			GetCameraSize(_orthographicSize);
+			UpdateCameraSize(_orthographicSize);
 			// Background scale is stored per unit of orthographic size, so multiplying by the new
 			// size keeps it covering the view while zooming.
 			_backScale = new Vector3(background.localScale.x / _orthographicSize, 1, background.localScale.z / _orthographicSize);
@@ -113,7 +113,7 @@ namespace EvviDor.Client
 				var scale = _backScale * toSize;
 				background.localScale = new Vector3(scale.x, 1, scale.z);
 				mainCamera.orthographicSize = toSize;
-				GetCameraSize(toSize);
+				UpdateCameraSize(toSize);
 				// When the target is reached, the speed goes back to the inspector value, undoing
 				// any speed set by ChangeViewSize.
 				if (Mathf.Approximately(toSize, _nextZoomSize))
@@ -152,7 +152,7 @@ namespace EvviDor.Client
 			}
 		}
 
-		private void GetCameraSize(float size)
+		private void UpdateCameraSize(float size)
 		{
 			var height = size;
 			var width = height * ((float)Screen.width / Screen.height);
