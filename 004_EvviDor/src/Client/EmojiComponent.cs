@@ -14,9 +14,9 @@ using EvviDor.UI;
 
 namespace EvviDor.Client
 {
-    public class EmojiComponent : Krowten.NetBehaviour
+    public class EmojiComponent : NetBehaviour
     {
-        [SerializeField, EvviDor.Shared.Type.AssetAttribute("Emoji/Png")] string _spawner;
+        [SerializeField, AssetAttribute("Emoji/Png")] string _spawner;
         [SerializeField] AudioAsset _gushSfx;
 
         [SerializeField] private int _graffiLimit = 3;
@@ -167,7 +167,7 @@ namespace EvviDor.Client
         {
             if (paintTimes <= 0)
             {
-                UnityEngine.Debug.LogWarning("paint times not enough");
+                Debug.LogWarning("paint times not enough");
                 return;
             }
 
@@ -177,7 +177,7 @@ namespace EvviDor.Client
                 NetworkWriter writer = StartCommand((int)Cmd.Paint);
                 writer.Write(equip.emojiId);
                 writer.Write(pos);
-                FinishCommand((int)Graffiti.DefaultChanel);
+                FinishCommand(Graffiti.DefaultChanel);
             }
         }
 
@@ -201,8 +201,8 @@ namespace EvviDor.Client
                 // Keeps at most _graffiLimit sprays, default 3. The oldest one is recycled first.
                 if (_graffitis.Count > _graffiLimit)
                 {
-                    Graffiti orign = _graffitis[0];
-                    Singleton<GraffitiPainter>.instance.Recycle(orign);
+                    Graffiti oldest = _graffitis[0];
+                    Singleton<GraffitiPainter>.instance.Recycle(oldest);
                     _graffitis.RemoveAt(0);
                 }
 

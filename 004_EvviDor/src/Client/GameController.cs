@@ -120,11 +120,11 @@ namespace EvviDor.Client
         {
         }
 
-        public void MessageBox(string msg, string btnText = "OK", System.Action okAction = null)
+        public void MessageBox(string msg, string btnText = "OK", Action okAction = null)
         {
             ShowUIPanel(UIPanelName.SingleBtnMsg);
-            string[] arr = { msg, btnText };
-            MsgCenter.DispatchMessage("MsgContent", arr);
+            string[] contents = { msg, btnText };
+            MsgCenter.DispatchMessage("MsgContent", contents);
             if (okAction != null) MsgCenter.DispatchMessage("OkEvent", okAction);
         }
 
