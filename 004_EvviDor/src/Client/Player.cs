@@ -114,7 +114,7 @@ namespace EvviDor.Client
     /// <summary>
     /// State byte 250 means dead; OnStateStart treats 1 as alive and 250 as dead.
     /// </summary>
-    public override bool dead => behaviour.state == 250;
+    public override bool dead => behaviour.state == PlayerState.Dead;
 
     void Awake()
     {
@@ -215,7 +215,7 @@ namespace EvviDor.Client
       if (init || IsDirty2(4)) OnSpeedChange(reader.ReadSingle());
     }
 
-    [RpcAttribute(16)]
+    [RpcAttribute(RpcCode.SyncVar)]
     void RpcSyncVar(NetworkMessage netMsg)
     {
       NetworkReader reader = netMsg.reader;
@@ -232,37 +232,37 @@ namespace EvviDor.Client
       }
     }
 
-    [RpcAttribute(1)]
+    [RpcAttribute(RpcCode.Attack)]
     void RpcAttack(NetworkMessage netMsg)
     {
       behaviour.OnRpcAttack(netMsg.reader);
     }
 
-    [RpcAttribute(2)]
+    [RpcAttribute(RpcCode.Position)]
     void RpcPosition(NetworkMessage msg)
     {
       behaviour.OnRpcPosition(msg.reader.ReadVector2());
     }
 
-    [RpcAttribute(3)]
+    [RpcAttribute(RpcCode.Skill)]
     void RpcSkill(NetworkMessage netMsg)
     {
       behaviour.OnRpcSkill(netMsg.reader);
     }
 
-    [RpcAttribute(5)]
+    [RpcAttribute(RpcCode.Item)]
     void RpcItem(NetworkMessage netMsg)
     {
       behaviour.OnRpcItem(netMsg.reader);
     }
 
-    [RpcAttribute(6)]
+    [RpcAttribute(RpcCode.PushPosition)]
     void RpcPushPosition(NetworkMessage netMsg)
     {
       behaviour.OnRpcPushPosition(netMsg.reader);
     }
 
-    [RpcAttribute(20)]
+    [RpcAttribute(RpcCode.PlayerKill)]
     void RpcPlayerKill(NetworkMessage netMsg)
     {
     }
@@ -391,10 +391,10 @@ namespace EvviDor.Client
     {
       switch (value)
       {
-        case 1:
+        case PlayerState.Idle:
           LiveState();
           break;
-        case 250:
+        case PlayerState.Dead:
           DeathState();
           break;
       }
@@ -404,9 +404,9 @@ namespace EvviDor.Client
     {
       switch (value)
       {
-        case 250:
+        case PlayerState.Dead:
           break;
-        case 1:
+        case PlayerState.Idle:
           break;
       }
     }
@@ -461,19 +461,19 @@ namespace EvviDor.Client
       DrivePosition(pos);
     }
 
-    [RpcAttribute(18)]
+    [RpcAttribute(RpcCode.PlayerRebirth)]
     void RpcPlayerRebirth(NetworkMessage msg)
     {
       OnPlayerRise(Shared.Tool.Util.ReadShortVector2(msg.reader));
     }
 
-    [RpcAttribute(19)]
+    [RpcAttribute(RpcCode.PlayerDeath)]
     void RpcPlayerDeath(NetworkMessage msg)
     {
       OnPlayerDead();
     }
 
-    [RpcAttribute(4)]
+    [RpcAttribute(RpcCode.TakeDamage)]
     void RpcTakeDamage(NetworkMessage msg)
     {
       short damage = msg.reader.ReadInt16();
@@ -489,7 +489,7 @@ namespace EvviDor.Client
       }
     }
 
-    [RpcAttribute(10)]
+    [RpcAttribute(RpcCode.MoveSpeed)]
     void RpcMoveSpeed(NetworkMessage msg)
     {
       var reader = msg.reader;
