@@ -293,8 +293,8 @@ namespace EvviDor.Client
             {
                 // Each item slot has its op bit (3 and 4); PreUseItem returns early unless that op
                 // bit is set.
-                PreUseItem(3, 0);
-                PreUseItem(4, 1);
+                PreUseItem(PlayerInput.Item1, 0);
+                PreUseItem(PlayerInput.Item2, 1);
 
                 PrePlaySkill(PlayerInput.Skill1);
                 PrePlaySkill(PlayerInput.Skill2);
@@ -812,7 +812,7 @@ namespace EvviDor.Client
 
         void SendInput()
         {
-            _inputWriter.StartMessage(1008);
+            _inputWriter.StartMessage(Shared.Type.Msg.Input);
             _inputWriter.WritePackedUInt32((uint)player.netId);
             _inputWriter.Write(_opInput.x1);
             _inputWriter.Write(_opInput.y1);
@@ -823,7 +823,7 @@ namespace EvviDor.Client
             _inputWriter.Write(_opInput.predictPosition);
             _inputWriter.FinishMessage();
 
-            if (player.conn.SendWriter(_inputWriter, 1))
+            if (player.conn.SendWriter(_inputWriter, Channel.Unreliable))
             {
                 if (debug)
                     Debug.Log("input send:pos:" + _opInput.predictPosition.ToString("f3")
