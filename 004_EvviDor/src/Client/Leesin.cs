@@ -140,8 +140,7 @@ namespace EvviDor.Client
                 
                 if(phantomSkill)
                 {
-                    var param = skill.parameter;
-                    phantomSkill.parameter = param;
+                    phantomSkill.parameter = skill.parameter;
                     
                     _phantom.PlayAnimation(phantomSkill);
                     _phantom.FireSkillActor(phantomSkill);

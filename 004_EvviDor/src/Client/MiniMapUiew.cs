@@ -81,8 +81,7 @@ namespace EvviDor.Client
         private void LateUpdate()
         {
             // Icons are refreshed only every _updateRate frames; at 10, one frame in ten.
-            var qui = Time.frameCount % _updateRate;
-            if (qui != 0) return;
+            if (Time.frameCount % _updateRate != 0) return;
             
             var max = _miniMapPlayerList.Count;
             if (max <= 0)

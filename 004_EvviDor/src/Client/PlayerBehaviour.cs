@@ -499,8 +499,7 @@ namespace EvviDor.Client
 
             if (CanInputItem(time))
             {
-                bool isPressUp = _propJoystick1.IsPressUp;
-                if (isPressUp && CanUseItem(0))
+                if (_propJoystick1.IsPressUp && CanUseItem(0))
                 {
                     Vector2 aiming = JoystickVector(_propJoystick1);
                     if (aiming.x != 0 || aiming.y != 0)
@@ -513,8 +512,7 @@ namespace EvviDor.Client
                     _opInput.SetItem1();
                 }
 
-                bool isPressUp2 = _propJoystick2.IsPressUp;
-                if (isPressUp2 && CanUseItem(1))
+                if (_propJoystick2.IsPressUp && CanUseItem(1))
                 {
                     Vector2 aiming = JoystickVector(_propJoystick2);
                     if (aiming.x != 0 || aiming.y != 0)
