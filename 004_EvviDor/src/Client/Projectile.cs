@@ -40,7 +40,7 @@ namespace EvviDor.Client
         protected RigidMover  mover;
         protected Destroyer   life;
         protected LandShadow  shadow;
-        protected Shared.Tool.ComponentPool<Transform> sparks;
+        protected ComponentPool<Transform> sparks;
         protected float flyTime;
         protected AudioSource audio;
         protected Vector2 _direction;
@@ -254,7 +254,7 @@ namespace EvviDor.Client
                 // The spark pool is created on the first hit and cleared in OnDestroy.
                 if (sparks == null)
                 {
-                    sparks = new Shared.Tool.ComponentPool<Transform>(_spark, 15);
+                    sparks = new ComponentPool<Transform>(_spark, 15);
                 }
                 var spawn = sparks.Spawn();
                 spawn.position = point;
