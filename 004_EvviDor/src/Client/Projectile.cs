@@ -20,9 +20,9 @@ namespace EvviDor.Client
         [SerializeField] bool _flipX  = false;
         [SerializeField] bool _scaleX = false;
         [SerializeField] bool _onlyFlying = false;
-        [Tooltip(("额外的方向*矢量"))]
+        [Tooltip("额外的方向*矢量")]
         [SerializeField] bool _multiplyDistance = false;
-        [Tooltip(("面向前进方向(Line Only)"))]
+        [Tooltip("面向前进方向(Line Only)")]
         [SerializeField] bool _faceForward = false;
         [ConfigId(typeof(BulletConfig))]
         [SerializeField] int _config;
