@@ -14,7 +14,7 @@ namespace EvviDor.Client
         /// Static, so every MsgPacker instance reads and writes one shared stream.
         /// </summary>
         private static readonly RingBuffer _ringBuffer = new RingBuffer(BufferSize);
-        private readonly byte[] _msgSize = new byte[6];
+        private readonly byte[] _header = new byte[6];
 
         public void WriteRingBuffer(byte[] buffer, int offset, int count)
         {
@@ -25,28 +25,28 @@ namespace EvviDor.Client
         {
             while (true)
             {
-                var ringBuffer2CountBytes = _ringBuffer.dataCount;
+                var bufferedBytes = _ringBuffer.dataCount;
 
-                if (ringBuffer2CountBytes < 6) //size不够，跳出循环
+                if (bufferedBytes < 6) //size不够，跳出循环
                     break;
 
                 // ReadBuffer does not consume bytes; only Clear does. A partial frame therefore
                 // stays buffered for the next call.
-                _ringBuffer.ReadBuffer(_msgSize, 0, _msgSize.Length);
-                var dataLen = BitConverter.ToInt32(_msgSize, 0);
+                _ringBuffer.ReadBuffer(_header, 0, _header.Length);
+                var dataLen = BitConverter.ToInt32(_header, 0);
 
                 if (!IsValidLength(dataLen))
                 {
                     // With a bad length no frame boundary can be found, so everything buffered is
                     // discarded.
-                    _ringBuffer.Clear(ringBuffer2CountBytes);
+                    _ringBuffer.Clear(bufferedBytes);
                     break;
                 }
 
                 // Waits until the whole frame, header included, is buffered.
-                if (ringBuffer2CountBytes < 4 + dataLen) //协议内容不够不解析
+                if (bufferedBytes < 4 + dataLen) //协议内容不够不解析
                     break;
-                _ringBuffer.Clear(_msgSize.Length);
+                _ringBuffer.Clear(_header.Length);
 
                 // IsValidLength guarantees dataLen is at least 2, so an empty payload is allowed.
                 var msgContent = new byte[dataLen - 2];
@@ -54,7 +54,7 @@ namespace EvviDor.Client
                 _ringBuffer.Clear(msgContent.Length);
 
                 //取前两位消息类型
-                var msgType = BitConverter.ToInt16(_msgSize, 4);
+                var msgType = BitConverter.ToInt16(_header, 4);
                 processDataCallback((Fennono.EMsgType) msgType, msgContent);
             }
         }
@@ -68,29 +68,29 @@ namespace EvviDor.Client
             code = 0;
             data = null;
 
-            var ringBuffer2CountBytes = _ringBuffer.dataCount;
+            var bufferedBytes = _ringBuffer.dataCount;
 
-            if (ringBuffer2CountBytes < 6) //size不够
+            if (bufferedBytes < 6) //size不够
                 return false;
 
-            _ringBuffer.ReadBuffer(_msgSize, 0, _msgSize.Length);
-            var dataLen = BitConverter.ToInt32(_msgSize, 0);
+            _ringBuffer.ReadBuffer(_header, 0, _header.Length);
+            var dataLen = BitConverter.ToInt32(_header, 0);
 
             if (!IsValidLength(dataLen))
             {
-                _ringBuffer.Clear(ringBuffer2CountBytes);
+                _ringBuffer.Clear(bufferedBytes);
                 return false;
             }
 
-            if (ringBuffer2CountBytes < 4 + dataLen) //协议内容不够不解析
+            if (bufferedBytes < 4 + dataLen) //协议内容不够不解析
                 return false;
 
             data = new byte[dataLen - 2];
-            _ringBuffer.Clear(_msgSize.Length);
+            _ringBuffer.Clear(_header.Length);
             _ringBuffer.ReadBuffer(data, 0, data.Length);
             _ringBuffer.Clear(data.Length);
 
-            code = BitConverter.ToInt16(_msgSize, 4);
+            code = BitConverter.ToInt16(_header, 4);
             return true;
         }
 
