@@ -628,7 +628,7 @@ namespace EvviDor.Client
 
     IEnumerator HitColorChange(Color color, int times)
     {
-      for (int timer = 0; timer < times; ++timer)
+      for (int i = 0; i < times; ++i)
       {
         yield return _bodyColorInterval;
         SetBodyColor(color);

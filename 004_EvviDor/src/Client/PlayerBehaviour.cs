@@ -322,7 +322,7 @@ namespace EvviDor.Client
             
             _watches.Clear();
             float nearest = float.MaxValue;
-            Player np = null;
+            Player nearestPlayer = null;
             Vector2 pos = mover.position;
             int count = Physics2D.OverlapCircleNonAlloc(pos, maxCautionDist, _nearPlayers, 1 << Layer.player);
             for (int i = 0; i < count; ++i)
@@ -342,10 +342,10 @@ namespace EvviDor.Client
                 // reach the out-of-view watch list below.
                 if (dist < nearest)
                 {
-                    var nst = trs.GetComponent<Player>();
-                    if (nst && !nst.dead)
+                    var candidate = trs.GetComponent<Player>();
+                    if (candidate && !candidate.dead)
                     {
-                        np = nst;
+                        nearestPlayer = candidate;
                         nearest = dist;
                     }
                 }
@@ -360,7 +360,7 @@ namespace EvviDor.Client
             }
 
             if (PadUiew.isShown)
-                PadUiew.current.UpdateLockTarget(np);
+                PadUiew.current.UpdateLockTarget(nearestPlayer);
             
             if (BattleInfoUiew.isShown)
                 BattleInfoUiew.current.UpdateNearPlayer(_watches);

@@ -170,7 +170,7 @@ namespace EvviDor.Client
                     // speed, or over config.flyTime. Example: length 6 at speed 3 gives a 2 s
                     // shadow.
                     float value = 0;
-                    float shad = 0;
+                    float shadowTime = 0;
                     if (_multiplyDistance)
                     {
                         vector *= config.distance;
@@ -179,17 +179,17 @@ namespace EvviDor.Client
                     {
                         case MoveBy.Speed:
                             value = config.speed;
-                            shad  = vector.magnitude / value;
+                            shadowTime = vector.magnitude / value;
                             break;
                         case MoveBy.Time:
                             value = config.flyTime;
-                            shad  = config.flyTime;
+                            shadowTime = config.flyTime;
                             break;
                     }
                     mover.StartMovement(from, vector, value);
                     // The shadow goes to the landing point. Its width is the sprite width times
                     // the current X scale.
-                    MakeSomeShadow(from + vector, spriter.size.x * transform.localScale.x, shad);
+                    MakeSomeShadow(from + vector, spriter.size.x * transform.localScale.x, shadowTime);
                     break;
                 default:
                     break;

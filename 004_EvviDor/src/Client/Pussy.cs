@@ -70,11 +70,11 @@ namespace EvviDor.Client
         {
             // Landed fires once, on the step where timer crosses config.flyTime: still moving
             // before the add, no longer moving after it.
-            var tmp = Moving();
+            var wasMoving = Moving();
             timer += Time.deltaTime;
             var now = Moving();
 
-            if (tmp && !now)
+            if (wasMoving && !now)
             {
                 Landed();
             }
