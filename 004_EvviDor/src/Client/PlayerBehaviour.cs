@@ -132,7 +132,7 @@ namespace EvviDor.Client
         {
             // Global mute blocks every input kind, including attack, item and skill, before any
             // per-kind check runs.
-            return inputable &&!inputMuter.@global.Hit(time);
+            return inputable &&!inputMuter.global.Hit(time);
         }
 
         public bool CanInputMove(float time)
@@ -383,7 +383,7 @@ namespace EvviDor.Client
             // Pending input is discarded so nothing queued before the mute gets sent once it
             // expires.
             _opInput.Reset();
-            inputMuter.@global.AddTime(hash, time + _muteplus, 0, -1);
+            inputMuter.global.AddTime(hash, time + _muteplus, 0, -1);
         }
 
         public void MuteAllInputs(string hash, float time)
@@ -655,7 +655,7 @@ namespace EvviDor.Client
                 // Atomic attacks mute all input and hold Attack state for the configured extra
                 // time plus the config attack time.
                 float eval = _attackOption.time + player.playerConfig.AttackTime();
-                inputMuter.@global.AddTime(attack.GetInstanceID(), eval, 0, -1);
+                inputMuter.global.AddTime(attack.GetInstanceID(), eval, 0, -1);
                 stater[PlayerState.Attack] = eval;
                 AttackAnimation(eval);
             }
