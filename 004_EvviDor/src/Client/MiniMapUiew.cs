@@ -103,10 +103,8 @@ namespace EvviDor.Client
                     mpm.Enabled(true);
                 }
 
-                var playerTransform = mpm.transform;
-                var playerPostion = playerTransform.position;
                 // The Vector3 position converts implicitly, so only world x and y are used.
-                var iconPosition = ScalePosition(playerPostion);
+                var iconPosition = ScalePosition(mpm.transform.position);
                 if (iconPosition != mpm.iconTransform.anchoredPosition)
                     mpm.iconTransform.anchoredPosition = iconPosition;
             }
