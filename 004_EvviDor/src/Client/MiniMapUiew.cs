@@ -81,8 +81,7 @@ namespace EvviDor.Client
         private void LateUpdate()
         {
             // Icons are refreshed only every _updateRate frames; at 10, one frame in ten.
-            var qui = Time.frameCount % _updateRate;
-            if (qui != 0) return;
+            if (Time.frameCount % _updateRate != 0) return;
             
             var max = _miniMapPlayerList.Count;
             if (max <= 0)
@@ -104,10 +103,8 @@ namespace EvviDor.Client
                     mpm.Enabled(true);
                 }
 
-                var playerTransform = mpm.transform;
-                var playerPostion = playerTransform.position;
                 // The Vector3 position converts implicitly, so only world x and y are used.
-                var iconPosition = ScalePosition(playerPostion);
+                var iconPosition = ScalePosition(mpm.transform.position);
                 if (iconPosition != mpm.iconTransform.anchoredPosition)
                     mpm.iconTransform.anchoredPosition = iconPosition;
             }

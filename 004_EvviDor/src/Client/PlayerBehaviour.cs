@@ -132,7 +132,7 @@ namespace EvviDor.Client
         {
             // Global mute blocks every input kind, including attack, item and skill, before any
             // per-kind check runs.
-            return inputable &&!inputMuter.@global.Hit(time);
+            return inputable &&!inputMuter.global.Hit(time);
         }
 
         public bool CanInputMove(float time)
@@ -293,8 +293,8 @@ namespace EvviDor.Client
             {
                 // Each item slot has its op bit (3 and 4); PreUseItem returns early unless that op
                 // bit is set.
-                PreUseItem(3, 0);
-                PreUseItem(4, 1);
+                PreUseItem(PlayerInput.Item1, 0);
+                PreUseItem(PlayerInput.Item2, 1);
 
                 PrePlaySkill(PlayerInput.Skill1);
                 PrePlaySkill(PlayerInput.Skill2);
@@ -322,7 +322,7 @@ namespace EvviDor.Client
             
             _watches.Clear();
             float nearest = float.MaxValue;
-            Player np = null;
+            Player nearestPlayer = null;
             Vector2 pos = mover.position;
             int count = Physics2D.OverlapCircleNonAlloc(pos, maxCautionDist, _nearPlayers, 1 << Layer.player);
             for (int i = 0; i < count; ++i)
@@ -342,10 +342,10 @@ namespace EvviDor.Client
                 // reach the out-of-view watch list below.
                 if (dist < nearest)
                 {
-                    var nst = trs.GetComponent<Player>();
-                    if (nst && !nst.dead)
+                    var candidate = trs.GetComponent<Player>();
+                    if (candidate && !candidate.dead)
                     {
-                        np = nst;
+                        nearestPlayer = candidate;
                         nearest = dist;
                     }
                 }
@@ -360,7 +360,7 @@ namespace EvviDor.Client
             }
 
             if (PadUiew.isShown)
-                PadUiew.current.UpdateLockTarget(np);
+                PadUiew.current.UpdateLockTarget(nearestPlayer);
             
             if (BattleInfoUiew.isShown)
                 BattleInfoUiew.current.UpdateNearPlayer(_watches);
@@ -383,7 +383,7 @@ namespace EvviDor.Client
             // Pending input is discarded so nothing queued before the mute gets sent once it
             // expires.
             _opInput.Reset();
-            inputMuter.@global.AddTime(hash, time + _muteplus, 0, -1);
+            inputMuter.global.AddTime(hash, time + _muteplus, 0, -1);
         }
 
         public void MuteAllInputs(string hash, float time)
@@ -499,8 +499,7 @@ namespace EvviDor.Client
 
             if (CanInputItem(time))
             {
-                bool isPressUp = _propJoystick1.IsPressUp;
-                if (isPressUp && CanUseItem(0))
+                if (_propJoystick1.IsPressUp && CanUseItem(0))
                 {
                     Vector2 aiming = JoystickVector(_propJoystick1);
                     if (aiming.x != 0 || aiming.y != 0)
@@ -513,8 +512,7 @@ namespace EvviDor.Client
                     _opInput.SetItem1();
                 }
 
-                bool isPressUp2 = _propJoystick2.IsPressUp;
-                if (isPressUp2 && CanUseItem(1))
+                if (_propJoystick2.IsPressUp && CanUseItem(1))
                 {
                     Vector2 aiming = JoystickVector(_propJoystick2);
                     if (aiming.x != 0 || aiming.y != 0)
@@ -657,7 +655,7 @@ namespace EvviDor.Client
                 // Atomic attacks mute all input and hold Attack state for the configured extra
                 // time plus the config attack time.
                 float eval = _attackOption.time + player.playerConfig.AttackTime();
-                inputMuter.@global.AddTime(attack.GetInstanceID(), eval, 0, -1);
+                inputMuter.global.AddTime(attack.GetInstanceID(), eval, 0, -1);
                 stater[PlayerState.Attack] = eval;
                 AttackAnimation(eval);
             }
@@ -812,7 +810,7 @@ namespace EvviDor.Client
 
         void SendInput()
         {
-            _inputWriter.StartMessage(1008);
+            _inputWriter.StartMessage(Shared.Type.Msg.Input);
             _inputWriter.WritePackedUInt32((uint)player.netId);
             _inputWriter.Write(_opInput.x1);
             _inputWriter.Write(_opInput.y1);
@@ -823,7 +821,7 @@ namespace EvviDor.Client
             _inputWriter.Write(_opInput.predictPosition);
             _inputWriter.FinishMessage();
 
-            if (player.conn.SendWriter(_inputWriter, 1))
+            if (player.conn.SendWriter(_inputWriter, Channel.Unreliable))
             {
                 if (debug)
                     Debug.Log("input send:pos:" + _opInput.predictPosition.ToString("f3")

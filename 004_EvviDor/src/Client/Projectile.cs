@@ -20,9 +20,9 @@ namespace EvviDor.Client
         [SerializeField] bool _flipX  = false;
         [SerializeField] bool _scaleX = false;
         [SerializeField] bool _onlyFlying = false;
-        [Tooltip(("额外的方向*矢量"))]
+        [Tooltip("额外的方向*矢量")]
         [SerializeField] bool _multiplyDistance = false;
-        [Tooltip(("面向前进方向(Line Only)"))]
+        [Tooltip("面向前进方向(Line Only)")]
         [SerializeField] bool _faceForward = false;
         [ConfigId(typeof(BulletConfig))]
         [SerializeField] int _config;
@@ -40,7 +40,7 @@ namespace EvviDor.Client
         protected RigidMover  mover;
         protected Destroyer   life;
         protected LandShadow  shadow;
-        protected Shared.Tool.ComponentPool<Transform> sparks;
+        protected ComponentPool<Transform> sparks;
         protected float flyTime;
         protected AudioSource audio;
         protected Vector2 _direction;
@@ -170,7 +170,7 @@ namespace EvviDor.Client
                     // speed, or over config.flyTime. Example: length 6 at speed 3 gives a 2 s
                     // shadow.
                     float value = 0;
-                    float shad = 0;
+                    float shadowTime = 0;
                     if (_multiplyDistance)
                     {
                         vector *= config.distance;
@@ -179,17 +179,17 @@ namespace EvviDor.Client
                     {
                         case MoveBy.Speed:
                             value = config.speed;
-                            shad  = vector.magnitude / value;
+                            shadowTime = vector.magnitude / value;
                             break;
                         case MoveBy.Time:
                             value = config.flyTime;
-                            shad  = config.flyTime;
+                            shadowTime = config.flyTime;
                             break;
                     }
                     mover.StartMovement(from, vector, value);
                     // The shadow goes to the landing point. Its width is the sprite width times
                     // the current X scale.
-                    MakeSomeShadow(from + vector, spriter.size.x * transform.localScale.x, shad);
+                    MakeSomeShadow(from + vector, spriter.size.x * transform.localScale.x, shadowTime);
                     break;
                 default:
                     break;
@@ -254,7 +254,7 @@ namespace EvviDor.Client
                 // The spark pool is created on the first hit and cleared in OnDestroy.
                 if (sparks == null)
                 {
-                    sparks = new Shared.Tool.ComponentPool<Transform>(_spark, 15);
+                    sparks = new ComponentPool<Transform>(_spark, 15);
                 }
                 var spawn = sparks.Spawn();
                 spawn.position = point;
