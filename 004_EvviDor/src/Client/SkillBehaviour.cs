@@ -121,7 +121,7 @@ namespace EvviDor.Client
         /// Phases 0 (idle), 1 and 7 (finished) count as inactive; every phase from 2 through 6 is
         /// active, so CanCast refuses a recast while any of them runs.
         /// </summary>
-        public bool activated { get { return phase != 0 && phase != 7 && phase != 1; } }
+        public bool activated { get { return phase != SkillPhase.None && phase != SkillPhase.Complete && phase != SkillPhase.Ready; } }
         public virtual int animationId { get { return 0; } }
         public float precastTime { get { return config.precastTime; } }
         public float castTime { get { return config.castTime; } }
@@ -140,7 +140,7 @@ namespace EvviDor.Client
         protected virtual bool Shutable()
         {
             // Only phases 2 to 6 can be shut down; idle or finished skills ignore Shutdown.
-            return phase >= 2 && phase < 7;
+            return phase >= SkillPhase.Start && phase < SkillPhase.Complete;
         }
         public void Shutdown()
         {
@@ -148,7 +148,7 @@ namespace EvviDor.Client
             {
                 // The phase is cleared before the actor is kicked, so any handler reacting to the
                 // kick already sees the skill as inactive.
-                phase = 0;
+                phase = SkillPhase.None;
                 owner.behaviour.stater.KickActor( this );
                 OnShutdown();
             }
@@ -274,7 +274,7 @@ namespace EvviDor.Client
         public virtual void OnEnter()
         {
             OnStartCast();
-            phase = 2;
+            phase = SkillPhase.Start;
         }
         public virtual void OnExit()
         {
@@ -282,7 +282,7 @@ namespace EvviDor.Client
             // The reader is released on exit, so nothing may read parameter.reader after
             // OnCastComplete.
             parameter.Clear();
-            phase = 7;
+            phase = SkillPhase.Complete;
         }
         public virtual bool Compatible( int stateId )
         {

@@ -19,25 +19,25 @@ namespace EvviDor.Client
             cooldown.Start();
             // With a precast the skill waits in phase 3 and casting starts from OnExecute. Without
             // one it goes straight to casting, or stays in phase 2 if castTime is 0.
-            if( HasPrecast() ) { phase = 3; return; }
-            if( HasCasting() ) { OnStartCasting(); phase = 5; }
+            if( HasPrecast() ) { phase = SkillPhase.PreCast; return; }
+            if( HasCasting() ) { OnStartCasting(); phase = SkillPhase.Casting; }
         }
         public override void OnExecute( float time )
         {
-            if( phase == 3 )
+            if( phase == SkillPhase.PreCast )
             {
                 OnPreCasting( time );
                 // Precast ends once elapsed time reaches precastTime. Phase 4 persists only when
                 // there is no cast phase.
                 if( time >= precastTime )
                 {
-                    OnPreCasted(); phase = 4;
-                    if( HasCasting() ) { OnStartCasting(); phase = 5; }
+                    OnPreCasted(); phase = SkillPhase.PreCasted;
+                    if( HasCasting() ) { OnStartCasting(); phase = SkillPhase.Casting; }
                 }
             }
             // Not an else: a skill that leaves precast this frame also gets its first OnCasting
             // call in the same frame.
-            if( phase == 5 )
+            if( phase == SkillPhase.Casting )
             {
                 OnCasting( time );
             }

@@ -134,7 +134,7 @@ namespace EvviDor.Client
             Vector2 pos = netMsg.reader.ReadShortVector2();
             // While dashing, the target is retimed from the current spot; otherwise the owner is
             // snapped to the position.
-            if( phase == 5 )
+            if( phase == SkillPhase.Casting )
             {
                 AdjustDestination( pos, false );
             }
