@@ -302,7 +302,7 @@ namespace EvviDor.Client
             if( IsDirty2( SkillBehaviour.CdLength ) ) cooldown.percent = r.ReadSingle();
         }
 
-        [Rpc( 9 )]
+        [Rpc( RpcCode.SkillHitAt )]
         void RpcSkillHitAt( NetworkMessage netMsg )
         {
             // The point is read first; subclasses read any further hit data from the same reader.
