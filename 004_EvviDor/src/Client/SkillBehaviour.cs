@@ -96,7 +96,7 @@ namespace EvviDor.Client
         }
         public virtual float skillRadius { get { return owner.form * config.skillRadius; } }
         public virtual float launchRadius { get { return owner.form * config.launchRadius; } }
-        public virtual int state { get { return 100; } }
+        public virtual int state { get { return PlayerState.Skill; } }
         public virtual float stateTime
         {
             get { return timeLength; }
@@ -105,7 +105,7 @@ namespace EvviDor.Client
             set { timeLength = value; owner.behaviour.OnStateTime(this); }
         }
         public float exclusiveTime { get { return 0; } }
-        public int level { get { return 100; } }
+        public int level { get { return StateLevel.Skill; } }
         public Component component { get { return this; } }
         public int phase
         {
@@ -287,7 +287,7 @@ namespace EvviDor.Client
         public virtual bool Compatible( int stateId )
         {
             // State 250 is the one state this skill refuses to run alongside.
-            return stateId != 250;
+            return stateId != PlayerState.Dead;
         }
         #endregion
         protected override void OnPriVars( NetworkReader r, bool init )
