@@ -32,7 +32,7 @@ namespace EvviDor.Client
         {
         }
 
-        [Rpc((int)RpcCode.TalentPoint)]
+        [Rpc(RpcCode.TalentPoint)]
         private void RpcTalentPoint(NetworkMessage netMsg)
         {
             // The point's uid and the talents it offers (pu n × pu id), for the talent bar to choose from.
@@ -47,7 +47,7 @@ namespace EvviDor.Client
 
         public void CommandSelectTalent(int uid, int tid)
         {
-            var writer = StartCommand((int)RpcCode.SelectTalent);
+            var writer = StartCommand(RpcCode.SelectTalent);
             // The unit id is written before the talent id, and the server reads them in that
             // order.
             writer.WritePackedUInt32((uint)uid);
@@ -55,7 +55,7 @@ namespace EvviDor.Client
             FinishCommand();
         }
 
-        [Rpc((int)RpcCode.SelectTalent)]
+        [Rpc(RpcCode.SelectTalent)]
         private void RpcAddTalent(NetworkMessage netMsg)
         {
             // Deserializes the message with an argument of 2.
@@ -86,7 +86,7 @@ namespace EvviDor.Client
             _talents.Add(new TalentData() { id = talentId, type = type});
         }
 
-        [Rpc((int)RpcCode.TalentEffect)]
+        [Rpc(RpcCode.TalentEffect)]
         private void RpcTalentEffect(NetworkMessage netMsg)
         {
             var id = netMsg.reader.Deserialize<int>(2);
