@@ -59,7 +59,7 @@ namespace EvviDor.Client
         private void RpcAddTalent(NetworkMessage netMsg)
         {
             // Deserializes the message with an argument of 2.
-            var talentId = netMsg.reader.Deserialize<int>(2);
+            var talentId = netMsg.reader.Deserialize<int>(SerializeType.Compress);
             AddTalent(talentId);
         }
 
@@ -89,7 +89,7 @@ namespace EvviDor.Client
         [Rpc(RpcCode.TalentEffect)]
         private void RpcTalentEffect(NetworkMessage netMsg)
         {
-            var id = netMsg.reader.Deserialize<int>(2);
+            var id = netMsg.reader.Deserialize<int>(SerializeType.Compress);
             var conf = ConfigObject<TalentConfig>.Find(id);
             if (!conf)
             {
