@@ -77,7 +77,7 @@ namespace EvviDor.Client
             _alphaFading = StartCoroutine(AlphaFading(mosaicsVfx.image, 0, 1, 0.5f));
         }
 
-        IEnumerator AlphaFading(UnityEngine.UI.Image image, float a1, float a2, float time)
+        IEnumerator AlphaFading(Image image, float a1, float a2, float time)
         {
             // The previous fade is stopped first; _alphaFading still holds it here because the new
             // handle is stored only after the first yield.

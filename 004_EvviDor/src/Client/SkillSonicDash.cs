@@ -101,7 +101,7 @@ namespace EvviDor.Client
             // is still handled in OnCasting.
             stateTime = time + 0.05f;
             _position = pos;
-            UnityEngine.Debug.Log("[dash]adjust:" + pos.ToString("f4") + " time:" + stateTime.ToString("f4"));
+            Debug.Log("[dash]adjust:" + pos.ToString("f4") + " time:" + stateTime.ToString("f4"));
         }
         protected override void OnCasting( float time )
         {

@@ -96,7 +96,7 @@ namespace EvviDor.Client {
         }
 
         public T FindUI<T>(int id = 0)where T:BaseUiew {
-            System.Type t = typeof(T);
+            Type t = typeof(T);
             for (int i = 0; i < _liveUis.Count; i++) {
                 BaseUiew iobj = _liveUis[i];
                 // Matches only the exact runtime type, so a subclass of T is not found. The id
@@ -166,7 +166,7 @@ namespace EvviDor.Client {
                 }
             } else {
                 ui.OnClose();
-                UnityEngine.GameObject.Destroy(ui.gameObject);
+                GameObject.Destroy(ui.gameObject);
                 _liveUis.Remove(ui);
             }
             // Still callable on a destroyed UI, because Unity destroys objects at the end of the

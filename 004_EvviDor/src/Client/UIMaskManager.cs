@@ -6,7 +6,7 @@ namespace EvviDor.Client {
     /// Controls one shared background mask, placed just under the displayed panel.
     /// </summary>
     public class UIMaskManager : BaseManager {
-        private UnityEngine.Transform _maskTrans;
+        private Transform _maskTrans;
         private Graphic _maskGraphic;
         private Color _lucencyColor;
         private Color _translucencyColor;
