@@ -86,9 +86,9 @@ namespace EvviDor.Client
         /// The reader handed in here is consumed in order by OnStartCast and the firing code, so
         /// subclasses must read fields in the same order the server wrote them.
         /// </summary>
-        public void Prepare( NetworkReader peader )
+        public void Prepare( NetworkReader reader )
         {
-            parameter.reader = peader;
+            parameter.reader = reader;
         }
         public virtual bool Compatible( IStateActor other )
         {
