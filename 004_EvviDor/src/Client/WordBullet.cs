@@ -25,13 +25,13 @@ namespace EvviDor.Client
             base.PoolReset(init, index);
 
             _startTimer = 0;
-            var mot = _words.Random();
+            var word = _words.Random();
             for (var i = 0; i < _texts.Length; i++)
             {
                 _texts[i].transform.localScale = Vector3.zero;
                 // Every word in _words needs at least as many characters as there are Text
                 // children.
-                _texts[i].text = mot[i].ToString();
+                _texts[i].text = word[i].ToString();
             }
         }
 
