@@ -24,7 +24,7 @@ namespace EvviDor.Client
         private int _ersAlpId = Shader.PropertyToID("_EraserAlpha");
         private int _ersPntId = Shader.PropertyToID("_EraserPoint");
         private int _ersDirId = Shader.PropertyToID("_EraserDir");
-        private int _mzkOn = Shader.PropertyToID("_Muzzik");
+        private int _mzkOnId = Shader.PropertyToID("_Muzzik");
         [SerializeField]
         private int _eraserMaxPhase = 6; //分成几段
         public Event<float> onErased = new Event<float>();
@@ -165,9 +165,9 @@ namespace EvviDor.Client
             // Uses per-renderer material instances, so changes affect only this character.
             foreach (var r in renderers)
             {
-                if (r.material.HasProperty(_mzkOn))
+                if (r.material.HasProperty(_mzkOnId))
                 {
-                    r.material.SetFloat(_mzkOn, value);
+                    r.material.SetFloat(_mzkOnId, value);
                 }
             }
         }
