@@ -69,12 +69,12 @@ namespace EvviDor.Client
         {
             // The bolts must be consumed together by a ThunderMark call. A second ThunderBolt call
             // before that adds to the lists, and all bolts then fall at once.
-            foreach( var thunderBolt in _thunderbolts )
+            foreach( var bolt in _thunderbolts )
             {
-                var position = thunderBolt.transform.position;
+                var position = bolt.transform.position;
                 GameObject.Instantiate( thunderBlast, position, Quaternion.identity );
                 GameObject.Instantiate( thunderStrike, position, Quaternion.identity );
-                GameObject.Destroy( thunderBolt );
+                GameObject.Destroy( bolt );
             }
             // Both lists are cleared so a later mark call cannot touch destroyed objects.
             _thunderbolts.Clear();
