@@ -6,7 +6,7 @@ namespace EvviDor.Client
 {
     public class ResourceManager : BaseManager
     {
-        private Hashtable _ht;
+        private Hashtable _cache;
 
         public ResourceManager(GameController controller) : base(controller)
         {
@@ -14,7 +14,7 @@ namespace EvviDor.Client
 
         public override void OnInit()
         {
-            _ht = new Hashtable();
+            _cache = new Hashtable();
         }
 
         /// <summary>
@@ -23,9 +23,9 @@ namespace EvviDor.Client
         /// </summary>
         public T LoadResource<T>(string path, bool isCatch = false) where T : Object
         {
-            if (_ht.Contains(path))
+            if (_cache.Contains(path))
             {
-                return _ht[path] as T;
+                return _cache[path] as T;
             }
             T res = Resources.Load<T>(path);
             if (res == null)
@@ -37,7 +37,7 @@ namespace EvviDor.Client
             {
                 // Hashtable.Add throws on a duplicate key, but the Contains check above rules that
                 // out.
-                _ht.Add(path, res);
+                _cache.Add(path, res);
             }
             return res;
         }
