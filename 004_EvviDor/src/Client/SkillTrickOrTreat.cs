@@ -52,15 +52,15 @@ namespace EvviDor.Client
         {
             base.OnStartCasting();
 
-            float symbol = 1;
+            float sign = 1;
             // value2 is the bullet count. Angles alternate sides with a growing step: n = 0,1,2,3
             // gives +1, -1, +2, -2 times config.angle.
             for (int n = 0; n < config.value2; n++)
             {
                 // Integer division, so each pair of bullets shares one offset step.
                 var seq = n/2 + 1;
-                FireBullet(vector1, Quaternion.AngleAxis(config.angle * seq * symbol, Vector3.forward) * vector2);
-                symbol = -symbol;
+                FireBullet(vector1, Quaternion.AngleAxis(config.angle * seq * sign, Vector3.forward) * vector2);
+                sign = -sign;
             }
         }
     }
