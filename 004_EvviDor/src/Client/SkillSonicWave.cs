@@ -63,10 +63,10 @@ namespace EvviDor.Client
             _wave.StartMovement(pos, dir);
 
             var entry = _waveMuzzle.entry;
-            var transform = _waveMuzzle.entry.transform;
+            var muzzle = _waveMuzzle.entry.transform;
             // Mirrors the muzzle to the way the owner faces.
-            Util.DirScale(transform, owner.behaviour.faceAngle.x);
-            transform.position = pos;
+            Util.DirScale(muzzle, owner.behaviour.faceAngle.x);
+            muzzle.position = pos;
             entry.SetActive(true);
         }
 
