@@ -42,7 +42,7 @@ namespace EvviDor.Client
             return res;
         }
 
-        public T LoadAssert<T>(string path, bool isCatch = false) where T : Object
+        public T LoadAsset<T>(string path, bool isCatch = false) where T : Object
         {
             // The prefab is always loaded as a GameObject, and T is then looked up as a component
             // on the new instance.
