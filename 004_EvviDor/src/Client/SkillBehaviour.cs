@@ -86,9 +86,9 @@ namespace EvviDor.Client
         /// The reader handed in here is consumed in order by OnStartCast and the firing code, so
         /// subclasses must read fields in the same order the server wrote them.
         /// </summary>
-        public void Prepare( NetworkReader peader )
+        public void Prepare( NetworkReader reader )
         {
-            parameter.reader = peader;
+            parameter.reader = reader;
         }
         public virtual bool Compatible( IStateActor other )
         {
@@ -96,7 +96,7 @@ namespace EvviDor.Client
         }
         public virtual float skillRadius { get { return owner.form * config.skillRadius; } }
         public virtual float launchRadius { get { return owner.form * config.launchRadius; } }
-        public virtual int state { get { return 100; } }
+        public virtual int state { get { return PlayerState.Skill; } }
         public virtual float stateTime
         {
             get { return timeLength; }
@@ -105,7 +105,7 @@ namespace EvviDor.Client
             set { timeLength = value; owner.behaviour.OnStateTime(this); }
         }
         public float exclusiveTime { get { return 0; } }
-        public int level { get { return 100; } }
+        public int level { get { return StateLevel.Skill; } }
         public Component component { get { return this; } }
         public int phase
         {
@@ -121,7 +121,7 @@ namespace EvviDor.Client
         /// Phases 0 (idle), 1 and 7 (finished) count as inactive; every phase from 2 through 6 is
         /// active, so CanCast refuses a recast while any of them runs.
         /// </summary>
-        public bool activated { get { return phase != 0 && phase != 7 && phase != 1; } }
+        public bool activated { get { return phase != SkillPhase.None && phase != SkillPhase.Complete && phase != SkillPhase.Ready; } }
         public virtual int animationId { get { return 0; } }
         public float precastTime { get { return config.precastTime; } }
         public float castTime { get { return config.castTime; } }
@@ -140,7 +140,7 @@ namespace EvviDor.Client
         protected virtual bool Shutable()
         {
             // Only phases 2 to 6 can be shut down; idle or finished skills ignore Shutdown.
-            return phase >= 2 && phase < 7;
+            return phase >= SkillPhase.Start && phase < SkillPhase.Complete;
         }
         public void Shutdown()
         {
@@ -148,7 +148,7 @@ namespace EvviDor.Client
             {
                 // The phase is cleared before the actor is kicked, so any handler reacting to the
                 // kick already sees the skill as inactive.
-                phase = 0;
+                phase = SkillPhase.None;
                 owner.behaviour.stater.KickActor( this );
                 OnShutdown();
             }
@@ -274,7 +274,7 @@ namespace EvviDor.Client
         public virtual void OnEnter()
         {
             OnStartCast();
-            phase = 2;
+            phase = SkillPhase.Start;
         }
         public virtual void OnExit()
         {
@@ -282,12 +282,12 @@ namespace EvviDor.Client
             // The reader is released on exit, so nothing may read parameter.reader after
             // OnCastComplete.
             parameter.Clear();
-            phase = 7;
+            phase = SkillPhase.Complete;
         }
         public virtual bool Compatible( int stateId )
         {
             // State 250 is the one state this skill refuses to run alongside.
-            return stateId != 250;
+            return stateId != PlayerState.Dead;
         }
         #endregion
         protected override void OnPriVars( NetworkReader r, bool init )
@@ -302,7 +302,7 @@ namespace EvviDor.Client
             if( IsDirty2( SkillBehaviour.CdLength ) ) cooldown.percent = r.ReadSingle();
         }
 
-        [Rpc( 9 )]
+        [Rpc( RpcCode.SkillHitAt )]
         void RpcSkillHitAt( NetworkMessage netMsg )
         {
             // The point is read first; subclasses read any further hit data from the same reader.

@@ -101,7 +101,7 @@ namespace EvviDor.Client
             // is still handled in OnCasting.
             stateTime = time + 0.05f;
             _position = pos;
-            UnityEngine.Debug.Log("[dash]adjust:" + pos.ToString("f4") + " time:" + stateTime.ToString("f4"));
+            Debug.Log("[dash]adjust:" + pos.ToString("f4") + " time:" + stateTime.ToString("f4"));
         }
         protected override void OnCasting( float time )
         {
@@ -134,7 +134,7 @@ namespace EvviDor.Client
             Vector2 pos = netMsg.reader.ReadShortVector2();
             // While dashing, the target is retimed from the current spot; otherwise the owner is
             // snapped to the position.
-            if( phase == 5 )
+            if( phase == SkillPhase.Casting )
             {
                 AdjustDestination( pos, false );
             }
