@@ -99,7 +99,7 @@ namespace EvviDor.UI
                     FromText.text = "来自：附近的人";
                     break;
             }
-            // As with the source, an unlisted mode keeps the previous label.
+            // An unlisted mode keeps the previous label.
             switch (data.GameMode)
             {
                 case EGameMode.Gnone:
