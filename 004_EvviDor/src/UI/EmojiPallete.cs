@@ -28,7 +28,7 @@ namespace EvviDor.UI
                 this.data = userData;
                 // Also enables the selector's polygon, so selectors that receive no data are never
                 // hit-tested as active.
-                this.icon.sprite = EvviDor.Client.AssetCache.GetEmoji<Sprite>(userData.config.file);
+                this.icon.sprite = Client.AssetCache.GetEmoji<Sprite>(userData.config.file);
                 this.polygon.gameObject.SetActive(true);
             }
 
@@ -88,12 +88,12 @@ namespace EvviDor.UI
 
         private void PaintCurrentSelector() {
             if (_current != null) {
-                var charactor = Client.Player.local;
+                var charactor = Player.local;
                 var pos = charactor.position;
                 // Places the emoji 2 units ahead of the local player on the side it faces.
                 var sign = Tool.Util.DirSign(charactor.behaviour.faceAngle.x);
                 pos += sign * Vector2.right * 2;
-                Client.Player.local.emoji.StartPaint(pos, _current.index);
+                Player.local.emoji.StartPaint(pos, _current.index);
             }
         }
 

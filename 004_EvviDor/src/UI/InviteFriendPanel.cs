@@ -55,7 +55,7 @@ namespace EvviDor.UI
             base.OnEnter();
             Debug.Log("邀请好友列表请求");
             InviteFriendListReq req = new InviteFriendListReq();
-            controller.SendRequest(Fennono.EMsgType.MsgInviteFriendList, req.ToByteArray());
+            controller.SendRequest(EMsgType.MsgInviteFriendList, req.ToByteArray());
         }
 
         public override void OnExit()
