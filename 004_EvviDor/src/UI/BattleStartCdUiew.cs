@@ -57,8 +57,7 @@ namespace EvviDor.UI
                 Debug.LogError("number too large");
                 return;
             }
-            var sprite = numbers[num];
-            numberImage.sprite = sprite;
+            numberImage.sprite = numbers[num];
         }
 
         private IEnumerator Countdown(float time)
