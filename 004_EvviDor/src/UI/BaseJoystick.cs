@@ -231,13 +231,13 @@ namespace EvviDor.UI
         /// are in screen space.
         /// </summary>
         protected virtual void ThumbPosition(Vector2 touchPosition) {
-            Vector2 deg = touchPosition - (Vector2)Pad.position;
-            float mag = deg.magnitude;
+            Vector2 offset = touchPosition - (Vector2)Pad.position;
+            float mag = offset.magnitude;
             if(mag > Radius) {
-                deg = deg / mag * Radius;
+                offset = offset / mag * Radius;
             }
 
-            Thumb.anchoredPosition = deg;
+            Thumb.anchoredPosition = offset;
         }
 
         /// <summary>
