@@ -217,9 +217,9 @@ namespace EvviDor.UI
             // past the area's end.
             float per = (float)score / killTarget;
             float width = teamMarkArea.sizeDelta.x;
-            float arg = width * per;
+            float x = width * per;
             teamMark.score.text = score.ToString();
-            teamMark.transform.anchoredPosition = new Vector2(arg, 0);
+            teamMark.transform.anchoredPosition = new Vector2(x, 0);
         }
 
         public void InitTeam(int count)
@@ -289,7 +289,7 @@ namespace EvviDor.UI
             }
             _rankInfos.Sort();
             int count = _rankInfos.Count;
-            int count1 = _rankSlots.Count;
+            int slotCount = _rankSlots.Count;
             for (int i = 0; i < count; i++)
             {
                 var rankInfo = _rankInfos[i];
@@ -297,7 +297,7 @@ namespace EvviDor.UI
                 {
                     _selfRankSlot.SetRankSlot(rankInfo.rank + 1, Player.local.nickName, rankInfo.score.ToString());
                 }
-                for (int j = 0; j < count1; j++)
+                for (int j = 0; j < slotCount; j++)
                 {
                     RankSlot slot = _rankSlots[j];
                     if (slot.rank == rankInfo.rank)
