@@ -63,7 +63,7 @@ namespace EvviDor.UI
             }
             // Selects the first selector whatever data was given; this needs selectors to be
             // non-empty.
-            ThisSelector(selectors[0]);
+            SetCurrentSelector(selectors[0]);
         }
 
         private Selector FindSelector(int id) {
@@ -77,7 +77,7 @@ namespace EvviDor.UI
             return null;
         }
 
-        private void ThisSelector(Selector selector) {
+        private void SetCurrentSelector(Selector selector) {
             _current = selector;
             selector.SelectEffect(true);
         }
@@ -144,7 +144,7 @@ namespace EvviDor.UI
             for (int i = 0; i < selectors.Length; ++i) {
                 Selector sele = selectors[i];
                 if (sele.polygon.OverlapPoint(((PointerEventData)data).position)) {
-                    ThisSelector(sele);
+                    SetCurrentSelector(sele);
                     PaintCurrentSelector();
                     break;
                 }
