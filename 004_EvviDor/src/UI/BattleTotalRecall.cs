@@ -98,24 +98,24 @@ namespace EvviDor.UI
         {
         }
 
-        void OnBattleResults(GameBalanceRes brd)
+        void OnBattleResults(GameBalanceRes res)
         {
             var count = 0;
             Muhammad.Instance.FinishLoading(this);
-            coinText.text = brd.GoldAdd.ToString();
+            coinText.text = res.GoldAdd.ToString();
 
-            expText.text = brd.ScoreAdd.ToString();
+            expText.text = res.ScoreAdd.ToString();
 
             // Ranks arrive zero-based and may come in any order, so sorting first puts cells in
             // rank order; the server count is used unchanged as the denominator.
-            var scores = brd.PlayerScores.OrderBy(p => p.Rank).ToArray();
+            var scores = res.PlayerScores.OrderBy(p => p.Rank).ToArray();
 
             foreach (var score in scores)
             {
                 if (score.PlayerId == Models.player.id)
                 {
                     // Shown one-based: rank 0 of 6 players reads "1/6".
-                    selfRank.text = (score.Rank + 1).ToString() + "/" + brd.PlayerScores.Count;
+                    selfRank.text = (score.Rank + 1).ToString() + "/" + res.PlayerScores.Count;
                 }
 
                 // Rank 0 fills the fixed leader cell; every other rank clones the prefab, and
@@ -164,10 +164,10 @@ namespace EvviDor.UI
         /// Reply to MsgGameBalanceReq; the loading indicator is dismissed before parsing, so a
         /// malformed payload throws after the spinner is already gone.
         /// </summary>
-        private void OnMasterBattleData(byte[] obj)
+        private void OnMasterBattleData(byte[] data)
         {
             Muhammad.Loaded("BattleRecall");
-            OnBattleResults(GameBalanceRes.Parser.ParseFrom(obj));
+            OnBattleResults(GameBalanceRes.Parser.ParseFrom(data));
         }
     }
 }
