@@ -102,9 +102,9 @@ namespace EvviDor.UI {
 		/// <summary>
 		/// The two boards are exclusive: true shows the countdown, false shows role selection.
 		/// </summary>
-		void SwitchingBoard (bool time) {
-			timeBoard.SetActive (time);
-			roleBoard.SetActive (!time);
+		void SwitchingBoard (bool showTimeBoard) {
+			timeBoard.SetActive (showTimeBoard);
+			roleBoard.SetActive (!showTimeBoard);
 		}
 
 		public void OnClickChangeRole () {
