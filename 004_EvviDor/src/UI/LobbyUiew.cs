@@ -79,9 +79,9 @@ namespace EvviDor.UI
                 {
                     if (mail.Awarded || mail.Attachments.Count == 0) continue;
                     var prize = new Prize { PrizeFrom = PrizeFrom.Mail, PrizeId = mail.MailId };
-                    foreach (var a in mail.Attachments)
+                    foreach (var attachment in mail.Attachments)
                     {
-                        prize.PrizeItemList.Add(new PrizeItem { Name = a.AttachmentData, Count = a.Count });
+                        prize.PrizeItemList.Add(new PrizeItem { Name = attachment.AttachmentData, Count = attachment.Count });
                     }
                     prizes.Add(prize);
                 }
