@@ -28,7 +28,7 @@ namespace EvviDor.UI
                 this.data = userData;
                 // Also enables the selector's polygon, so selectors that receive no data are never
                 // hit-tested as active.
-                this.icon.sprite = EvviDor.Client.AssetCache.GetEmoji<Sprite>(userData.config.file);
+                this.icon.sprite = Client.AssetCache.GetEmoji<Sprite>(userData.config.file);
                 this.polygon.gameObject.SetActive(true);
             }
 
@@ -63,7 +63,7 @@ namespace EvviDor.UI
             }
             // Selects the first selector whatever data was given; this needs selectors to be
             // non-empty.
-            ThisSelector(selectors[0]);
+            SetCurrentSelector(selectors[0]);
         }
 
         private Selector FindSelector(int id) {
@@ -77,7 +77,7 @@ namespace EvviDor.UI
             return null;
         }
 
-        private void ThisSelector(Selector selector) {
+        private void SetCurrentSelector(Selector selector) {
             _current = selector;
             selector.SelectEffect(true);
         }
@@ -88,12 +88,12 @@ namespace EvviDor.UI
 
         private void PaintCurrentSelector() {
             if (_current != null) {
-                var charactor = Client.Player.local;
+                var charactor = Player.local;
                 var pos = charactor.position;
                 // Places the emoji 2 units ahead of the local player on the side it faces.
                 var sign = Tool.Util.DirSign(charactor.behaviour.faceAngle.x);
                 pos += sign * Vector2.right * 2;
-                Client.Player.local.emoji.StartPaint(pos, _current.index);
+                Player.local.emoji.StartPaint(pos, _current.index);
             }
         }
 
@@ -144,7 +144,7 @@ namespace EvviDor.UI
             for (int i = 0; i < selectors.Length; ++i) {
                 Selector sele = selectors[i];
                 if (sele.polygon.OverlapPoint(((PointerEventData)data).position)) {
-                    ThisSelector(sele);
+                    SetCurrentSelector(sele);
                     PaintCurrentSelector();
                     break;
                 }
