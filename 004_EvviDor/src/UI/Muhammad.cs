@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Test = EvviDor.Client.Test;
-using Test2 = EvviDor.Client.Test;
-using Test3 = EvviDor.Client.Test;
 
 using Object = UnityEngine.Object;
 using Interval = EvviDor.Shared.Type.Interval;
@@ -321,7 +319,7 @@ namespace EvviDor.UI
 
         public void StartLoading(Object obj, float timeout = 0f)
         {
-            if (Test3.offline)
+            if (Test.offline)
 	        {
 	            return;
 	        }
@@ -331,7 +329,7 @@ namespace EvviDor.UI
 
         public static void Loading(string key, float timeout = 0f, string msg = null)
         {
-            if (Test2.offline)
+            if (Test.offline)
 	        {
 	            return;
 	        }
