@@ -58,8 +58,8 @@ namespace EvviDor.UI
             PressTime = 0;
 
             Vector2 touchPosition = CalcUguiLocalPos(Pad, eventData);
-            Vector2 deg = touchPosition - new Vector2(ThumbArea.transform.localPosition.x, ThumbArea.transform.localPosition.y);
-            if (deg.magnitude <= Thumb.rect.height / 2)
+            Vector2 offset = touchPosition - new Vector2(ThumbArea.transform.localPosition.x, ThumbArea.transform.localPosition.y);
+            if (offset.magnitude <= Thumb.rect.height / 2)
             {
                 ThumbPosition(touchPosition);
             }
@@ -103,13 +103,13 @@ namespace EvviDor.UI
         /// Works in the pad's local space, not screen space, relative to the thumb area's position.
         /// </summary>
         protected override void ThumbPosition(Vector2 touchPosition) {
-            Vector2 deg = touchPosition - (Vector2)ThumbArea.rectTransform.localPosition;
-            float mag = deg.magnitude;
+            Vector2 offset = touchPosition - (Vector2)ThumbArea.rectTransform.localPosition;
+            float mag = offset.magnitude;
             if(mag > Radius)
             {
-                deg = deg / mag * Radius;
+                offset = offset / mag * Radius;
             }
-            Thumb.anchoredPosition = deg;
+            Thumb.anchoredPosition = offset;
         }
 
         private void ShowArrowDirection() {
