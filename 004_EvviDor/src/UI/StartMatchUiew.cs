@@ -105,7 +105,7 @@ namespace EvviDor.UI
                 {
                     // roleToggle acts as a template kept in the same parent; each clone is
                     // activated only after its icon and name are filled.
-                    Toggle newRole = Instantiate(roleToggle, roleToggle.transform.parent, false) as Toggle;
+                    Toggle newRole = Instantiate(roleToggle, roleToggle.transform.parent, false);
                     var sprite = newRole.transform.FindOfName("role_icon").GetComponent<Image>();
                     sprite.sprite = config.sprite;
                     newRole.GetComponentInChildren<Text>().text = config.Name;
