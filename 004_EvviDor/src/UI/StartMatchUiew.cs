@@ -106,8 +106,8 @@ namespace EvviDor.UI
                     // roleToggle acts as a template kept in the same parent; each clone is
                     // activated only after its icon and name are filled.
                     Toggle newRole = Instantiate(roleToggle, roleToggle.transform.parent, false);
-                    var sprite = newRole.transform.FindOfName("role_icon").GetComponent<Image>();
-                    sprite.sprite = config.sprite;
+                    var icon = newRole.transform.FindOfName("role_icon").GetComponent<Image>();
+                    icon.sprite = config.sprite;
                     newRole.GetComponentInChildren<Text>().text = config.Name;
                     newRole.gameObject.SetActive(true);
 
