@@ -123,7 +123,7 @@ namespace EvviDor.UI
         /// </summary>
         SkinSlot SpawnSkinsOfCharacter(int chtId)
         {
-            SkinSlot first = null;
+            SkinSlot defaultSkin = null;
 
             foreach(var skin in _skinSlots)
             {
@@ -150,12 +150,12 @@ namespace EvviDor.UI
 
                     if (config.isDefault)
                     {
-                        first = slot;
+                        defaultSkin = slot;
                     }
                 }
             }
 
-            return first;
+            return defaultSkin;
         }
 
         void SelectSkin(SkinSlot slot)
@@ -460,10 +460,10 @@ namespace EvviDor.UI
             // The match request reads Models.player.roleConfig, so this set must come before
             // matching is allowed.
             Models.player.SetRole(config);
-            var first = SpawnSkinsOfCharacter(config.id);
-            if (first != null)
+            var defaultSkin = SpawnSkinsOfCharacter(config.id);
+            if (defaultSkin != null)
             {
-                SelectSkin(first);
+                SelectSkin(defaultSkin);
             }
         }
 
