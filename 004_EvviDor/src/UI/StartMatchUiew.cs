@@ -371,8 +371,8 @@ namespace EvviDor.UI
             // The friend slot is marked ready for any ready broadcast, including one about this
             // client.
             friendSlot1.Ready(true);
-            var req = (Fennono.GameReadyBrd)obj;
-            if (Models.player.id == req.PlayerId)
+            var brd = (Fennono.GameReadyBrd)obj;
+            if (Models.player.id == brd.PlayerId)
             {
                 // The local player may not change role while ready.
                 RoleSlotToggle(false);
@@ -387,8 +387,8 @@ namespace EvviDor.UI
         void OnFriendReadyCanceled(object obj)
         {
             friendSlot1.Ready(false);
-            var req = (Fennono.CancelGameReadyBrd)obj;
-            if (Models.player.id == req.PlayerId)
+            var brd = (Fennono.CancelGameReadyBrd)obj;
+            if (Models.player.id == brd.PlayerId)
             {
                 RoleSlotToggle(true);
                 roomConfig.Ready(false);
