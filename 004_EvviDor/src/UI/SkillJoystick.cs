@@ -471,9 +471,9 @@ namespace EvviDor.UI
 			{
 				// Scales the axis by the launch radius and caps it at length 1, e.g. length 3 with
 				// radius 6 gives 0.5, length 8 gives 1.
-				var axis = Axis.magnitude / bindSkill.config.launchRadius;
-				if (axis >= 1f) { Axis = Axis.normalized; }
-				else { Axis = Axis.normalized * axis; }
+				var ratio = Axis.magnitude / bindSkill.config.launchRadius;
+				if (ratio >= 1f) { Axis = Axis.normalized; }
+				else { Axis = Axis.normalized * ratio; }
 			}
 
 			OldAxis = Axis;
