@@ -26,8 +26,7 @@ namespace EvviDor.UI
         {
             // Enum.Parse throws if the string matches no UIPanelName member, including an empty
             // string, so each stored name has to match one exactly.
-            var uipn = (UIPanelName)Enum.Parse(typeof(UIPanelName), PanelNameString);
-            PanelName = uipn;
+            PanelName = (UIPanelName)Enum.Parse(typeof(UIPanelName), PanelNameString);
         }
     }
 
