@@ -324,8 +324,7 @@ namespace EvviDor.UI
                         });
                     }
 
-                    var j = JsonUtility.ToJson(u);
-                    PlayerPrefs.SetString(UserEmojiSetting, j);
+                    PlayerPrefs.SetString(UserEmojiSetting, JsonUtility.ToJson(u));
 
                     // Offline updates the icon right away; online waits for OnSaveEmoji.
                     SetEmojiSlotImage(c.icon, emoji.config.id);
