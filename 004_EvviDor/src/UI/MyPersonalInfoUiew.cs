@@ -21,11 +21,11 @@ namespace EvviDor.UI
             base.Awake();
             // Both handlers are bound to this view: a reply after it is gone is dropped.
             MasterClient.Register(EMsgType.MsgPlayerEditInfo, new MsHandler(this, OnPlayerEditOk));
-            MasterClient.Register(EMsgType.MsgPlayerMyInfo, new MsHandler(this, OnPersonalInfoStart));
+            MasterClient.Register(EMsgType.MsgPlayerMyInfo, new MsHandler(this, OnPersonalInfoResponse));
         }
 
         /// <summary>
-        /// The loading key "YourInfo" has to match the Loaded call in OnPersonalInfoStart.
+        /// The loading key "YourInfo" has to match the Loaded call in OnPersonalInfoResponse.
         /// </summary>
         public override void SetPlayer(int pid)
         {
@@ -34,7 +34,7 @@ namespace EvviDor.UI
             MasterClient.Send(EMsgType.MsgPlayerMyInfo, new PlayerMyInfoReq());
         }
 
-        void OnPersonalInfoStart(byte[] data)
+        void OnPersonalInfoResponse(byte[] data)
         {
             // Loading is cleared before the parse, so a failed result still removes the spinner.
             Muhammad.Loaded("YourInfo");

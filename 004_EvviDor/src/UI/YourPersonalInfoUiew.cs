@@ -37,7 +37,7 @@ namespace EvviDor.UI
                 MasterClient.Register(EMsgType.MsgPlayerLike, new MsHandler(this, OnLikeResponse));
                 MasterClient.Register(EMsgType.MsgPlayerFollow, new MsHandler(this, OnFollowResponse));
                 MasterClient.Register(EMsgType.MsgPlayerCancelFollow, new MsHandler(this, OnDisFollowResponse));
-                MasterClient.Register(EMsgType.MsgPlayerOtherInfo, new MsHandler(this, OnPersonalInfoStart));
+                MasterClient.Register(EMsgType.MsgPlayerOtherInfo, new MsHandler(this, OnPersonalInfoResponse));
             }
         }
         public override void SetPlayer(int pid)
@@ -49,7 +49,7 @@ namespace EvviDor.UI
         /// <summary>
         /// Loading is cleared before the result is checked, so a failure still ends the spinner.
         /// </summary>
-        void OnPersonalInfoStart(byte[] data)
+        void OnPersonalInfoResponse(byte[] data)
         {
             Muhammad.Loaded("YourInfo");
             PlayerOtherInfoRes ret = PlayerOtherInfoRes.Parser.ParseFrom(data);
