@@ -158,10 +158,10 @@ namespace EvviDor.UI
         private void SpawnServerButtons(ServerInfo info)
         {
             var svrButton = _svrBtnPool.Spawn();
-            Transform btnName = svrButton.transform;
-            btnName.name = info.Id.ToString();
-            btnName.SetParent(gridServer.transform, false);
-            ServerButton(btnName, info.Name, info.Status);
+            Transform btnTransform = svrButton.transform;
+            btnTransform.name = info.Id.ToString();
+            btnTransform.SetParent(gridServer.transform, false);
+            ServerButton(btnTransform, info.Name, info.Status);
             svrButton.gameObject.SetActive(true);
         }
 
