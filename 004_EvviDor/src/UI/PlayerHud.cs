@@ -93,12 +93,12 @@ namespace EvviDor.UI
                 Add(buff.id, BuffName(buff.type), buff.length);
             }
 
-            public void Add(int i, string n, float t)
+            public void Add(int buffId, string buffName, float duration)
             {
-                id = i;
-                left = t;
-                length = t;
-                name.text = n;
+                id = buffId;
+                left = duration;
+                length = duration;
+                name.text = buffName;
                 time.fillAmount = 0f;
             }
 
