@@ -671,10 +671,10 @@ namespace EvviDor.UI
                 cancelReadyButton.gameObject.SetActive(false);
             }
 
-            public void Matching(bool m)
+            public void Matching(bool matching)
             {
                 // While matching, the match button is hidden so it cannot be pressed twice.
-                matchButton.gameObject.SetActive(!m);
+                matchButton.gameObject.SetActive(!matching);
             }
 
             public void AsHost()
