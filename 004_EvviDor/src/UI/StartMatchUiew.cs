@@ -105,9 +105,9 @@ namespace EvviDor.UI
                 {
                     // roleToggle acts as a template kept in the same parent; each clone is
                     // activated only after its icon and name are filled.
-                    Toggle newRole = Instantiate(roleToggle, roleToggle.transform.parent, false) as Toggle;
-                    var sprite = newRole.transform.FindOfName("role_icon").GetComponent<Image>();
-                    sprite.sprite = config.sprite;
+                    Toggle newRole = Instantiate(roleToggle, roleToggle.transform.parent, false);
+                    var icon = newRole.transform.FindOfName("role_icon").GetComponent<Image>();
+                    icon.sprite = config.sprite;
                     newRole.GetComponentInChildren<Text>().text = config.Name;
                     newRole.gameObject.SetActive(true);
 
@@ -123,7 +123,7 @@ namespace EvviDor.UI
         /// </summary>
         SkinSlot SpawnSkinsOfCharacter(int chtId)
         {
-            SkinSlot first = null;
+            SkinSlot defaultSkin = null;
 
             foreach(var skin in _skinSlots)
             {
@@ -150,12 +150,12 @@ namespace EvviDor.UI
 
                     if (config.isDefault)
                     {
-                        first = slot;
+                        defaultSkin = slot;
                     }
                 }
             }
 
-            return first;
+            return defaultSkin;
         }
 
         void SelectSkin(SkinSlot slot)
@@ -371,8 +371,8 @@ namespace EvviDor.UI
             // The friend slot is marked ready for any ready broadcast, including one about this
             // client.
             friendSlot1.Ready(true);
-            var req = (Fennono.GameReadyBrd)obj;
-            if (Models.player.id == req.PlayerId)
+            var brd = (Fennono.GameReadyBrd)obj;
+            if (Models.player.id == brd.PlayerId)
             {
                 // The local player may not change role while ready.
                 RoleSlotToggle(false);
@@ -387,8 +387,8 @@ namespace EvviDor.UI
         void OnFriendReadyCanceled(object obj)
         {
             friendSlot1.Ready(false);
-            var req = (Fennono.CancelGameReadyBrd)obj;
-            if (Models.player.id == req.PlayerId)
+            var brd = (Fennono.CancelGameReadyBrd)obj;
+            if (Models.player.id == brd.PlayerId)
             {
                 RoleSlotToggle(true);
                 roomConfig.Ready(false);
@@ -460,10 +460,10 @@ namespace EvviDor.UI
             // The match request reads Models.player.roleConfig, so this set must come before
             // matching is allowed.
             Models.player.SetRole(config);
-            var first = SpawnSkinsOfCharacter(config.id);
-            if (first != null)
+            var defaultSkin = SpawnSkinsOfCharacter(config.id);
+            if (defaultSkin != null)
             {
-                SelectSkin(first);
+                SelectSkin(defaultSkin);
             }
         }
 
@@ -671,10 +671,10 @@ namespace EvviDor.UI
                 cancelReadyButton.gameObject.SetActive(false);
             }
 
-            public void Matching(bool m)
+            public void Matching(bool matching)
             {
                 // While matching, the match button is hidden so it cannot be pressed twice.
-                matchButton.gameObject.SetActive(!m);
+                matchButton.gameObject.SetActive(!matching);
             }
 
             public void AsHost()
