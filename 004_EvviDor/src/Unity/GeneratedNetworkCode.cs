@@ -22,8 +22,8 @@ namespace Unity
                 writer.Write(num);
                 // Negative ints are cast to uint, so they pack into the largest encoding but
                 // round-trip back through the int cast.
-                for (ushort index = 0; index < (int) value.Length; ++index)
-                    writer.WritePackedUInt32((uint) value[(int) index]);
+                for (ushort index = 0; index < value.Length; ++index)
+                    writer.WritePackedUInt32((uint) value[index]);
             }
         }
 
