@@ -22,8 +22,7 @@ public class AudioInfo : ISerializationCallbackReceiver
 
     public void OnAfterDeserialize()
     {
-        var audioType = (AudioType)Enum.Parse(typeof(AudioType), AudioTypeString);
-        AudioType = audioType;
+        AudioType = (AudioType)Enum.Parse(typeof(AudioType), AudioTypeString);
     }
 }
 

@@ -18,8 +18,7 @@ namespace Unity
             {
                 // Arrays longer than 65535 overflow the ushort count and the reader will misread
                 // the stream.
-                var num = (ushort) value.Length;
-                writer.Write(num);
+                writer.Write((ushort) value.Length);
                 // Negative ints are cast to uint, so they pack into the largest encoding but
                 // round-trip back through the int cast.
                 for (ushort index = 0; index < value.Length; ++index)
