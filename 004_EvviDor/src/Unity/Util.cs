@@ -74,7 +74,7 @@ namespace EvviDor.Client
                 dir = -dir;
             
             // Constant converts radians to degrees; (0,1) gives 90.
-            return 57.29578f * Mathf.Atan2(dir.y, dir.x);
+            return Mathf.Rad2Deg * Mathf.Atan2(dir.y, dir.x);
         }
 
         public static Transform FindOfName(this Transform transform, string name)
