@@ -18,11 +18,11 @@ namespace EvviDor.Client
         public static T MsgPckRead<T>(this NetworkReader reader) where T : Component
         {
             var id = reader.Deserialize<int>();
-            var val = ClientSimple.Find<T>(id);
-            if (LogFilter.logDebug && !val)
+            var found = ClientSimple.Find<T>(id);
+            if (LogFilter.logDebug && !found)
                 Debug.LogError("msg-pck:object not found on sync vars : " + id);
             
-            return val;
+            return found;
         }
 
         public static Sprite Icon(this TalentConfig config)
@@ -85,9 +85,9 @@ namespace EvviDor.Client
         public static string TimeToText(float time)
         {
             // Minutes are not capped, e.g. 3725 seconds gives "62:05"; fractions are truncated.
-            var num1 = (int) (time / 60.0f);
-            var num2 = (int) (time % 60.0f);
-            return num1.ToString("00") + ":" + num2.ToString("00");
+            var minutes = (int) (time / 60.0f);
+            var seconds = (int) (time % 60.0f);
+            return minutes.ToString("00") + ":" + seconds.ToString("00");
         }
 
         public static void DirScale(this Transform tran, float dir)
