@@ -31,10 +31,9 @@ namespace EvviDor.Model
             players.Clear();
             for (int i = 0; i < data.Count; i++)
             {
-                RepeatedField<Fennono.TeamPlayer> teams = data[i].TeamPlayers;
-                foreach (var team in teams)
+                foreach (var player in data[i].TeamPlayers)
                 {
-                    players.Add(team);
+                    players.Add(player);
                 }
             }
         }
