@@ -68,7 +68,7 @@ namespace EvviDor.Model
         /// <summary>
         /// 减少指定道具的数量，数量不足时从各字典中移除
         /// </summary>
-        public void SetCount(int id, int count)
+        public void ReduceCount(int id, int count)
         {
             // A missing id or null entry is ignored.
             if (_allBagItemDic.ContainsKey(id) && _allBagItemDic[id] != null)
