@@ -166,7 +166,7 @@ public class TalentBar : Selectable
     }
     class TalentBtn
     {
-        public UnityEngine.UI.Image TalentIcon { get; set; }
+        public Image TalentIcon { get; set; }
         public Text TalentText { get; set; }
         public RectTransform ImageRectTransform { get; set; }
         public RectTransform ParentRectTransform { get; set; }
