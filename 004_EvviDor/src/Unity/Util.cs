@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices;
 using Krowten;
 using Krowten.Core;
 using UnityEngine;
@@ -7,48 +6,6 @@ using UnityEngine.Networking;
 using EvviDor.Client;
 using EvviDor.Shared.Config;
 using EvviDor.Shared.Tool;
-
-namespace Unity
-{
-    [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-    public class GeneratedNetworkCode
-    {
-        /// <summary>
-        /// Writes a ushort count then each element as a packed uint; null is written the same as an
-        /// empty array.
-        /// </summary>
-        public static void _WriteArrayInt32_None(NetworkWriter writer, int[] value)
-        {
-            if (value == null)
-                writer.Write((ushort) 0);
-            else
-            {
-                // Arrays longer than 65535 overflow the ushort count and the reader will misread
-                // the stream.
-                var num = (ushort) value.Length;
-                writer.Write(num);
-                // Negative ints are cast to uint, so they pack into the largest encoding but
-                // round-trip back through the int cast.
-                for (ushort index = 0; index < (int) value.Length; ++index)
-                    writer.WritePackedUInt32((uint) value[(int) index]);
-            }
-        }
-
-        public static int[] _ReadArrayInt32_None(NetworkReader reader)
-        {
-            var length = (int) reader.ReadUInt16();
-            // Both null and empty arrays read back as an empty array, never null.
-            if (length == 0)
-                return new int[0];
-            
-            var numArray = new int[length];
-            for (var index = 0; index < length; ++index)
-                numArray[index] = (int) reader.ReadPackedUInt32();
-            
-            return numArray;
-        }
-    }
-}
 
 namespace EvviDor.Client
 {
@@ -61,11 +18,11 @@ namespace EvviDor.Client
         public static T MsgPckRead<T>(this NetworkReader reader) where T : Component
         {
             var id = reader.Deserialize<int>();
-            var val = ClientSimple.Find<T>(id);
-            if (LogFilter.logDebug && !val)
+            var found = ClientSimple.Find<T>(id);
+            if (LogFilter.logDebug && !found)
                 Debug.LogError("msg-pck:object not found on sync vars : " + id);
             
-            return val;
+            return found;
         }
 
         public static Sprite Icon(this TalentConfig config)
@@ -117,7 +74,7 @@ namespace EvviDor.Client
                 dir = -dir;
             
             // Constant converts radians to degrees; (0,1) gives 90.
-            return 57.29578f * Mathf.Atan2(dir.y, dir.x);
+            return Mathf.Rad2Deg * Mathf.Atan2(dir.y, dir.x);
         }
 
         public static Transform FindOfName(this Transform transform, string name)
@@ -128,9 +85,9 @@ namespace EvviDor.Client
         public static string TimeToText(float time)
         {
             // Minutes are not capped, e.g. 3725 seconds gives "62:05"; fractions are truncated.
-            var num1 = (int) (time / 60.0f);
-            var num2 = (int) (time % 60.0f);
-            return num1.ToString("00") + ":" + num2.ToString("00");
+            var minutes = (int) (time / 60.0f);
+            var seconds = (int) (time % 60.0f);
+            return minutes.ToString("00") + ":" + seconds.ToString("00");
         }
 
         public static void DirScale(this Transform tran, float dir)
