@@ -93,7 +93,7 @@ namespace EvviDor.Client {
 
         protected override void OnCasting(float time) {
             _timepass = time;
-            var ownerPos = owner.position;
+            var ownerPos = (Vector2)owner.position;
             Vector2 pos;
 
             // The hook steps toward its target each frame and the chain is redrawn from owner to
