@@ -151,7 +151,7 @@ namespace EvviDor.Client
         private void OnDashingPhase(SkillBehaviour skill)
         {
             // The dash's phase 2 ends the dash window at once and returns slot 0 to the wave.
-            if (skill.phase == 2)
+            if (skill.phase == EvviDor.Shared.Type.SkillPhase.Start)
             {
                 SonicWaving();
             }
