@@ -15,10 +15,10 @@ namespace EvviDor.Client {
         protected override void OnStartCast() {
             base.OnStartCast();
             // The projectile prefab must carry the Pussy component or this cast throws.
-            Pussy newProj = (Pussy)Instantiate(proj, vector1, Quaternion.identity);
+            Pussy newProj = (Pussy)Instantiate(proj, castPos, Quaternion.identity);
             newProj.SetShooter(owner);
             newProj.SetProperty(skillRadius);
-            newProj.StartMovement(vector1, vector2);
+            newProj.StartMovement(castPos, castDir);
             owner.sound.PlayOneShot(_shootSfx.clip);
         }
 

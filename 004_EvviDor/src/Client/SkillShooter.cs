@@ -15,8 +15,8 @@ namespace EvviDor.Client
     {
         public Projectile proj;
         protected Dictionary<int,Projectile> bullets;
-        protected Vector2 vector1;
-        protected Vector2 vector2;
+        protected Vector2 castPos;
+        protected Vector2 castDir;
 
         [SerializeField]
         protected AudioAsset _shootSfx;
@@ -36,12 +36,12 @@ namespace EvviDor.Client
         protected override void OnStartCast()
         {
             // The payload order is position, direction, then the bullet id read in FireBullet.
-            vector1 = parameter.reader.ReadVector2();
-            vector2 = parameter.reader.ReadVector2();
+            castPos = parameter.reader.ReadVector2();
+            castDir = parameter.reader.ReadVector2();
         }
         protected override void OnStartCasting()
         {
-            FireBullet( vector1, vector2 );
+            FireBullet( castPos, castDir );
             owner.sound.PlayOneShot( _shootSfx.clip );
         }
         protected void FireBullet( Vector2 pos, Vector2 dir )

@@ -35,12 +35,12 @@ namespace EvviDor.Client
         {
             base.OnStartCast();
 
-            _behaviour.Targeting(vector2);
+            _behaviour.Targeting(castDir);
         }
 
         protected override void OnStartCasting()
         {
-            FireWave(vector1, vector2);
+            FireWave(castPos, castDir);
             owner.sound.PlayOneShot(_shootSfx.clip);
         }
 

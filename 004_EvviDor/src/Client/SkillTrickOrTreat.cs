@@ -59,7 +59,7 @@ namespace EvviDor.Client
             {
                 // Integer division, so each pair of bullets shares one offset step.
                 var seq = n/2 + 1;
-                FireBullet(vector1, Quaternion.AngleAxis(config.angle * seq * sign, Vector3.forward) * vector2);
+                FireBullet(castPos, Quaternion.AngleAxis(config.angle * seq * sign, Vector3.forward) * castDir);
                 sign = -sign;
             }
         }
