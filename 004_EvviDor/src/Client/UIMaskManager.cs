@@ -20,9 +20,9 @@ namespace EvviDor.Client {
         public void StartMask() {
             // Channels are scaled to the 0–1 range. For example, an alpha of 50/255 is about
             // 0.196.
-            _lucencyColor = new Color(255F / 255F, 255F / 255F, 255F / 255F, 0F / 255F);
-            _translucencyColor = new Color(220F / 255F, 220F / 255F, 220F / 255F, 50F / 255F);
-            _impenetrableColor = new Color(50F / 255F, 50F / 255F, 50F / 255F, 200F / 255F);
+            _lucencyColor = new Color(SysDefine.SYS_UIMASK_LUCENCY_COLOR_RGB, SysDefine.SYS_UIMASK_LUCENCY_COLOR_RGB, SysDefine.SYS_UIMASK_LUCENCY_COLOR_RGB, SysDefine.SYS_UIMASK_LUCENCY_COLOR_RGB_A);
+            _translucencyColor = new Color(SysDefine.SYS_UIMASK_TRANSLUCENCY_COLOR_RGB, SysDefine.SYS_UIMASK_TRANSLUCENCY_COLOR_RGB, SysDefine.SYS_UIMASK_TRANSLUCENCY_COLOR_RGB, SysDefine.SYS_UIMASK_TRANSLUCENCY_COLOR_RGB_A);
+            _impenetrableColor = new Color(SysDefine.SYS_UIMASK_IMPENETRABLE_COLOR_RGB, SysDefine.SYS_UIMASK_IMPENETRABLE_COLOR_RGB, SysDefine.SYS_UIMASK_IMPENETRABLE_COLOR_RGB, SysDefine.SYS_UIMASK_IMPENETRABLE_COLOR_RGB_A);
             // _maskTrans must be non-null by the time this runs, or the lookup throws.
             _maskGraphic = _maskTrans.GetComponent<Graphic>();
 
