@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using EvviDor.Shared.Config;
-using Google.Protobuf.Collections;
 
 namespace EvviDor.Model
 {
